@@ -1,0 +1,11 @@
+namespace ElteVan.Mimicry.Ads
+{
+	/// <summary>
+	/// Only centered positions exist. TopCenter is zero and the default.
+	/// </summary>
+	public enum BannerPosition
+	{
+		TopCenter,
+		BottomCenter
+	}
+}

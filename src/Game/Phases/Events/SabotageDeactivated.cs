@@ -1,0 +1,9 @@
+using ElteVan.Mimicry.Utility.Events;
+
+namespace ElteVan.Mimicry.Game.Phases.Events
+{
+	public class SabotageDeactivated : IEvent
+	{
+		
+	}
+}

@@ -1,0 +1,9 @@
+namespace ElteVan.Mimicry.MiniGames
+{
+    /// <summary>
+    /// Ampoule-specific spawner; all behaviour comes from the generic base.
+    /// </summary>
+    public class AmpoulesSpawner : FillingGameSpawner<Ampoule>
+    {
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using ElteVan.Mimicry.Utility.Extensions;
+using UnityEngine;
+
+namespace ElteVan.Mimicry.Objects.Interactive.Tasks
+{
+    [RequireComponent(typeof(ActionSubtaskLocation))]
+    public class GateGenerator : BaseActionSubtask
+    {
+        [SerializeField]
+        MaterialSetter lampSetter;
+
+        protected override void SetState(ActionSubtaskState state)
+        {
+            switch (state)
+            {
+                case ActionSubtaskState.Disabled:
+                {
+                    lampSetter.SetMaterial(MaterialManager.offLight);
+                    break;
+                }
+                case ActionSubtaskState.ToDo:
+                {
+                    lampSetter.SetMaterial(MaterialManager.redLight);
+                    break;
+                }
+                case ActionSubtaskState.Done:
+                {
+                    lampSetter.SetMaterial(MaterialManager.greenLight);
+                    break;
+                }
+                case ActionSubtaskState.InProgress:
+                    break;
+                // Any state outside the four known values throws.
+                default:
+                    throw new ArgumentOutOfRangeException();
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace ElteVan.Mimicry.UI.Mapping
+{
+    /// <summary>
+    /// Empty component that holds no data.
+    /// </summary>
+    public class MapDataCollector : MonoBehaviour
+    {
+    }
+}
