@@ -58,7 +58,7 @@ namespace ElteVan.Mimicry.Utility
 
 		public static Logger Create<T>(bool enabled)
 		{
-			return Create(typeof(T), enabled ? LogLevel.Trace : LogLevel.Disable);
+			return Create(typeof(T), enabled ? LogLevel.Trace : LogLevel.Off);
 		}
 
 		public static Logger Create(Component component, LogLevel level = LogLevel.Trace)

@@ -24,7 +24,7 @@ namespace ElteVan.Mimicry.Utility.Security
         private static SynchronizationContext unityContext;
         private static readonly Logger logger = Logger.Create(typeof(DirectCallDetector), LogLevel.Trace);
         
-        private static readonly Timer timer = new Timer(Update);
+        private static readonly System.Threading.Timer timer = new System.Threading.Timer(Update);
         private static readonly MonitorSlim locker = new MonitorSlim();
         private static ObscuredString lastMessage;
         
