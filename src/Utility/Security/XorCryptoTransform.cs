@@ -10,6 +10,7 @@ namespace ElteVan.Mimicry.Utility.Security
     {
         private readonly int _keyLength;
         private readonly byte[] _key;
+        private int _position;
 
         public XorCryptoTransform(byte[] key)
         {
@@ -38,10 +39,10 @@ namespace ElteVan.Mimicry.Utility.Security
                 throw new ArgumentNullException(nameof(inputBuffer));
             if (outputBuffer == null)
                 throw new ArgumentNullException(nameof(outputBuffer));
-            // The key index restarts at 0 on every call, so splitting data across calls gives a
-            // different result than one call. With a 3-byte key, byte 4 uses key[1]. An empty key
+            // The key index runs on across calls, so splitting data across calls gives the same
+            // result as one call. With a 3-byte key, byte 4 uses key[1]. An empty key
             // throws DivideByZeroException when inputCount > 0.
-            for (var i = 0; i < inputCount; i++) outputBuffer[outputOffset + i] = (byte)(inputBuffer[inputOffset + i] ^ _key[i % _keyLength]);
+            for (var i = 0; i < inputCount; i++) outputBuffer[outputOffset + i] = (byte)(inputBuffer[inputOffset + i] ^ _key[_position++ % _keyLength]);
             return inputCount;
         }
 
