@@ -12,5 +12,8 @@ namespace ElteVan.Mimicry.Ads
         public float periodInterstitialIOS;
         public string[] excludePlacements;
         public bool bannerEnabled;
+        public bool rewardOfferEnabled;
+        public float offerInterval;
+        public float offerDuration;
     }
 }

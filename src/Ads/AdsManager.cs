@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using ElteVan.Mimicry.Application;
 using ElteVan.Mimicry.Background.IAP;
 using ElteVan.Mimicry.Shop;
 using ElteVan.Mimicry.User;
@@ -35,6 +34,13 @@ namespace ElteVan.Mimicry.Ads
         private readonly Subscriptions subscriptions = new Subscriptions();
 
         public bool IsInitialized { get; private set; }
+
+        public AdsConfig AdsConfig => provider.Config;
+
+        /// <summary>
+        /// Set when a rewarded offer's ad was watched; RewardedAdsManager consumes it.
+        /// </summary>
+        public bool RewardOfferSuccess { get; set; }
 
         /// <summary>
         /// False until a provider exists.

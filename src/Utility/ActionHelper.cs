@@ -42,7 +42,7 @@ namespace ElteVan.Mimicry.Utility
 		/// <summary>
 		/// Debounce action by seconds
 		/// </summary>
-		public static Action<T> Debounce<T>(Action<T> action, float delay)
+		public static Action<T> Debounce<T>(Action<T> action, float delay = 0.5f)
 		{
 			// Each call cancels the pending one, so only the last call followed by delay seconds
 			// of quiet runs.
@@ -69,7 +69,7 @@ namespace ElteVan.Mimicry.Utility
 		/// <summary>
 		/// Debounce action by seconds
 		/// </summary>
-		public static Action Debounce(Action action, float delay)
+		public static Action Debounce(Action action, float delay = 0.5f)
 		{
 			var debounced = Debounce<object>(_ => { action(); }, delay);
 			

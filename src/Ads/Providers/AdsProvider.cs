@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using ElteVan.Mimicry.Application;
 using ElteVan.Mimicry.Shop.Events;
 using ElteVan.Mimicry.User;
 using ElteVan.Mimicry.User.ItemDataObjects;

@@ -1,4 +1,3 @@
-using ElteVan.Mimicry.Application;
 using ElteVan.Mimicry.Shop.Events;
 using ElteVan.Mimicry.User;
 using ElteVan.Mimicry.User.ItemDataObjects;

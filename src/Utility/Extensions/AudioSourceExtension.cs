@@ -6,7 +6,7 @@ namespace ElteVan.Mimicry.Utility.Extensions
 {
     public static class AudioSourceExtension
     {
-        public static void PlayIfExists(this AudioSource audioSource, AudioClip clip, bool loop)
+        public static void PlayIfExists(this AudioSource audioSource, AudioClip clip, bool loop = false)
         {
             if (clip != null) {
                 audioSource.Play(clip, loop);

@@ -32,12 +32,88 @@ namespace ElteVan.Mimicry.Utility.Extensions
             return string.Join(separator, items);
         }
 
-        /// <summary>
-        /// A random item of a non-empty array.
-        /// </summary>
-        public static T Random<T>(this T[] items)
+        public static bool TryGetFirst<T>(this IEnumerable<T> items, Predicate<T> predicate, out T found)
         {
-            return items[UnityEngine.Random.Range(0, items.Length)];
+            return items.TryGetFirst(item => predicate(item), out found);
+        }
+
+        public static bool TryGetLast<T>(this IList<T> items, out T found)
+        {
+            found = items.Count > 0 ? items[items.Count - 1] : default;
+            return items.Count > 0;
+        }
+
+        /// <summary>
+        /// A random item of a non-empty sequence.
+        /// </summary>
+        public static T Random<T>(this IEnumerable<T> items)
+        {
+            var list = items as IList<T> ?? items.ToList();
+            return list[UnityEngine.Random.Range(0, list.Count)];
+        }
+
+        /// <summary>
+        /// A random item, or the default value for an empty sequence.
+        /// </summary>
+        public static T RandomOrDefault<T>(this IEnumerable<T> items)
+        {
+            var list = items as IList<T> ?? items.ToList();
+            return list.Count == 0 ? default : list.Random();
+        }
+
+        /// <summary>
+        /// The items in a random order.
+        /// </summary>
+        public static IEnumerable<T> Shuffle<T>(this IEnumerable<T> items)
+        {
+            return items.OrderBy(_ => UnityEngine.Random.value).ToList();
+        }
+
+        public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+        {
+            foreach (var item in items)
+            {
+                action(item);
+            }
+        }
+
+        /// <summary>
+        /// Runs the action on every item; a failing item goes to the error handler and the rest go on.
+        /// </summary>
+        public static void ForEach<T>(this IEnumerable<T> items, Action<T> action, Action<Exception> onError)
+        {
+            foreach (var item in items)
+            {
+                try
+                {
+                    action(item);
+                }
+                catch (Exception e)
+                {
+                    onError(e);
+                }
+            }
+        }
+
+        public static IEnumerable<T> Distinct<T, TKey>(this IEnumerable<T> items, Func<T, TKey> keySelector)
+        {
+            return items.DistinctBy(keySelector);
+        }
+
+        public static HashSet<TKey> ToHashSet<T, TKey>(this IEnumerable<T> items, Func<T, TKey> selector)
+        {
+            return new HashSet<TKey>(items.Select(selector));
+        }
+
+        /// <summary>
+        /// Destroys every object of the sequence.
+        /// </summary>
+        public static void DestroyAll<T>(this IEnumerable<T> items) where T : UnityEngine.Object
+        {
+            foreach (var item in items.ToList())
+            {
+                UnityEngine.Object.Destroy(item);
+            }
         }
     }
 }

@@ -34,5 +34,29 @@ namespace ElteVan.Mimicry.Utility.Extensions
         {
             return unityEvent.Subscribe<T>(_ => action());
         }
+
+        public static ISubscription Subscribe<T>(this UnityEvent<T> unityEvent, Func<T, Task> action)
+        {
+            return unityEvent.Subscribe<T>(value => action(value).DontWait());
+        }
+
+        /// <summary>
+        /// The action runs on the first invocation only, then the listener removes itself.
+        /// </summary>
+        public static ISubscription SubscribeOnce(this UnityEvent unityEvent, Action action)
+        {
+            ISubscription subscription = null;
+            subscription = unityEvent.Subscribe(() =>
+            {
+                subscription.Unsubscribe();
+                action();
+            });
+            return subscription;
+        }
+
+        public static ISubscription SubscribeOnce(this UnityEvent unityEvent, Func<Task> action)
+        {
+            return unityEvent.SubscribeOnce(() => action().DontWait());
+        }
     }
 }

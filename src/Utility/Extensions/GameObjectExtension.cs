@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace ElteVan.Mimicry.Utility.Extensions
+{
+    public static class GameObjectExtension
+    {
+        private static readonly Dictionary<(GameObject, Type, bool), Component> cache = new();
+
+        /// <summary>
+        /// Destroys every child of the object; the object itself stays.
+        /// </summary>
+        public static void DestroyChildren(this GameObject gameObject)
+        {
+            foreach (var child in gameObject.GetChildren())
+            {
+                Object.Destroy(child);
+            }
+        }
+
+        public static List<GameObject> GetChildren(this GameObject gameObject)
+        {
+            return gameObject.transform.Cast<Transform>().Select(child => child.gameObject).ToList();
+        }
+
+        public static void SetActive(this IEnumerable<GameObject> gameObjects, bool value)
+        {
+            foreach (var gameObject in gameObjects)
+            {
+                gameObject.SetActive(value);
+            }
+        }
+
+        /// <summary>
+        /// GetComponent that remembers its answer while the component lives.
+        /// </summary>
+        public static T GetCachedComponent<T>(this GameObject gameObject) where T : Component
+        {
+            return GetCached<T>(gameObject, false);
+        }
+
+        public static T GetCachedComponent<T>(this Component component) where T : Component
+        {
+            return GetCached<T>(component.gameObject, false);
+        }
+
+        public static T GetCachedParentComponent<T>(this GameObject gameObject) where T : Component
+        {
+            return GetCached<T>(gameObject, true);
+        }
+
+        public static T GetCachedParentComponent<T>(this Component component) where T : Component
+        {
+            return GetCached<T>(component.gameObject, true);
+        }
+
+        private static T GetCached<T>(GameObject gameObject, bool inParent) where T : Component
+        {
+            var key = (gameObject, typeof(T), inParent);
+            if (cache.TryGetValue(key, out var cached) && cached != null)
+            {
+                return (T)cached;
+            }
+
+            var found = inParent ? gameObject.GetComponentInParent<T>() : gameObject.GetComponent<T>();
+            if (found != null)
+            {
+                cache[key] = found;
+            }
+            return found;
+        }
+
+        public static void SetX(this Transform transform, float x)
+        {
+            var position = transform.position;
+            transform.position = new Vector3(x, position.y, position.z);
+        }
+
+        public static void SetY(this Transform transform, float y)
+        {
+            var position = transform.position;
+            transform.position = new Vector3(position.x, y, position.z);
+        }
+
+        /// <summary>
+        /// Scrolls so that the target, a child of the container, comes into view.
+        /// </summary>
+        public static void ScrollTo(this ScrollRect scroll, GameObject container, GameObject target)
+        {
+            var children = container.GetChildren();
+            var index = children.FindIndex(child => child == target || target.transform.IsChildOf(child.transform));
+            if (index < 0 || children.Count < 2)
+            {
+                return;
+            }
+
+            var position = 1f - (float)index / (children.Count - 1);
+            if (scroll.vertical)
+            {
+                scroll.verticalNormalizedPosition = position;
+            }
+            else
+            {
+                scroll.horizontalNormalizedPosition = 1f - position;
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ElteVan.Mimicry.Vibration
+{
+    public enum VibrationImpact
+    {
+        None,
+        Light,
+        Medium,
+        Heavy
+    }
+}
