@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace ElteVan.Mimicry.Utility.Extensions
 {
@@ -32,6 +33,7 @@ namespace ElteVan.Mimicry.Utility.Extensions
             return string.Join(separator, items);
         }
 
+        [OverloadResolutionPriority(-1)]
         public static bool TryGetFirst<T>(this IEnumerable<T> items, Predicate<T> predicate, out T found)
         {
             return items.TryGetFirst(item => predicate(item), out found);

@@ -9,7 +9,7 @@ namespace ElteVan.Mimicry.Utility.Extensions
     {
         public static int Round(this float value)
         {
-            return Mathf.RoundToInt(value);
+            return (int)Math.Round(value);
         }
 
         /// <summary>
@@ -17,7 +17,7 @@ namespace ElteVan.Mimicry.Utility.Extensions
         /// </summary>
         public static float TruncatePow10(this float value)
         {
-            return value < 1f ? 0f : Mathf.Pow(10f, Mathf.Floor(Mathf.Log10(value)));
+            return value < 1f ? 0f : (float)Math.Pow(10, Math.Floor(Math.Log10(value)));
         }
 
         /// <summary>
