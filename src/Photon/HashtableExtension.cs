@@ -461,7 +461,7 @@ namespace ElteVan.Mimicry.Photon
         /// names; unknown bytes and other key types print their own ToString, so a log never fails
         /// on an unexpected key.
         /// </summary>
-        public static string ToRoomKeyString(object key)
+        public static string ToRoomKeyString(this object key)
         {
             return key switch
             {
@@ -491,7 +491,7 @@ namespace ElteVan.Mimicry.Photon
         /// Byte keys 255, 254 and 253 are Photon's built-in player properties; any other byte
         /// prints as its number.
         /// </summary>
-        public static string ToPlayerKeyString(object key)
+        public static string ToPlayerKeyString(this object key)
         {
             return key switch
             {
@@ -514,7 +514,7 @@ namespace ElteVan.Mimicry.Photon
         /// props string. Any other key, including byte keys, falls through to the value's own
         /// ToString, and null prints as an empty string.
         /// </summary>
-        public static string ToValueString(object key, object value)
+        public static string ToValueString(this object key, object value)
         {
             return key switch
             {

@@ -71,6 +71,29 @@ namespace ElteVan.Mimicry.Utility.Extensions
             return items.OrderBy(_ => UnityEngine.Random.value).ToList();
         }
 
+        /// <summary>
+        /// Count distinct items in random order, by a partial Fisher-Yates shuffle of a copy.
+        /// </summary>
+        public static IEnumerable<T> RandomFisherYates<T>(this IEnumerable<T> items, int count)
+        {
+            var copy = items.ToList();
+            count = Math.Min(count, copy.Count);
+            for (var i = 0; i < count; i++)
+            {
+                var j = UnityEngine.Random.Range(i, copy.Count);
+                (copy[i], copy[j]) = (copy[j], copy[i]);
+            }
+            return copy.Take(count);
+        }
+
+        /// <summary>
+        /// The component nearest to the position, or null for an empty sequence.
+        /// </summary>
+        public static T GetNearest<T>(this IEnumerable<T> items, UnityEngine.Vector3 position) where T : UnityEngine.Component
+        {
+            return items.OrderBy(item => (item.transform.position - position).sqrMagnitude).FirstOrDefault();
+        }
+
         public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
         {
             foreach (var item in items)

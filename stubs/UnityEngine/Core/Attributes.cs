@@ -57,7 +57,7 @@ namespace UnityEngine
 
     public sealed class MinAttribute : PropertyAttribute
     {
-        public MinAttribute(float min)
+        public MinAttribute(float value)
         {
         }
     }
