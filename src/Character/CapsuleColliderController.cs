@@ -15,6 +15,7 @@ using Opsive.UltimateCharacterController.Game;
 using Abilities_Crouch = ElteVan.Mimicry.Character.Abilities.Crouch;
 using Abilities_MonsterForm = ElteVan.Mimicry.Character.Abilities.MonsterForm;
 using Abilities_Stunning = ElteVan.Mimicry.Character.Abilities.Stunning;
+using EventHandler = Opsive.Shared.Events.EventHandler;
 
 namespace ElteVan.Mimicry.Character
 {

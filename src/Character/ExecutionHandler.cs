@@ -9,6 +9,7 @@ using UnityEngine;
 using ElteVan.Mimicry.Photon;
 using ElteVan.Mimicry.User;
 using Opsive.UltimateCharacterController.Traits;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 namespace ElteVan.Mimicry.Character
 {
@@ -55,7 +56,7 @@ namespace ElteVan.Mimicry.Character
         /// </summary>
         private async Task<bool> IsExecutionValid()
         {
-            if (PhotonNetwork.CurrentRoom.GetMode() == GameMode.Casual)
+            if (PhotonNetwork.CurrentRoom.GetMode() == Game.Modes.GameMode.Default)
                 if (PhotonNetwork.LocalPlayer.IsExecuted(out var player))
                     if (Equals(player.GetKiller()?.Id, PhotonNetwork.LocalPlayer.UserId))
                         if (await UserService.HumanHumanKillCount.GetValue() >= SceneSingleton<RemoteConfigManager>.Instance.CurrentConfig.maxHumanKill)

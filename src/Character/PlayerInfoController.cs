@@ -10,6 +10,7 @@ namespace ElteVan.Mimicry.Character
     using Opsive.UltimateCharacterController.Character;
     using ElteVan.Mimicry.Game.Spawn;
     using ElteVan.Mimicry.Utility.Events;
+    using PlayerInfo = ElteVan.Mimicry.UI.Game.Character.PlayerInfo;
 
     [RequireComponent(typeof (UltimateCharacterLocomotion))]
     public class PlayerInfoController : MonoBehaviour

@@ -316,7 +316,7 @@ namespace ElteVan.Mimicry.Game
         {
             // Skips if a level load is already running, so a repeated start call cannot load the
             // map twice.
-            if (levelManager.LoadingState is LevelLoadingState.AlreadyLoading)
+            if (levelManager.LoadingState is LoadingSceneState.Processing)
                 return;
 
             // Load match scene

@@ -16,7 +16,7 @@ namespace ElteVan.Mimicry.MiniGames
         public event Action<Field> FieldConnected;
 
         [SerializeField] private FieldCell fieldCellObj;
-        [SerializeField] private CloseElectricalCircuitSound sound;
+        [SerializeField] private СircuitSound sound;
         [SerializeField] private RawImage fieldImage;
         [SerializeField] private RectTransform rectTransform;
         [SerializeField]

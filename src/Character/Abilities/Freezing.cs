@@ -75,7 +75,7 @@ namespace ElteVan.Mimicry.Character.Abilities
         public override void Update()
         {
             // Remote bots are skipped so freezing and damage run only on the owning side.
-            if (Character.IsLocalPlayer == false && Character.Info.Type == PlayerType.Bot)
+            if (Character.IsLocalPlayer == false && Character.Info.Type == SpawnType.Bot)
             {
                 return;
             }

@@ -21,6 +21,7 @@ using Opsive.UltimateCharacterController.Game;
 using System.Collections;
 using Opsive.UltimateCharacterController.ThirdPersonController.Character.MovementTypes;
 using UnityEngine;
+using CharacterFootEffects = Opsive.UltimateCharacterController.Character.CharacterFootEffects;
 
 namespace ElteVan.Mimicry.Character.Abilities
 {

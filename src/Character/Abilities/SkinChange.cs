@@ -14,6 +14,7 @@ using Opsive.UltimateCharacterController.Character.Abilities;
 using Photon.Realtime;
 using System.Collections.Generic;
 using System.Linq;
+using PlayerInfo = ElteVan.Mimicry.UI.Game.Character.PlayerInfo;
 
 namespace ElteVan.Mimicry.Character.Abilities
 {

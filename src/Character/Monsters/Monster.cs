@@ -90,7 +90,7 @@ namespace ElteVan.Mimicry.Character.Monsters
                 // The event is sent unreliably because a lost idle sound doesn't matter. By
                 // default it is not sent back to the sender, so the local PlayIdle below does not
                 // play twice.
-                PhotonNetwork.RaiseEvent((byte) PhotonEvents.EventCode.Idle, null, RaiseEventOptions.Default, 
+                PhotonNetwork.RaiseEvent(PhotonEventID.MonsterIdle, null, RaiseEventOptions.Default, 
                     ExitGames.Client.Photon.SendOptions.SendUnreliable);
                 
                 PlayIdle();
@@ -101,7 +101,7 @@ namespace ElteVan.Mimicry.Character.Monsters
         {
             // Every enabled monster receiving this event plays its idle sound, because the event
             // carries no sender filter.
-            if (e.Code == (byte)PhotonEvents.EventCode.Idle)
+            if (e.Code == PhotonEventID.MonsterIdle)
                 PlayIdle();
         }
 

@@ -70,7 +70,7 @@ namespace ElteVan.Mimicry.Character.Skins
             subscriptions.UnsubscribeAll();
         }
 
-        public void Init(SkinData data, bool isLocal)
+        public void Init(SkinData data, bool isLocal = false)
         {
             // Child skins are gathered and initialised once, so a second Init call reuses the same
             // list instead of adding duplicates.

@@ -50,7 +50,7 @@ namespace ElteVan.Mimicry.Game.Hatches
         {
             // Input is disabled for the whole delay and is not re-enabled here, even if the escape
             // does not count.
-            EventBus.Dispatch(new GameplayInputChanged(character, enabled: false));
+            EventBus.Dispatch(new GameplayInputChanged(character, active: false));
 
             yield return new WaitForSeconds(escapeDelay);
 

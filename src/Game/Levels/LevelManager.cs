@@ -1,4 +1,5 @@
 using CodeStage.AntiCheat.ObscuredTypes;
+using ElteVan.Mimicry.Game.Modes;
 using ElteVan.Mimicry.UI.FadeScreen;
 using ElteVan.Mimicry.User.Settings;
 using ElteVan.Mimicry.Utility;
@@ -53,8 +54,8 @@ namespace ElteVan.Mimicry.Game.Levels
 
             return SettingsManager.GameMode switch
             {
-                GameMode.Offline => true,
-                GameMode.Online => SettingsManager.SelectedMap == roomMapScene,
+                GameMode.Deathmatch => true,
+                GameMode.Default => SettingsManager.SelectedMap == roomMapScene,
                 _ => true
             };
         }
@@ -67,8 +68,8 @@ namespace ElteVan.Mimicry.Game.Levels
             
             return SettingsManager.GameMode switch
             {
-                GameMode.Offline => MapExtension.scenes.Random(),
-                GameMode.Online => SettingsManager.SelectedMap,
+                GameMode.Deathmatch => MapExtension.scenes.Random(),
+                GameMode.Default => SettingsManager.SelectedMap,
                 _ => MapExtension.scenes.Random()
             };
         }
@@ -80,8 +81,8 @@ namespace ElteVan.Mimicry.Game.Levels
             
             return SettingsManager.GameMode switch
             {
-                GameMode.Offline => GetNextMapScene(),
-                GameMode.Online => currentMapScene,
+                GameMode.Deathmatch => GetNextMapScene(),
+                GameMode.Default => currentMapScene,
                 _ => GetNextMapScene()
             };
 

@@ -9,6 +9,7 @@ namespace ElteVan.Mimicry.Game.Phases
 		HumansDead,
 		HumansHatchEscaped,
 		HumansGateEscaped,
-		SabotageCompleted
+		SabotageCompleted,
+		Unknown
 	}
 }

@@ -30,8 +30,8 @@ namespace ElteVan.Mimicry.Game.Phases
             SceneSingleton<HatchesManager>.Instance.Reset();
             SceneSingleton<MessageManager>.Instance.ShowSpecialMessage(
                 PhotonNetwork.LocalPlayer.IsMonster()
-                    ? SpecialMessageType.ToTheGateMonster
-                    : SpecialMessageType.ToTheGateHuman);
+                    ? SpecialMessageType.GateOpenMonster
+                    : SpecialMessageType.GateOpenHuman);
             // Only subscribes; the "EscapePhase" timer is started by the hatch phase and keeps
             // running, so the gate phase gets whatever time is left.
             subscriptions.Add(TimerManager.OnTick("EscapePhase", OnPhaseTimer));

@@ -31,7 +31,7 @@ namespace ElteVan.Mimicry.Game.Phases
             }
 
             SceneSingleton<MessageManager>.Instance.ShowSpecialMessage(
-                PhotonNetwork.LocalPlayer.IsMonster() ? SpecialMessageType.ToTheHatchMonster : SpecialMessageType.ToTheHatchHuman);
+                PhotonNetwork.LocalPlayer.IsMonster() ? SpecialMessageType.HatchOpenMonster : SpecialMessageType.HatchOpenHuman);
             subscriptions.Add(TimerManager.OnTick("EscapePhase", OnPhaseTimer));
             // This starts the timer that the gate phase later inherits without restarting it.
             TimerManager.StartTimer("EscapePhase", Configuration.escapePhaseTime);

@@ -128,11 +128,11 @@ namespace ElteVan.Mimicry.Game.Phases
 
 		private string GetTaskStateDescriptionTerm(TaskInfo info, GameTask task) => task.state switch
 		{
-			GameTaskState.Idle => info.pickupDescription.mTerm,
-			GameTaskState.SearchingForTooltip => info.pickupDescription.mTerm,
-			GameTaskState.ActionInProgress => info.activateDescription.mTerm,
+			GameTaskState.PickupItem => info.pickupDescription.mTerm,
+			GameTaskState.ApplyItem => info.pickupDescription.mTerm,
+			GameTaskState.DoFirstAction => info.activateDescription.mTerm,
 			GameTaskState.DoOtherActions => info.activateDescription.mTerm,
-			GameTaskState.OtherActionsInProgress => info.activateDescription.mTerm,
+			GameTaskState.Completed => info.activateDescription.mTerm,
 			_ => string.Empty
 		};
 	}

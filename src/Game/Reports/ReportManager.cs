@@ -534,7 +534,7 @@ namespace ElteVan.Mimicry.Game.Reports
 					var modeType = PhotonNetwork.CurrentRoom.GetMode();
 
 					// In Exe mode at most one active monster is allowed when a player becomes one.
-					return modeType != GameMode.Exe || PhotonNetworkExtension.ActivePlayers.Count(p => p.IsMonster()) <= 1;
+					return modeType != GameMode.Default || PhotonNetworkExtension.ActivePlayers.Count(p => p.IsMonster()) <= 1;
 				}
 
 				return true;
@@ -561,7 +561,7 @@ namespace ElteVan.Mimicry.Game.Reports
 				{
 					var modeType = PhotonNetwork.CurrentRoom.GetMode();
 
-					if (modeType == GameMode.Exe && player.IsExecuted(out var killerPlayer))
+					if (modeType == GameMode.Default && player.IsExecuted(out var killerPlayer))
 					{
 						var owner = killerPlayer.GetKiller();
 						var killCount = player.GetHumanHumanKillCount();

@@ -199,8 +199,8 @@ namespace ElteVan.Mimicry.Game.Sabotage
             EventBus.Dispatch(new SabotageActivated(TaskManager.SabotageTask.mTerm, TaskManager.SabotageTaskColor));
             
             MessageManager.ShowSpecialMessage(PhotonNetwork.LocalPlayer.IsMonster()
-                ? SpecialMessageType.SabotageStartedForMonster
-                : SpecialMessageType.SabotageStartedForHuman);
+                ? SpecialMessageType.SabotageStartMonster
+                : SpecialMessageType.SabotageStartHuman);
             
             sabotageActiveSound.PlayAudioClip(audioManager.gameObject, true);
             
