@@ -77,7 +77,7 @@ namespace ElteVan.Mimicry.Objects.Interactive.Tasks
                 // Setting DoFirstAction takes the task out of ApplyItem, so TryGetTask fails for
                 // any later RPC and the item cannot be applied twice.
                 task.state = GameTaskState.DoFirstAction;
-                SceneSingleton<Phases.ProgressManager>.Instance.OnTaskUpdate(spawnedCharacter, task);
+                SceneSingleton<Game.Phases.ProgressManager>.Instance.OnTaskUpdate(spawnedCharacter, task);
                 StartCoroutine(ApplyItem(spawnedCharacter));
             }
         }

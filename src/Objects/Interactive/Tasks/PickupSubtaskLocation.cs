@@ -37,7 +37,7 @@ namespace ElteVan.Mimicry.Objects.Interactive.Tasks
             if (TryGetTask(out var task, GameTaskState.ApplyItem))
             {
                 task.state = GameTaskState.PickupItem;
-                SceneSingleton<Phases.ProgressManager>.Instance.OnTaskUpdate(LocalCharacter, task);
+                SceneSingleton<Game.Phases.ProgressManager>.Instance.OnTaskUpdate(LocalCharacter, task);
             }
         }
 
@@ -89,7 +89,7 @@ namespace ElteVan.Mimicry.Objects.Interactive.Tasks
             {
                 var spawnedCharacter = SceneSingleton<SpawnManager>.Instance.GetCharacter(playerId);
                 task.state = GameTaskState.ApplyItem;
-                SceneSingleton<Phases.ProgressManager>.Instance.OnTaskUpdate(spawnedCharacter, task);
+                SceneSingleton<Game.Phases.ProgressManager>.Instance.OnTaskUpdate(spawnedCharacter, task);
                 // Each client adds the item only for its own local player, and the master adds it
                 // for bots, so every character gets it exactly once.
                 if (spawnedCharacter.IsLocalPlayer)
