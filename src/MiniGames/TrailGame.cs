@@ -92,7 +92,7 @@ namespace ElteVan.Mimicry.MiniGames
         }
         private void TouchNode(TrailNode node)
         {
-            if (node.Type == TrailNodeType.Node)
+            if (node.Type == TrailNodeType.Default)
             {
                 // Each node counts once, so touching it again adds no corner.
                 if (!touchedNodes.Contains(node))
