@@ -83,7 +83,7 @@ namespace ElteVan.Mimicry.Game.Reports
 			logger.Warn("Report", character.NickName, reason, comment);
 
 			if (character.IsKicked() || IsCharacterReportExist(character)
-				|| (reason == ReportReason.Hacking && PhotonNetwork.LocalPlayer.IsDead())) return;
+				|| (reason == ReportReason.Cheating && PhotonNetwork.LocalPlayer.IsDead())) return;
 
 			var reportData = await PlayFabFunctions.ReportUser(character.Id, reason, comment);
 
