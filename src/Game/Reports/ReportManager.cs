@@ -169,7 +169,7 @@ namespace ElteVan.Mimicry.Game.Reports
 				comment = $"Report is too big: {encrypted.Length} bytes";
 			else
 				comment = ActionHelper.TryCatch(() => CryptoHelper.DecryptRPCString(encrypted, password),
-					e => $"Report decryption failed with {e.GetType().GetDisplayName()}: {e.Message} ({Convert.ToBase64String(encrypted)})");
+					e => $"Report decryption failed with {e.GetType().GetDisplayValue()}: {e.Message} ({Convert.ToBase64String(encrypted)})");
 
 			await ReportTampering(sender, comment);
 		}
