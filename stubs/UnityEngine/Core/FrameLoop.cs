@@ -223,7 +223,7 @@ namespace UnityEngine
                 return cached;
             }
             MethodInfo found = null;
-            for (var t = type; t != null && t.Assembly != typeof(Object).Assembly && found == null; t = t.BaseType)
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(ScriptableObject) && found == null; t = t.BaseType)
             {
                 found = t.GetMethods(AnyInstance).FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsAbstract);
             }
