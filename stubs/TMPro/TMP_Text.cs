@@ -1,14 +1,10 @@
-// Stand-in for TextMesh Pro's texts (TMP_Text, TextMeshProUGUI, TextMeshPro) and font asset (plain
-// stand-in: text, colour and style are kept for the host's screen; nothing is laid out or drawn).
+// Stand-in for TextMesh Pro's texts (TMP_Text, TextMeshProUGUI) (plain stand-in: text and colour are
+// kept for the host's screen; nothing is laid out or drawn).
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace TMPro
 {
-    public class TMP_FontAsset : ScriptableObject
-    {
-    }
-
     public class TMP_Text : MaskableGraphic
     {
         [SerializeField] protected string m_text = "";
@@ -20,24 +16,24 @@ namespace TMPro
             set => m_text = value ?? "";
         }
 
-        public float fontSize
+        /// <summary>A rough width: half the font size per character of the longest line.</summary>
+        public float preferredWidth
         {
-            get => m_fontSize;
-            set => m_fontSize = value;
+            get
+            {
+                var longest = 0;
+                foreach (var line in m_text.Split('\n'))
+                {
+                    longest = Mathf.Max(longest, line.Length);
+                }
+                return longest * m_fontSize * 0.5f;
+            }
         }
-
-        public float preferredWidth => m_text.Length * m_fontSize * 0.5f;
-
-        public float preferredHeight => m_fontSize * 1.2f * m_text.Split('\n').Length;
 
         public void SetText(string sourceText) => text = sourceText;
     }
 
     public class TextMeshProUGUI : TMP_Text
-    {
-    }
-
-    public class TextMeshPro : TMP_Text
     {
     }
 }

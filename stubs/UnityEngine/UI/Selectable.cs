@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's selectables: Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar
+// Stand-in for UnityEngine.UI's selectables: Selectable, Button, Toggle, ToggleGroup, Slider
 // (working replacement: state and events as the engine keeps them; the host delivers pointer events).
 using System;
 using System.Collections.Generic;
@@ -9,56 +9,29 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     [Serializable]
-    public struct Navigation
-    {
-        public enum Mode
-        {
-            None = 0,
-            Horizontal = 1,
-            Vertical = 2,
-            Automatic = 3,
-            Explicit = 4
-        }
-
-        public Mode mode { get; set; }
-
-        public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
-    }
-
-    [Serializable]
     public struct ColorBlock
     {
         public Color normalColor { get; set; }
-        public Color highlightedColor { get; set; }
         public Color pressedColor { get; set; }
-        public Color selectedColor { get; set; }
-        public Color disabledColor { get; set; }
 
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
             normalColor = Color.white,
-            highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f),
-            pressedColor = new Color(0.78f, 0.78f, 0.78f, 1f),
-            selectedColor = new Color(0.96f, 0.96f, 0.96f, 1f),
-            disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f)
+            pressedColor = new Color(0.78f, 0.78f, 0.78f, 1f)
         };
     }
 
     [Serializable]
     public struct SpriteState
     {
-        public Sprite highlightedSprite { get; set; }
-        public Sprite pressedSprite { get; set; }
         public Sprite selectedSprite { get; set; }
         public Sprite disabledSprite { get; set; }
     }
 
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler,
-        ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour
     {
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
-        [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
         [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         [SerializeField] private SpriteState m_SpriteState;
 
@@ -68,15 +41,17 @@ namespace UnityEngine.UI
             set => m_Interactable = value;
         }
 
-        public Graphic targetGraphic
-        {
-            get => m_TargetGraphic;
-            set => m_TargetGraphic = value;
-        }
-
+        /// <summary>The target graphic; unwired, the object's own graphic, or a new Image as the editor gives a new widget.</summary>
         public Image image
         {
-            get => m_TargetGraphic as Image;
+            get
+            {
+                if (m_TargetGraphic == null)
+                {
+                    m_TargetGraphic = GetComponent<Graphic>() ?? gameObject.AddComponent<Image>();
+                }
+                return m_TargetGraphic as Image;
+            }
             set => m_TargetGraphic = value;
         }
 
@@ -92,12 +67,6 @@ namespace UnityEngine.UI
             set => m_SpriteState = value;
         }
 
-        public Navigation navigation
-        {
-            get => m_Navigation;
-            set => m_Navigation = value;
-        }
-
         /// <summary>Interactable, and no parent CanvasGroup forbids it (as the engine rules).</summary>
         public virtual bool IsInteractable()
         {
@@ -108,16 +77,9 @@ namespace UnityEngine.UI
             for (var t = transform; t != null; t = t.parent)
             {
                 var group = t.GetComponent<CanvasGroup>();
-                if (group != null && group.enabled)
+                if (group != null && group.enabled && !group.interactable)
                 {
-                    if (!group.interactable)
-                    {
-                        return false;
-                    }
-                    if (group.ignoreParentGroups)
-                    {
-                        break;
-                    }
+                    return false;
                 }
             }
             return true;
@@ -125,35 +87,10 @@ namespace UnityEngine.UI
 
         public virtual void Select()
         {
-            EventSystem.current?.SetSelectedGameObject(gameObject);
-        }
-
-        public virtual void OnPointerDown(PointerEventData eventData)
-        {
-        }
-
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-        }
-
-        public virtual void OnPointerEnter(PointerEventData eventData)
-        {
-        }
-
-        public virtual void OnPointerExit(PointerEventData eventData)
-        {
-        }
-
-        public virtual void OnSelect(BaseEventData eventData)
-        {
-        }
-
-        public virtual void OnDeselect(BaseEventData eventData)
-        {
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -168,26 +105,16 @@ namespace UnityEngine.UI
             set => m_OnClick = value;
         }
 
-        private void Press()
+        public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (IsActive() && IsInteractable())
             {
                 m_OnClick.Invoke();
             }
         }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData == null || eventData.button == PointerButton.Left)
-            {
-                Press();
-            }
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -227,17 +154,11 @@ namespace UnityEngine.UI
                 return;
             }
             m_IsOn = value;
-            if (m_Group != null && IsActive())
+            if (m_Group != null && m_Group.isActiveAndEnabled && IsActive()
+                && (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.AllowSwitchOff)))
             {
-                if (m_IsOn)
-                {
-                    m_Group.NotifyToggleOn(this, notify);
-                }
-                else if (!m_Group.allowSwitchOff && !m_Group.AnyTogglesOn())
-                {
-                    m_IsOn = true;
-                    return;
-                }
+                m_IsOn = true;
+                m_Group.NotifyToggleOn(this, notify);
             }
             if (notify)
             {
@@ -245,28 +166,20 @@ namespace UnityEngine.UI
             }
         }
 
-        private void Flip()
+        public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (IsActive() && IsInteractable())
             {
                 isOn = !isOn;
             }
         }
-
-        public virtual void OnPointerClick(PointerEventData eventData) => Flip();
-
-        public virtual void OnSubmit(BaseEventData eventData) => Flip();
     }
 
     public class ToggleGroup : UIBehaviour
     {
         [SerializeField] private bool m_AllowSwitchOff;
 
-        public bool allowSwitchOff
-        {
-            get => m_AllowSwitchOff;
-            set => m_AllowSwitchOff = value;
-        }
+        internal bool AllowSwitchOff => m_AllowSwitchOff;
 
         private IEnumerable<Toggle> Members() => FindObjectsOfType<Toggle>(false).Where(t => t.group == this && t.IsActive());
 
@@ -302,10 +215,6 @@ namespace UnityEngine.UI
 
         public bool AnyTogglesOn() => Members().Any(t => t.isOn);
 
-        public IEnumerable<Toggle> ActiveToggles() => Members().Where(t => t.isOn);
-
-        public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
-
         public void SetAllTogglesOff(bool sendCallback = true)
         {
             var allow = m_AllowSwitchOff;
@@ -325,16 +234,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable, IDragHandler
+    public class Slider : Selectable
     {
-        public enum Direction
-        {
-            LeftToRight,
-            RightToLeft,
-            BottomToTop,
-            TopToBottom
-        }
-
         [Serializable]
         public class SliderEvent : UnityEvent<float>
         {
@@ -345,10 +246,6 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public RectTransform fillRect { get; set; }
-        public RectTransform handleRect { get; set; }
-        public Direction direction { get; set; }
 
         public SliderEvent onValueChanged
         {
@@ -392,17 +289,11 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         protected virtual void Set(float input, bool sendCallback)
         {
-            var next = m_MinValue <= m_MaxValue ? Mathf.Clamp(input, m_MinValue, m_MaxValue) : Mathf.Clamp(input, m_MaxValue, m_MinValue);
+            var next = Mathf.Clamp(input, m_MinValue, m_MaxValue);
             if (m_WholeNumbers)
             {
                 next = Mathf.Round(next);
@@ -415,50 +306,6 @@ namespace UnityEngine.UI
             if (sendCallback)
             {
                 m_OnValueChanged.Invoke(next);
-            }
-        }
-
-        public virtual void OnDrag(PointerEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            var size = UIHelper.Rect(this).rect.size;
-            var vertical = direction == Direction.BottomToTop || direction == Direction.TopToBottom;
-            var length = vertical ? size.y : size.x;
-            if (length > 0f)
-            {
-                var reverse = direction == Direction.RightToLeft || direction == Direction.TopToBottom;
-                var step = (vertical ? eventData.delta.y : eventData.delta.x) / length;
-                normalizedValue += reverse ? -step : step;
-            }
-        }
-    }
-
-    public class Scrollbar : Selectable
-    {
-        [Serializable]
-        public class ScrollEvent : UnityEvent<float>
-        {
-        }
-
-        [SerializeField] private float m_Value;
-
-        public float size { get; set; } = 0.2f;
-        public ScrollEvent onValueChanged = new ScrollEvent();
-
-        public float value
-        {
-            get => m_Value;
-            set
-            {
-                var next = Mathf.Clamp01(value);
-                if (next != m_Value)
-                {
-                    m_Value = next;
-                    onValueChanged.Invoke(next);
-                }
             }
         }
     }

@@ -15,30 +15,22 @@ namespace UnityEngine
             Vertical
         }
 
-        public enum Edge
-        {
-            Left,
-            Right,
-            Top,
-            Bottom
-        }
-
         public Vector2 anchorMin
         {
             get => minAnchor;
-            set => minAnchor = value;
+            set => KeepingPosition(() => minAnchor = value);
         }
 
         public Vector2 anchorMax
         {
             get => maxAnchor;
-            set => maxAnchor = value;
+            set => KeepingPosition(() => maxAnchor = value);
         }
 
         public Vector2 pivot
         {
             get => pivotPoint;
-            set => pivotPoint = value;
+            set => KeepingPosition(() => pivotPoint = value);
         }
 
         public Vector2 sizeDelta
@@ -58,16 +50,6 @@ namespace UnityEngine
             {
                 var reference = AnchorReference();
                 localPosition = new Vector3(value.x + reference.x, value.y + reference.y, localPosition.z);
-            }
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get => new Vector3(anchoredPosition.x, anchoredPosition.y, localPosition.z);
-            set
-            {
-                anchoredPosition = value;
-                localPosition = new Vector3(localPosition.x, localPosition.y, value.z);
             }
         }
 
@@ -117,22 +99,12 @@ namespace UnityEngine
             }
         }
 
-        public void GetLocalCorners(Vector3[] corners)
+        /// <summary>The engine keeps anchoredPosition when anchors or pivot change; localPosition follows.</summary>
+        private void KeepingPosition(System.Action change)
         {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin, 0f);
-            corners[1] = new Vector3(r.xMin, r.yMax, 0f);
-            corners[2] = new Vector3(r.xMax, r.yMax, 0f);
-            corners[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            GetLocalCorners(corners);
-            for (var i = 0; i < 4; i++)
-            {
-                corners[i] = TransformPoint(corners[i]);
-            }
+            var position = anchoredPosition;
+            change();
+            anchoredPosition = position;
         }
 
         private Vector2 ParentSize() => parent is RectTransform p ? p.rect.size : Vector2.zero;
@@ -156,13 +128,6 @@ namespace UnityEngine
         {
             localPoint = rect.InverseTransformPoint(screenPoint);
             return true;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null)
-        {
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local);
-            var r = rect.rect;
-            return local.x >= r.xMin && local.x <= r.xMax && local.y >= r.yMin && local.y <= r.yMax;
         }
     }
 }

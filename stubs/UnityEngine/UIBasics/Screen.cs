@@ -9,9 +9,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
-
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 
     public static class SleepTimeout
@@ -22,21 +19,18 @@ namespace UnityEngine
 
     public static class Screen
     {
-        private static readonly Resolution Native = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
-
-        public static int width { get; private set; } = Native.width;
-        public static int height { get; private set; } = Native.height;
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static float dpi => 96f;
 
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = Native.refreshRate };
+        public static Resolution currentResolution => new Resolution { width = width, height = height };
 
         public static Resolution[] resolutions => new[]
         {
-            new Resolution { width = 1280, height = 720, refreshRate = 60 },
-            new Resolution { width = 1600, height = 900, refreshRate = 60 },
-            Native
+            new Resolution { width = 1280, height = 720 },
+            new Resolution { width = 1600, height = 900 },
+            new Resolution { width = 1920, height = 1080 }
         };
 
         public static void SetResolution(int width, int height, bool fullscreen)
