@@ -1,5 +1,7 @@
 // Stand-in for the engine's audio components (plain stand-in: they keep their values and play
-// nothing).
+// nothing; a clip counts as playing for its length on the engine's clock, a looped one until stopped).
+using UnityEngine.Audio;
+
 namespace UnityEngine
 {
     public class AudioClip : Object
@@ -15,16 +17,26 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public bool isPlaying { get; private set; }
+        private bool playing;
+        private float startedAt;
+        private int startedFrame;
+
+        public bool isPlaying => playing && clip != null && (loop || Time.frameCount == startedFrame || Time.time < startedAt + clip.length);
         public float time { get; set; }
+        public float spatialBlend { get; set; }
+        public float maxDistance { get; set; } = 500f;
+        public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
-        public void Play() => isPlaying = clip != null;
+        public void Play()
+        {
+            playing = true;
+            startedAt = Time.time;
+            startedFrame = Time.frameCount;
+        }
 
-        public void Stop() => isPlaying = false;
+        public void PlayDelayed(float delay) => Play();
 
-        public void Pause() => isPlaying = false;
-
-        public void UnPause() => isPlaying = clip != null;
+        public void Stop() => playing = false;
 
         public void PlayOneShot(AudioClip oneShot)
         {
@@ -33,5 +45,11 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip oneShot, float volumeScale)
         {
         }
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
     }
 }
