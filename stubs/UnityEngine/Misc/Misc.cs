@@ -9,12 +9,6 @@ namespace UnityEngine
         public static int systemMemorySize => 8192;
         public static Rendering.GraphicsDeviceType graphicsDeviceType => Rendering.GraphicsDeviceType.OpenGLCore;
     }
-
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
-    }
 }
 
 namespace UnityEngine.Serialization

@@ -115,6 +115,16 @@ namespace UnityEngine.Purchasing
 
     public interface IExtensionProvider
     {
+        T GetExtension<T>() where T : IStoreExtension;
+    }
+
+    public interface IStoreExtension
+    {
+    }
+
+    public interface IAppleExtensions : IStoreExtension
+    {
+        void RestoreTransactions(System.Action<bool> callback);
     }
 
     public interface IStoreListener
@@ -170,7 +180,7 @@ namespace UnityEngine.Purchasing
             listener.OnInitialized(store, store);
         }
 
-        private sealed class Store : IStoreController, IExtensionProvider
+        private sealed class Store : IStoreController, IExtensionProvider, IAppleExtensions
         {
             private readonly IStoreListener listener;
 
@@ -189,6 +199,11 @@ namespace UnityEngine.Purchasing
             public void ConfirmPendingPurchase(Product product)
             {
             }
+
+            public T GetExtension<T>() where T : IStoreExtension => this is T extension ? extension : default;
+
+            // Nothing was ever bought, so a restore finds nothing and succeeds.
+            public void RestoreTransactions(System.Action<bool> callback) => callback(true);
         }
     }
 }
