@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.AI (plain stand-in: the whole world counts as open, walkable ground, so a
 // sampled point is the point itself, a path is the straight line, and an agent walks straight to its
-// destination at its speed).
+// destination at its speed, moved at the end of each frame).
 using System;
 
 namespace UnityEngine.AI
@@ -28,8 +28,6 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public bool hit { get; set; }
     }
 
@@ -44,32 +42,31 @@ namespace UnityEngine.AI
     {
         public Vector3[] corners { get; internal set; } = Array.Empty<Vector3>();
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-
-        public Vector3[] GetCornersNonAlloc(Vector3[] results)
-        {
-            Array.Copy(corners, results, Math.Min(corners.Length, results.Length));
-            return results;
-        }
-
-        public void ClearCorners()
-        {
-            corners = Array.Empty<Vector3>();
-            status = NavMeshPathStatus.PathInvalid;
-        }
     }
 
     public class NavMeshAgent : Behaviour
     {
+        private static bool hooked;
         private Vector3 target;
+
+        public NavMeshAgent()
+        {
+            if (!hooked)
+            {
+                hooked = true;
+                FrameLoop.FrameEnded += () =>
+                {
+                    foreach (var agent in FindObjectsOfType<NavMeshAgent>())
+                    {
+                        agent.Move();
+                    }
+                };
+            }
+        }
 
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
-        public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public float baseOffset { get; set; }
-        public bool autoBraking { get; set; } = true;
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public bool isStopped { get; set; }
@@ -108,9 +105,9 @@ namespace UnityEngine.AI
             return true;
         }
 
-        private void Update()
+        private void Move()
         {
-            if (!hasPath || isStopped || !updatePosition)
+            if (!isActiveAndEnabled || !hasPath || isStopped || !updatePosition)
             {
                 velocity = Vector3.zero;
                 return;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Animator (plain stand-in: plays nothing, but remembers its parameters,
-// triggers and the last state it was told to play).
+// triggers (read back with GetBool, as the engine does) and the last state it was told to play).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,10 +11,9 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public Avatar avatar { get; set; }
         public AnimatorCullingMode cullingMode { get; set; }
-        public float speed { get; set; } = 1f;
 
         /// <summary>
-        /// The state last passed to Play (host and tests may read it).
+        /// The state last passed to Play (for the host and tests).
         /// </summary>
         public string PlayedState { get; private set; }
 
@@ -35,37 +34,18 @@ namespace UnityEngine
 
         public void SetTrigger(int id) => parameters[id] = true;
 
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-
-        public void ResetTrigger(int id) => parameters[id] = false;
-
         public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
 
-        public void SetBool(int id, bool value) => parameters[id] = value;
-
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-
-        public bool GetBool(int id) => Get(id, false);
+        public bool GetBool(string name) => parameters.TryGetValue(StringToHash(name), out var value) && value is true;
 
         public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
 
-        public void SetInteger(int id, int value) => parameters[id] = value;
-
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-
-        public int GetInteger(int id) => Get(id, 0);
-
-        public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
-
-        public void SetFloat(int id, float value) => parameters[id] = value;
-
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-
-        public float GetFloat(int id) => Get(id, 0f);
+        /// <summary>
+        /// Reads an integer parameter (for the host and tests).
+        /// </summary>
+        public int GetInteger(string name) => parameters.TryGetValue(StringToHash(name), out var value) && value is int number ? number : 0;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => PlayedState = stateName;
-
-        private T Get<T>(int id, T fallback) => parameters.TryGetValue(id, out var value) && value is T typed ? typed : fallback;
     }
 
     public class RuntimeAnimatorController : Object

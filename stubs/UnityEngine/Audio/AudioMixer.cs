@@ -17,8 +17,6 @@ namespace UnityEngine.Audio
         }
 
         public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
-
-        public bool ClearFloat(string name) => values.Remove(name);
     }
 
     public class AudioMixerGroup : Object

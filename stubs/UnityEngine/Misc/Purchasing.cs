@@ -40,29 +40,20 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type) : this(id, id, type)
-        {
-        }
-
-        public ProductDefinition(string id, string storeSpecificId, ProductType type)
+        public ProductDefinition(string id, ProductType type)
         {
             this.id = id;
-            this.storeSpecificId = storeSpecificId;
             this.type = type;
         }
 
         public string id { get; }
-        public string storeSpecificId { get; }
         public ProductType type { get; }
     }
 
     public class ProductMetadata
     {
         public decimal localizedPrice { get; set; }
-        public string localizedPriceString { get; set; } = string.Empty;
         public string isoCurrencyCode { get; set; } = string.Empty;
-        public string localizedTitle { get; set; } = string.Empty;
-        public string localizedDescription { get; set; } = string.Empty;
     }
 
     public class Product
@@ -77,7 +68,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase => true;
         public bool hasReceipt => receipt != null;
         public string receipt { get; set; }
-        public string transactionID { get; set; }
     }
 
     public class ProductCollection
@@ -88,8 +78,6 @@ namespace UnityEngine.Purchasing
         }
 
         public Product[] all { get; }
-
-        public Product WithID(string id) => all.FirstOrDefault(p => p.definition.id == id);
     }
 
     public class PurchaseEventArgs
@@ -107,10 +95,6 @@ namespace UnityEngine.Purchasing
         ProductCollection products { get; }
 
         void InitiatePurchase(Product product);
-
-        void InitiatePurchase(string productId);
-
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IExtensionProvider
@@ -129,13 +113,7 @@ namespace UnityEngine.Purchasing
 
     public interface IStoreListener
     {
-        void OnInitializeFailed(InitializationFailureReason error)
-        {
-        }
-
-        void OnInitializeFailed(InitializationFailureReason error, string message)
-        {
-        }
+        void OnInitializeFailed(InitializationFailureReason error);
 
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs purchaseEvent);
 
@@ -158,12 +136,6 @@ namespace UnityEngine.Purchasing
         internal readonly List<ProductDefinition> Products = new();
 
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new();
-
-        public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            Products.Add(new ProductDefinition(id, type));
-            return this;
-        }
 
         public ConfigurationBuilder AddProducts(IEnumerable<ProductDefinition> products)
         {
@@ -193,12 +165,6 @@ namespace UnityEngine.Purchasing
             public ProductCollection products { get; }
 
             public void InitiatePurchase(Product product) => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-
-            public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
-
-            public void ConfirmPendingPurchase(Product product)
-            {
-            }
 
             public T GetExtension<T>() where T : IStoreExtension => this is T extension ? extension : default;
 

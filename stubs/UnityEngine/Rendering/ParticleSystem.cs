@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.ParticleSystem (plain stand-in: play state and module settings are kept;
-// no particles are simulated).
+// Stand-in for UnityEngine.ParticleSystem (plain stand-in: play state and emission switch are kept; no
+// particles are simulated).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,53 +9,15 @@ namespace UnityEngine
         private bool emissionEnabled = true;
 
         public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying && !isPaused;
-        public bool isPaused { get; private set; }
-        public bool isEmitting => isPlaying && emissionEnabled;
-        public int particleCount => 0;
-        public float time { get; set; }
         public EmissionModule emission => new EmissionModule(this);
 
         public void Play() => Play(true);
 
-        public void Play(bool withChildren)
-        {
-            ForEach(withChildren, p =>
-            {
-                p.isPlaying = true;
-                p.isPaused = false;
-            });
-        }
+        public void Play(bool withChildren) => SetPlaying(withChildren, true);
 
         public void Stop() => Stop(true);
 
-        public void Stop(bool withChildren)
-        {
-            ForEach(withChildren, p =>
-            {
-                p.isPlaying = false;
-                p.isPaused = false;
-            });
-        }
-
-        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) => Stop(withChildren);
-
-        public void Pause(bool withChildren = true)
-        {
-            ForEach(withChildren, p =>
-            {
-                p.isPaused = p.isPlaying;
-                p.isPlaying = false;
-            });
-        }
-
-        public void Clear(bool withChildren = true)
-        {
-        }
-
-        public void Emit(int count)
-        {
-        }
+        public void Stop(bool withChildren) => SetPlaying(withChildren, false);
 
         public int GetTriggerParticles(ParticleSystemTriggerEventType type, List<Particle> particles)
         {
@@ -63,24 +25,16 @@ namespace UnityEngine
             return 0;
         }
 
-        private void ForEach(bool withChildren, System.Action<ParticleSystem> action)
+        private void SetPlaying(bool withChildren, bool value)
         {
-            if (!withChildren)
+            foreach (var system in withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this })
             {
-                action(this);
-                return;
-            }
-            foreach (var system in GetComponentsInChildren<ParticleSystem>(true))
-            {
-                action(system);
+                system.isPlaying = value;
             }
         }
 
         public struct Particle
         {
-            public Vector3 position { get; set; }
-            public Vector3 velocity { get; set; }
-            public float remainingLifetime { get; set; }
         }
 
         public struct EmissionModule
@@ -106,11 +60,5 @@ namespace UnityEngine
         Outside,
         Enter,
         Exit
-    }
-
-    public enum ParticleSystemStopBehavior
-    {
-        StopEmittingAndClear,
-        StopEmitting
     }
 }

@@ -2,24 +2,14 @@
 // their values; nothing is rendered).
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode
-    {
-        Off,
-        On,
-        TwoSided,
-        ShadowsOnly
-    }
-
     public enum GraphicsDeviceType
     {
+        Direct3D11 = 2,
         OpenGLES2 = 8,
         OpenGLES3 = 11,
         Metal = 16,
         OpenGLCore = 17,
-        Direct3D11 = 2,
-        Direct3D12 = 18,
-        Vulkan = 21,
-        Null = 4
+        Vulkan = 21
     }
 }
 
@@ -31,8 +21,5 @@ namespace UnityEngine.Rendering.PostProcessing
 
     public sealed class PostProcessVolume : MonoBehaviour
     {
-        public bool isGlobal { get; set; }
-        public float weight { get; set; } = 1f;
-        public float priority { get; set; }
     }
 }
