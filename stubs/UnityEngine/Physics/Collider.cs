@@ -32,6 +32,7 @@ namespace UnityEngine
         public Vector3 linearVelocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
+        public bool detectCollisions { get; set; } = true;
         public bool useGravity { get; set; } = true;
         public float mass { get; set; } = 1f;
         public Vector3 position
