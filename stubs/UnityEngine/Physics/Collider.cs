@@ -12,12 +12,27 @@ namespace UnityEngine
         public Vector3 ClosestPoint(Vector3 position) => transform.position;
     }
 
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+    }
+
+    public enum QueryTriggerInteraction
+    {
+        UseGlobal,
+        Ignore,
+        Collide
+    }
+
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
         public Vector3 linearVelocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
+        public bool detectCollisions { get; set; } = true;
         public bool useGravity { get; set; } = true;
         public float mass { get; set; } = 1f;
         public Vector3 position
