@@ -87,6 +87,16 @@ namespace ElteVan.Mimicry.Utility.Extensions
         }
 
         /// <summary>
+        /// A random point inside the area's rect, in world space (the canvas's scale applied).
+        /// </summary>
+        public static Vector3 GetRandomPosition(this RectTransform area, Canvas canvas)
+        {
+            var rect = area.rect;
+            var local = new Vector3(UnityEngine.Random.Range(rect.xMin, rect.xMax), UnityEngine.Random.Range(rect.yMin, rect.yMax), 0f);
+            return area.TransformPoint(local);
+        }
+
+        /// <summary>
         /// Scrolls so that the target, a child of the container, comes into view.
         /// </summary>
         public static void ScrollTo(this ScrollRect scroll, GameObject container, GameObject target)
@@ -98,15 +108,9 @@ namespace ElteVan.Mimicry.Utility.Extensions
                 return;
             }
 
-            var position = 1f - (float)index / (children.Count - 1);
-            if (scroll.vertical)
-            {
-                scroll.verticalNormalizedPosition = position;
-            }
-            else
-            {
-                scroll.horizontalNormalizedPosition = 1f - position;
-            }
+            var fraction = (float)index / (children.Count - 1);
+            var current = scroll.normalizedPosition;
+            scroll.normalizedPosition = new Vector2(scroll.horizontal ? fraction : current.x, scroll.vertical ? 1f - fraction : current.y);
         }
     }
 }
