@@ -59,6 +59,10 @@ namespace UnityEngine
             }
             foreach (var field in Fields(target.GetType()))
             {
+                if (field.DeclaringType.Assembly == EngineAssembly)
+                {
+                    continue;
+                }
                 var current = field.GetValue(target);
                 if (current != null && !(current is Object o && !o))
                 {
