@@ -1,0 +1,17 @@
+// Opsive.Shared.Inventory stand-in — plain stand-in: an item definition is its own identifier.
+using UnityEngine;
+
+namespace Opsive.Shared.Inventory
+{
+    public interface IItemIdentifier
+    {
+        ItemDefinitionBase GetItemDefinition();
+    }
+
+    public class ItemDefinitionBase : ScriptableObject, IItemIdentifier
+    {
+        public ItemDefinitionBase GetItemDefinition() => this;
+
+        public IItemIdentifier CreateItemIdentifier() => this;
+    }
+}

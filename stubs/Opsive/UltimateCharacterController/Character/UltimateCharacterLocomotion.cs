@@ -1,0 +1,204 @@
+// Opsive UCC character locomotion stand-in — plain stand-in: holds the abilities, starts/stops them, keeps movement values.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Opsive.Shared.Events;
+using Opsive.UltimateCharacterController.Character.Abilities;
+using Opsive.UltimateCharacterController.Character.MovementTypes;
+using UnityEngine;
+
+namespace Opsive.UltimateCharacterController.Character
+{
+    public interface ILookSource
+    {
+        GameObject GameObject { get; }
+        Transform Transform { get; }
+        Vector3 LookPosition();
+        Vector3 LookDirection(bool characterLookDirection);
+    }
+
+    public class UltimateCharacterLocomotion : MonoBehaviour
+    {
+        [SerializeReference] protected Ability[] m_Abilities = new Ability[0];
+        [SerializeField] protected float m_MotorRotationSpeed = 10f;
+
+        private readonly List<MovementType> movementTypes = new List<MovementType>();
+        private bool initialized;
+
+        public Ability[] Abilities
+        {
+            get => m_Abilities;
+            set
+            {
+                m_Abilities = value ?? new Ability[0];
+                if (initialized)
+                {
+                    InitializeAbilities();
+                }
+            }
+        }
+
+        public GameObject GameObject => gameObject;
+        public ILookSource LookSource { get; set; }
+        public MovementType ActiveMovementType { get; private set; }
+        public float MotorRotationSpeed { get => m_MotorRotationSpeed; set => m_MotorRotationSpeed = value; }
+        public Vector3 Velocity { get; set; }
+        public Vector3 Up => transform.up;
+        public bool Grounded { get; set; } = true;
+
+        protected virtual void Awake()
+        {
+            initialized = true;
+            InitializeAbilities();
+            EventHandler.RegisterEvent<Vector3, Vector3, GameObject>(gameObject, "OnDeath", OnDeath);
+        }
+
+        private void InitializeAbilities()
+        {
+            for (var i = 0; i < m_Abilities.Length; i++)
+            {
+                // A copied prefab shares its ability objects with the original: each character gets its own.
+                if (m_Abilities[i].Locomotion != null && m_Abilities[i].Locomotion != this)
+                {
+                    m_Abilities[i] = m_Abilities[i].Copy();
+                }
+                m_Abilities[i].Initialize(this, i);
+            }
+            foreach (var ability in m_Abilities)
+            {
+                ability.Awake();
+            }
+        }
+
+        protected virtual void Start()
+        {
+            foreach (var ability in m_Abilities)
+            {
+                ability.Start();
+            }
+        }
+
+        protected virtual void Update()
+        {
+            foreach (var ability in m_Abilities)
+            {
+                if (ability.IsActive)
+                {
+                    ability.Update();
+                }
+                else if (ability.StartType == AbilityStartType.Automatic && ability.Enabled)
+                {
+                    TryStartAbility(ability);
+                }
+            }
+        }
+
+        protected virtual void OnDestroy()
+        {
+            EventHandler.UnregisterEvent<Vector3, Vector3, GameObject>(gameObject, "OnDeath", OnDeath);
+            foreach (var ability in m_Abilities)
+            {
+                ability.OnDestroy();
+            }
+        }
+
+        private void OnDeath(Vector3 position, Vector3 force, GameObject attacker)
+        {
+            foreach (var ability in m_Abilities)
+            {
+                if (ability.IsActive && !ability.CanStayActivatedOnDeath)
+                {
+                    TryStopAbility(ability, true);
+                }
+            }
+        }
+
+        public T GetAbility<T>() where T : Ability => m_Abilities.OfType<T>().FirstOrDefault();
+
+        public T[] GetAbilities<T>() where T : Ability => m_Abilities.OfType<T>().ToArray();
+
+        public bool IsAbilityTypeActive<T>() where T : Ability => m_Abilities.OfType<T>().Any(a => a.IsActive);
+
+        public bool TryStartAbility(Ability ability) => TryStartAbility(ability, false);
+
+        public bool TryStartAbility(Ability ability, bool ignorePriority)
+        {
+            if (ability == null || ability.IsActive || !ability.Enabled || !ability.CanStartAbility())
+            {
+                return false;
+            }
+            foreach (var active in m_Abilities)
+            {
+                if (active.IsActive && active.ShouldBlockAbilityStart(ability))
+                {
+                    return false;
+                }
+            }
+            foreach (var active in m_Abilities)
+            {
+                if (active.IsActive && ability.ShouldStopActiveAbility(active))
+                {
+                    TryStopAbility(active, true);
+                }
+            }
+            ability.SetActive(true);
+            ability.Started();
+            EventHandler.ExecuteEvent(gameObject, "OnCharacterAbilityActive", ability, true);
+            return true;
+        }
+
+        public bool TryStopAbility(Ability ability) => TryStopAbility(ability, false);
+
+        public bool TryStopAbility(Ability ability, bool force)
+        {
+            if (ability == null || !ability.IsActive || (!force && !ability.CanStopAbility()))
+            {
+                return false;
+            }
+            ability.SetActive(false);
+            ability.Stopped(force);
+            EventHandler.ExecuteEvent(gameObject, "OnCharacterAbilityActive", ability, false);
+            return true;
+        }
+
+        public void SetMovementType(Type type)
+        {
+            if (type == null || ActiveMovementType?.GetType() == type)
+            {
+                return;
+            }
+            var movementType = movementTypes.FirstOrDefault(m => m.GetType() == type);
+            if (movementType == null)
+            {
+                movementType = (MovementType)Activator.CreateInstance(type);
+                movementType.Initialize(this);
+                movementTypes.Add(movementType);
+            }
+            ActiveMovementType = movementType;
+        }
+
+        public void SetPosition(Vector3 position) => SetPosition(position, true);
+
+        public void SetPosition(Vector3 position, bool snapAnimator)
+        {
+            transform.position = position;
+        }
+
+        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
+        {
+            transform.position = position;
+            transform.rotation = rotation;
+        }
+
+        public void AddForce(Vector3 force, int frames, bool scaleByMass, bool scaleByTime)
+        {
+            Velocity += force;
+        }
+    }
+
+    public class UltimateCharacterLocomotionHandler : MonoBehaviour
+    {
+        public float HorizontalMovement { get; set; }
+        public float ForwardMovement { get; set; }
+    }
+}
