@@ -1,4 +1,4 @@
-// Opsive.Shared.Inventory stand-in — plain stand-in: an item definition is its own identifier.
+// Opsive.Shared.Inventory stand-in — plain stand-in: an item definition is its own identifier (plus the imported, otherwise unused Shared namespaces).
 using UnityEngine;
 
 namespace Opsive.Shared.Inventory
@@ -14,4 +14,12 @@ namespace Opsive.Shared.Inventory
 
         public IItemIdentifier CreateItemIdentifier() => this;
     }
+}
+
+namespace Opsive.Shared.Utility
+{
+}
+
+namespace Opsive.Shared.StateSystem
+{
 }

@@ -1,27 +1,22 @@
 // Opsive UCC ability stand-in — plain stand-in: abilities started and stopped through the locomotion.
 using System;
-using Opsive.Shared.Events;
 using Opsive.UltimateCharacterController.Inventory;
 using UnityEngine;
 
 namespace Opsive.UltimateCharacterController.Character.Abilities
 {
-    public enum AbilityStartType { Automatic, Manual, ButtonDown, DoublePress, LongPress, Tap, Axis, ButtonDownContinuous }
-
-    public enum AbilityStopType { Automatic, Manual, ButtonUp, ButtonDown, ButtonToggle, LongPress, Axis }
-
     [AttributeUsage(AttributeTargets.Class)]
     public class DefaultStartType : Attribute
     {
-        public DefaultStartType(AbilityStartType startType) { Value = startType; }
-        public AbilityStartType Value { get; }
+        public DefaultStartType(Ability.AbilityStartType startType) { Value = startType; }
+        public Ability.AbilityStartType Value { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class DefaultStopType : Attribute
     {
-        public DefaultStopType(AbilityStopType stopType) { Value = stopType; }
-        public AbilityStopType Value { get; }
+        public DefaultStopType(Ability.AbilityStopType stopType) { Value = stopType; }
+        public Ability.AbilityStopType Value { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -77,6 +72,10 @@ namespace Opsive.UltimateCharacterController.Character.Abilities
     [Serializable]
     public abstract class Ability
     {
+        public enum AbilityStartType { Automatic, Manual, ButtonDown, DoublePress, LongPress, Tap, Axis, ButtonDownContinuous }
+
+        public enum AbilityStopType { Automatic, Manual, ButtonUp, ButtonDown, ButtonToggle, LongPress, Axis }
+
         [SerializeField] protected bool m_Enabled = true;
         [SerializeField] protected string m_State;
         [SerializeField] protected string m_InputName;

@@ -6,6 +6,7 @@ using Opsive.Shared.Events;
 using Opsive.UltimateCharacterController.Character.Abilities;
 using Opsive.UltimateCharacterController.Character.MovementTypes;
 using UnityEngine;
+using EventHandler = Opsive.Shared.Events.EventHandler;
 
 namespace Opsive.UltimateCharacterController.Character
 {
@@ -70,7 +71,7 @@ namespace Opsive.UltimateCharacterController.Character
             }
         }
 
-        protected virtual void Start()
+        public virtual void Start()
         {
             foreach (var ability in m_Abilities)
             {
@@ -86,7 +87,7 @@ namespace Opsive.UltimateCharacterController.Character
                 {
                     ability.Update();
                 }
-                else if (ability.StartType == AbilityStartType.Automatic && ability.Enabled)
+                else if (ability.StartType == Ability.AbilityStartType.Automatic && ability.Enabled)
                 {
                     TryStartAbility(ability);
                 }
@@ -179,7 +180,7 @@ namespace Opsive.UltimateCharacterController.Character
 
         public void SetPosition(Vector3 position) => SetPosition(position, true);
 
-        public void SetPosition(Vector3 position, bool snapAnimator)
+        public void SetPosition(Vector3 position, bool force)
         {
             transform.position = position;
         }

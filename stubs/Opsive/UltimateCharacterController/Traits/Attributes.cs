@@ -2,6 +2,7 @@
 using System;
 using Opsive.Shared.Events;
 using UnityEngine;
+using EventHandler = Opsive.Shared.Events.EventHandler;
 
 namespace Opsive.UltimateCharacterController.Traits
 {

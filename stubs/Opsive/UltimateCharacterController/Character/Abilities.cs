@@ -1,0 +1,128 @@
+// Opsive UCC built-in abilities stand-in — plain stand-in: the ability types the game derives from or looks up, with the members it calls.
+using System.Linq;
+using Opsive.Shared.Events;
+using Opsive.Shared.Inventory;
+using Opsive.UltimateCharacterController.Items;
+using UnityEngine;
+using UnityEngine.AI;
+
+namespace Opsive.UltimateCharacterController.Character.Abilities
+{
+    public class HeightChange : Ability
+    {
+    }
+
+    public class SpeedChange : Ability
+    {
+        [SerializeField] protected float m_SpeedChangeMultiplier = 2;
+
+        public float SpeedChangeMultiplier { get => m_SpeedChangeMultiplier; set => m_SpeedChangeMultiplier = value; }
+    }
+
+    public class AlignToGround : Ability
+    {
+    }
+
+    public abstract class DetectObjectAbilityBase : Ability
+    {
+        public GameObject DetectedObject { get; protected set; }
+
+        public override bool CanStartAbility() => DetectedObject != null && base.CanStartAbility();
+
+        protected virtual bool ValidateObject(GameObject obj, RaycastHit? raycastHit) => obj != null;
+    }
+}
+
+namespace Opsive.UltimateCharacterController.Character.Abilities.AI
+{
+    public class NavMeshAgentMovement : Ability
+    {
+        public enum RotationOverrideMode { NoOverride, Character, NavMesh }
+
+        [SerializeField] protected RotationOverrideMode m_RotationOverride;
+
+        protected NavMeshAgent m_NavMeshAgent;
+
+        public RotationOverrideMode RotationOverride { get => m_RotationOverride; set => m_RotationOverride = value; }
+
+        public override void Awake()
+        {
+            base.Awake();
+            m_NavMeshAgent = m_GameObject.GetComponent<NavMeshAgent>();
+        }
+
+        public virtual bool SetDestination(Vector3 target)
+        {
+            if (!IsActive)
+            {
+                StartAbility();
+            }
+            return m_NavMeshAgent.SetDestination(target);
+        }
+    }
+}
+
+namespace Opsive.UltimateCharacterController.Character.Abilities.Items
+{
+    public abstract class ItemAbility : Ability
+    {
+        public override bool IsConcurrent => true;
+    }
+
+    public class Aim : ItemAbility
+    {
+    }
+
+    public class Use : ItemAbility
+    {
+    }
+
+    public class Reload : ItemAbility
+    {
+    }
+
+    public class Drop : ItemAbility
+    {
+    }
+
+    public class EquipUnequip : ItemAbility
+    {
+        public override void Awake()
+        {
+            base.Awake();
+            EventHandler.RegisterEvent<Item, int, bool, bool>(m_GameObject, "OnInventoryPickupItem", OnPickupItem);
+        }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            EventHandler.UnregisterEvent<Item, int, bool, bool>(m_GameObject, "OnInventoryPickupItem", OnPickupItem);
+        }
+
+        private void OnPickupItem(Item item, int amount, bool immediatePickup, bool forceEquip)
+        {
+            if (forceEquip && ShouldEquip(item.ItemIdentifier, item.SlotID, amount))
+            {
+                m_Inventory.EquipItem(item);
+            }
+        }
+
+        public virtual bool ShouldEquip(IItemIdentifier itemIdentifier, int slotID, int amount) => true;
+
+        public void StartEquipUnequip(int itemSetIndex, bool forceEquipUnequip, bool immediateEquipUnequip)
+        {
+            var items = m_Inventory.GetAllItems();
+            if (itemSetIndex >= 0 && itemSetIndex < items.Count)
+            {
+                m_Inventory.EquipItem(items[itemSetIndex]);
+            }
+            else
+            {
+                foreach (var slot in items.Select(i => i.SlotID).Distinct().ToArray())
+                {
+                    m_Inventory.UnequipItem(slot);
+                }
+            }
+        }
+    }
+}

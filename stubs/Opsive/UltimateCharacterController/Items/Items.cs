@@ -1,0 +1,76 @@
+// Opsive UCC items and item actions stand-in — plain stand-in: items keep their definition and settings; weapons keep their values.
+using System;
+using Opsive.Shared.Inventory;
+using Opsive.UltimateCharacterController.Utility;
+using UnityEngine;
+
+namespace Opsive.UltimateCharacterController.Items
+{
+    public class Item : MonoBehaviour
+    {
+        [SerializeField] protected ItemDefinitionBase m_ItemDefinition;
+        [SerializeField] protected int m_SlotID;
+        [SerializeField] protected Sprite m_Icon;
+        [SerializeField] protected GameObject m_DropPrefab;
+        [SerializeField] protected bool m_DropConsumableItems = true;
+
+        public ItemDefinitionBase ItemDefinition { get => m_ItemDefinition; set => m_ItemDefinition = value; }
+        public IItemIdentifier ItemIdentifier => m_ItemDefinition;
+        public int SlotID { get => m_SlotID; set => m_SlotID = value; }
+        public Sprite Icon { get => m_Icon; set => m_Icon = value; }
+        public GameObject DropPrefab { get => m_DropPrefab; set => m_DropPrefab = value; }
+        public bool DropConsumableItems { get => m_DropConsumableItems; set => m_DropConsumableItems = value; }
+        public bool VisibleObjectActive { get; private set; }
+
+        public void SetVisibleObjectActive(bool active, bool hasItem)
+        {
+            VisibleObjectActive = active && hasItem;
+        }
+    }
+}
+
+namespace Opsive.UltimateCharacterController.Items.Actions
+{
+    public class ItemAction : MonoBehaviour
+    {
+    }
+
+    [Serializable]
+    public class AnimationEventTrigger
+    {
+        [SerializeField] protected float m_Duration;
+
+        public float Duration { get => m_Duration; set => m_Duration = value; }
+    }
+
+    public class ShootableWeapon : ItemAction
+    {
+        [SerializeField] protected float m_DamageAmount = 10;
+        [SerializeField] protected float m_Spread;
+        [SerializeField] protected float m_UseRate = 0.1f;
+        [SerializeField] protected MinMaxVector3 m_RotationRecoil;
+        [SerializeField] protected MinMaxVector3 m_RotationCameraRecoil;
+        [SerializeField] protected AnimationEventTrigger m_UseCompleteEvent = new AnimationEventTrigger();
+        [SerializeField] protected LayerMask m_ImpactLayers;
+        [SerializeField] protected ItemDefinitionBase m_ConsumableItemDefinition;
+        [SerializeField] protected int m_ClipRemaining;
+
+        public float DamageAmount { get => m_DamageAmount; set => m_DamageAmount = value; }
+        public float Spread { get => m_Spread; set => m_Spread = value; }
+        public float UseRate { get => m_UseRate; set => m_UseRate = value; }
+        public MinMaxVector3 RotationRecoil { get => m_RotationRecoil; set => m_RotationRecoil = value; }
+        public MinMaxVector3 RotationCameraRecoil { get => m_RotationCameraRecoil; set => m_RotationCameraRecoil = value; }
+        public AnimationEventTrigger UseCompleteEvent { get => m_UseCompleteEvent; set => m_UseCompleteEvent = value; }
+        public LayerMask ImpactLayers { get => m_ImpactLayers; set => m_ImpactLayers = value; }
+        public ItemDefinitionBase ConsumableItemDefinition { get => m_ConsumableItemDefinition; set => m_ConsumableItemDefinition = value; }
+
+        public int GetConsumableItemIdentifierAmount() => m_ClipRemaining;
+    }
+
+    public class MeleeWeapon : ItemAction
+    {
+        [SerializeField] protected float m_DamageAmount = 10;
+
+        public float DamageAmount { get => m_DamageAmount; set => m_DamageAmount = value; }
+    }
+}
