@@ -41,7 +41,7 @@ namespace Opsive.UltimateCharacterController.Character.Abilities.AI
 
         [SerializeField] protected RotationOverrideMode m_RotationOverride;
 
-        protected NavMeshAgent m_NavMeshAgent;
+        [System.NonSerialized] protected NavMeshAgent m_NavMeshAgent;
 
         public RotationOverrideMode RotationOverride { get => m_RotationOverride; set => m_RotationOverride = value; }
 

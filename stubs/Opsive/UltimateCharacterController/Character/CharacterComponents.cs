@@ -1,5 +1,5 @@
 // Opsive UCC character components stand-in — plain stand-in: foot effects and layer manager keep values only.
-using Opsive.Shared.Events;
+using System;
 using Opsive.UltimateCharacterController.Networking;
 using UnityEngine;
 
@@ -14,11 +14,11 @@ namespace Opsive.UltimateCharacterController.Character
 
     public class CharacterFootEffects : MonoBehaviour
     {
-        protected UltimateCharacterLocomotion m_CharacterLocomotion;
-        protected GameObject m_GameObject;
-        protected Transform m_Transform;
-        protected CharacterLayerManager m_CharacterLayerManager;
-        protected INetworkInfo m_NetworkInfo;
+        [NonSerialized] protected UltimateCharacterLocomotion m_CharacterLocomotion;
+        [NonSerialized] protected GameObject m_GameObject;
+        [NonSerialized] protected Transform m_Transform;
+        [NonSerialized] protected CharacterLayerManager m_CharacterLayerManager;
+        [NonSerialized] protected INetworkInfo m_NetworkInfo;
         protected bool m_CanPlaceFootstep = true;
 
         public bool CanPlaceFootstep { get => m_CanPlaceFootstep; set => m_CanPlaceFootstep = value; }

@@ -6,9 +6,9 @@ namespace Opsive.UltimateCharacterController.Character.MovementTypes
 {
     public abstract class MovementType
     {
-        protected UltimateCharacterLocomotion m_CharacterLocomotion;
-        protected GameObject m_GameObject;
-        protected Transform m_Transform;
+        [System.NonSerialized] protected UltimateCharacterLocomotion m_CharacterLocomotion;
+        [System.NonSerialized] protected GameObject m_GameObject;
+        [System.NonSerialized] protected Transform m_Transform;
 
         protected ILookSource m_LookSource => m_CharacterLocomotion.LookSource;
 

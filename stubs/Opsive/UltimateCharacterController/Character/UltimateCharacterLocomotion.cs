@@ -23,12 +23,16 @@ namespace Opsive.UltimateCharacterController.Character
         [SerializeReference] protected Ability[] m_Abilities = new Ability[0];
         [SerializeField] protected float m_MotorRotationSpeed = 10f;
 
-        private readonly List<MovementType> movementTypes = new List<MovementType>();
-        private bool initialized;
+        [NonSerialized] private List<MovementType> movementTypes = new List<MovementType>();
+        [NonSerialized] private bool initialized;
 
         public Ability[] Abilities
         {
-            get => m_Abilities;
+            get
+            {
+                EnsureInitialized();
+                return m_Abilities;
+            }
             set
             {
                 m_Abilities = value ?? new Ability[0];
@@ -49,6 +53,15 @@ namespace Opsive.UltimateCharacterController.Character
 
         protected virtual void Awake()
         {
+            EnsureInitialized();
+        }
+
+        private void EnsureInitialized()
+        {
+            if (initialized)
+            {
+                return;
+            }
             initialized = true;
             InitializeAbilities();
             EventHandler.RegisterEvent<Vector3, Vector3, GameObject>(gameObject, "OnDeath", OnDeath);
@@ -114,11 +127,11 @@ namespace Opsive.UltimateCharacterController.Character
             }
         }
 
-        public T GetAbility<T>() where T : Ability => m_Abilities.OfType<T>().FirstOrDefault();
+        public T GetAbility<T>() where T : Ability => Abilities.OfType<T>().FirstOrDefault();
 
-        public T[] GetAbilities<T>() where T : Ability => m_Abilities.OfType<T>().ToArray();
+        public T[] GetAbilities<T>() where T : Ability => Abilities.OfType<T>().ToArray();
 
-        public bool IsAbilityTypeActive<T>() where T : Ability => m_Abilities.OfType<T>().Any(a => a.IsActive);
+        public bool IsAbilityTypeActive<T>() where T : Ability => Abilities.OfType<T>().Any(a => a.IsActive);
 
         public bool TryStartAbility(Ability ability) => TryStartAbility(ability, false);
 

@@ -40,7 +40,7 @@ namespace Opsive.UltimateCharacterController.Inventory
         private readonly Dictionary<IItemIdentifier, int> amounts = new Dictionary<IItemIdentifier, int>();
         private readonly List<Item> heldItems = new List<Item>();
         private readonly Dictionary<int, Item> activeItems = new Dictionary<int, Item>();
-        private Item[] characterItems;
+        [NonSerialized] private Item[] characterItems;
 
         protected virtual void Awake()
         {

@@ -16,8 +16,8 @@ namespace Opsive.UltimateCharacterController.Objects
 
         [SerializeField] protected Waypoint[] m_Waypoints = new Waypoint[0];
 
-        protected int m_NextWaypoint;
-        protected ScheduledEventBase m_NextWaypointEvent;
+        [NonSerialized] protected int m_NextWaypoint;
+        [NonSerialized] protected ScheduledEventBase m_NextWaypointEvent;
 
         protected virtual void Awake()
         {

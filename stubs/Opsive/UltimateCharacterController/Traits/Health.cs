@@ -15,10 +15,10 @@ namespace Opsive.UltimateCharacterController.Traits
         [SerializeField] protected AudioClipSet m_HealAudioClipSet = new AudioClipSet();
         [SerializeField] protected AudioClipSet m_DeathAudioClipSet = new AudioClipSet();
 
-        protected GameObject m_GameObject;
-        protected Transform m_Transform;
-        protected AttributeManager m_AttributeManager;
-        protected Attribute m_HealthAttribute;
+        [System.NonSerialized] protected GameObject m_GameObject;
+        [System.NonSerialized] protected Transform m_Transform;
+        [System.NonSerialized] protected AttributeManager m_AttributeManager;
+        [System.NonSerialized] protected Attribute m_HealthAttribute;
 
         public bool Invincible { get => m_Invincible; set => m_Invincible = value; }
         public string HealthAttributeName { get => m_HealthAttributeName; set => m_HealthAttributeName = value; }
@@ -83,7 +83,7 @@ namespace Opsive.UltimateCharacterController.Traits
 
     public class CharacterHealth : Health
     {
-        protected UltimateCharacterLocomotion m_CharacterLocomotion;
+        [System.NonSerialized] protected UltimateCharacterLocomotion m_CharacterLocomotion;
 
         protected override void Awake()
         {
@@ -162,6 +162,10 @@ namespace Opsive.UltimateCharacterController.Traits
 
         public virtual bool CanInteract(GameObject character)
         {
+            if (m_Targets.Length == 0)
+            {
+                Awake();
+            }
             foreach (var target in m_Targets)
             {
                 if (target is IInteractableTarget interactable && !interactable.CanInteract(character))
@@ -174,6 +178,10 @@ namespace Opsive.UltimateCharacterController.Traits
 
         public virtual void Interact(GameObject character)
         {
+            if (m_Targets.Length == 0)
+            {
+                Awake();
+            }
             foreach (var target in m_Targets)
             {
                 (target as IInteractableTarget)?.Interact(character);
