@@ -1,5 +1,4 @@
-// Stand-in for ExitGames.Client.Photon.Hashtable (working replacement: a dictionary whose missing keys
-// read as null and whose enumeration yields DictionaryEntry, as Photon's does).
+// Stand-in for ExitGames.Client.Photon.Hashtable: working replacement (missing keys read as null, enumerates DictionaryEntry).
 using System.Collections;
 using System.Collections.Generic;
 

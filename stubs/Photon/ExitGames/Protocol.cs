@@ -1,5 +1,4 @@
-// Stand-in for ExitGames.Client.Photon event and send types (plain stand-in: values only, nothing is sent
-// over a network).
+// Stand-in for ExitGames.Client.Photon EventData, ParameterDictionary and SendOptions: plain stand-in (values only, nothing is sent).
 using System.Collections.Generic;
 
 namespace ExitGames.Client.Photon

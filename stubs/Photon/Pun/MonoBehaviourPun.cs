@@ -1,5 +1,4 @@
-// Stand-in for Photon.Pun.MonoBehaviourPun and MonoBehaviourPunCallbacks (working replacement: the
-// callbacks object registers with PhotonNetwork while enabled and receives its callbacks).
+// Stand-in for Photon.Pun MonoBehaviourPun and MonoBehaviourPunCallbacks: working replacement (registers for callbacks while enabled).
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
 using Photon.Realtime;

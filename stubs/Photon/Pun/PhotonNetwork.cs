@@ -1,6 +1,4 @@
-// Stand-in for Photon.Pun.PhotonNetwork (working replacement: answers as its own server for this one
-// process, no network; what a server would send back is queued and delivered at the end of each engine
-// frame while IsMessageQueueRunning is true).
+// Stand-in for Photon.Pun.PhotonNetwork: working replacement, its own server for this one process (no network; replies queued to frame end).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -314,7 +312,7 @@ namespace Photon.Pun
         {
             for (var id = ownerId * 1000 + 1; id < ownerId * 1000 + 1000; id++)
             {
-                if (!Views.ContainsKey(id) && AllocatedViewIds.Add(id))
+                if (GetPhotonView(id) == null && AllocatedViewIds.Add(id))
                 {
                     return id;
                 }

@@ -1,6 +1,4 @@
-// Stand-in for Photon.Pun.PhotonView (working replacement: view ids registered with PhotonNetwork,
-// ownership, and RPCs dispatched by name to [PunRPC] methods of the view's components when the target
-// includes the local player).
+// Stand-in for Photon.Pun.PhotonView: working replacement (view-id registry, ownership, RPCs by name to [PunRPC] methods).
 using System;
 using System.Linq;
 using System.Reflection;
@@ -30,7 +28,7 @@ namespace Photon.Pun
         }
 
         public int OwnerActorNr => ownerActorNr;
-        public Player Owner => PhotonNetwork.CurrentRoom?.GetPlayer(ownerActorNr);
+        public new Player Owner => PhotonNetwork.CurrentRoom?.GetPlayer(ownerActorNr);
         public bool IsMine => ownerActorNr == 0 ? PhotonNetwork.IsMasterClient : ownerActorNr == PhotonNetwork.LocalPlayer.ActorNumber;
 
         private void Awake()

@@ -1,5 +1,4 @@
-// Stand-in for Photon.Pun's small types: RpcTarget, PunRPC, PhotonMessageInfo, PhotonStream,
-// IPunObservable and ServerSettings (plain stand-in: values only).
+// Stand-in for Photon.Pun RpcTarget, PunRPC, PhotonMessageInfo, PhotonStream, IPunObservable, ServerSettings: plain stand-in.
 using System;
 using System.Collections.Generic;
 using Photon.Realtime;

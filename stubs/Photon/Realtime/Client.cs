@@ -1,5 +1,4 @@
-// Stand-in for Photon.Realtime's client, regions and callback interfaces (working replacement: the
-// regions are this process's server, each answering at once).
+// Stand-in for Photon.Realtime client, regions and callback interfaces: working replacement (regions are this process's server).
 using System;
 using System.Collections.Generic;
 using System.Linq;

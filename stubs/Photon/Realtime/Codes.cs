@@ -1,5 +1,4 @@
-// Stand-in for Photon.Realtime codes, enums and option types (plain stand-in: Photon's documented
-// values, kept as given).
+// Stand-in for Photon.Realtime codes, enums and option types: plain stand-in with Photon's documented values.
 using System.Collections.Generic;
 
 namespace Photon.Realtime

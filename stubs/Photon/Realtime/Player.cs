@@ -1,5 +1,4 @@
-// Stand-in for Photon.Realtime.Player (working replacement, part of the Photon stand-in that answers as
-// its own server for this one process).
+// Stand-in for Photon.Realtime.Player: working replacement, part of the one-process Photon server (see PhotonNetwork).
 using ExitGames.Client.Photon;
 using Photon.Pun;
 

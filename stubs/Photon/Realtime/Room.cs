@@ -1,5 +1,4 @@
-// Stand-in for Photon.Realtime RoomInfo, Room and RoomOptions (working replacement: rooms live in this
-// process's server, PhotonNetwork.Rooms).
+// Stand-in for Photon.Realtime RoomInfo, Room and RoomOptions: working replacement (rooms live in PhotonNetwork.Rooms).
 using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;

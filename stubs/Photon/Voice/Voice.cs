@@ -1,5 +1,4 @@
-// Stand-in for Photon Voice (Photon.Voice.Unity, Photon.Voice.PUN) (plain stand-in: no audio; the
-// components keep the settings they are given and nothing is recorded or played).
+// Stand-in for Photon Voice (Photon.Voice.Unity, Photon.Voice.PUN): plain stand-in, no audio; components keep their settings.
 using UnityEngine;
 
 namespace Photon.Voice.Unity
