@@ -9,3 +9,6 @@ namespace ElteVan.Mimicry.GameReport { }
 namespace ElteVan.Mimicry.Gameplay.Data { }
 namespace ElteVan.Mimicry.Quest { }
 namespace ElteVan.Mimicry.Settings.Audio { }
+namespace ElteVan.Mimicry.Utility.Addressables { }
+namespace ElteVan.Mimicry.Utility.Diagnostics { }
+namespace ElteVan.Mimicry.Utility.Network { }

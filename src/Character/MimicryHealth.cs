@@ -20,7 +20,6 @@ namespace ElteVan.Mimicry.Character
     using global::Photon.Pun;
     using System.Collections;
     using UnityEngine;
-    using CharacterHealth = Opsive.UltimateCharacterController.Character.CharacterHealth;
 
     /// <summary>
     /// Health for both humans and the monster. Monster damage is capped so it never kills by

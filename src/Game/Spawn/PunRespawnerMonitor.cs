@@ -1,4 +1,5 @@
 using Opsive.Shared.Game;
+using Opsive.UltimateCharacterController.Traits;
 using Opsive.UltimateCharacterController.Networking.Traits;
 using Photon.Pun;
 using UnityEngine;
