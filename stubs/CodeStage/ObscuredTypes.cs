@@ -58,6 +58,23 @@ namespace CodeStage.AntiCheat.ObscuredTypes
     }
 
     [Serializable]
+    public struct ObscuredEnum<T> : IEquatable<ObscuredEnum<T>> where T : struct, Enum
+    {
+        private T value;
+
+        private ObscuredEnum(T value) => this.value = value;
+
+        public static implicit operator ObscuredEnum<T>(T value) => new ObscuredEnum<T>(value);
+        public static implicit operator T(ObscuredEnum<T> obscured) => obscured.value;
+        public static bool operator ==(ObscuredEnum<T> a, ObscuredEnum<T> b) => a.Equals(b);
+        public static bool operator !=(ObscuredEnum<T> a, ObscuredEnum<T> b) => !a.Equals(b);
+        public bool Equals(ObscuredEnum<T> other) => EqualityComparer<T>.Default.Equals(value, other.value);
+        public override bool Equals(object obj) => obj is ObscuredEnum<T> other && Equals(other);
+        public override int GetHashCode() => value.GetHashCode();
+        public override string ToString() => value.ToString();
+    }
+
+    [Serializable]
     public sealed class ObscuredString
     {
         private readonly string value;
