@@ -125,6 +125,10 @@ namespace I2.Loc
             }
             currentLanguage = language;
             currentLanguageCode = code;
+            foreach (var localize in UnityEngine.Object.FindObjectsOfType<Localize>(true))
+            {
+                localize.OnLocalize(true);
+            }
             OnLocalizeEvent?.Invoke();
         }
     }

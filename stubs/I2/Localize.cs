@@ -1,5 +1,6 @@
 // Stand-in for I2 Localization's Localize component (small working replacement: writes its term's
-// translation, with the parameters of its object, into the text component beside it).
+// translation, with the parameters of its object, into the text component beside it, when its term or
+// the language changes).
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -42,18 +43,5 @@ namespace I2.Loc
                 }
             }
         }
-
-        private void OnEnable()
-        {
-            LocalizationManager.OnLocalizeEvent += OnLocalizeAll;
-            OnLocalize();
-        }
-
-        private void OnDisable()
-        {
-            LocalizationManager.OnLocalizeEvent -= OnLocalizeAll;
-        }
-
-        private void OnLocalizeAll() => OnLocalize(true);
     }
 }
