@@ -11,12 +11,48 @@ namespace PlayFab
     {
         private static readonly Dictionary<string, Func<Account, object, object>> functions = new()
         {
+            ["getLockToken"] = (_, _) => Guid.NewGuid().ToString("N"),
+            ["setDisplayName"] = (account, args) => account.DisplayName = args as string,
+            ["deletePlayer"] = (account, _) =>
+            {
+                PlayFabStore.Delete(account);
+                return null;
+            }
         };
+
+        /// <summary>
+        /// Reads return the player's stored value or the title's configured one; "setX" stores its argument as X.
+        /// </summary>
+        private static bool TryStoredOrConfigured(string name, Account account, object args, out object result)
+        {
+            result = null;
+            if (name.StartsWith("set") && name.Length > 3 && PlayFabStore.Title.Functions.ContainsKey("get" + name.Substring(3)))
+            {
+                account.ScriptData[name.Substring(3)] = args;
+                return true;
+            }
+            if (!name.StartsWith("get") || !PlayFabStore.Title.Functions.TryGetValue(name, out result))
+            {
+                return false;
+            }
+            var owner = args is string playerId ? PlayFabStore.FindPlayer(playerId) ?? account : account;
+            if (owner.ScriptData.TryGetValue(name.Substring(3), out var stored))
+            {
+                result = stored;
+            }
+            return true;
+        }
 
         public static ExecuteCloudScriptResult Execute(ExecuteCloudScriptRequest request)
         {
             var result = new ExecuteCloudScriptResult { FunctionName = request.FunctionName, Logs = new List<LogStatement>() };
-            if (request.FunctionName == null || !functions.TryGetValue(request.FunctionName, out var function))
+            var args = request.FunctionParameter == null ? null
+                : PlayFabSimpleJson.DeserializeObject<object>(PlayFabSimpleJson.SerializeObject(request.FunctionParameter));
+            if (request.FunctionName != null && functions.TryGetValue(request.FunctionName, out var function))
+            {
+                result.FunctionResult = function(PlayFabStore.Current, args);
+            }
+            else if (request.FunctionName == null || !TryStoredOrConfigured(request.FunctionName, PlayFabStore.Current, args, out result.FunctionResult))
             {
                 result.Error = new ScriptExecutionError
                 {
@@ -24,11 +60,7 @@ namespace PlayFab
                     Message = "No function named " + request.FunctionName + " was found to execute",
                     StackTrace = ""
                 };
-                return result;
             }
-            var args = request.FunctionParameter == null ? null
-                : PlayFabSimpleJson.DeserializeObject<object>(PlayFabSimpleJson.SerializeObject(request.FunctionParameter));
-            result.FunctionResult = function(PlayFabStore.Current, args);
             return result;
         }
     }

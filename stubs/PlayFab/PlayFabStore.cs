@@ -31,6 +31,7 @@ namespace PlayFab
         public List<AdPlacementDetails> AdPlacements = new();
         public Dictionary<string, Dictionary<string, int>> AdRewards = new();
         public List<string> PaymentProviders = new();
+        public Dictionary<string, object> Functions = new();
     }
 
     internal class Order
@@ -61,6 +62,7 @@ namespace PlayFab
         public Dictionary<string, int> AdViews = new();
         public Dictionary<string, Order> Orders = new();
         public List<Dictionary<string, object>> DeviceReports = new();
+        public Dictionary<string, object> ScriptData = new();
     }
 
     internal static class PlayFabStore
@@ -133,6 +135,14 @@ namespace PlayFab
             new(PlayFabErrorCode.InvalidParams, "Invalid input parameters", new Dictionary<string, List<string>> { [field] = new() { message } });
 
         public static void Logout() => Session = null;
+
+        public static Account FindPlayer(string playFabId) => Find(playFabId);
+
+        public static void Delete(Account account)
+        {
+            accounts.Remove(account);
+            Session = null;
+        }
 
         public static T NotConfigured<T>(string feature) =>
             throw new PlayFabStoreException(PlayFabErrorCode.FeatureNotConfiguredForTitle, feature + " is not configured for this title");
