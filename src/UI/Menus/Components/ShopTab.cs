@@ -11,6 +11,8 @@ namespace ElteVan.Mimicry.UI.Menus.Components
 {
 	public class ShopTab : Routing.Tab
 	{
+		public const string TabMonster = "TabMonster";
+
 		public Image newImage;
 		public ShopCategoryInfo category;
 		public float panelX;

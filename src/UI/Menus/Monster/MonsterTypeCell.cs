@@ -1,6 +1,7 @@
 using System;
 using ElteVan.Mimicry.Character.Monsters;
 using ElteVan.Mimicry.Shop;
+using ElteVan.Mimicry.UI.Menus.Components;
 using ElteVan.Mimicry.UI.Routing;
 using ElteVan.Mimicry.Utility.Events.Subscriptions;
 using ElteVan.Mimicry.Utility.Extensions;
