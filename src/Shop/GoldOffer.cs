@@ -1,3 +1,4 @@
+using System;
 using ElteVan.Mimicry.User;
 using ElteVan.Mimicry.Utility;
 using UnityEngine;
@@ -51,7 +52,7 @@ namespace ElteVan.Mimicry.Shop
                     return string.Empty;
                 }
 
-                return $"-{Mathf.RoundToInt(100f * (1f - (float)offerPrice.amount / originalPrice.amount))}%";
+                return $"-{Math.Round(100.0 * (1.0 - (double)offerPrice.amount / originalPrice.amount))}%";
             }
         }
     }

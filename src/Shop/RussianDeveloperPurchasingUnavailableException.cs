@@ -1,4 +1,5 @@
 using ElteVan.Mimicry.Game;
+using ElteVan.Mimicry.Utility;
 using ElteVan.Mimicry.Utility.Localization;
 
 namespace ElteVan.Mimicry.Shop

@@ -65,8 +65,7 @@ namespace ElteVan.Mimicry.User
                     return price.amount.ToString();
                 }
 
-                return ruStoreProduct?.priceLabel
-                       ?? product?.metadata.localizedPriceString
+                return product?.metadata.localizedPriceString
                        ?? "$" + (price.amount / 100m).ToString("0.00", CultureInfo.InvariantCulture);
             }
         }

@@ -604,9 +604,9 @@ namespace ElteVan.Mimicry.User
             // issued by PlayFab for Photon. The user id is set to the same PlayFab id.
             var playFabToken = (await PlayFabClientAPIAsync.GetPhotonAuthenticationToken(playFabId)).PhotonCustomAuthenticationToken;
 
-            PhotonNetwork.AuthValues = new Photon.Realtime.AuthenticationValues
+            PhotonNetwork.AuthValues = new global::Photon.Realtime.AuthenticationValues
             {
-                AuthType = Photon.Realtime.CustomAuthenticationType.Custom,
+                AuthType = global::Photon.Realtime.CustomAuthenticationType.Custom,
             };
 
             PhotonNetwork.AuthValues.AddAuthParameter("username", playFabId);
@@ -1317,21 +1317,21 @@ namespace ElteVan.Mimicry.User
         public static async Task BuyGameChest(string chestId)
         {
             // The server result is discarded. Only the refreshed chest state is used.
-            var _ = await PlayFabFunctions.BuyGameChest(chestId);
+            await PlayFabFunctions.BuyGameChest(chestId);
 
             await UpdateChests();
         }
 
         public static async Task UnlockGameChest(string chestId)
         {
-            var _ = await PlayFabFunctions.OpenGameChest(chestId);
+            await PlayFabFunctions.OpenGameChest(chestId);
 
             await UpdateChests();
         }
 
         public static async Task EnqueueGameChest(string chestId)
         {
-            var _ = await PlayFabFunctions.EnqueueGameChest(chestId);
+            await PlayFabFunctions.EnqueueGameChest(chestId);
 
             await UpdateChests();
         }
@@ -1367,7 +1367,7 @@ namespace ElteVan.Mimicry.User
             // modified.
             currentSkin.gender = Enum.IsDefined(typeof(Gender), currentSkin.gender)
                 ? currentSkin.gender
-                : Gender.Male;
+                : Gender.Man;
 
             var items = await GameItems.GetValue();
 

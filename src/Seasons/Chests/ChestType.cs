@@ -11,6 +11,8 @@ namespace ElteVan.Mimicry.Seasons.Chests
 		Gold,
 		Platinum,
 		Emerald,
-		Ruby
+		Ruby,
+		Unknown,
+		Opponent
 	}
 }

@@ -22,7 +22,7 @@ namespace ElteVan.Mimicry.Seasons.Rewards
 		/// A skin with no id falls back to the "unknown" entry; Single throws on zero or several
 		/// matches.
 		/// </summary>
-		public RewardInfo GetRewardInfo(RewardType type, string id)
+		public RewardInfo GetRewardInfo(RewardType type, string id = null)
 		{
 			if (type == RewardType.Skin && string.IsNullOrEmpty(id))
 			{

@@ -29,7 +29,7 @@ namespace ElteVan.Mimicry.Seasons.Rewards
 			// branch matched; index 0 is the full match.
 			return rewardRegex
 				.Matches(itemId)
-				.Select(match => match.Groups.Select(group => group.Value).Where(group => !string.IsNullOrEmpty(group))
+				.Select(match => match.Groups.Cast<Group>().Select(group => group.Value).Where(group => !string.IsNullOrEmpty(group))
 					.ToArray())
 				.Select(match =>
 				{

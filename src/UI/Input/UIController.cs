@@ -26,6 +26,7 @@ using ElteVan.Mimicry.Utility.Events;
 using ElteVan.Mimicry.Utility.Extensions;
 using ElteVan.Utility;
 using Opsive.Shared.Game;
+using Opsive.UltimateCharacterController.Traits;
 using UnityEngine;
 
 namespace ElteVan.Mimicry.UI.Input

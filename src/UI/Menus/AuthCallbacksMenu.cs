@@ -38,7 +38,7 @@ namespace ElteVan.Mimicry.UI.Menus
             var isCreated = true;
             var displayName = await UserService.ColoredDisplayName.GetValue();
             // The nickname must be set before joining a room so that other players can see it.
-            Photon.Pun.PhotonNetwork.LocalPlayer.NickName = displayName; // set before room connection for other players
+            global::Photon.Pun.PhotonNetwork.LocalPlayer.NickName = displayName; // set before room connection for other players
             isCreated &= !string.IsNullOrEmpty(displayName);
             var humanSkin = await UserService.GetCurrentSkin();
             var monsterSkin = await UserService.CurrentMonsterSkin.GetValue();
@@ -68,7 +68,7 @@ namespace ElteVan.Mimicry.UI.Menus
             switch (Singleton<GameManager>.Instance.Platform)
             {
                 case Platform.Android:
-                case Platform.iOS:
+                case Platform.IOS:
                     await Alert.Show(e.LocalizedMessage);
                     OpenGamePage("mimicry");
                     break;

@@ -77,7 +77,7 @@ namespace ElteVan.Mimicry.UI.Menus
             subscriptions
                 .Add(backButton.onClick.Subscribe(OnBackClick))
                 .Add(SceneSingleton<EscHandler>.Instance.Subscribe(OnBackClick))
-                .Add(UserService.DisplayName.Subscribe(value => nameInput.text = value, invokeNow: true))
+                .Add(UserService.DisplayName.Subscribe(value => nameInput.text = value, invoke: true))
                 .Add(flagButton.onClick.Subscribe(() => router.Push("/flags", FlagsMenu.CreateArguments(editedFlag))))
                 .Add(UserService.Flag.Subscribe(OnFlagChanged, true))
                 .Add(EventBus.Subscribe<FlagSelected>(e => OnFlagChanged(e.name)))
@@ -169,7 +169,7 @@ namespace ElteVan.Mimicry.UI.Menus
                 GameManager.Instance.IsNewCharacter = true;
                 // The rules screen opens only on a first single-player launch. Every other case
                 // goes to the character screen.
-                if (SettingsManager.GameMode == GameMode.Singleplayer && SettingsManager.IsFirstLaunch)
+                if (SettingsManager.GameMode == ElteVan.Mimicry.Game.Modes.GameMode.Default && SettingsManager.IsFirstLaunch)
                 {
                     router.Replace("/rules");
                     EventBus.Dispatch(new UserEvent("first_rules_start"));

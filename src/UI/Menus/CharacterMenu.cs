@@ -140,7 +140,7 @@ namespace ElteVan.Mimicry.UI.Menus
         {
             // Entering the menu always drops any Photon connection, so each match starts from a
             // fresh connect in StartMatchmaking or OnInvitationAccepted.
-            if (Photon.Pun.PhotonNetwork.IsConnected) Photon.Pun.PhotonNetwork.Disconnect();
+            if (global::Photon.Pun.PhotonNetwork.IsConnected) global::Photon.Pun.PhotonNetwork.Disconnect();
 
             LevelManager.AddSceneAsync(SceneType.CharacterMenu);
 
@@ -156,7 +156,7 @@ namespace ElteVan.Mimicry.UI.Menus
                 .Add(friendListButton.onClick.Subscribe(() => router.Push("/friends")))
                 .Add(inviteFriendButton.onClick.Subscribe(() => router.Push("/friends")))
                 .Add(leaderboardButton.onClick.Subscribe(() => router.Push("/leaderboard")))
-                .Add(settingsButton.onClick.Subscribe(() => router.Push("/settings", SettingsMenu.CreateArguments())))
+                .Add(settingsButton.onClick.Subscribe(() => router.Push("/settings", SettingsMenu.CreateArguments(true))))
                 .Add(getRewardsButton.onClick.Subscribe(SceneSingleton<AdRewardsAlert>.Instance.Show))
                 .Add(shopButton.onClick.Subscribe(() => router.Push("/shop")))
                 .Add(upgradeButton.onClick.Subscribe(()  => router.Push("/upgrade")))
@@ -190,7 +190,7 @@ namespace ElteVan.Mimicry.UI.Menus
                 .Add(UserService.SeasonCursor.Subscribe(OnSeasonCursorChanged, true))
                 .Add(EventBus.Subscribe<SeasonPrizeNotificationReceived>(() => UserService.UpdateSeasonCursor().DontWait()))
                 .Add(EventBus.Subscribe<InvitationAccepted>(e => OnInvitationAccepted(e.invitation)))
-                .Add(UserService.ColoredDisplayName.Subscribe(value => Photon.Pun.PhotonNetwork.LocalPlayer.NickName = value, true))
+                .Add(UserService.ColoredDisplayName.Subscribe(value => global::Photon.Pun.PhotonNetwork.LocalPlayer.NickName = value, true))
                 .Add(UserService.HasPremium.Subscribe(UpdatePremium, true))
                 .Add(UserService.AvailableUpgradePoints.Subscribe(UpdatePointCounter, true));
 
@@ -661,7 +661,7 @@ namespace ElteVan.Mimicry.UI.Menus
                 // screen.
                 await AdsManager.ShowAd(0f, "PlayButton");
                 
-                if (!Photon.Pun.PhotonNetwork.IsConnected)
+                if (!global::Photon.Pun.PhotonNetwork.IsConnected)
                 {
                     await SceneSingleton<MatchmakingController>.Instance.ConnectToPhoton();
                 }
@@ -678,7 +678,7 @@ namespace ElteVan.Mimicry.UI.Menus
                 LoadingIndicator.Hide();
                 router.Clear("/team", Router.GetOptionsArguments(NavigationOptions.NoFade));
 
-                EventBus.Dispatch(new UserEvent("room_entrance", parameter: "play_button"));
+                EventBus.Dispatch(new UserEvent("room_entrance", value: "play_button"));
             }
             catch (LocalizedException e)
             {
@@ -687,8 +687,8 @@ namespace ElteVan.Mimicry.UI.Menus
 
                 // On failure the connection is dropped so the next attempt starts from a clean
                 // connect.
-                if (Photon.Pun.PhotonNetwork.IsConnected)
-                    Photon.Pun.PhotonNetwork.Disconnect();
+                if (global::Photon.Pun.PhotonNetwork.IsConnected)
+                    global::Photon.Pun.PhotonNetwork.Disconnect();
 
                 await SceneSingleton<DefaultAlert>.Instance.Show(e.LocalizedMessage);
             }
@@ -697,8 +697,8 @@ namespace ElteVan.Mimicry.UI.Menus
                 logger.Error(e);
                 LoadingIndicator.Hide();
 
-                if (Photon.Pun.PhotonNetwork.IsConnected)
-                    Photon.Pun.PhotonNetwork.Disconnect();
+                if (global::Photon.Pun.PhotonNetwork.IsConnected)
+                    global::Photon.Pun.PhotonNetwork.Disconnect();
 
                 await SceneSingleton<DefaultAlert>.Instance.Show(Strings.connectionError);
             }
@@ -744,7 +744,7 @@ namespace ElteVan.Mimicry.UI.Menus
                 // The skin is set before connecting, ahead of the join.
                 skinManager.CurrentSkin = await UserService.GetCurrentSkin();
 
-                if (!Photon.Pun.PhotonNetwork.IsConnected)
+                if (!global::Photon.Pun.PhotonNetwork.IsConnected)
                 {
                     await SceneSingleton<MatchmakingController>.Instance.ConnectToPhoton();
                 }
@@ -757,15 +757,15 @@ namespace ElteVan.Mimicry.UI.Menus
                 LoadingIndicator.Hide();
                 router.Clear("/team", Router.GetOptionsArguments(NavigationOptions.NoFade));
 
-                EventBus.Dispatch(new UserEvent("room_entrance", parameter: "accept_invitation"));
+                EventBus.Dispatch(new UserEvent("room_entrance", value: "accept_invitation"));
             }
             catch (LocalizedException e)
             {
                 logger.Error(e);
                 LoadingIndicator.Hide();
 
-                if (Photon.Pun.PhotonNetwork.IsConnected)
-                    Photon.Pun.PhotonNetwork.Disconnect();
+                if (global::Photon.Pun.PhotonNetwork.IsConnected)
+                    global::Photon.Pun.PhotonNetwork.Disconnect();
 
                 await SceneSingleton<DefaultAlert>.Instance.Show(e.LocalizedMessage);
             }
@@ -774,8 +774,8 @@ namespace ElteVan.Mimicry.UI.Menus
                 logger.Error(e);
                 LoadingIndicator.Hide();
 
-                if (Photon.Pun.PhotonNetwork.IsConnected)
-                    Photon.Pun.PhotonNetwork.Disconnect();
+                if (global::Photon.Pun.PhotonNetwork.IsConnected)
+                    global::Photon.Pun.PhotonNetwork.Disconnect();
 
                 await SceneSingleton<DefaultAlert>.Instance.Show(Strings.connectionError);
             }
@@ -791,7 +791,7 @@ namespace ElteVan.Mimicry.UI.Menus
 
         private void Update()
         {
-            playerNameText.text = Photon.Pun.PhotonNetwork.LocalPlayer.NickName;
+            playerNameText.text = global::Photon.Pun.PhotonNetwork.LocalPlayer.NickName;
         }
 
         private async void UpdateCurrentCharacterLevel(int level)

@@ -14,6 +14,7 @@ namespace ElteVan.Mimicry.UI.Menus
     using Mimicry.UI.Menus.Popups;
     using Mimicry.User;
     using Mimicry.User.Friends;
+    using FriendInfo = PlayFab.ClientModels.FriendInfo;
 
     public class FriendListMenu : BaseMenu
     {

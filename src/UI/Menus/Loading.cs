@@ -21,7 +21,7 @@ namespace ElteVan.Mimicry.UI.Menus
         
         private void OnEnable()
         {
-            mode.text = LoadingHintManager.GameMode == Game.Modes.GameMode.Deathmatch
+            mode.text = LoadingHintManager.GameMode == ElteVan.Mimicry.Game.Modes.GameMode.Deathmatch
                 ? deathmatchTerm
                 : classicTerm;
             

@@ -21,6 +21,7 @@ using ElteVan.Mimicry.Utility.Localization;
 using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.UI;
+using FriendInfo = PlayFab.ClientModels.FriendInfo;
 
 namespace ElteVan.Mimicry.UI.Menus
 {
@@ -146,7 +147,7 @@ namespace ElteVan.Mimicry.UI.Menus
             }
         }
 
-        private async Task OnAddFriendClicked(PauseMenuPlayerCell playerCell, Game.Spawn.SpawnedCharacter character)
+        private async Task OnAddFriendClicked(PauseMenuPlayerCell playerCell, ElteVan.Mimicry.Game.Spawn.SpawnedCharacter character)
         {
             try
             {
@@ -172,7 +173,7 @@ namespace ElteVan.Mimicry.UI.Menus
             }
         }
 
-        private void UpdateFriend(PauseMenuPlayerCell playerCell, Game.Spawn.SpawnedCharacter character)
+        private void UpdateFriend(PauseMenuPlayerCell playerCell, ElteVan.Mimicry.Game.Spawn.SpawnedCharacter character)
         {
             // Players are matched to friends by PlayFab id; friendInfos must be loaded before this
             // runs.
@@ -180,24 +181,24 @@ namespace ElteVan.Mimicry.UI.Menus
             playerCell.addFriendButton.gameObject.SetActive(!isAlreadyFriend);
         }
 
-        private void OnMuteClicked(PauseMenuPlayerCell playerCell, Game.Spawn.SpawnedCharacter character)
+        private void OnMuteClicked(PauseMenuPlayerCell playerCell, ElteVan.Mimicry.Game.Spawn.SpawnedCharacter character)
         {
             VoiceManager.ToggleMuted(character);
             UpdateMuted(playerCell, character);
         }
 
-        private void UpdateMuted(PauseMenuPlayerCell playerCell, Game.Spawn.SpawnedCharacter character)
+        private void UpdateMuted(PauseMenuPlayerCell playerCell, ElteVan.Mimicry.Game.Spawn.SpawnedCharacter character)
         {
             playerCell.muteImage.sprite = VoiceManager.IsMuted(character) ? Sprites.muted : Sprites.unmuted;
         }
 
-        private async Task OnReportClicked(PauseMenuPlayerCell playerCell, Game.Spawn.SpawnedCharacter character)
+        private async Task OnReportClicked(PauseMenuPlayerCell playerCell, ElteVan.Mimicry.Game.Spawn.SpawnedCharacter character)
         {
             await reportAlert.Show(character);
             UpdateReports(playerCell, character);
         }
 
-        private void UpdateReports(PauseMenuPlayerCell playerCell, Game.Spawn.SpawnedCharacter character)
+        private void UpdateReports(PauseMenuPlayerCell playerCell, ElteVan.Mimicry.Game.Spawn.SpawnedCharacter character)
         {
             var localReportsNumber = ReportManager.GetReporterCount(character.Id);
             // Shown as reports so far over the auto-kick threshold, e.g. 2/5.

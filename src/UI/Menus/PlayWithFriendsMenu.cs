@@ -67,7 +67,7 @@ namespace ElteVan.Mimicry.UI.Menus
 
                 // The room is created with isPrivate false even though the analytics event below
                 // calls it a private room.
-                await MatchmakingController.Instance.CreateRoom(isPrivate: false);
+                await MatchmakingController.Instance.CreateRoom(isPublic: true);
 
                 // The alert is hidden before the fade so it is not visible over the faded screen.
                 alert.Hide();

@@ -35,17 +35,17 @@ namespace ElteVan.Mimicry.UI.Routing
             CursorController.EnableCursor();
 
             // returning from a finished match while still in the room
-            if (Photon.Pun.PhotonNetwork.InRoom)
+            if (global::Photon.Pun.PhotonNetwork.InRoom)
             {
                 logger.Log("Start after match finish (in room)");
                 // The room is reopened so that players can join again after a match ends.
-                Photon.Pun.PhotonNetwork.CurrentRoom.IsOpen = true; // открываем комнату
+                global::Photon.Pun.PhotonNetwork.CurrentRoom.IsOpen = true; // открываем комнату
                 loading.Show(); // старт лоадера
                 // Uses NoFade because the loader is already covering the screen.
                 router.Push("/team", Router.GetOptionsArguments(NavigationOptions.NoFade));
             }
             // returning after leaving a match while still connected
-            else if (Photon.Pun.PhotonNetwork.IsConnected)
+            else if (global::Photon.Pun.PhotonNetwork.IsConnected)
             {
                 logger.Log("Start after leave match");
                 router.Push("/character");
@@ -84,7 +84,7 @@ namespace ElteVan.Mimicry.UI.Routing
         {
             // A disconnect caused by a disconnect message does not redirect; any other cause sends
             // the player back to sign-in.
-            if (e.reason != Photon.Realtime.DisconnectCause.DisconnectByDisconnectMessage)
+            if (e.reason != global::Photon.Realtime.DisconnectCause.DisconnectByDisconnectMessage)
             {
                 logger.Log("Redirect after disconnect");
                 // A destroyed Unity object compares as false here, so nothing happens if the

@@ -459,7 +459,7 @@ namespace ElteVan.Mimicry.User.PlayFab
 
 		/// <exception cref="PlayFabScriptExecutionException"/> Generic script errors. JSON-specific errors.
 		/// <exception cref="PlayFabException"/> Generic PlayFab errors. Most of these are ignorable and retryable errors.
-		public static Task ReplaceRuStorePurchase(string orderId, RuStore.BillingClient.PaymentSuccess success)
+		public static Task ReplaceRuStorePurchase(string orderId, global::RuStore.BillingClient.PaymentSuccess success)
 		{
 			return Execute("replaceRuStorePurchase", new
 			{

@@ -16,7 +16,7 @@ namespace ElteVan.Mimicry.User.RuStore
         public RuStoreException(string name, RuStorePaymentFailureCode code) : this(new RuStoreError
         {
             name = name,
-            description = $"{nameof(RuStorePaymentFailureCode.PaymentFailure)}.{(int)code}"
+            description = $"PaymentFailure.{(int)code}"
         })
         {
             PaymentFailureCode = code;

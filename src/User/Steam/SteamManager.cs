@@ -8,10 +8,11 @@ using PlayFab.ClientModels;
 using Steamworks;
 using Steamworks.Data;
 using UnityEngine.Events;
-using PlayFab = ElteVan.Mimicry.User.PlayFab.PlayFabClientAPIAsync;
 
 namespace ElteVan.Mimicry.User.Steam
 {
+    using PlayFab = ElteVan.Mimicry.User.PlayFab.PlayFabClientAPIAsync;
+
     public class SteamManager : SceneSingleton<SteamManager>
     {
         private void Awake()

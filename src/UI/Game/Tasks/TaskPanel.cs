@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Linq;
 using ElteVan.Mimicry.Game.Tasks;
 using ElteVan.Mimicry.Photon;
+using ElteVan.Mimicry.Game.Phases;
 using ElteVan.Mimicry.Game.Phases.Events;
 using ElteVan.Mimicry.Utility.Events;
 using ElteVan.Mimicry.Objects;

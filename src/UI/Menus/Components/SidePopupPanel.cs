@@ -133,7 +133,7 @@ namespace ElteVan.Mimicry.UI.Menus.Components
 			}
 		}
 		
-		private async Task ShowFriendshipRequested(Photon.Realtime.Player player)
+		private async Task ShowFriendshipRequested(global::Photon.Realtime.Player player)
 		{
 			var message = string.Format(Strings.friendInviteRequested, player.NickName);
 			// Declining is also sent, so the requester always gets an answer.
@@ -143,13 +143,13 @@ namespace ElteVan.Mimicry.UI.Menus.Components
 				await ProcessRequest(async () => await FriendsManager.DeclineFriendship(player));
 		}
 		
-		private async Task ShowFriendshipAccepted(Photon.Realtime.Player player)
+		private async Task ShowFriendshipAccepted(global::Photon.Realtime.Player player)
 		{
 			var message = string.Format(Strings.friendInviteAccepted, player.NickName);;
 			await InviteNotification.Show(message);
 		}
 		
-		private async Task ShowFriendshipDeclined(Photon.Realtime.Player player)
+		private async Task ShowFriendshipDeclined(global::Photon.Realtime.Player player)
 		{
 			var message = string.Format(Strings.friendInviteDeclined, player.NickName);;
 			await InviteNotification.Show(message);

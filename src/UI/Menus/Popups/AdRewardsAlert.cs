@@ -49,12 +49,12 @@ namespace ElteVan.Mimicry.UI.Menus.Popups
 
         private readonly Subscriptions subscriptions = new Subscriptions();
 
-        private static AdsManager AdsManager => Singleton<Game.GameManager>.Instance.AdsManager;
+        private static AdsManager AdsManager => Singleton<ElteVan.Mimicry.Game.GameManager>.Instance.AdsManager;
         private static RewardsManager RewardsManager => SceneSingleton<RewardsManager>.Instance;
         private static LoadingIndicator LoadingIndicator => SceneSingleton<LoadingIndicator>.Instance;
         private static DefaultAlert Alert => SceneSingleton<DefaultAlert>.Instance;
 
-        private static Utility.Localization.LocalizedStrings Strings => Singleton<Game.GameManager>.Instance.LocalizedStrings;
+        private static Utility.Localization.LocalizedStrings Strings => Singleton<ElteVan.Mimicry.Game.GameManager>.Instance.LocalizedStrings;
 
         private AdPlacementDetails currentPlacement;
 

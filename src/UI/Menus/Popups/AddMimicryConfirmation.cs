@@ -1,4 +1,5 @@
 using ElteVan.Mimicry.User;
+using ElteVan.Mimicry.Utility;
 using ElteVan.Mimicry.UI.Routing;
 using System;
 using System.Threading.Tasks;

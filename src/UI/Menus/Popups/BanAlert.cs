@@ -27,7 +27,7 @@ namespace ElteVan.Mimicry.UI.Menus.Popups
 
         private Alert alert;
 
-        private Utility.Localization.LocalizedStrings Strings => Game.GameManager.Instance.LocalizedStrings;
+        private Utility.Localization.LocalizedStrings Strings => ElteVan.Mimicry.Game.GameManager.Instance.LocalizedStrings;
 
         public Task Show(AccountBannedException e)
         {

@@ -39,7 +39,7 @@ namespace ElteVan.Mimicry.UI.Menus.Popups
       coinsCountText.text = offer.CoinsCount.ToString();
       coinsImage.sprite = offer.ShopIcon;
       discountText.text = offer.Discount;
-      var message = string.Format(Strings.offerConfirmationMessage, Photon.Pun.PhotonNetwork.LocalPlayer.NickName);
+      var message = string.Format(Strings.offerConfirmationMessage, global::Photon.Pun.PhotonNetwork.LocalPlayer.NickName);
 
       // The confirmation task is started before the timer so the countdown's Cancel at zero always
       // has a pending request to end; awaiting it first would leave the timer unstarted.

@@ -19,6 +19,7 @@ using Photon.Pun;
 using Photon.Realtime;
 using UnityEngine;
 using UnityEngine.UI;
+using FriendInfo = ElteVan.Mimicry.User.Friends.FriendInfo;
 
 namespace ElteVan.Mimicry.UI.Menus.Popups {
   [RequireComponent(typeof(Alert))]

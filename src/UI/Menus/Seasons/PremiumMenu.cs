@@ -33,7 +33,7 @@ namespace ElteVan.Mimicry.UI.Menus.Seasons
         {
             subscriptions.Add(backButton.onClick.Subscribe(() => Hide()))
                 .Add(activateButton.onClick.Subscribe(OnActivateClick))
-                .Add(UserService.HasPremium.Subscribe(OnPremiumStatusChanged, invokeOnSubscribe: true))
+                .Add(UserService.HasPremium.Subscribe(OnPremiumStatusChanged, invoke: true))
                 .Add(privacyPolicyLink.onClick.Subscribe(() => Application.OpenURL("https://studio.example/mimicry/privacy")))
                 .Add(agreementLink.onClick.Subscribe(() => Application.OpenURL("https://studio.example/mimicry/terms")));
 

@@ -31,9 +31,9 @@ namespace ElteVan.Mimicry.UI.Menus.Seasons
         {
             subscriptions.Add(seasonButton.onClick.Subscribe(() => router.Push("/battle-pass")))
                 .Add(premiumButton.onClick.Subscribe(() => router.Push("/premium", Router.GetOptionsArguments(NavigationOptions.NoFade))))
-                .Add(UserService.SeasonCursor.Subscribe(UpdatePanel, invokeOnSubscribe: true))
-                .Add(UserService.XpSeason.Subscribe(UpdatePanel, invokeOnSubscribe: true))
-                .Add(UserService.HasPremium.Subscribe(UpdatePanel, invokeOnSubscribe: true));
+                .Add(UserService.SeasonCursor.Subscribe(UpdatePanel, invoke: true))
+                .Add(UserService.XpSeason.Subscribe(UpdatePanel, invoke: true))
+                .Add(UserService.HasPremium.Subscribe(UpdatePanel, invoke: true));
         }
 
         private void OnDisable()

@@ -26,7 +26,7 @@ namespace ElteVan.Mimicry.UI.Menus.Team
             var config = SceneSingleton<RemoteConfigManager>.Instance.CurrentConfig;
             // The delay applies only to rooms with more than 3 players and a positive configured
             // delay.
-            if (config.leaveLobbyDelay > 0 && Photon.Pun.PhotonNetwork.CurrentRoom.PlayerCount > 3)
+            if (config.leaveLobbyDelay > 0 && global::Photon.Pun.PhotonNetwork.CurrentRoom.PlayerCount > 3)
             {
                 StartCoroutine(StartTimer(config.leaveLobbyDelay));
             }

@@ -118,7 +118,7 @@ namespace ElteVan.Mimicry.UI.Menus.Team
                 return;
             }
 
-            if (Input.GetKeyUp(KeyCode.Return))
+            if (UnityEngine.Input.GetKeyUp(KeyCode.Return))
             {
                 OnSendClick();
                 FocusInputField();

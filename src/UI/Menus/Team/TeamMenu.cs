@@ -34,6 +34,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
+using FriendInfo = PlayFab.ClientModels.FriendInfo;
 
 namespace ElteVan.Mimicry.UI.Menus.Team
 {

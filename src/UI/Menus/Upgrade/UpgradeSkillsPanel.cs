@@ -60,14 +60,14 @@ namespace ElteVan.Mimicry.UI.Menus.Upgrade
             onUpgradeSkill(type, skillId, skillName, price, coinInfo);
         }
 
-        private async void UpdateSkills(UpgradingSkills.PlayerSkills upgradingSkills)
+        private async void UpdateSkills(User.UpgradingSkills.PlayerSkills upgradingSkills)
         {
             try
             {
                 LoadingIndicator.Show();
 
                 // Null skill data is read as no upgrades, so every cell starts at level 1.
-                var skills = Array.Empty<UpgradingSkills.PlayerSkill>();
+                var skills = Array.Empty<User.UpgradingSkills.PlayerSkill>();
                 if (upgradingSkills is not null)
                 {
                     skills = type == CharacterType.Human ? upgradingSkills.human : upgradingSkills.monster;

@@ -15,6 +15,7 @@ using ElteVan.Mimicry.Utility.Extensions;
 using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.UI;
+using TaskStatus = ElteVan.Mimicry.Seasons.Tasks.TaskStatus;
 
 namespace ElteVan.Mimicry.UI.Menus.Seasons.Tasks
 {
@@ -40,8 +41,8 @@ namespace ElteVan.Mimicry.UI.Menus.Seasons.Tasks
         {
             base.OnEnable();
 
-            subscriptions.Add(UserService.DailyTasksAndStates.Subscribe(UpdateTasks, invokeOnSubscribe: true))
-                .Add(UserService.HasPremium.Subscribe(UpdateTasks, invokeOnSubscribe: false))
+            subscriptions.Add(UserService.DailyTasksAndStates.Subscribe(UpdateTasks, invoke: true))
+                .Add(UserService.HasPremium.Subscribe(UpdateTasks, invoke: false))
                 .Add(bannerPremiumButton.onClick.Subscribe(OnPremiumButtonClicked))
                 .Add(EventBus.Subscribe<DailyTaskRewarded>(UpdateTasks))
                 .Add(EventBus.Subscribe<RewardedAdSucceed>(OnRewardedAdSucceed));
@@ -106,7 +107,7 @@ namespace ElteVan.Mimicry.UI.Menus.Seasons.Tasks
             // player.
             taskItem.SetTaskReplaceable(
                 isToday && (!isPremium || hasPremium)
-                && (state.status == TaskStatus.NotStarted || state.status == TaskStatus.InProgress)
+                && (state.status == TaskStatus.Initial || state.status == TaskStatus.InProgress)
             );
             taskItem.SetReplacementReady(isReplacementReady);
 
