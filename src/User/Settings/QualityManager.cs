@@ -5,6 +5,7 @@ using ElteVan.Mimicry.Utility;
 using ElteVan.Mimicry.Utility.Events;
 using ElteVan.Mimicry.Utility.Events.Subscriptions;
 using UnityEngine;
+using Logger = ElteVan.Mimicry.Utility.Logger;
 
 namespace ElteVan.Mimicry.User.Settings
 {
