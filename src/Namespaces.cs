@@ -12,3 +12,5 @@ namespace ElteVan.Mimicry.Settings.Audio { }
 namespace ElteVan.Mimicry.Utility.Addressables { }
 namespace ElteVan.Mimicry.Utility.Diagnostics { }
 namespace ElteVan.Mimicry.Utility.Network { }
+namespace ElteVan.Mimicry.Background.IAP { }
+namespace ElteVan.Mimicry.Utility.Extensions.Values { }

@@ -19,7 +19,7 @@ namespace ElteVan.Mimicry.Utility
 		/// <summary>
 		/// Created stopped: a due time of -1 keeps it idle until Enable.
 		/// </summary>
-		private static readonly Timer timer = new(OnTimerElapsed, null, -1, -1);
+		private static readonly System.Threading.Timer timer = new(OnTimerElapsed, null, -1, -1);
 
 		private static bool isEnabled;
 

@@ -54,6 +54,7 @@ namespace RuStore.BillingClient
         public string productId;
         public ProductType? productType;
         public int? price;
+        public string currency;
     }
 
     public class Purchase

@@ -64,14 +64,6 @@ namespace ElteVan.Mimicry.Utility.Extensions
         }
 
         /// <summary>
-        /// The items in a random order.
-        /// </summary>
-        public static IEnumerable<T> Shuffle<T>(this IEnumerable<T> items)
-        {
-            return items.OrderBy(_ => UnityEngine.Random.value).ToList();
-        }
-
-        /// <summary>
         /// Count distinct items in random order, by a partial Fisher-Yates shuffle of a copy.
         /// </summary>
         public static IEnumerable<T> RandomFisherYates<T>(this IEnumerable<T> items, int count)

@@ -9,8 +9,6 @@ namespace ElteVan.Mimicry.Utility.Extensions
 {
     public static class GameObjectExtension
     {
-        private static readonly Dictionary<(GameObject, Type, bool), Component> cache = new();
-
         /// <summary>
         /// Destroys every child of the object; the object itself stays.
         /// </summary>
@@ -33,45 +31,6 @@ namespace ElteVan.Mimicry.Utility.Extensions
             {
                 gameObject.SetActive(value);
             }
-        }
-
-        /// <summary>
-        /// GetComponent that remembers its answer while the component lives.
-        /// </summary>
-        public static T GetCachedComponent<T>(this GameObject gameObject) where T : Component
-        {
-            return GetCached<T>(gameObject, false);
-        }
-
-        public static T GetCachedComponent<T>(this Component component) where T : Component
-        {
-            return GetCached<T>(component.gameObject, false);
-        }
-
-        public static T GetCachedParentComponent<T>(this GameObject gameObject) where T : Component
-        {
-            return GetCached<T>(gameObject, true);
-        }
-
-        public static T GetCachedParentComponent<T>(this Component component) where T : Component
-        {
-            return GetCached<T>(component.gameObject, true);
-        }
-
-        private static T GetCached<T>(GameObject gameObject, bool inParent) where T : Component
-        {
-            var key = (gameObject, typeof(T), inParent);
-            if (cache.TryGetValue(key, out var cached) && cached != null)
-            {
-                return (T)cached;
-            }
-
-            var found = inParent ? gameObject.GetComponentInParent<T>() : gameObject.GetComponent<T>();
-            if (found != null)
-            {
-                cache[key] = found;
-            }
-            return found;
         }
 
         public static void SetX(this Transform transform, float x)

@@ -50,7 +50,7 @@ namespace ElteVan.Mimicry.Utility.Extensions
         /// <summary>
         /// Reads the value under the key as T; false when the key is missing or holds another type.
         /// </summary>
-        public static bool TryCastValue<TKey, TValue, T>(this IDictionary<TKey, TValue> dictionary, TKey key, out T value)
+        public static bool TryCastValue<TKey, T>(this IDictionary<TKey, object> dictionary, TKey key, out T value)
         {
             if (key != null && dictionary.TryGetValue(key, out var stored) && stored is T cast)
             {

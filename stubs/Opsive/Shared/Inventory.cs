@@ -16,10 +16,25 @@ namespace Opsive.Shared.Inventory
     }
 }
 
+// The game imports these namespaces and uses nothing in them; a namespace needs a type to exist
+// across assemblies.
 namespace Opsive.Shared.Utility
 {
+    public static class TypeUtility
+    {
+    }
 }
 
 namespace Opsive.Shared.StateSystem
 {
+    public class StateBehavior
+    {
+    }
+}
+
+namespace Opsive.UltimateCharacterController.Traits.Damage
+{
+    public class DamageData
+    {
+    }
 }

@@ -54,6 +54,7 @@ namespace UnityEngine.Purchasing
     {
         public decimal localizedPrice { get; set; }
         public string isoCurrencyCode { get; set; } = string.Empty;
+        public string localizedPriceString { get; set; } = string.Empty;
     }
 
     public class Product

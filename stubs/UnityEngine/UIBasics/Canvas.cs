@@ -14,5 +14,6 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
     }
 }
