@@ -2,14 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text;
 using System.Threading;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Host
 {
     /// <summary>
     /// Plays the engine's part: registers the scene builders, starts the first scene and runs the
-    /// frame loop; console commands act on the running game.
+    /// frame loop; console commands act on the running game as a player's input would.
     /// </summary>
     public class GameHost
     {
@@ -20,17 +25,27 @@ namespace Host
         public GameHost(string dataFolder)
         {
             FrameLoop.Reset();
-            UnityEngine.SceneManagement.SceneManager.Reset();
-            FrameLoop.Install();
+            SceneManager.Reset();
             if (dataFolder != null)
             {
                 Application.SetDataFolder(dataFolder);
             }
             Application.QuitRequested = false;
+            global::Photon.Pun.PhotonNetwork.ResetServer();
+            Scenes.Register();
             commands = new Dictionary<string, Action<string[]>>
             {
                 ["screen"] = _ => Console.Out.Write(Screen()),
-                ["wait"] = args => Wait(float.Parse(args[0], CultureInfo.InvariantCulture)),
+                ["click"] = args => Click(string.Join(" ", args)),
+                ["type"] = args => Type(args[0], string.Join(" ", args.Skip(1))),
+                ["toggle"] = args => Find<Toggle>(args[0]).isOn = !Find<Toggle>(args[0]).isOn,
+                ["slide"] = args => Find<Slider>(args[0]).value = Number(args[1]),
+                ["select"] = args => Select(args[0], int.Parse(args[1], CultureInfo.InvariantCulture)),
+                ["drag"] = args => Drag(args[0], Number(args[1]), Number(args[2])),
+                ["press"] = args => Press(args[0]),
+                ["wait"] = args => Wait(Number(args[0])),
+                ["until"] = args => Until(string.Join(" ", args)),
+                ["load"] = args => SceneManager.Load(args[0], LoadSceneMode.Single),
                 ["quit"] = _ => Application.Quit()
             };
         }
@@ -43,9 +58,34 @@ namespace Host
 
         public bool Quit => Application.QuitRequested;
 
+        /// <summary>
+        /// Loads the first scene, as a player's device does at launch.
+        /// </summary>
+        public void Start()
+        {
+            Run(() => SceneManager.Load(Scenes.First, LoadSceneMode.Single));
+        }
+
+        /// <summary>
+        /// Runs game code on the loop: `await`s inside it resume in later frames, on this thread.
+        /// </summary>
+        public void Run(Action action)
+        {
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(FrameLoop.Context);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
         public void Frame()
         {
-            FrameLoop.Step(FrameSeconds);
+            Run(() => FrameLoop.Step(FrameSeconds));
             if (!FixedStep)
             {
                 Thread.Sleep(TimeSpan.FromSeconds(FrameSeconds));
@@ -62,12 +102,36 @@ namespace Host
         }
 
         /// <summary>
+        /// Runs frames until the screen shows the text, for at most UntilSeconds of real time
+        /// (work that waits on the real clock keeps its pace when frames do not wait).
+        /// </summary>
+        public void Until(string text)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!Screen().Contains(text))
+            {
+                if (clock.Elapsed.TotalSeconds > UntilSeconds || Quit)
+                {
+                    Console.Out.WriteLine("until timed out: " + text);
+                    return;
+                }
+                Frame();
+                if (FixedStep)
+                {
+                    Thread.Sleep(1);
+                }
+            }
+        }
+
+        public double UntilSeconds { get; set; } = 20;
+
+        /// <summary>
         /// Runs one console line; an unknown command or a failing one prints its error.
         /// </summary>
         public void Execute(string line)
         {
-            var parts = line.Trim().Split(' ', 2);
-            if (parts[0].Length == 0)
+            var parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
             {
                 return;
             }
@@ -78,7 +142,8 @@ namespace Host
             }
             try
             {
-                command(parts.Length > 1 ? parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0]);
+                Run(() => command(parts.Skip(1).ToArray()));
+                Frame();
             }
             catch (Exception e)
             {
@@ -87,19 +152,175 @@ namespace Host
         }
 
         /// <summary>
-        /// Each active object, by its hierarchy path.
+        /// Each active object that shows something: its path, its text, and the state of buttons,
+        /// toggles, sliders, dropdowns and input fields.
         /// </summary>
         public string Screen()
         {
-            var lines = GameObject.FindObjectsOfType<Transform>()
-                .Select(Path)
-                .OrderBy(path => path, StringComparer.Ordinal);
-            return string.Join(Environment.NewLine, lines) + Environment.NewLine;
+            var text = new StringBuilder();
+            foreach (var transform in GameObject.FindObjectsOfType<Transform>().OrderBy(Order, StringComparer.Ordinal))
+            {
+                var shown = Describe(transform.gameObject);
+                if (shown.Length > 0)
+                {
+                    text.Append(Path(transform)).Append(shown).AppendLine();
+                }
+            }
+            return text.ToString();
+        }
+
+        private static string Order(Transform transform)
+        {
+            return transform.parent == null ? transform.GetSiblingIndex().ToString("D4") + transform.name : Order(transform.parent) + "/" + transform.GetSiblingIndex().ToString("D4");
+        }
+
+        private static string Describe(GameObject go)
+        {
+            var parts = new List<string>();
+            foreach (var component in go.GetComponents<Component>())
+            {
+                switch (component)
+                {
+                    case TMP_InputField field:
+                        parts.Add($"[input \"{field.text}\"]");
+                        break;
+                    case InputField field:
+                        parts.Add($"[input \"{field.text}\"]");
+                        break;
+                    case TMP_Text label when !string.IsNullOrEmpty(label.text):
+                        parts.Add($"\"{label.text}\"");
+                        break;
+                    case Text label when !string.IsNullOrEmpty(label.text):
+                        parts.Add($"\"{label.text}\"");
+                        break;
+                    case Button button:
+                        parts.Add(button.interactable ? "[button]" : "[button, disabled]");
+                        break;
+                    case Toggle toggle:
+                        parts.Add(toggle.isOn ? "[toggle on]" : "[toggle off]");
+                        break;
+                    case Slider slider:
+                        parts.Add($"[slider {slider.value.ToString(CultureInfo.InvariantCulture)}]");
+                        break;
+                    case TMP_Dropdown dropdown:
+                        parts.Add($"[dropdown {dropdown.value}]");
+                        break;
+                    case Dropdown dropdown:
+                        parts.Add($"[dropdown {dropdown.value}]");
+                        break;
+                }
+            }
+            return parts.Count == 0 ? "" : " " + string.Join(" ", parts);
         }
 
         public static string Path(Transform transform)
         {
             return transform.parent == null ? transform.name : Path(transform.parent) + "/" + transform.name;
         }
+
+        /// <summary>
+        /// The first active object whose hierarchy path ends with the given path.
+        /// </summary>
+        public static GameObject Find(string path)
+        {
+            var found = GameObject.FindObjectsOfType<Transform>()
+                .OrderBy(Order, StringComparer.Ordinal)
+                .FirstOrDefault(t => ("/" + Path(t)).EndsWith("/" + path.TrimStart('/'), StringComparison.Ordinal));
+            return found != null ? found.gameObject : throw new ArgumentException("no active object at " + path);
+        }
+
+        public static T Find<T>(string path)
+        {
+            var component = Find(path).GetComponent<T>();
+            return component != null ? component : throw new ArgumentException($"no {typeof(T).Name} at {path}");
+        }
+
+        private static PointerEventData Pointer(GameObject target) => new PointerEventData(EventSystem.current) { position = target.transform.position };
+
+        public static void Click(string path)
+        {
+            var target = Find(path);
+            var pointer = Pointer(target);
+            foreach (var handler in target.GetComponents<IPointerDownHandler>())
+            {
+                handler.OnPointerDown(pointer);
+            }
+            foreach (var handler in target.GetComponents<IPointerUpHandler>())
+            {
+                handler.OnPointerUp(pointer);
+            }
+            foreach (var handler in target.GetComponents<IPointerClickHandler>())
+            {
+                handler.OnPointerClick(pointer);
+            }
+        }
+
+        public static void Type(string path, string text)
+        {
+            var target = Find(path);
+            if (target.GetComponent<TMP_InputField>() is { } tmp)
+            {
+                tmp.text = text;
+                tmp.onEndEdit.Invoke(text);
+                tmp.onSubmit.Invoke(text);
+                return;
+            }
+            var field = Find<InputField>(path);
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+        }
+
+        private static void Select(string path, int index)
+        {
+            var target = Find(path);
+            if (target.GetComponent<TMP_Dropdown>() is { } tmp)
+            {
+                tmp.value = index;
+                return;
+            }
+            Find<Dropdown>(path).value = index;
+        }
+
+        public static void Drag(string path, float dx, float dy)
+        {
+            var target = Find(path);
+            var pointer = Pointer(target);
+            foreach (var handler in target.GetComponents<IPointerDownHandler>())
+            {
+                handler.OnPointerDown(pointer);
+            }
+            foreach (var handler in target.GetComponents<IBeginDragHandler>())
+            {
+                handler.OnBeginDrag(pointer);
+            }
+            pointer.delta = new Vector2(dx, dy);
+            pointer.position += pointer.delta;
+            foreach (var handler in target.GetComponents<IDragHandler>())
+            {
+                handler.OnDrag(pointer);
+            }
+            foreach (var handler in target.GetComponents<IEndDragHandler>())
+            {
+                handler.OnEndDrag(pointer);
+            }
+            foreach (var handler in target.GetComponents<IPointerUpHandler>())
+            {
+                handler.OnPointerUp(pointer);
+            }
+        }
+
+        /// <summary>
+        /// An input action for one frame; a key name (e.g. Escape) presses that key too.
+        /// </summary>
+        public static void Press(string action)
+        {
+            Rewired.ReInput.Press(action);
+            if (Enum.TryParse<KeyCode>(action, out var key))
+            {
+                Input.Press(key);
+            }
+        }
+
+        private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
     }
 }

@@ -8,12 +8,17 @@ namespace Host
     {
         /// <summary>
         /// Starts the game and reads console commands, one a line, until `quit` or end of input.
-        /// `--data DIR` sets the data folder (else HOST_DATA_DIR, else a temp folder).
+        /// `--data DIR` sets the data folder (else HOST_DATA_DIR, else a temp folder); `--fixed`
+        /// steps the engine's clock by a fixed amount per frame without waiting.
         /// </summary>
         public static void Main(string[] args)
         {
             var dataIndex = Array.IndexOf(args, "--data");
-            var host = new GameHost(dataIndex >= 0 && dataIndex + 1 < args.Length ? args[dataIndex + 1] : null);
+            var host = new GameHost(dataIndex >= 0 && dataIndex + 1 < args.Length ? args[dataIndex + 1] : null)
+            {
+                FixedStep = Array.IndexOf(args, "--fixed") >= 0
+            };
+            host.Start();
             var input = new BlockingCollection<string>();
             var reader = new Thread(() =>
             {
@@ -33,6 +38,7 @@ namespace Host
             {
                 while (input.TryTake(out var line))
                 {
+                    Console.Out.WriteLine("> " + line);
                     host.Execute(line);
                 }
                 host.Frame();

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Host;
 using Xunit;
 
@@ -27,6 +29,23 @@ namespace Tests
             UnityEngine.FrameLoop.Reset();
             Empty();
         }
+
+        /// <summary>
+        /// Runs frames until the condition holds; work that waits on the real clock (Task.Delay)
+        /// gets up to the given real seconds.
+        /// </summary>
+        protected void Until(Func<bool> condition, double seconds = 15)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out; screen:\n" + Host.Screen());
+                Host.Frame();
+                Thread.Sleep(1);
+            }
+        }
+
+        protected void UntilShown(string text, double seconds = 15) => Until(() => Host.Screen().Contains(text), seconds);
 
         private static void Empty()
         {

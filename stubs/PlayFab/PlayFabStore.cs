@@ -102,11 +102,11 @@ namespace PlayFab
         private static void EnsureLoaded()
         {
             var path = StorePath;
-            if (path == loadedPath)
+            if (path + "#" + UnityEngine.Application.DataFolderGeneration == loadedPath)
             {
                 return;
             }
-            loadedPath = path;
+            loadedPath = path + "#" + UnityEngine.Application.DataFolderGeneration;
             Session = null;
             accounts = File.Exists(path) ? PlayFabSimpleJson.DeserializeObject<List<Account>>(File.ReadAllText(path)) : new List<Account>();
         }

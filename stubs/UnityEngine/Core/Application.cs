@@ -31,8 +31,14 @@ namespace UnityEngine
         public static void SetDataFolder(string path)
         {
             dataFolder = path;
+            DataFolderGeneration++;
             PlayerPrefs.Reload();
         }
+
+        /// <summary>
+        /// Counts SetDataFolder calls, so stand-ins that keep files there know to read them again.
+        /// </summary>
+        internal static int DataFolderGeneration { get; private set; }
 
         public static string version { get; set; } = "1.14.0";
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;

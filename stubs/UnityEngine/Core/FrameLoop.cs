@@ -26,13 +26,10 @@ namespace UnityEngine
         public static event Action FrameEnded;
 
         /// <summary>
-        /// Makes the calling thread the loop's thread: `await` continuations resume on it.
+        /// The loop's SynchronizationContext: work posted to it runs when a frame drains it. The host
+        /// makes it current while game code runs, so `await` resumes on the loop.
         /// </summary>
-        public static void Install()
-        {
-            context = new LoopContext();
-            SynchronizationContext.SetSynchronizationContext(context);
-        }
+        public static SynchronizationContext Context => context ??= new LoopContext();
 
         /// <summary>
         /// Destroys every object and clears the clock, for a fresh start in the same process.

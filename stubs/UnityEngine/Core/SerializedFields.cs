@@ -113,7 +113,7 @@ namespace UnityEngine
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
-                return ScriptableObject.CreateInstance(type).Also(it => it.name = name);
+                return Object.FindObjects(type, true).FirstOrDefault() ?? ScriptableObject.CreateInstance(type).Also(it => it.name = name);
             }
             if (typeof(Object).IsAssignableFrom(type))
             {

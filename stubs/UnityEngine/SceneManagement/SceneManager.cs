@@ -65,6 +65,11 @@ namespace UnityEngine.SceneManagement
         public static bool HasBuilder(string name) => Builders.ContainsKey(name);
 
         /// <summary>
+        /// Host and tests only: a scene without a builder fails to load, as a missing one does.
+        /// </summary>
+        public static void RemoveBuilder(string name) => Builders.Remove(name);
+
+        /// <summary>
         /// Host and tests only: forgets the loaded scenes (after FrameLoop.Reset).
         /// </summary>
         public static void Reset()

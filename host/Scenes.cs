@@ -1,0 +1,146 @@
+using System;
+using ElteVan.Mimicry.Character.Skins;
+using ElteVan.Mimicry.Game;
+using ElteVan.Mimicry.Seasons.Rewards;
+using ElteVan.Mimicry.Shop;
+using ElteVan.Mimicry.UI;
+using ElteVan.Mimicry.UI.Menus;
+using ElteVan.Mimicry.UI.Menus.Components;
+using ElteVan.Mimicry.UI.Menus.Popups;
+using ElteVan.Mimicry.UI.Menus.SpecialOffers;
+using ElteVan.Mimicry.User.Friends;
+using ElteVan.Mimicry.User.Invitations;
+using ElteVan.Mimicry.User.RemoteConfig;
+using ElteVan.Mimicry.Game.Levels;
+using ElteVan.Mimicry.Preloading;
+using ElteVan.Mimicry.UI.Routing;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    /// <summary>
+    /// The scenes the code loads, built from the game's real classes. Fields a scene would wire are
+    /// left to the engine stand-in's placeholders; a builder sets only what a job needs beyond that.
+    /// </summary>
+    public static class Scenes
+    {
+        public const string First = "Bootstrap";
+
+        public static void Register()
+        {
+            SceneManager.RegisterBuilder(First, _ => BuildFirst());
+            SceneManager.RegisterBuilder("PreloadingUI", _ => BuildPreloadingUI());
+            SceneManager.RegisterBuilder(SceneType.Menu.GetPrimarySceneName(), _ => BuildMenu());
+        }
+
+        /// <summary>
+        /// Creates an inactive object with the component, lets the caller set it up, then activates
+        /// it, as a scene's objects wake with their data in place.
+        /// </summary>
+        public static T Create<T>(string name, Transform parent = null, Action<T> setup = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.SetParent(parent, false);
+            var component = go.AddComponent<T>();
+            setup?.Invoke(component);
+            go.SetActive(true);
+            return component;
+        }
+
+        public static void Set(object target, string field, object value)
+        {
+            var type = target.GetType();
+            while (type != null)
+            {
+                var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (info != null)
+                {
+                    info.SetValue(target, value);
+                    return;
+                }
+                type = type.BaseType;
+            }
+            throw new ArgumentException($"{target.GetType().Name} has no field {field}");
+        }
+
+        private static void BuildFirst()
+        {
+            var loader = new GameObject("GameManagerLoader");
+            loader.SetActive(false);
+            var gameManager = new GameObject("GameManager");
+            gameManager.SetActive(false);
+            var manager = gameManager.AddComponent<GameManager>();
+            Set(manager.LoadingHintManager, "hints", Data.Texts("hint"));
+            Set(manager.LoadingHintManager, "hintsDeathmatch", Data.Texts("hintDeathmatch"));
+            Set(manager.LoadingHintManager, "hintsMobile", Data.Texts("hintMobile"));
+            var holder = loader.AddComponent<GameManagerLoader>();
+            Set(holder, "gameManager", manager);
+
+            Create<SceneManagerAsync>("SceneManagerAsync");
+            loader.SetActive(true);
+            Create<Preloading>("Preloading", null, preloading =>
+            {
+                preloading.GetComponentInChildren<NoInternetAlert>(true).gameObject.SetActive(false);
+                Set(preloading, "downloadMessages", new[] { new I2.Loc.LocalizedString { mTerm = "Loading" } });
+                Set(preloading, "changeMessagePeriod", 3f);
+            });
+        }
+
+        private static void BuildPreloadingUI()
+        {
+            Create<EscHandler>("EscHandler");
+            var canvas = new GameObject("Canvas");
+            Create<Router>("Router", canvas.transform, r => r.config = r.gameObject.AddComponent<PreloadingMenuConfig>());
+            Create<PreloadingStartup>("PreloadingStartup", canvas.transform);
+        }
+
+        /// <summary>
+        /// Scene "UI": the main menu with its router, the screens' scene singletons and Startup.
+        /// </summary>
+        private static void BuildMenu()
+        {
+            var managers = Root("Managers");
+            foreach (var type in new[]
+            {
+                typeof(SkinManager), typeof(RemoteConfigManager), typeof(ShopManager), typeof(OfferManager),
+                typeof(SpecialOfferManager), typeof(RewardsManager), typeof(ExpandedRewardHandler), typeof(FriendsManager),
+                typeof(InvitationManager), typeof(MatchmakingController), typeof(RegionController), typeof(EscHandler)
+            })
+            {
+                Child(managers, type.Name).AddComponent(type);
+            }
+            Set(managers.GetComponentInChildren<ShopManager>(true), "currencies", Data.Currencies());
+            var canvas = Root("Canvas");
+            foreach (var type in new[]
+            {
+                typeof(Loading), typeof(LoadingIndicator), typeof(Notification), typeof(DefaultAlert), typeof(DefaultConfirmation),
+                typeof(InsufficientFundsConfirmation), typeof(SidePopupPanel)
+            })
+            {
+                Child(canvas, type.Name).AddComponent(type);
+            }
+            var router = Child(canvas, "Router").AddComponent<Router>();
+            router.config = router.gameObject.AddComponent<MainMenuConfig>();
+            router.fadeDuration = 0.3f;
+            Child(canvas, "Startup").AddComponent<Startup>();
+            managers.SetActive(true);
+            canvas.SetActive(true);
+        }
+
+        private static GameObject Root(string name)
+        {
+            var root = new GameObject(name);
+            root.SetActive(false);
+            return root;
+        }
+
+        private static GameObject Child(GameObject parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+    }
+}
