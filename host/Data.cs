@@ -9,7 +9,7 @@ namespace Host
     /// <summary>
     /// The game's data assets in their plainest working form, as the scenes would reference them.
     /// </summary>
-    public static class Data
+    public static partial class Data
     {
         public static CurrencyInfo[] Currencies()
         {

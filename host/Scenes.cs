@@ -23,7 +23,7 @@ namespace Host
     /// The scenes the code loads, built from the game's real classes. Fields a scene would wire are
     /// left to the engine stand-in's placeholders; a builder sets only what a job needs beyond that.
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string First = "Bootstrap";
 

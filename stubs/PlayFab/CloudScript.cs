@@ -21,6 +21,11 @@ namespace PlayFab
         };
 
         /// <summary>
+        /// Adds a function; each area's file adds its own from a module initializer.
+        /// </summary>
+        public static void Add(string name, Func<Account, object, object> function) => functions[name] = function;
+
+        /// <summary>
         /// Reads return the player's stored value or the title's configured one; "setX" stores its argument as X.
         /// </summary>
         private static bool TryStoredOrConfigured(string name, Account account, object args, out object result)
