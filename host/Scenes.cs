@@ -125,6 +125,7 @@ namespace Host
             router.config = router.gameObject.AddComponent<MainMenuConfig>();
             router.fadeDuration = 0.3f;
             Child(canvas, "Startup").AddComponent<Startup>();
+            BuildLobby(canvas);
             managers.SetActive(true);
             canvas.SetActive(true);
         }
