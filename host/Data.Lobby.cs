@@ -1,7 +1,7 @@
 using ElteVan.Mimicry.Character.Skins;
 using ElteVan.Mimicry.Game.Levels;
 using ElteVan.Mimicry.Shop;
-using UnityEngine;
+using System.Linq;
 
 namespace Host
 {
@@ -31,18 +31,35 @@ namespace Host
         }
 
         /// <summary>
-        /// The plainest wardrobe a bot draws from: a head and hair per gender, each in the given
-        /// category (the scene's categories are one placeholder asset).
+        /// What a bot draws its look from: a head and hair per gender where the wardrobe has none,
+        /// and one piece in each clothing category.
         /// </summary>
-        public static ShopItemInfo[] BotSkins(ShopCategoryInfo category)
+        public static void BotSkins(SkinManager manager)
         {
-            return new ShopItemInfo[]
+            if (!manager.Skins.OfType<HeadInfo>().Any())
             {
-                Asset<HeadInfo>("HeadMan", s => (s.gender, s.category) = (Gender.Man, category)),
-                Asset<HairInfo>("HairMan", s => (s.gender, s.category) = (Gender.Man, category)),
-                Asset<HeadInfo>("HeadWoman", s => (s.gender, s.category) = (Gender.Woman, category)),
-                Asset<HairInfo>("HairWoman", s => (s.gender, s.category) = (Gender.Woman, category))
-            };
+                foreach (var gender in new[] { Gender.Man, Gender.Woman })
+                {
+                    manager.Skins.Add(Asset<HeadInfo>("Head" + gender, h => (h.category, h.gender) = (manager.HeadCategory, gender)));
+                    manager.Skins.Add(Asset<HairInfo>("Hair" + gender, h => (h.category, h.gender) = (manager.HairCategory, gender)));
+                }
+            }
+            foreach (var category in ClothingCategories(manager))
+            {
+                manager.Skins.Add(Asset<ShopItemInfo>("Bot" + category.name, i => i.category = category));
+            }
+        }
+
+        /// <summary>
+        /// The categories a bot wears, without repeats (unset categories share one placeholder).
+        /// </summary>
+        public static ShopCategoryInfo[] ClothingCategories(SkinManager manager)
+        {
+            return new[]
+            {
+                manager.SuitCategory, manager.BodyCategory, manager.LegsCategory, manager.FootCategory, manager.MaskCategory,
+                manager.HatCategory, manager.GlassesCategory
+            }.Distinct().ToArray();
         }
     }
 }

@@ -4,6 +4,7 @@ using ElteVan.Mimicry.Game;
 using ElteVan.Mimicry.Game.Levels;
 using ElteVan.Mimicry.Game.Modes;
 using ElteVan.Mimicry.Game.Spawn;
+using ElteVan.Mimicry.UI;
 using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Components;
 using ElteVan.Mimicry.UI.Menus.Popups;
@@ -24,15 +25,15 @@ namespace Host
         private const int TeamChatViewId = 901, TimerManagerViewId = 902;
 
         /// <summary>
-        /// The lobby's part of the menu scene: the map list, the team screen's player cells, chat,
+        /// The lobby's part of the menu scene: the map list, its spawn manager and timers, the team screen's player cells, chat,
         /// report menu and popups, the play-with-friends alert and the map/mode cells; and the
-        /// team-menu scenes each map adds.
+        /// team-menu scene each map adds (its 3D room: nothing the code reads).
         /// </summary>
         private static void BuildLobby(GameObject canvas)
         {
             foreach (var map in Data.Maps())
             {
-                SceneManager.RegisterBuilder(map.teamMenuScene.GetPrimarySceneName(), _ => BuildTeamScene());
+                SceneManager.RegisterBuilder(map.teamMenuScene.GetPrimarySceneName(), _ => new GameObject(map.teamMenuScene.ToString()));
             }
             var levelManager = GameManager.Instance.LevelManager;
             if (Get<MapInfo[]>(levelManager, "maps").Length == 0)
@@ -40,15 +41,18 @@ namespace Host
                 Set(levelManager, "maps", Data.Maps());
             }
             var skins = Object.FindObjectOfType<SkinManager>(true);
-            if (!skins.Skins.Any())
-            {
-                skins.Skins.AddRange(Data.BotSkins(skins.SuitCategory));
-            }
+            Data.BotSkins(skins);
+            BuildLobbyManagers(Object.FindObjectOfType<MatchmakingController>(true).transform.parent.gameObject, skins);
 
             Popup<TeamInviteAlert>(canvas, "teamInviteAlert");
             Popup<FriendGiftAlert>(canvas, "friendGiftAlert");
 
+            if (!canvas.GetComponent<Canvas>())
+            {
+                canvas.AddComponent<Canvas>();
+            }
             var team = canvas.GetComponentInChildren<TeamMenu>(true);
+            Get<ShopMenu>(team, "shopMenu").transform.SetParent(team.transform.parent, false);
             var cells = new PlayerCell[9];
             for (var i = 0; i < cells.Length; i++)
             {
@@ -65,8 +69,15 @@ namespace Host
             {
                 hidden.gameObject.SetActive(false);
             }
-            Get<GameObject>(team, "firstOpenTraining").SetActive(false);
-            Get<GameObject>(chat.GetComponent<TeamChat>(), "window").SetActive(false);
+            var training = Get<GameObject>(team, "firstOpenTraining");
+            Get<Button>(team, "firstOpenReadyButton").transform.SetParent(training.transform, false);
+            training.SetActive(false);
+            var window = Get<GameObject>(chat.GetComponent<TeamChat>(), "window");
+            foreach (var part in new[] { "inputField", "content", "sendButton", "closeButton", "overlayButton" })
+            {
+                Get<Component>(chat.GetComponent<TeamChat>(), part).transform.SetParent(window.transform, false);
+            }
+            window.SetActive(false);
 
             var character = canvas.GetComponentInChildren<CharacterMenu>(true);
             var friends = Get<Alert>(character, "playWithFriendsAlert");
@@ -91,12 +102,11 @@ namespace Host
         }
 
         /// <summary>
-        /// A team-menu scene: the lobby's spawn manager (characters side by side at one spot, the
-        /// bot prefabs and names) and the networked timers.
+        /// The lobby's spawn manager (characters side by side at one spot, the bot prefabs and
+        /// names) and the networked timers, beside the menu scene's other managers.
         /// </summary>
-        private static void BuildTeamScene()
+        private static void BuildLobbyManagers(GameObject managers, SkinManager skins)
         {
-            var managers = Root("TeamManagers");
             var prefabs = Child(managers, "Prefabs");
             prefabs.SetActive(false);
             var timers = Child(managers, "TimerManager");
@@ -104,19 +114,27 @@ namespace Host
             timers.AddComponent<TimerManager>();
             var spawn = Child(managers, "SpawnManager").AddComponent<SpawnManager>();
             Set(spawn, "m_Mode", SpawnManager.SpawnMode.FixedLocation);
-            Set(spawn, "characters", new[] { LobbyCharacter(prefabs, "Character") });
-            Set(spawn, "botCharacter", LobbyCharacter(prefabs, "Bot"));
-            Set(spawn, "botCharacterDeathmatch", LobbyCharacter(prefabs, "BotDeathmatch"));
+            Set(spawn, "characters", new[] { LobbyCharacter(prefabs, "Character", skins) });
+            Set(spawn, "botCharacter", LobbyCharacter(prefabs, "Bot", skins));
+            Set(spawn, "botCharacterDeathmatch", LobbyCharacter(prefabs, "BotDeathmatch", skins));
             Set(spawn, "botNicks", "Alex\nSam\nRobin\nKim\nMax\nLee\nJo\nAsh");
             Set(spawn, "botFlags", new[] { new Sprite { name = "us" } });
-            managers.SetActive(true);
         }
 
-        private static GameObject LobbyCharacter(GameObject prefabs, string name)
+        /// <summary>
+        /// A character for the lobby's cells: its view, its voice and a skin controller with a slot for each
+        /// category of the wardrobe.
+        /// </summary>
+        private static GameObject LobbyCharacter(GameObject prefabs, string name, SkinManager skins)
         {
             var character = Child(prefabs, name);
             character.AddComponent<PhotonView>();
-            Child(character, "Skin").AddComponent<SkinController>();
+            var voice = Child(character, "Voice");
+            voice.AddComponent<AudioSource>();
+            voice.AddComponent<Photon.Voice.Unity.Speaker>();
+            var controller = Child(character, "Skin").AddComponent<SkinController>();
+            Get<SkinHandler>(controller, "skinHandler").skinConfigs = Data.ClothingCategories(skins).Append(skins.HeadCategory).Append(skins.HairCategory)
+                .Distinct().Select(category => new SkinConfig { category = category, skins = new ElteVan.Mimicry.Character.Skins.Items.SkinBase[0] }).ToArray();
             return character;
         }
 
