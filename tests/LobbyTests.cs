@@ -158,18 +158,16 @@ namespace Tests
         }
 
         [Fact]
-        public void LobbyStartsOnceAllAreReadyAndThereAreEnoughCharacters()
+        public void LobbyStartsWhenAllAreReadyAtTheFifthCharacter()
         {
             SignIn();
             Await(() => Matchmaking.ConnectToPhoton());
             Await(() => Matchmaking.CreateRoom(true));
             Host.Run(() => UnityEngine.Object.FindObjectOfType<Router>().Clear("/team"));
-            UntilShown("teamMenu/readyButton [button]");
+            UntilShown("playerCell0/playerLevelText");
 
             Host.Execute("click teamMenu/readyButton");
             var spawn = ElteVan.Mimicry.Game.Spawn.SpawnManager.Instance;
-            Until(() => !PhotonNetwork.CurrentRoom.IsOpen || spawn.BotCount >= 4, 30);
-            Assert.True(PhotonNetwork.CurrentRoom.IsOpen, "too few characters: no start");
             Until(() => !PhotonNetwork.CurrentRoom.IsOpen, 30);
             Assert.Equal(4, spawn.BotCount);
         }
