@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using ElteVan.Mimicry.Shop;
+using ElteVan.Mimicry.UI.Menus.Components;
 using I2.Loc;
 using UnityEngine;
 
@@ -15,8 +16,8 @@ namespace Host
         {
             return new[]
             {
-                Asset<CurrencyInfo>("Gold", c => (c.code, c.isVirtual, c.coinsShopTab) = ("GD", true, "gold")),
-                Asset<CurrencyInfo>("Silver", c => (c.code, c.isVirtual, c.coinsShopTab) = ("SL", true, "silver")),
+                Asset<CurrencyInfo>("Gold", c => (c.code, c.isVirtual, c.coinsShopTab) = ("GD", true, CoinsTab.TabGold)),
+                Asset<CurrencyInfo>("Silver", c => (c.code, c.isVirtual, c.coinsShopTab) = ("SL", true, CoinsTab.TabSilver)),
                 Asset<CurrencyInfo>("RealMoney", c => (c.code, c.isVirtual) = ("RM", false))
             };
         }

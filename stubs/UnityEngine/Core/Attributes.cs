@@ -99,20 +99,30 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    /// <summary>
+    /// Adding the component adds the components it requires first, as the engine does.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public RequireComponent(Type requiredComponent)
+        public RequireComponent(params Type[] requiredComponents)
+        {
+            Types = requiredComponents;
+        }
+
+        public RequireComponent(Type requiredComponent) : this(new[] { requiredComponent })
         {
         }
 
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(new[] { requiredComponent, requiredComponent2 })
         {
         }
 
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(new[] { requiredComponent, requiredComponent2, requiredComponent3 })
         {
         }
+
+        public Type[] Types { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -92,6 +92,16 @@ namespace UnityEngine
                 ownTransform = replacement;
                 return replacement;
             }
+            foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (var required in require.Types)
+                {
+                    if (required != null && GetComponent(required) == null && !required.IsAbstract)
+                    {
+                        AddComponent(required);
+                    }
+                }
+            }
             return SerializedFields.Attach(this, type, true);
         }
 
