@@ -75,6 +75,7 @@ namespace Host
             Set(manager.LoadingHintManager, "hints", Data.Texts("hint"));
             Set(manager.LoadingHintManager, "hintsDeathmatch", Data.Texts("hintDeathmatch"));
             Set(manager.LoadingHintManager, "hintsMobile", Data.Texts("hintMobile"));
+            AddServices(manager);
             var holder = loader.AddComponent<GameManagerLoader>();
             Set(holder, "gameManager", manager);
 
@@ -125,6 +126,7 @@ namespace Host
             router.config = router.gameObject.AddComponent<MainMenuConfig>();
             router.fadeDuration = 0.3f;
             Child(canvas, "Startup").AddComponent<Startup>();
+            AddMenuServices(managers, canvas);
             managers.SetActive(true);
             canvas.SetActive(true);
         }
