@@ -204,9 +204,10 @@ namespace Tests
         [Fact]
         public void V7_TimersCountDownInTheRoomAndRestart()
         {
-            StartHost();
             var ticks = new List<int>();
-            var timers = TimerManager.Instance;
+            var holder = new GameObject("TimerManager");
+            holder.AddComponent<PhotonView>();
+            var timers = holder.AddComponent<TimerManager>();
             timers.OnTick("StartMatch", ticks.Add);
             Host.Run(() => PhotonNetwork.ConnectUsingSettings());
             Until(() => PhotonNetwork.NetworkClientState == global::Photon.Realtime.ClientState.ConnectedToMasterServer);
