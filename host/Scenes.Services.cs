@@ -1,3 +1,4 @@
+using System.Linq;
 using ElteVan.Mimicry.Audio;
 using ElteVan.Mimicry.Game;
 using ElteVan.Mimicry.User;
@@ -41,7 +42,8 @@ namespace Host
         }
 
         /// <summary>
-        /// Scene "UI": the networked timers, and a click sound on every button of the menus.
+        /// Scene "UI": the networked timers, a click sound on every button of the menus and a sound on
+        /// every change of their toggles, sliders and dropdowns.
         /// </summary>
         private static void AddMenuServices(GameObject managers, GameObject canvas)
         {
@@ -51,6 +53,10 @@ namespace Host
             foreach (var button in canvas.GetComponentsInChildren<Button>(true))
             {
                 button.gameObject.AddComponent<SoundOnClick>();
+            }
+            foreach (var widget in canvas.GetComponentsInChildren<Selectable>(true).Where(w => w is Toggle or Slider or Dropdown))
+            {
+                widget.gameObject.AddComponent<SoundOnValueChange>();
             }
         }
     }

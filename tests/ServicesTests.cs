@@ -30,6 +30,7 @@ using Photon.Pun;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -56,6 +57,12 @@ namespace Tests
             Host.Execute("click authMenu/mimicryButton");
             var sounds = gameManager.GetComponentInChildren<SoundManager>().GetComponent<AudioSource>();
             Assert.True(sounds.isPlaying && sounds.clip.name == nameof(Sound.ButtonBig));
+            var toggle = new GameObject("toggle").AddComponent<Toggle>();
+            toggle.gameObject.AddComponent<SoundOnValueChange>();
+            Host.Wait(0.6f);
+            sounds.Stop();
+            toggle.isOn = true;
+            Assert.True(sounds.isPlaying, "a changed toggle plays its sound");
 
             var music = MusicManager.Instance.GetComponent<AudioSource>();
             Host.Run(() => EventBus.Dispatch(new ChaseMusicStarted()));
