@@ -9,7 +9,6 @@ using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Components;
 using ElteVan.Mimicry.UI.Menus.Popups;
 using ElteVan.Mimicry.UI.Menus.Team;
-using ElteVan.Mimicry.Utility.Timer;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -20,12 +19,12 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>
-        /// View ids of the scene objects that send RPCs (owner 0: the room).
+        /// View id of the team chat's scene view (owner 0: the room).
         /// </summary>
-        private const int TeamChatViewId = 901, TimerManagerViewId = 902;
+        private const int TeamChatViewId = 901;
 
         /// <summary>
-        /// The lobby's part of the menu scene: the map list, its spawn manager and timers, the team screen's player cells, chat,
+        /// The lobby's part of the menu scene: the map list, its spawn manager, the team screen's player cells, chat,
         /// report menu and popups, the play-with-friends alert and the map/mode cells; and the
         /// team-menu scene each map adds (its 3D room: nothing the code reads).
         /// </summary>
@@ -103,15 +102,12 @@ namespace Host
 
         /// <summary>
         /// The lobby's spawn manager (characters side by side at one spot, the bot prefabs and
-        /// names) and the networked timers, beside the menu scene's other managers.
+        /// names), beside the menu scene's other managers.
         /// </summary>
         private static void BuildLobbyManagers(GameObject managers, SkinManager skins)
         {
             var prefabs = Child(managers, "Prefabs");
             prefabs.SetActive(false);
-            var timers = Child(managers, "TimerManager");
-            timers.AddComponent<PhotonView>().ViewID = TimerManagerViewId;
-            timers.AddComponent<TimerManager>();
             var spawn = Child(managers, "SpawnManager").AddComponent<SpawnManager>();
             Set(spawn, "m_Mode", SpawnManager.SpawnMode.FixedLocation);
             Set(spawn, "characters", new[] { LobbyCharacter(prefabs, "Character", skins) });

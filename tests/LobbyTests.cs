@@ -148,9 +148,10 @@ namespace Tests
             Host.Execute("click teamMenu/copyRoomCodeButton");
             Assert.Equal(PhotonNetwork.CurrentRoom.Name, GUIUtility.systemCopyBuffer);
             Host.Execute("click chatPanel/chatButton");
-            Host.Execute("type teamChat/window/inputField hello");
+            Host.Execute("type teamChat/window/inputField hello idiot");
             Host.Execute("click teamChat/window/sendButton");
-            UntilShown(": hello");
+            UntilShown(": hello ");
+            Assert.DoesNotContain("idiot", Host.Screen());
 
             Host.Execute("click teamMenu/backButton");
             Host.Execute("click leaveConfirmation/positiveButton");
