@@ -62,12 +62,11 @@ namespace Host
             chat.AddComponent<PhotonView>().ViewID = TeamChatViewId;
             chat.AddComponent<TeamChat>();
             Child(team.gameObject, "chatPanel").AddComponent<ChatPanel>();
-            var report = Get<Alert>(team, "reportAlert");
-            report.gameObject.AddComponent<ReportMenu>();
-            foreach (var hidden in new Component[] { report, Get<Confirmation>(team, "leaveConfirmation"), Get<StartMatchTimer>(team, "startMatchTimer") })
-            {
-                hidden.gameObject.SetActive(false);
-            }
+            Set(team, "reportAlert", Popup<ReportMenu>(team.gameObject, "reportAlert").GetComponent<Alert>());
+            var leave = Child(team.gameObject, "leaveConfirmation");
+            leave.SetActive(false);
+            Set(team, "leaveConfirmation", leave.AddComponent<Confirmation>());
+            Get<StartMatchTimer>(team, "startMatchTimer").gameObject.SetActive(false);
             var training = Get<GameObject>(team, "firstOpenTraining");
             Get<Button>(team, "firstOpenReadyButton").transform.SetParent(training.transform, false);
             training.SetActive(false);
@@ -79,9 +78,7 @@ namespace Host
             window.SetActive(false);
 
             var character = canvas.GetComponentInChildren<CharacterMenu>(true);
-            var friends = Get<Alert>(character, "playWithFriendsAlert");
-            friends.gameObject.AddComponent<PlayWithFriendsMenu>();
-            friends.gameObject.SetActive(false);
+            Set(character, "playWithFriendsAlert", Popup<PlayWithFriendsMenu>(character.gameObject, "playWithFriendsAlert").GetComponent<Alert>());
 
             var selectMap = canvas.GetComponentInChildren<SelectMapMenu>(true);
             foreach (var map in MapExtension.scenes)
@@ -89,7 +86,7 @@ namespace Host
                 MapModeCell(selectMap.gameObject, map, GameMode.Default);
             }
             MapModeCell(selectMap.gameObject, SceneType.PolarBase, GameMode.Deathmatch);
-            Get<Alert>(selectMap, "mapInfoAlert").gameObject.SetActive(false);
+            Set(selectMap, "mapInfoAlert", Popup<Alert>(selectMap.gameObject, "mapInfoAlert"));
         }
 
         private static void MapModeCell(GameObject parent, SceneType map, GameMode mode)
@@ -134,12 +131,15 @@ namespace Host
             return character;
         }
 
-        private static T Popup<T>(GameObject canvas, string name) where T : Component
+        /// <summary>
+        /// A hidden popup of its own: an Alert with the given component beside it.
+        /// </summary>
+        private static T Popup<T>(GameObject parent, string name) where T : Component
         {
-            var go = Child(canvas, name);
+            var go = Child(parent, name);
             go.SetActive(false);
-            go.AddComponent<Alert>();
-            return go.AddComponent<T>();
+            var alert = go.AddComponent<Alert>();
+            return alert as T ?? go.AddComponent<T>();
         }
 
         private static T Get<T>(object owner, string field) where T : class

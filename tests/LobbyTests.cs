@@ -141,10 +141,7 @@ namespace Tests
             Await(() => Matchmaking.CreateRoom(true));
             Host.Run(() => UnityEngine.Object.FindObjectOfType<Router>().Clear("/team"));
 
-            UntilShown("playerCell8/playerNameText", 60);
-            UntilShown("startMatchTimer/timer", 20);
-            Assert.Equal(8, ElteVan.Mimicry.Game.Spawn.SpawnManager.Instance.BotCount);
-
+            UntilShown("playerCell0/playerLevelText");
             Host.Execute("click teamMenu/copyRoomCodeButton");
             Assert.Equal(PhotonNetwork.CurrentRoom.Name, GUIUtility.systemCopyBuffer);
             Host.Execute("click chatPanel/chatButton");
@@ -153,9 +150,13 @@ namespace Tests
             UntilShown(": hello ");
             Assert.DoesNotContain("idiot", Host.Screen());
 
+            UntilShown("playerCell8/playerNameText", 60);
+            UntilShown("startMatchTimer/timer");
+            Assert.Equal(8, ElteVan.Mimicry.Game.Spawn.SpawnManager.Instance.BotCount);
             Host.Execute("click teamMenu/backButton");
+            UntilShown("leaveConfirmation/positiveButton");
             Host.Execute("click leaveConfirmation/positiveButton");
-            Until(() => !PhotonNetwork.InRoom && UnityEngine.Object.FindObjectOfType<ElteVan.Mimicry.UI.Menus.Team.TeamMenu>() == null);
+            Until(() => !PhotonNetwork.InRoom && UnityEngine.Object.FindObjectOfType<ElteVan.Mimicry.UI.Menus.Team.TeamMenu>() == null && UnityEngine.Object.FindObjectOfType<CharacterMenu>() != null);
         }
 
         [Fact]
