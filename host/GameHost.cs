@@ -63,7 +63,28 @@ namespace Host
         /// </summary>
         public void Start()
         {
-            Run(() => SceneManager.Load(Scenes.First, LoadSceneMode.Single));
+            Run(() =>
+            {
+                RunOnLoadMethods(RuntimeInitializeLoadType.BeforeSceneLoad);
+                SceneManager.Load(Scenes.First, LoadSceneMode.Single);
+                RunOnLoadMethods(RuntimeInitializeLoadType.AfterSceneLoad);
+            });
+        }
+
+        /// <summary>
+        /// The game's [RuntimeInitializeOnLoadMethod] methods of that load type, as the engine
+        /// calls them at launch.
+        /// </summary>
+        private static void RunOnLoadMethods(RuntimeInitializeLoadType loadType)
+        {
+            var methods = typeof(ElteVan.Mimicry.Game.GameManager).Assembly.GetTypes()
+                .SelectMany(type => type.GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                .Where(method => method.GetCustomAttributes(typeof(RuntimeInitializeOnLoadMethodAttribute), false)
+                    .Cast<RuntimeInitializeOnLoadMethodAttribute>().Any(attribute => attribute.LoadType == loadType));
+            foreach (var method in methods)
+            {
+                method.Invoke(null, null);
+            }
         }
 
         /// <summary>
