@@ -93,7 +93,11 @@ namespace Host
         {
             Create<EscHandler>("EscHandler");
             var canvas = new GameObject("Canvas");
-            Create<Router>("Router", canvas.transform, r => r.config = r.gameObject.AddComponent<PreloadingMenuConfig>());
+            Create<Router>("Router", canvas.transform, r =>
+            {
+                r.config = r.gameObject.AddComponent<PreloadingMenuConfig>();
+                Rows(r.gameObject);
+            });
             Create<PreloadingStartup>("PreloadingStartup", canvas.transform);
         }
 
@@ -125,10 +129,26 @@ namespace Host
             var router = Child(canvas, "Router").AddComponent<Router>();
             router.config = router.gameObject.AddComponent<MainMenuConfig>();
             router.fadeDuration = 0.3f;
+            Rows(canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             AddMenuServices(managers, canvas);
             managers.SetActive(true);
             canvas.SetActive(true);
+        }
+
+        /// <summary>
+        /// Puts the widgets that the code shows and hides by their parent row into a row of their
+        /// own, as the scenes lay them out (SettingsMenu's microphone sensitivity).
+        /// </summary>
+        public static void Rows(GameObject root)
+        {
+            foreach (var settings in root.GetComponentsInChildren<SettingsMenu>(true))
+            {
+                var slider = (Component)typeof(SettingsMenu).GetField("microphoneSensitivity", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(settings);
+                var row = new GameObject(slider.name + "Row");
+                row.transform.SetParent(slider.transform.parent, false);
+                slider.transform.SetParent(row.transform, false);
+            }
         }
 
         private static GameObject Root(string name)
