@@ -102,7 +102,10 @@ namespace UnityEngine
             {
                 if (type.Assembly != EngineAssembly)
                 {
-                    var existing = Object.FindObjects(type, true).FirstOrDefault();
+                    // Another part of the scene is wired to it; fields of the same object's own
+                    // subtree (e.g. a menu's several alerts) each get their own.
+                    var existing = Object.FindObjects(type, true).Cast<Component>()
+                        .FirstOrDefault(found => owner == null || !found.transform.IsChildOf(owner.transform));
                     if (existing != null)
                     {
                         return existing;
