@@ -32,6 +32,7 @@ namespace Host
             SceneManager.RegisterBuilder(First, _ => BuildFirst());
             SceneManager.RegisterBuilder("PreloadingUI", _ => BuildPreloadingUI());
             SceneManager.RegisterBuilder(SceneType.Menu.GetPrimarySceneName(), _ => BuildMenu());
+            RegisterMatch();
         }
 
         /// <summary>
@@ -71,6 +72,7 @@ namespace Host
             loader.SetActive(false);
             var gameManager = new GameObject("GameManager");
             gameManager.SetActive(false);
+            gameManager.AddComponent<Photon.Pun.PhotonView>();
             var manager = gameManager.AddComponent<GameManager>();
             Set(manager.LoadingHintManager, "hints", Data.Texts("hint"));
             Set(manager.LoadingHintManager, "hintsDeathmatch", Data.Texts("hintDeathmatch"));

@@ -1,0 +1,156 @@
+using System;
+using ElteVan.Mimicry.Character;
+using ElteVan.Mimicry.Character.AI;
+using ElteVan.Mimicry.Character.Skins;
+using ElteVan.Mimicry.Character.Upgrade;
+using ElteVan.Mimicry.Game.Hatches;
+using ElteVan.Mimicry.Game.Levels;
+using ElteVan.Mimicry.Game.Modes;
+using ElteVan.Mimicry.Game.Monster;
+using ElteVan.Mimicry.Game.Phases;
+using ElteVan.Mimicry.Game.Phases.Deathmatch;
+using ElteVan.Mimicry.Game.Sabotage;
+using ElteVan.Mimicry.Game.Spawn;
+using ElteVan.Mimicry.Game.Tasks;
+using ElteVan.Mimicry.Objects.Interactive;
+using ElteVan.Mimicry.Objects.Weapons;
+using ElteVan.Mimicry.Seasons.Rewards;
+using ElteVan.Mimicry.UI.Game.Messages;
+using ElteVan.Mimicry.UI.Game.QuickCommands;
+using ElteVan.Mimicry.UI.Game.Screens;
+using ElteVan.Mimicry.UI.Input;
+using ElteVan.Mimicry.UI.Input.State;
+using ElteVan.Mimicry.UI.Menus;
+using ElteVan.Mimicry.UI.Routing;
+using ElteVan.Mimicry.User.PlayFab;
+using ElteVan.Mimicry.User.RemoteConfig;
+using ElteVan.Mimicry.Utility.Timer;
+using Opsive.UltimateCharacterController.Character;
+using Photon.Pun;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    /// <summary>
+    /// The match's scenes: "Loading" between scenes, and each map scene with what a round needs.
+    /// </summary>
+    public static partial class Scenes
+    {
+        private static void RegisterMatch()
+        {
+            SceneManager.RegisterBuilder(SceneType.Loading.GetPrimarySceneName(), _ => Create<Loading>("Loading", Root("Canvas").transform));
+            foreach (var map in MapExtension.scenes)
+            {
+                SceneManager.RegisterBuilder(map.GetPrimarySceneName(), _ => BuildMap(map));
+                foreach (var secondary in map.GetSecondarySceneNames())
+                {
+                    SceneManager.RegisterBuilder(secondary, _ => new GameObject(secondary));
+                }
+            }
+        }
+
+        /// <summary>
+        /// A map scene: managers, phase strategies per mode, spawn points, hatches, the gate and
+        /// the match's screens.
+        /// </summary>
+        private static void BuildMap(SceneType map)
+        {
+            var managers = Root("Managers");
+            var prefabs = Child(managers, "Prefabs");
+            prefabs.SetActive(false);
+            foreach (var type in new[]
+            {
+                typeof(SpawnPointManager), typeof(TimerManager), typeof(TaskManager), typeof(SabotageManager), typeof(MonsterManager),
+                typeof(HatchesManager), typeof(GameModeObjectsManager), typeof(GameModeManager), typeof(WeaponManager),
+                typeof(WeaponManagerDeathmatch), typeof(RewardsManager), typeof(RemoteConfigManager), typeof(SkinManager),
+                typeof(EscHandler), typeof(StateUIManager), typeof(QuickCommandSender), typeof(PlayFabGameEventHandler)
+            })
+            {
+                var child = Child(managers, type.Name);
+                child.AddComponent<PhotonView>();
+                child.AddComponent(type);
+            }
+            var strategies = Child(managers, "Strategies");
+            var classic = Child(strategies, "Classic");
+            var deathmatch = Child(strategies, "Deathmatch");
+            foreach (var type in new[] { typeof(NonePhaseStrategy), typeof(LootPhaseStrategy), typeof(TasksPhaseStrategy), typeof(HatchPhaseStrategy), typeof(GatePhaseStrategy), typeof(EndPhaseStrategy) })
+            {
+                ((Behaviour)classic.AddComponent(type)).enabled = false;
+            }
+            foreach (var type in new[] { typeof(NonePhaseStrategy), typeof(LootDeathmatchPhaseStrategy), typeof(DeathmatchPhaseStrategy), typeof(EndDeathmatchPhaseStrategy) })
+            {
+                ((Behaviour)deathmatch.AddComponent(type)).enabled = false;
+            }
+            var progress = Child(managers, "ProgressManager").AddComponent<ProgressManager>();
+            Set(progress, "strategiesObjects", new[]
+            {
+                new StrategyGameMode { gameMode = GameMode.Default, strategyObject = classic },
+                new StrategyGameMode { gameMode = GameMode.Deathmatch, strategyObject = deathmatch }
+            });
+            var spawn = Child(managers, "SpawnManager").AddComponent<SpawnManager>();
+            Set(spawn, "m_Mode", SpawnManager.SpawnMode.SpawnPoint);
+            Set(spawn, "characters", new[] { Character(prefabs, "Character", false) });
+            Set(spawn, "botCharacter", Character(prefabs, "Bot", true));
+            Set(spawn, "botCharacterDeathmatch", Character(prefabs, "BotDeathmatch", true));
+            Set(spawn, "botNicks", "Bot");
+
+            var level = Root("Level");
+            for (var i = 0; i < 9; i++)
+            {
+                var point = Child(level, "SpawnPoint" + i);
+                point.transform.position = new Vector3(i * 2, 0, 0);
+                point.AddComponent<SpawnPoint>();
+            }
+            var hatch = Child(level, "Hatch").AddComponent<Hatch>();
+            hatch.enabled = false;
+            Set(managers.GetComponentInChildren<HatchesManager>(true), "hatches", new[] { hatch });
+            Child(level, "Gate").AddComponent<Gate>();
+
+            var canvas = Root("Canvas");
+            foreach (var type in new[]
+            {
+                typeof(Loading), typeof(MessageManager), typeof(EndRoundScreen), typeof(VictoryScreen), typeof(StatisticsScreen)
+            })
+            {
+                Child(canvas, type.Name).AddComponent(type);
+            }
+            var statisticsDeathmatch = Child(canvas, "StatisticsDeathmatchScreen").AddComponent<StatisticsScreen>();
+            var router = Child(canvas, "Router").AddComponent<Router>();
+            router.config = router.gameObject.AddComponent<GameMenuConfig>();
+            Child(canvas, "UIController").AddComponent<UIController>();
+            Set(canvas.GetComponentInChildren<UIController>(true), "statisticsDeathmatchScreen", statisticsDeathmatch);
+            foreach (var screen in new Component[] { canvas.GetComponentInChildren<EndRoundScreen>(true), canvas.GetComponentInChildren<VictoryScreen>(true), statisticsDeathmatch })
+            {
+                screen.gameObject.SetActive(false);
+            }
+            canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
+            managers.SetActive(true);
+            level.SetActive(true);
+            canvas.SetActive(true);
+        }
+
+        /// <summary>
+        /// A character prefab from the real character classes on the Opsive stand-in; bots carry
+        /// their navigation and PunBot.
+        /// </summary>
+        private static GameObject Character(GameObject prefabs, string name, bool bot)
+        {
+            var character = Child(prefabs, name);
+            character.AddComponent<PhotonView>();
+            character.AddComponent<Animator>();
+            character.AddComponent<UltimateCharacterLocomotion>();
+            character.AddComponent<MimicryHealth>();
+            character.AddComponent<ItemController>();
+            character.AddComponent<SkillController>();
+            Child(character, "Skin").AddComponent<SkinController>();
+            if (bot)
+            {
+                character.AddComponent<NavMeshAgent>();
+                character.AddComponent<PunBot>();
+            }
+            return character;
+        }
+    }
+}
