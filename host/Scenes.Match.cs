@@ -25,7 +25,12 @@ using ElteVan.Mimicry.UI.Routing;
 using ElteVan.Mimicry.User.PlayFab;
 using ElteVan.Mimicry.User.RemoteConfig;
 using ElteVan.Mimicry.Utility.Timer;
+using ElteVan.Mimicry.Character.Camera;
+using ElteVan.Mimicry.Character.Abilities;
 using Opsive.UltimateCharacterController.Character;
+using Opsive.UltimateCharacterController.Character.Abilities;
+using Opsive.UltimateCharacterController.Traits;
+using Photon.Voice.Unity;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.AI;
@@ -89,6 +94,9 @@ namespace Host
                 new StrategyGameMode { gameMode = GameMode.Default, strategyObject = classic },
                 new StrategyGameMode { gameMode = GameMode.Deathmatch, strategyObject = deathmatch }
             });
+            var camera = Child(managers, "CharacterCamera");
+            camera.AddComponent<Camera>();
+            camera.AddComponent<CharacterCamera>();
             var spawn = Child(managers, "SpawnManager").AddComponent<SpawnManager>();
             Set(spawn, "m_Mode", SpawnManager.SpawnMode.SpawnPoint);
             Set(spawn, "characters", new[] { Character(prefabs, "Character", false) });
@@ -140,11 +148,25 @@ namespace Host
             var character = Child(prefabs, name);
             character.AddComponent<PhotonView>();
             character.AddComponent<Animator>();
-            character.AddComponent<UltimateCharacterLocomotion>();
+            var locomotion = character.AddComponent<UltimateCharacterLocomotion>();
+            var abilities = new System.Collections.Generic.List<Ability>
+            {
+                new SpeedChange(), new MiniGameAbility(), new Stunning(), new Freezing(), new StopMovement()
+            };
+            if (bot)
+            {
+                abilities.Add(new PunNavMeshAgentMovement());
+            }
+            locomotion.Abilities = abilities.ToArray();
+            character.AddComponent<AttributeManager>();
+            character.AddComponent<SpeedController>();
             character.AddComponent<MimicryHealth>();
             character.AddComponent<ItemController>();
             character.AddComponent<SkillController>();
             Child(character, "Skin").AddComponent<SkinController>();
+            var speaker = Child(character, "Speaker");
+            speaker.AddComponent<AudioSource>();
+            speaker.AddComponent<Speaker>();
             if (bot)
             {
                 character.AddComponent<NavMeshAgent>();
