@@ -26,6 +26,8 @@ using ElteVan.Mimicry.User.PlayFab;
 using ElteVan.Mimicry.User.RemoteConfig;
 using ElteVan.Mimicry.Utility.Timer;
 using ElteVan.Mimicry.Character.Camera;
+using ElteVan.Mimicry.Character.Monsters;
+using ElteVan.Mimicry.Objects.Interactive.Tasks;
 using ElteVan.Mimicry.Character.Abilities;
 using Opsive.UltimateCharacterController.Character;
 using Opsive.UltimateCharacterController.Character.Abilities;
@@ -111,6 +113,14 @@ namespace Host
                 point.transform.position = new Vector3(i * 2, 0, 0);
                 point.AddComponent<SpawnPoint>();
             }
+            var tasks = Data.Tasks();
+            Set(managers.GetComponentInChildren<TaskManager>(true), "taskInfos", tasks);
+            foreach (var task in tasks)
+            {
+                Location<PickupSubtaskLocation>(level, task).gameObject.SetActive(false);
+                Location<ApplySubtaskLocation>(level, task);
+                Location<ActionSubtaskLocation>(level, task);
+            }
             var hatch = Child(level, "Hatch").AddComponent<Hatch>();
             hatch.enabled = false;
             Set(managers.GetComponentInChildren<HatchesManager>(true), "hatches", new[] { hatch });
@@ -139,6 +149,15 @@ namespace Host
             canvas.SetActive(true);
         }
 
+        private static T Location<T>(GameObject level, TaskInfo task) where T : Component
+        {
+            var location = Child(level, typeof(T).Name + task.name);
+            location.AddComponent<PhotonView>();
+            var component = location.AddComponent<T>();
+            Set(component, "taskInfo", task);
+            return component;
+        }
+
         /// <summary>
         /// A character prefab from the real character classes on the Opsive stand-in; bots carry
         /// their navigation and PunBot.
@@ -151,22 +170,25 @@ namespace Host
             var locomotion = character.AddComponent<UltimateCharacterLocomotion>();
             var abilities = new System.Collections.Generic.List<Ability>
             {
-                new SpeedChange(), new MiniGameAbility(), new Stunning(), new Freezing(), new StopMovement()
+                new SpeedChange(), new MiniGameAbility(), new Freezing(), new StopMovement()
             };
-            if (bot)
-            {
-                abilities.Add(new PunNavMeshAgentMovement());
-            }
+            abilities.Add(bot ? new PunNavMeshAgentMovement() : new Stunning());
             locomotion.Abilities = abilities.ToArray();
             character.AddComponent<AttributeManager>();
             character.AddComponent<SpeedController>();
-            character.AddComponent<MimicryHealth>();
+            Set(character.AddComponent<MimicryHealth>(), "isAI", bot);
             character.AddComponent<ItemController>();
             character.AddComponent<SkillController>();
             Child(character, "Skin").AddComponent<SkinController>();
             var speaker = Child(character, "Speaker");
             speaker.AddComponent<AudioSource>();
             speaker.AddComponent<Speaker>();
+            foreach (var type in (MonsterType[])Enum.GetValues(typeof(MonsterType)))
+            {
+                var monster = Child(character, type.ToString());
+                monster.SetActive(false);
+                Set(monster.AddComponent<Monster>(), "type", type);
+            }
             if (bot)
             {
                 character.AddComponent<NavMeshAgent>();

@@ -74,6 +74,7 @@ namespace Host
             gameManager.SetActive(false);
             gameManager.AddComponent<Photon.Pun.PhotonView>();
             var manager = gameManager.AddComponent<GameManager>();
+            Set(manager.LevelManager, "maps", Data.Maps());
             Set(manager.LoadingHintManager, "hints", Data.Texts("hint"));
             Set(manager.LoadingHintManager, "hintsDeathmatch", Data.Texts("hintDeathmatch"));
             Set(manager.LoadingHintManager, "hintsMobile", Data.Texts("hintMobile"));

@@ -17,13 +17,26 @@ namespace Tests
     {
         private static Photon.Realtime.Room Room => PhotonNetwork.CurrentRoom;
 
+        private static SpawnManager Spawn => SceneSingleton<SpawnManager>.Instance;
+
         [Fact]
-        public void G1_MatchLoadsTheMapAndStartsTheLootPhase()
+        public void G1_MatchRunsFromLoadingThroughTheRoundToStatisticsAndBackToTheMenu()
         {
             StartMatch(GameMode.Default, SceneType.School);
+            UntilPhase(GamePhase.Tasks);
+            Until(() => PhotonNetwork.LocalPlayer.IsMonster());
 
-            Until(() => Room.IsGamePhase(GamePhase.Loot) && SceneSingleton<SpawnManager>.HasInstance && SceneSingleton<SpawnManager>.Instance.GetLocalCharacter() != null, 30);
+            Host.Run(() => Spawn.GetBots().ForEach(bot => bot.Health.Damage(10000)));
+            UntilPhase(GamePhase.End);
+            Assert.Equal(FinishReason.HumansDead, Room.GetFinishReason());
+            UntilShown("VictoryScreen");
+            UntilShown("StatisticsScreen", 60);
+            Assert.True(Room.IsGamePhase(GamePhase.None));
+            Until(() => UnityEngine.Object.FindObjectOfType<ElteVan.Mimicry.UI.Routing.Startup>() != null, 60);
+            Assert.True(PhotonNetwork.InRoom, "the player stays in the room for the next match");
         }
+
+        private void UntilPhase(GamePhase phase) => Until(() => Room != null && Room.IsGamePhase(phase), 60);
 
         /// <summary>
         /// Starts the game, connects the Photon stand-in, creates a room as master with the
@@ -46,6 +59,7 @@ namespace Tests
             }));
             Until(() => PhotonNetwork.InRoom);
             Host.Run(() => PhotonNetwork.LocalPlayer.SetHumanSkin(new ElteVan.Mimicry.Character.Skins.SkinData()));
+            Host.Run(() => PhotonNetwork.LocalPlayer.SetMonsterSkin(ElteVan.Mimicry.Character.Monsters.MonsterType.Strong));
             Until(() => PhotonNetwork.LocalPlayer.GetHumanSkin() != null);
             Host.Run(() => new UnityEngine.GameObject("SpawnManager").AddComponent<SpawnManager>());
             var roster = (System.Collections.Generic.Dictionary<string, BotInfo>)typeof(SpawnManager).GetField("m_Bots", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
