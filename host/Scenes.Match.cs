@@ -132,7 +132,12 @@ namespace Host
                 typeof(Loading), typeof(MessageManager), typeof(EndRoundScreen), typeof(VictoryScreen), typeof(StatisticsScreen)
             })
             {
-                Child(canvas, type.Name).AddComponent(type);
+                var screen = Child(canvas, type.Name);
+                if (type == typeof(VictoryScreen))
+                {
+                    screen.AddComponent<AudioSource>();
+                }
+                screen.AddComponent(type);
             }
             var statisticsDeathmatch = Child(canvas, "StatisticsDeathmatchScreen").AddComponent<StatisticsScreen>();
             var router = Child(canvas, "Router").AddComponent<Router>();

@@ -3,7 +3,10 @@ using ElteVan.Mimicry.Game;
 using ElteVan.Mimicry.Game.Levels;
 using ElteVan.Mimicry.Game.Modes;
 using ElteVan.Mimicry.Game.Phases;
+using ElteVan.Mimicry.Character.AI;
+using ElteVan.Mimicry.Game.Hatches;
 using ElteVan.Mimicry.Game.Spawn;
+using ElteVan.Mimicry.Game.Tasks;
 using ElteVan.Mimicry.Photon;
 using ElteVan.Mimicry.Utility;
 using ExitGames.Client.Photon;
@@ -36,6 +39,91 @@ namespace Tests
             Assert.True(PhotonNetwork.InRoom, "the player stays in the room for the next match");
         }
 
+        [Fact]
+        public void G2_PlayerAndBotsSpawnAtSeparateSpawnPoints()
+        {
+            StartMatch(GameMode.Default, SceneType.Space);
+            Until(() => SceneSingleton<SpawnManager>.HasInstance && Spawn.GetCharacters().Length == 5, 30);
+
+            var points = UnityEngine.Object.FindObjectsOfType<SpawnPoint>().Select(point => point.transform.position).ToArray();
+            var positions = Spawn.GetCharacters().Select(character => character.Position).ToArray();
+            Assert.All(positions, position => Assert.Contains(position, points));
+            Assert.Equal(5, positions.Distinct().Count());
+            Assert.Equal(4, Spawn.GetBots().Count);
+            Assert.Equal(PhotonNetwork.LocalPlayer.GetCharacterViewID(), Spawn.GetLocalCharacter().PhotonView.ViewID);
+        }
+
+        [Fact]
+        public void G3_MonsterDeadEndsTheRoundForTheHumans()
+        {
+            StartTasks();
+            Host.Run(() => PhotonNetwork.LocalPlayer.Kill(null));
+            UntilFinished(FinishReason.MonstersDead);
+        }
+
+        [Fact]
+        public void G3_LastHumanOpensTheHatchAndEscapesThroughIt()
+        {
+            StartTasks();
+            var bots = Spawn.GetBots();
+            Host.Run(() => bots.Skip(1).ToList().ForEach(bot => bot.Health.Damage(10000)));
+            UntilPhase(GamePhase.Hatch);
+            Assert.NotNull(SceneSingleton<HatchesManager>.Instance.GetActiveHatch());
+
+            Host.Run(() => bots[0].GameObject.GetComponent<PunBot>().SetHatchEscaped(bots[0].Id));
+            UntilFinished(FinishReason.HumansHatchEscaped);
+        }
+
+        [Fact]
+        public void G3_HatchTimeRunsOutForTheHumans()
+        {
+            StartTasks();
+            Host.Run(() => Spawn.GetBots().Skip(1).ToList().ForEach(bot => bot.Health.Damage(10000)));
+            UntilPhase(GamePhase.Hatch);
+            UntilFinished(FinishReason.HumansDead);
+        }
+
+        [Fact]
+        public void G3_CompletedTasksOpenTheGateAndTheHumansEscape()
+        {
+            StartTasks();
+            var tasks = SceneSingleton<TaskManager>.Instance;
+            Host.Run(() =>
+            {
+                foreach (var task in tasks.Tasks.Take(tasks.CurrentConfig.victoryTaskCount))
+                {
+                    task.state = GameTaskState.Completed;
+                    SceneSingleton<ProgressManager>.Instance.OnTaskUpdate(Spawn.GetLocalCharacter(), task);
+                }
+            });
+            UntilPhase(GamePhase.Gate);
+
+            Host.Run(() => Spawn.GetBots().ForEach(bot => bot.GameObject.GetComponent<PunBot>().SetGateEscaped(bot.Id)));
+            UntilFinished(FinishReason.HumansGateEscaped);
+        }
+
+        [Fact]
+        public void G3_MonsterCompletesTheSabotage()
+        {
+            StartTasks();
+            Host.Wait(61);
+            Host.Execute("press Sabotage");
+            UntilFinished(FinishReason.SabotageCompleted);
+        }
+
+        private void StartTasks()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase);
+            UntilPhase(GamePhase.Tasks);
+            Until(() => PhotonNetwork.LocalPlayer.IsMonster() && SceneSingleton<TaskManager>.Instance.Tasks.Length > 0);
+        }
+
+        private void UntilFinished(FinishReason reason)
+        {
+            UntilPhase(GamePhase.End);
+            Assert.Equal(reason, Room.GetFinishReason());
+        }
+
         private void UntilPhase(GamePhase phase) => Until(() => Room != null && Room.IsGamePhase(phase), 60);
 
         /// <summary>
@@ -44,8 +132,6 @@ namespace Tests
         /// </summary>
         private void StartMatch(GameMode mode, SceneType map, int roundCount = 3, int bots = 4)
         {
-            var log = new System.IO.StreamWriter("/tmp/match-log.txt") { AutoFlush = true };
-            System.Console.SetOut(log);
             ResetScenes();
             Host.Start();
             UntilShown("authMenu/guestButton [button]");
