@@ -78,6 +78,7 @@ namespace Host
             Set(manager.LoadingHintManager, "hints", Data.Texts("hint"));
             Set(manager.LoadingHintManager, "hintsDeathmatch", Data.Texts("hintDeathmatch"));
             Set(manager.LoadingHintManager, "hintsMobile", Data.Texts("hintMobile"));
+            AddServices(manager);
             var holder = loader.AddComponent<GameManagerLoader>();
             Set(holder, "gameManager", manager);
 
@@ -95,7 +96,11 @@ namespace Host
         {
             Create<EscHandler>("EscHandler");
             var canvas = new GameObject("Canvas");
-            Create<Router>("Router", canvas.transform, r => r.config = r.gameObject.AddComponent<PreloadingMenuConfig>());
+            Create<Router>("Router", canvas.transform, r =>
+            {
+                r.config = r.gameObject.AddComponent<PreloadingMenuConfig>();
+                Rows(r.gameObject);
+            });
             Create<PreloadingStartup>("PreloadingStartup", canvas.transform);
         }
 
@@ -127,9 +132,26 @@ namespace Host
             var router = Child(canvas, "Router").AddComponent<Router>();
             router.config = router.gameObject.AddComponent<MainMenuConfig>();
             router.fadeDuration = 0.3f;
+            Rows(canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
+            AddMenuServices(managers, canvas);
             managers.SetActive(true);
             canvas.SetActive(true);
+        }
+
+        /// <summary>
+        /// Puts the widgets that the code shows and hides by their parent row into a row of their
+        /// own, as the scenes lay them out (SettingsMenu's microphone sensitivity).
+        /// </summary>
+        public static void Rows(GameObject root)
+        {
+            foreach (var settings in root.GetComponentsInChildren<SettingsMenu>(true))
+            {
+                var slider = (Component)typeof(SettingsMenu).GetField("microphoneSensitivity", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(settings);
+                var row = new GameObject(slider.name + "Row");
+                row.transform.SetParent(slider.transform.parent, false);
+                slider.transform.SetParent(row.transform, false);
+            }
         }
 
         private static GameObject Root(string name)
