@@ -7,11 +7,6 @@ namespace Host
 {
     public static partial class Data
     {
-        public static MapInfo[] Maps()
-        {
-            return MapExtension.scenes.Select(scene => Asset<MapInfo>(scene.ToString(), map => map.mapScene = scene)).ToArray();
-        }
-
         public static TaskInfo[] Tasks()
         {
             return Enumerable.Range(1, 6).Select(i => Asset<TaskInfo>("Task" + i, task =>

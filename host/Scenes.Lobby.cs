@@ -34,11 +34,6 @@ namespace Host
             {
                 SceneManager.RegisterBuilder(map.teamMenuScene.GetPrimarySceneName(), _ => new GameObject(map.teamMenuScene.ToString()));
             }
-            var levelManager = GameManager.Instance.LevelManager;
-            if (Get<MapInfo[]>(levelManager, "maps").Length == 0)
-            {
-                Set(levelManager, "maps", Data.Maps());
-            }
             var skins = Object.FindObjectOfType<SkinManager>(true);
             Data.BotSkins(skins);
             BuildLobbyManagers(Object.FindObjectOfType<MatchmakingController>(true).transform.parent.gameObject, skins);

@@ -102,10 +102,7 @@ namespace UnityEngine
             {
                 if (type.Assembly != EngineAssembly)
                 {
-                    // Another part of the scene is wired to it; fields of the same object's own
-                    // subtree (e.g. a menu's several alerts) each get their own.
-                    var existing = Object.FindObjects(type, true).Cast<Component>()
-                        .FirstOrDefault(found => owner == null || !found.transform.IsChildOf(owner.transform));
+                    var existing = Object.FindObjects(type, true).FirstOrDefault();
                     if (existing != null)
                     {
                         return existing;
