@@ -124,6 +124,7 @@ namespace Host
             var router = Child(canvas, "Router").AddComponent<Router>();
             router.config = router.gameObject.AddComponent<MainMenuConfig>();
             router.fadeDuration = 0.3f;
+            BuildSignIn(managers, canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             managers.SetActive(true);
             canvas.SetActive(true);

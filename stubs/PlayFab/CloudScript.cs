@@ -48,16 +48,25 @@ namespace PlayFab
             return true;
         }
 
+        /// <summary>
+        /// Runs a registered function, else answers a stored or configured read; false for an unknown function.
+        /// </summary>
+        public static bool TryRun(string name, Account account, object args, out object result)
+        {
+            if (functions.TryGetValue(name, out var function))
+            {
+                result = function(account, args);
+                return true;
+            }
+            return TryStoredOrConfigured(name, account, args, out result);
+        }
+
         public static ExecuteCloudScriptResult Execute(ExecuteCloudScriptRequest request)
         {
             var result = new ExecuteCloudScriptResult { FunctionName = request.FunctionName, Logs = new List<LogStatement>() };
             var args = request.FunctionParameter == null ? null
                 : PlayFabSimpleJson.DeserializeObject<object>(PlayFabSimpleJson.SerializeObject(request.FunctionParameter));
-            if (request.FunctionName != null && functions.TryGetValue(request.FunctionName, out var function))
-            {
-                result.FunctionResult = function(PlayFabStore.Current, args);
-            }
-            else if (request.FunctionName == null || !TryStoredOrConfigured(request.FunctionName, PlayFabStore.Current, args, out result.FunctionResult))
+            if (request.FunctionName == null || !TryRun(request.FunctionName, PlayFabStore.Current, args, out result.FunctionResult))
             {
                 result.Error = new ScriptExecutionError
                 {

@@ -78,7 +78,14 @@ namespace PlayFab
         public static bool IsLoggedIn => Session != null;
         public static Account Current => Find(Session.PlayFabId);
 
-        public static TitleConfig Title => title ??= LoadTitle();
+        public static TitleConfig Title
+        {
+            get
+            {
+                EnsureLoaded();
+                return title ??= LoadTitle();
+            }
+        }
 
         private static string StorePath => Path.Combine(UnityEngine.Application.persistentDataPath, "playfab-store.json");
 
@@ -89,7 +96,17 @@ namespace PlayFab
                 var full = Path.Combine(AppContext.BaseDirectory, path);
                 if (File.Exists(full))
                 {
-                    return PlayFabSimpleJson.DeserializeObject<TitleConfig>(File.ReadAllText(full));
+                    var config = PlayFabSimpleJson.DeserializeObject<TitleConfig>(File.ReadAllText(full));
+                    // Title-data keys in playfab-title-data.json in the data folder replace the file's values.
+                    var overrides = Path.Combine(UnityEngine.Application.persistentDataPath, "playfab-title-data.json");
+                    if (File.Exists(overrides))
+                    {
+                        foreach (var pair in PlayFabSimpleJson.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(overrides)))
+                        {
+                            config.TitleData[pair.Key] = pair.Value;
+                        }
+                    }
+                    return config;
                 }
             }
             UnityEngine.Debug.LogWarning("PlayFab title data file TitleData.json not found; the title has no data");
@@ -108,6 +125,7 @@ namespace PlayFab
             }
             loadedPath = path + "#" + UnityEngine.Application.DataFolderGeneration;
             Session = null;
+            title = null;
             accounts = File.Exists(path) ? PlayFabSimpleJson.DeserializeObject<List<Account>>(File.ReadAllText(path)) : new List<Account>();
         }
 
