@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using ElteVan.Mimicry.Character.Skins;
 using ElteVan.Mimicry.Shop;
+using ElteVan.Mimicry.Utility.Localization;
+using I2.Loc;
 
 namespace Host
 {
@@ -24,6 +26,21 @@ namespace Host
             Scenes.Set(manager, "hairCategory", hair);
             Scenes.Set(manager, "skins", items);
             Scenes.Set(manager, "defaultSkins", items.GetRange(0, 2).ToArray());
+        }
+
+        /// <summary>
+        /// Each player-facing string without a term reads as its field's name (a term with no
+        /// translation reads as itself).
+        /// </summary>
+        public static void Terms(LocalizedStrings strings)
+        {
+            foreach (var field in typeof(LocalizedStrings).GetFields())
+            {
+                if (field.GetValue(strings) is LocalizedString text && string.IsNullOrEmpty(text.mTerm))
+                {
+                    text.mTerm = field.Name;
+                }
+            }
         }
     }
 }

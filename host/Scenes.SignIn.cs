@@ -1,4 +1,5 @@
 using ElteVan.Mimicry.Character.Skins;
+using ElteVan.Mimicry.Game;
 using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Popups;
 using TMPro;
@@ -9,12 +10,13 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>
-        /// The sign-in path's part of the menu scene: the wardrobe, the create screen's save text, the popups it shows, each with the Alert or
+        /// The sign-in path's part of the menu scene: the wardrobe, the error texts' terms, the create screen's save text, the popups it shows, each with the Alert or
         /// Confirmation it requires, hidden until shown.
         /// </summary>
         private static void BuildSignIn(GameObject managers, GameObject canvas)
         {
             Data.Skins(managers.GetComponentInChildren<SkinManager>(true));
+            Data.Terms(GameManager.Instance.LocalizedStrings);
             foreach (var popup in new[] { typeof(DefaultAlert), typeof(BanAlert), typeof(DefaultConfirmation) })
             {
                 var go = canvas.GetComponentInChildren(popup, true)?.gameObject ?? Child(canvas, popup.Name);
