@@ -2,16 +2,19 @@ using ElteVan.Mimicry.Character.Skins;
 using ElteVan.Mimicry.Game;
 using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Popups;
+using ElteVan.Mimicry.UI.Routing;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
     public static partial class Scenes
     {
         /// <summary>
-        /// The sign-in path's part of the menu scene: the wardrobe, the error texts' terms, the create screen's save text, the popups it shows, each with the Alert or
-        /// Confirmation it requires, hidden until shown.
+        /// The sign-in path's part of the menu scene: the wardrobe, the error texts' terms, the popups
+        /// with the Alert or Confirmation each requires (hidden until shown), the button texts of the
+        /// create screen and the confirmation, and the settings' account tab and microphone row (which the menu hides).
         /// </summary>
         private static void BuildSignIn(GameObject managers, GameObject canvas)
         {
@@ -31,8 +34,21 @@ namespace Host
                 }
                 go.SetActive(false);
             }
+            var settings = canvas.GetComponentInChildren<SettingsMenu>(true);
+            var account = Create<Button>("accountTab", settings.transform).gameObject.AddComponent<Tab>();
+            Set(settings, "accountTab", account);
+            (settings.tabs, settings.initialTab) = (new[] { account }, account);
+            settings.transform.Find("microphoneSensitivity").SetParent(Child(settings.gameObject, "microphoneRow").transform, false);
+            settings.transform.Find("addMimicryConfirmation").gameObject.SetActive(false);
             var save = canvas.GetComponentInChildren<CharacterEditorMenu>(true).transform.Find("saveButton");
             Child(save.gameObject, "text").AddComponent<TextMeshProUGUI>();
+            // The button texts the confirmation looks up once, which an inactive popup cannot find.
+            var confirmation = canvas.GetComponentInChildren<Confirmation>(true);
+            foreach (var button in new[] { "positiveButton", "negativeButton" })
+            {
+                Set(confirmation, button + "Text", Child(confirmation.transform.Find(button).gameObject, "text").AddComponent<TextMeshProUGUI>());
+            }
+            Set(confirmation, "initialized", true);
         }
     }
 }
