@@ -73,11 +73,8 @@ namespace Tests
         {
             ResetScenes();
             Host.Start();
-            foreach (var line in GuestToCreate.Skip(1))
-            {
-                UntilShown(line.Substring(6).Replace("click ", ""));
-                Host.Execute(line);
-            }
+            UntilShown("authMenu/guestButton [button]");
+            Host.Execute("click authMenu/guestButton");
             UntilShown("characterEditorMenu/saveButton [button]");
             // The character screen's settings button pushes this route with the account tab.
             Host.Run(() => Object.FindObjectOfType<Router>().Clear("/character/settings", SettingsMenu.CreateArguments(true)));
