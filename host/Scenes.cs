@@ -133,6 +133,7 @@ namespace Host
             router.config = router.gameObject.AddComponent<MainMenuConfig>();
             router.fadeDuration = 0.3f;
             Rows(canvas);
+            BuildSignIn(managers, canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             BuildLobby(canvas);
             AddMenuServices(managers, canvas);
