@@ -66,7 +66,18 @@ namespace PlayFab
             var result = new ExecuteCloudScriptResult { FunctionName = request.FunctionName, Logs = new List<LogStatement>() };
             var args = request.FunctionParameter == null ? null
                 : PlayFabSimpleJson.DeserializeObject<object>(PlayFabSimpleJson.SerializeObject(request.FunctionParameter));
-            if (request.FunctionName == null || !TryRun(request.FunctionName, PlayFabStore.Current, args, out result.FunctionResult))
+            bool found;
+            try
+            {
+                found = request.FunctionName != null && TryRun(request.FunctionName, PlayFabStore.Current, args, out result.FunctionResult);
+            }
+            catch (Exception e)
+            {
+                // A function that refuses answers as a script error, which the client reads.
+                result.Error = new ScriptExecutionError { Error = "JavascriptException", Message = e.Message, StackTrace = "" };
+                return result;
+            }
+            if (!found)
             {
                 result.Error = new ScriptExecutionError
                 {
