@@ -74,7 +74,8 @@ namespace PlayFab
             catch (Exception e)
             {
                 // A function that refuses answers as a script error, which the client reads.
-                result.Error = new ScriptExecutionError { Error = "JavascriptException", Message = e.Message, StackTrace = "" };
+                var code = e is PlayFabStoreException refused ? refused.Code.ToString() : "JavascriptException";
+                result.Error = new ScriptExecutionError { Error = code, Message = e.Message, StackTrace = "" };
                 return result;
             }
             if (!found)
