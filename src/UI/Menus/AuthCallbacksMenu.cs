@@ -62,6 +62,46 @@ namespace ElteVan.Mimicry.UI.Menus
         /// On mobile the game page is opened after the alert; on standalone the app quits. Any
         /// other platform throws inside an async void method.
         /// </summary>
+        /// <summary>
+        /// Runs a sign-in call behind the loading indicator and routes its outcome to the callbacks.
+        /// </summary>
+        protected async Task Login(Func<Task> login)
+        {
+            LoadingIndicator.Show();
+            try
+            {
+                await login();
+                await OnLoginSucceed();
+            }
+            catch (VersionOutdatedException e)
+            {
+                OnVersionOutdated(e);
+            }
+            catch (AccountBannedException e)
+            {
+                OnLoginBanned(e);
+            }
+            catch (LocalizedException e)
+            {
+                OnLoginRefused(e);
+            }
+            catch (Exception e)
+            {
+                OnUnknownError(e);
+            }
+            finally
+            {
+                LoadingIndicator.Hide();
+                OnLoginEnded();
+            }
+        }
+
+        protected virtual void OnLoginRefused(LocalizedException e) => OnLoginFailed(e);
+
+        protected virtual void OnLoginEnded()
+        {
+        }
+
         protected async void OnVersionOutdated(VersionOutdatedException e)
         {
             logger.Error(e);

@@ -37,43 +37,21 @@ namespace ElteVan.Mimicry.UI.Menus
             }
         }
 
-        private async Task Login(Func<Task> login)
+        protected override void OnLoginRefused(LocalizedException e)
         {
-            LoadingIndicator.Show();
-            try
+            // The remembered account is gone: forget it so the next sign-in starts fresh.
+            if (e is AccountNotFoundException)
             {
-                await login();
-                await OnLoginSucceed();
-            }
-            catch (AccountNotFoundException e)
-            {
-                // The remembered account is gone: forget it so the next sign-in starts fresh.
                 UserService.ClearRememberMe();
-                OnLoginFailed(e);
             }
-            catch (VersionOutdatedException e)
+            OnLoginFailed(e);
+        }
+
+        protected override void OnLoginEnded()
+        {
+            if (buttonsPanel)
             {
-                OnVersionOutdated(e);
-            }
-            catch (AccountBannedException e)
-            {
-                OnLoginBanned(e);
-            }
-            catch (LocalizedException e)
-            {
-                OnLoginFailed(e);
-            }
-            catch (Exception e)
-            {
-                OnUnknownError(e);
-            }
-            finally
-            {
-                LoadingIndicator.Hide();
-                if (buttonsPanel)
-                {
-                    buttonsPanel.SetActive(true);
-                }
+                buttonsPanel.SetActive(true);
             }
         }
     }

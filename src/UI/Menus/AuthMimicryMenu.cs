@@ -40,35 +40,5 @@ namespace ElteVan.Mimicry.UI.Menus
                 .Add(backButton.onClick.Subscribe(router.Back))
                 .Add(SceneSingleton<EscHandler>.Instance.Subscribe(router.Back));
         }
-
-        private async Task Login(Func<Task> login)
-        {
-            LoadingIndicator.Show();
-            try
-            {
-                await login();
-                await OnLoginSucceed();
-            }
-            catch (VersionOutdatedException e)
-            {
-                OnVersionOutdated(e);
-            }
-            catch (AccountBannedException e)
-            {
-                OnLoginBanned(e);
-            }
-            catch (LocalizedException e)
-            {
-                OnLoginFailed(e);
-            }
-            catch (Exception e)
-            {
-                OnUnknownError(e);
-            }
-            finally
-            {
-                LoadingIndicator.Hide();
-            }
-        }
     }
 }
