@@ -149,6 +149,7 @@ namespace Host
                 screen.gameObject.SetActive(false);
             }
             canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
+            BuildMonsterLevel(managers, level);
             managers.SetActive(true);
             level.SetActive(true);
             canvas.SetActive(true);
@@ -199,6 +200,7 @@ namespace Host
                 character.AddComponent<NavMeshAgent>();
                 character.AddComponent<PunBot>();
             }
+            CompleteCharacter(character, bot);
             return character;
         }
     }

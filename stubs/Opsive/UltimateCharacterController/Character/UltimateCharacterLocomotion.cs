@@ -72,15 +72,50 @@ namespace Opsive.UltimateCharacterController.Character
             for (var i = 0; i < m_Abilities.Length; i++)
             {
                 // A copied prefab shares its ability objects with the original: each character gets its own.
-                if (m_Abilities[i].Locomotion != null && m_Abilities[i].Locomotion != this)
+                if (m_Abilities[i].Locomotion != this)
                 {
                     m_Abilities[i] = m_Abilities[i].Copy();
+                    Remap(m_Abilities[i]);
                 }
                 m_Abilities[i].Initialize(this, i);
             }
             foreach (var ability in m_Abilities)
             {
                 ability.Awake();
+            }
+        }
+
+        // The local character's abilities started by the input's button, as the player input component does.
+        private bool IsInputButtonDown(string inputName) => Rewired.ReInput.isReady && GetComponent<global::Photon.Pun.PhotonView>() is { IsMine: true }
+            && Rewired.ReInput.players.GetPlayer(0).GetButtonDown(inputName);
+
+        /// <summary>
+        /// Points an ability's references into another character (the prefab) at the same objects
+        /// of this character, as an instantiated prefab's references are.
+        /// </summary>
+        private void Remap(Ability ability)
+        {
+            for (var type = ability.GetType(); type != typeof(Ability); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    var target = field.GetValue(ability) switch { GameObject o when o != null => o.transform, Component c when c != null => c.transform, _ => null };
+                    var source = target == null ? null : target.GetComponentInParent<UltimateCharacterLocomotion>(true);
+                    if (source == null || source == this)
+                    {
+                        continue;
+                    }
+                    var path = "";
+                    for (var t = target; t != source.transform; t = t.parent)
+                    {
+                        path = path.Length == 0 ? t.name : t.name + "/" + path;
+                    }
+                    var mine = path.Length == 0 ? transform : transform.Find(path);
+                    if (mine != null)
+                    {
+                        field.SetValue(ability, field.FieldType == typeof(GameObject) ? mine.gameObject : mine.GetComponent(field.FieldType));
+                    }
+                }
             }
         }
 
@@ -101,6 +136,10 @@ namespace Opsive.UltimateCharacterController.Character
                     ability.Update();
                 }
                 else if (ability.StartType == Ability.AbilityStartType.Automatic && ability.Enabled)
+                {
+                    TryStartAbility(ability);
+                }
+                else if (ability.StartType == Ability.AbilityStartType.ButtonDown && !string.IsNullOrEmpty(ability.InputName) && IsInputButtonDown(ability.InputName))
                 {
                     TryStartAbility(ability);
                 }

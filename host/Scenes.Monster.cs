@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.Linq;
+using ElteVan.Mimicry.AI;
+using ElteVan.Mimicry.Character;
+using ElteVan.Mimicry.Character.Abilities;
+using ElteVan.Mimicry.Character.AI;
+using ElteVan.Mimicry.Character.AI.Actions;
+using ElteVan.Mimicry.Character.AI.Decisions;
+using ElteVan.Mimicry.Character.Monsters;
+using ElteVan.Mimicry.Game.Sabotage;
+using ElteVan.Mimicry.Objects;
+using ElteVan.Mimicry.Objects.Doors;
+using Opsive.UltimateCharacterController.Character;
+using Opsive.UltimateCharacterController.Character.Abilities;
+using Photon.Pun;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// What the monster, the abilities, the bots' brains and the map objects need on the match's
+    /// character prefabs and map scenes.
+    /// </summary>
+    public static partial class Scenes
+    {
+        /// <summary>
+        /// Completes a character prefab: the abilities with their data and objects, the monsters'
+        /// values, and a bot's brain.
+        /// </summary>
+        private static void CompleteCharacter(GameObject character, bool bot)
+        {
+            character.AddComponent<CharacterFootEffects>();
+            var human = Child(character, "Human");
+            var attackZone = Child(character, "MonsterAttackZone");
+            attackZone.AddComponent<CapsuleCollider>();
+            var zone = attackZone.AddComponent<TriggerZoneStay>();
+            var capsule = Child(character, "Capsule");
+            capsule.AddComponent<CapsuleCollider>();
+            var trigger = Child(capsule, "Trigger");
+            trigger.AddComponent<CapsuleCollider>();
+            var colliders = capsule.AddComponent<CapsuleColliderController>();
+            Set(colliders, "triggerZone", trigger.AddComponent<TriggerZoneStay>());
+            Set(colliders, "defaultRadius", 0.4f);
+
+            var form = new MonsterForm();
+            Set(form, "humanObject", human);
+            Set(form, "colliderController", colliders);
+            Set(form, "speaker", character.GetComponentInChildren<AudioSource>(true));
+            Set(form, "monsterAttackZone", zone);
+            var locomotion = character.GetComponent<UltimateCharacterLocomotion>();
+            locomotion.Abilities = new Ability[] { form }.Concat(locomotion.Abilities).ToArray();
+            foreach (var ability in locomotion.Abilities)
+            {
+                foreach (var (field, value) in Data.AbilityValues(ability))
+                {
+                    Set(ability, field, value);
+                }
+            }
+            foreach (var monster in character.GetComponentsInChildren<Monster>(true))
+            {
+                Set(monster, "health", 300f);
+                Set(monster, "healthDeathmatch", 150f);
+                Set(monster, "speedMultiplier", 1.3f);
+            }
+            if (bot)
+            {
+                Brain(character);
+            }
+        }
+
+        /// <summary>
+        /// A bot's brain: patrols the map and flees when the monster in monster form comes near.
+        /// </summary>
+        private static void Brain(GameObject character)
+        {
+            var brain = Child(character, "Brain").AddComponent<AIBrain>();
+            var near = Child(brain.gameObject, "MonsterNear").AddComponent<AIDecisionIsMonsterNear>();
+            Set(near, "distance", 8f);
+            Set(near, "onlyMonsterForm", true);
+            Set(brain, "states", new List<AIState>
+            {
+                new AIState
+                {
+                    StateName = "Patrol",
+                    Actions = { Child(brain.gameObject, "Patrol").AddComponent<AIActionMovePatrol>() },
+                    Transitions = { new AITransition { Decision = near, TrueState = "Flee" } }
+                },
+                new AIState
+                {
+                    StateName = "Flee",
+                    Actions = { Child(brain.gameObject, "Flee").AddComponent<AIActionFleeFromMonster>() },
+                    Transitions = { new AITransition { Decision = near, FalseState = "Patrol" } }
+                }
+            });
+        }
+
+        /// <summary>
+        /// The map's objects: patrol and flee points, the sabotage panels and a locked door.
+        /// </summary>
+        private static void BuildMonsterLevel(GameObject managers, GameObject level)
+        {
+            var points = Child(managers, "AIMovePointManager").AddComponent<AIMovePointManager>();
+            var patrol = Child(level, "PatrolPoints");
+            var flee = Child(level, "FleePoints");
+            for (var i = 0; i < 4; i++)
+            {
+                Child(patrol, "Patrol" + i).AddComponent<PatrolPoint>().transform.position = new Vector3(i * 5, 0, 10);
+                Child(flee, "Flee" + i).AddComponent<PatrolPoint>().transform.position = new Vector3(i % 2 == 0 ? -30 : 30, 0, i * 10 - 15);
+            }
+            Set(points, "patrolPoints", patrol);
+            Set(points, "fleePoints", flee);
+
+            var panels = Enumerable.Range(0, 3).Select(i =>
+            {
+                var panel = Child(level, "SabotagePanel" + i);
+                panel.AddComponent<PhotonView>();
+                return panel.AddComponent<SabotageDeactivationPoint>();
+            }).ToArray();
+            Set(managers.GetComponentInChildren<SabotageManager>(true), "points", panels);
+        }
+    }
+}

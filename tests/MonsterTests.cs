@@ -1,0 +1,140 @@
+using System.Linq;
+using ElteVan.Mimicry.Character.Abilities;
+using ElteVan.Mimicry.Character.AI;
+using ElteVan.Mimicry.Game;
+using ElteVan.Mimicry.Game.Levels;
+using ElteVan.Mimicry.Game.Modes;
+using ElteVan.Mimicry.Game.Phases;
+using ElteVan.Mimicry.Game.Sabotage;
+using ElteVan.Mimicry.Game.Spawn;
+using ElteVan.Mimicry.Game.Tasks;
+using ElteVan.Mimicry.Photon;
+using ElteVan.Mimicry.Utility;
+using ExitGames.Client.Photon;
+using Photon.Pun;
+using Photon.Realtime;
+using Xunit;
+using EventHandler = Opsive.Shared.Events.EventHandler;
+
+namespace Tests
+{
+    public class MonsterTests : EngineTest
+    {
+        private static SpawnManager Spawn => SceneSingleton<SpawnManager>.Instance;
+
+        private static SpawnedCharacter Monster => Spawn.GetLocalCharacter();
+
+        [Fact]
+        public void G40_MonsterTakesItsFormIsStunnedByDamageAndRisesWithFullHealth()
+        {
+            StartTasks();
+            Assert.Equal(300, Monster.Health.HealthAttribute.MaxValue);
+            Host.Execute("press MonsterForm");
+            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoMonsterComplete"));
+            Assert.True(Monster.IsMonsterForm());
+
+            Host.Run(() => Monster.Health.Damage(1000));
+            Assert.Equal(0, Monster.Health.HealthAttribute.Value);
+            Until(() => Monster.CharacterLocomotion.GetAbility<Stunning>().IsActive && Monster.IsStunned());
+            Assert.True(Monster.Health.IsAlive());
+            Until(() => Monster.Health.HealthAttribute.Value == 300, 30);
+        }
+
+        [Fact]
+        public void G40_FreezingFillsInItsTimeThenHurtsAndThawsTwiceAsFast()
+        {
+            StartTasks();
+            var bot = Spawn.GetBots()[0];
+            var freezing = bot.CharacterLocomotion.GetAbility<Freezing>();
+            Host.Run(() => freezing.Freeze());
+            Host.Wait(2);
+            Assert.InRange(freezing.FreezingCurrentValue, 40, 60);
+            Host.Wait(3);
+            Assert.Equal(freezing.FreezingMaxValue, freezing.FreezingCurrentValue);
+            Assert.True(bot.Health.HealthAttribute.Value < bot.Health.HealthAttribute.MaxValue);
+
+            Host.Run(() => freezing.Unfreeze());
+            Host.Wait(2.2f);
+            Assert.False(freezing.IsActive);
+        }
+
+        [Fact]
+        public void G42_BotPatrolsThenFleesFromTheMonsterInItsForm()
+        {
+            StartTasks();
+            var bot = Spawn.GetBots()[0];
+            var start = bot.Position;
+            Host.Wait(3);
+            Assert.NotEqual(start, bot.Position);
+            Assert.Contains(bot.GameObject.GetComponentInChildren<AIBrain>().GetComponentsInChildren<ElteVan.Mimicry.Character.AI.Actions.AIActionMovePatrol>(), a => a.ActionInProgress);
+
+            Host.Run(() => Monster.GameObject.transform.position = bot.Position + new UnityEngine.Vector3(1, 0, 0));
+            Host.Execute("press MonsterForm");
+            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoMonsterComplete"));
+            Until(() => bot.GameObject.GetComponentInChildren<ElteVan.Mimicry.Character.AI.Actions.AIActionFleeFromMonster>().ActionInProgress);
+            var distance = UnityEngine.Vector3.Distance(bot.Position, Monster.Position);
+            Host.Wait(2);
+            Assert.True(UnityEngine.Vector3.Distance(bot.Position, Monster.Position) > distance);
+        }
+
+        [Fact]
+        public void G43_MonsterActivatesTheChargedSabotageAndTwoPanelsStopIt()
+        {
+            StartTasks();
+            var sabotage = SceneSingleton<SabotageManager>.Instance;
+            Assert.Equal(SabotageState.Charging, sabotage.State);
+            Host.Execute("press Sabotage");
+            Assert.Equal(SabotageState.Charging, sabotage.State);
+            Host.Wait(61);
+            Assert.Equal(SabotageState.Ready, sabotage.State);
+            Host.Execute("press Sabotage");
+            Until(() => sabotage.State == SabotageState.Active);
+            Assert.All(sabotage.Points, point => Assert.Equal(SabotageDeactivationPointState.Disabled, point.State));
+
+            var human = Spawn.GetBots()[0].GameObject;
+            Host.Run(() => ((IInteractableTarget)sabotage.Points[0]).Interact(human));
+            Assert.All(sabotage.Points, point => Assert.Equal(SabotageDeactivationPointState.Pending, point.State));
+            Host.Run(() => ((IInteractableTarget)sabotage.Points[1]).Interact(human));
+            Assert.Equal(SabotageState.Charging, sabotage.State);
+            Assert.All(sabotage.Points, point => Assert.Equal(SabotageDeactivationPointState.Enabled, point.State));
+        }
+
+        private void StartTasks()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase);
+            Until(() => PhotonNetwork.CurrentRoom != null && PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.Tasks), 60);
+            Until(() => PhotonNetwork.LocalPlayer.IsMonster() && SceneSingleton<TaskManager>.Instance.Tasks.Length > 0);
+        }
+
+        /// <summary>
+        /// Starts a match as MatchTests does: a room created as master with the lobby's properties.
+        /// </summary>
+        private void StartMatch(GameMode mode, SceneType map)
+        {
+            typeof(SceneManagerAsync).GetField("loadedScenes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                .GetValue(null).GetType().GetMethod("Clear").Invoke(typeof(SceneManagerAsync).GetField("loadedScenes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null), null);
+            Host.Start();
+            UntilShown("authMenu/guestButton [button]");
+            Host.Run(() => PhotonNetwork.ConnectUsingSettings());
+            Until(() => PhotonNetwork.NetworkClientState is ClientState.ConnectedToMasterServer or ClientState.JoinedLobby);
+            Host.Run(() => PhotonNetwork.CreateRoom("match", new RoomOptions
+            {
+                MaxPlayers = 9,
+                PlayerTtl = 10_000,
+                CustomRoomProperties = new Hashtable().SetVersion(SemVer.currentVersion).SetMode(mode).SetGamePhase(GamePhase.None).SetMap(map).SetRoundCount(3)
+            }));
+            Until(() => PhotonNetwork.InRoom);
+            Host.Run(() => PhotonNetwork.LocalPlayer.SetHumanSkin(new ElteVan.Mimicry.Character.Skins.SkinData()));
+            Host.Run(() => PhotonNetwork.LocalPlayer.SetMonsterSkin(ElteVan.Mimicry.Character.Monsters.MonsterType.Strong));
+            Until(() => PhotonNetwork.LocalPlayer.GetHumanSkin() != null);
+            Host.Run(() => new UnityEngine.GameObject("SpawnManager").AddComponent<SpawnManager>());
+            var roster = (System.Collections.Generic.Dictionary<string, BotInfo>)typeof(SpawnManager).GetField("m_Bots", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+            roster.Clear();
+            for (var i = 0; i < 4; i++)
+            {
+                roster["bot" + i] = new BotInfo { Id = "bot" + i, NickName = "Bot" + i, Flag = "ru", Level = 3, Skin = new ElteVan.Mimicry.Character.Skins.SkinData() };
+            }
+            Host.Run(() => GameManager.Instance.StartMatch());
+        }
+    }
+}
