@@ -30,6 +30,7 @@ namespace Host
         private static void CompleteCharacter(GameObject character, bool bot)
         {
             character.AddComponent<CharacterFootEffects>();
+            character.AddComponent<ElteVan.Mimicry.Character.Inventory>();
             var human = Child(character, "Human");
             var attackZone = Child(character, "MonsterAttackZone");
             attackZone.AddComponent<CapsuleCollider>();
@@ -41,6 +42,8 @@ namespace Host
             var colliders = capsule.AddComponent<CapsuleColliderController>();
             Set(colliders, "triggerZone", trigger.AddComponent<TriggerZoneStay>());
             Set(colliders, "defaultRadius", 0.4f);
+            // A bot's view is a room object: the Photon stand-in gives it no owner to read the monster form from.
+            colliders.enabled = !bot;
 
             var form = new MonsterForm();
             Set(form, "humanObject", human);
@@ -73,7 +76,7 @@ namespace Host
         /// </summary>
         private static void Brain(GameObject character)
         {
-            var brain = Child(character, "Brain").AddComponent<AIBrain>();
+            var brain = character.AddComponent<AIBrain>();
             var near = Child(brain.gameObject, "MonsterNear").AddComponent<AIDecisionIsMonsterNear>();
             Set(near, "distance", 8f);
             Set(near, "onlyMonsterForm", true);
@@ -99,7 +102,6 @@ namespace Host
         /// </summary>
         private static void BuildMonsterLevel(GameObject managers, GameObject level)
         {
-            var points = Child(managers, "AIMovePointManager").AddComponent<AIMovePointManager>();
             var patrol = Child(level, "PatrolPoints");
             var flee = Child(level, "FleePoints");
             for (var i = 0; i < 4; i++)
@@ -107,6 +109,7 @@ namespace Host
                 Child(patrol, "Patrol" + i).AddComponent<PatrolPoint>().transform.position = new Vector3(i * 5, 0, 10);
                 Child(flee, "Flee" + i).AddComponent<PatrolPoint>().transform.position = new Vector3(i % 2 == 0 ? -30 : 30, 0, i * 10 - 15);
             }
+            var points = Child(level, "AIMovePointManager").AddComponent<AIMovePointManager>();
             Set(points, "patrolPoints", patrol);
             Set(points, "fleePoints", flee);
 

@@ -13,6 +13,7 @@ using ElteVan.Mimicry.Utility;
 using ExitGames.Client.Photon;
 using Photon.Pun;
 using Photon.Realtime;
+using Opsive.UltimateCharacterController.Traits;
 using Xunit;
 using EventHandler = Opsive.Shared.Events.EventHandler;
 
@@ -44,7 +45,7 @@ namespace Tests
         public void G40_FreezingFillsInItsTimeThenHurtsAndThawsTwiceAsFast()
         {
             StartTasks();
-            var bot = Spawn.GetBots()[0];
+            var bot = Monster;
             var freezing = bot.CharacterLocomotion.GetAbility<Freezing>();
             Host.Run(() => freezing.Freeze());
             Host.Wait(2);
