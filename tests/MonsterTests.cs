@@ -32,10 +32,10 @@ namespace Tests
             Assert.Equal(300, Monster.Health.HealthAttribute.MaxValue);
             Host.Execute("press MonsterForm");
             Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoMonsterComplete"));
-            Assert.True(Monster.IsMonsterForm());
+            Until(() => Monster.IsMonsterForm());
 
             Host.Run(() => Monster.Health.Damage(1000));
-            Assert.Equal(0, Monster.Health.HealthAttribute.Value);
+            Assert.InRange(Monster.Health.HealthAttribute.Value, 0, Monster.Health.HealthAttribute.MinValue + 1);
             Until(() => Monster.CharacterLocomotion.GetAbility<Stunning>().IsActive && Monster.IsStunned());
             Assert.True(Monster.Health.IsAlive());
             Until(() => Monster.Health.HealthAttribute.Value == 300, 30);

@@ -85,8 +85,8 @@ namespace Opsive.UltimateCharacterController.Character
             }
         }
 
-        // The local character's abilities started by the input's button, as the player input component does.
-        private bool IsInputButtonDown(string inputName) => Rewired.ReInput.isReady && GetComponent<global::Photon.Pun.PhotonView>() is { IsMine: true }
+        // The local player's character (not a bot's room object) starts abilities by their input button, as the player input component does.
+        private bool IsInputButtonDown(string inputName) => Rewired.ReInput.isReady && GetComponent<global::Photon.Pun.PhotonView>() is { IsMine: true, Owner: not null }
             && Rewired.ReInput.players.GetPlayer(0).GetButtonDown(inputName);
 
         /// <summary>
