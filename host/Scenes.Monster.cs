@@ -72,7 +72,7 @@ namespace Host
         }
 
         /// <summary>
-        /// A bot's brain: patrols the map and flees when the monster in monster form comes near.
+        /// A bot's brain: waits for the tasks phase, patrols the map and flees when the monster in monster form comes near.
         /// </summary>
         private static void Brain(GameObject character)
         {
@@ -80,8 +80,16 @@ namespace Host
             var near = Child(brain.gameObject, "MonsterNear").AddComponent<AIDecisionIsMonsterNear>();
             Set(near, "distance", 8f);
             Set(near, "onlyMonsterForm", true);
+            var tasks = Child(brain.gameObject, "TasksPhase").AddComponent<AIDecisionActiveGamePhase>();
+            Set(tasks, "gamePhases", new[] { ElteVan.Mimicry.Game.Phases.GamePhase.Tasks });
             Set(brain, "states", new List<AIState>
             {
+                new AIState
+                {
+                    StateName = "Wait",
+                    Actions = { Child(brain.gameObject, "Wait").AddComponent<AIActionDoNothing>() },
+                    Transitions = { new AITransition { Decision = tasks, TrueState = "Patrol" } }
+                },
                 new AIState
                 {
                     StateName = "Patrol",
@@ -120,6 +128,12 @@ namespace Host
                 return panel.AddComponent<SabotageDeactivationPoint>();
             }).ToArray();
             Set(managers.GetComponentInChildren<SabotageManager>(true), "points", panels);
+
+            var door = Child(level, "Door");
+            door.AddComponent<PhotonView>();
+            var trigger = Child(door, "Trigger");
+            trigger.AddComponent<CapsuleCollider>();
+            Set(door.AddComponent<DoorLock>(), "trigger", trigger.AddComponent<SwitchTrigger>());
         }
     }
 }

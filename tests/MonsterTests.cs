@@ -100,6 +100,20 @@ namespace Tests
             Assert.All(sabotage.Points, point => Assert.Equal(SabotageDeactivationPointState.Enabled, point.State));
         }
 
+        [Fact]
+        public void G44_HumanLocksTheDoorForItsSevenSeconds()
+        {
+            StartTasks();
+            var door = UnityEngine.Object.FindObjectOfType<ElteVan.Mimicry.Objects.Doors.DoorLock>();
+            var trigger = door.GetComponentInChildren<ElteVan.Mimicry.Objects.Doors.SwitchTrigger>();
+            Host.Run(() => ((IInteractableTarget)door).Interact(Spawn.GetBots()[0].GameObject));
+            Until(() => !trigger.enabled);
+            Host.Wait(6);
+            Assert.False(trigger.enabled);
+            Host.Wait(1.5f);
+            Assert.True(trigger.enabled);
+        }
+
         private void StartTasks()
         {
             StartMatch(GameMode.Default, SceneType.PolarBase);
