@@ -149,6 +149,7 @@ namespace Host
                 screen.gameObject.SetActive(false);
             }
             canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
+            MiniGames(level, canvas, tasks);
             managers.SetActive(true);
             level.SetActive(true);
             canvas.SetActive(true);

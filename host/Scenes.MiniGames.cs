@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ElteVan.Mimicry.Game.Tasks;
+using ElteVan.Mimicry.MiniGames;
+using ElteVan.Mimicry.Objects.Interactive.Tasks;
+using Opsive.UltimateCharacterController.Character;
+using Opsive.UltimateCharacterController.Character.Abilities.Items;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// The mini games: each game's view with its data under the host that opens them; each task's
+    /// action station sits in the zone of its apply location and plays one of the games.
+    /// </summary>
+    public static partial class Scenes
+    {
+        private static readonly Dictionary<Type, Action<GameObject, Component>> MiniGameData = new()
+        {
+            [typeof(QTEGame)] = (view, game) =>
+            {
+                var qte = Own<QTEGameView>(view, "QTEGameView");
+                Set(game, "view", qte);
+                var button = (Rewired.ComponentControls.TouchButton)typeof(QTEGameView).GetField("speedButton", Any).GetValue(qte);
+                Set(button, "_image", button.gameObject.AddComponent<UnityEngine.UI.Image>());
+                Set(game, "bonusTime", 2f);
+            },
+        };
+
+        private const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
+
+        public static MiniGameHost MiniGames(GameObject level, GameObject canvas, TaskInfo[] tasks)
+        {
+            var host = Child(canvas, "MiniGames");
+            var games = MiniGameData.Select(entry => MiniGame(host, entry.Key, entry.Value)).ToArray();
+            var component = host.AddComponent<MiniGameHost>();
+            Set(component, "games", games);
+            for (var i = 0; i < tasks.Length; i++)
+            {
+                tasks[i].gameType = games[i % games.Length].Marker;
+                tasks[i].itemUsed = Data.Asset<Opsive.UltimateCharacterController.Inventory.ItemType>("Item" + tasks[i].name, _ => { });
+                var station = level.transform.Find(nameof(ActionSubtaskLocation) + tasks[i].name).gameObject;
+                Set(station.AddComponent<ActionObjectsZone>(), "applyLocation", level.transform.Find(nameof(ApplySubtaskLocation) + tasks[i].name).GetComponent<ApplySubtaskLocation>());
+            }
+            foreach (var locomotion in UnityEngine.Object.FindObjectsOfType<UltimateCharacterLocomotion>(true).Where(x => x.GetAbility<Reload>() == null))
+            {
+                locomotion.Abilities = locomotion.Abilities.Append(new Reload()).ToArray();
+            }
+            return component;
+        }
+
+        /// <summary>
+        /// A game object with the game and its view; the view shows only while the game is open.
+        /// </summary>
+        private static MiniGameInfo MiniGame(GameObject host, Type type, Action<GameObject, Component> data)
+        {
+            var root = Child(host, type.Name);
+            var view = Child(root, "View");
+            view.SetActive(false);
+            var game = Own(root, type);
+            Set(game, "activate", new[] { view });
+            data(view, game);
+            return new MiniGameInfo { Game = (BaseMiniGame)game, Marker = Data.Marker(type.Name) };
+        }
+
+        private static T Own<T>(GameObject parent, string name) where T : Component => (T)Own(Child(parent, name), typeof(T));
+
+        /// <summary>
+        /// Adds the component; its references to the game's own components that the placeholder
+        /// rule took from another game get their own new objects instead.
+        /// </summary>
+        private static Component Own(GameObject owner, Type type)
+        {
+            var component = owner.AddComponent(type);
+            var root = owner.transform;
+            while (root.parent != null && root.parent.name != "MiniGames")
+            {
+                root = root.parent;
+            }
+            for (var t = type; t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (var field in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (field.GetValue(component) is Component value && value.GetType().Assembly == typeof(BaseMiniGame).Assembly && value != component && !value.transform.IsChildOf(root))
+                    {
+                        field.SetValue(component, Own(Child(owner, field.Name), field.FieldType));
+                    }
+                }
+            }
+            return component;
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using System.Linq;
+using ElteVan.Mimicry.Game;
+using ElteVan.Mimicry.Game.Levels;
+using ElteVan.Mimicry.Game.Modes;
+using ElteVan.Mimicry.Game.Phases;
+using ElteVan.Mimicry.Game.Spawn;
+using ElteVan.Mimicry.Game.Tasks;
+using ElteVan.Mimicry.MiniGames;
+using ElteVan.Mimicry.Objects.Interactive.Events;
+using ElteVan.Mimicry.Objects.Interactive.Tasks;
+using ElteVan.Mimicry.Photon;
+using ElteVan.Mimicry.Utility;
+using ElteVan.Mimicry.Utility.Events;
+using ExitGames.Client.Photon;
+using Photon.Pun;
+using Photon.Realtime;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class MiniGameTests : EngineTest
+    {
+        private static SpawnedCharacter Local => SceneSingleton<SpawnManager>.Instance.GetLocalCharacter();
+
+        private static T Of<T>(GameTask task) where T : Component => UnityEngine.Object.FindObjectsOfType<T>(true).First(x => x.name == typeof(T).Name + task.name);
+
+        [Fact]
+        public void G5_PickUpApplyAndPlayTheStationsGameCreditsTheTask()
+        {
+            var task = StartTasks(GameTaskState.PickupItem);
+            Host.Wait(0.1f);
+            Host.Run(() => Of<PickupSubtaskLocation>(task).Interact(Local.GameObject));
+            Until(() => task.state == GameTaskState.ApplyItem);
+            var apply = Of<ApplySubtaskLocation>(task);
+            Assert.True(apply.CanInteract(Local.GameObject));
+            Host.Run(() => apply.Interact(Local.GameObject));
+            Until(() => task.state == GameTaskState.DoFirstAction);
+
+            var game = Open(task);
+            Until(() =>
+            {
+                Host.Execute("press SpeedUpMiniGame");
+                return !game.activeInHierarchy;
+            }, 30);
+            Until(() => task.completedActionCount == 1);
+            Assert.Equal(GameTaskState.DoOtherActions, task.state);
+            Assert.True(Of<ActionSubtaskLocation>(task).Completed);
+        }
+
+        [Fact]
+        public void G6_CancelledGameClosesItsViewWithoutCredit()
+        {
+            var task = StartTasks(GameTaskState.DoFirstAction);
+            var game = Open(task);
+            Host.Wait(0.2f);
+            Host.Execute("press CancelMiniGame");
+            Until(() => !game.activeInHierarchy && !Local.MiniGameAbility.Playing);
+            Host.Wait(1);
+            Assert.Equal(0, task.completedActionCount);
+            Assert.False(Of<ActionSubtaskLocation>(task).Completed);
+        }
+
+        /// <summary>
+        /// The player interacts with the task's station, whose task data names the QTE game; the
+        /// host opens that game's view.
+        /// </summary>
+        private GameObject Open(GameTask task)
+        {
+            var station = Of<ActionSubtaskLocation>(task);
+            station.TaskInfo.gameType = Marker<QTEGame>();
+            Host.Wait(0.1f);
+            Console.WriteLine($"DBG {station.IsActive} {station.isActiveAndEnabled} {Local.IsMonsterForm()} {Local.MiniGameAbility.Playing}");
+            Until(() => station.IsActive && station.CanInteract(Local.GameObject));
+            Host.Run(() => station.Interact(Local.GameObject));
+            var view = UnityEngine.Object.FindObjectOfType<QTEGame>().transform.Find("View").gameObject;
+            Until(() => view != null && view.activeInHierarchy);
+            return view;
+        }
+
+        private static MiniGameMarker Marker<T>() where T : BaseMiniGame
+        {
+            var host = UnityEngine.Object.FindObjectOfType<MiniGameHost>();
+            var games = (MiniGameInfo[])typeof(MiniGameHost).GetField("games", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(host);
+            return games.First(x => x.Game is T).Marker;
+        }
+
+        private GameTask StartTasks(GameTaskState state)
+        {
+            StartMatch();
+            Until(() => Room != null && Room.IsGamePhase(GamePhase.Tasks), 60);
+            Until(() => SceneSingleton<TaskManager>.Instance.Tasks.Length > 0);
+            return SceneSingleton<TaskManager>.Instance.Tasks.First(x => x.state == state);
+        }
+
+        private static Photon.Realtime.Room Room => PhotonNetwork.CurrentRoom;
+
+        /// <summary>
+        /// As MatchTests: a room created as master with MatchmakingController's properties, then
+        /// GameManager.StartMatch.
+        /// </summary>
+        private void StartMatch()
+        {
+            var field = typeof(SceneManagerAsync).GetField("loadedScenes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            ((System.Collections.IDictionary)field.GetValue(null)).Clear();
+            Host.Start();
+            UntilShown("authMenu/guestButton [button]");
+            Host.Run(() => PhotonNetwork.ConnectUsingSettings());
+            Until(() => PhotonNetwork.NetworkClientState is ClientState.ConnectedToMasterServer or ClientState.JoinedLobby);
+            Host.Run(() => PhotonNetwork.CreateRoom("match", new RoomOptions
+            {
+                MaxPlayers = 9,
+                CustomRoomProperties = new Hashtable().SetVersion(SemVer.currentVersion).SetMode(GameMode.Default).SetGamePhase(GamePhase.None).SetMap(SceneType.School).SetRoundCount(3)
+            }));
+            Until(() => PhotonNetwork.InRoom);
+            Host.Run(() => PhotonNetwork.LocalPlayer.SetHumanSkin(new ElteVan.Mimicry.Character.Skins.SkinData()));
+            Host.Run(() => PhotonNetwork.LocalPlayer.SetMonsterSkin(ElteVan.Mimicry.Character.Monsters.MonsterType.Strong));
+            Until(() => PhotonNetwork.LocalPlayer.GetHumanSkin() != null);
+            Host.Run(() => new GameObject("SpawnManager").AddComponent<SpawnManager>());
+            var roster = (System.Collections.Generic.Dictionary<string, BotInfo>)typeof(SpawnManager).GetField("m_Bots", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+            roster.Clear();
+            for (var i = 0; i < 4; i++)
+            {
+                roster["bot" + i] = new BotInfo { Id = "bot" + i, NickName = "Bot" + i, Flag = "ru", Level = 3, Skin = new ElteVan.Mimicry.Character.Skins.SkinData() };
+            }
+            Host.Run(() => GameManager.Instance.StartMatch());
+        }
+    }
+}
