@@ -5,6 +5,7 @@ using ElteVan.Mimicry.Game.Tasks;
 using ElteVan.Mimicry.MiniGames;
 using ElteVan.Mimicry.Objects.Interactive.Tasks;
 using Opsive.UltimateCharacterController.Character;
+using Opsive.UltimateCharacterController.Character.Abilities;
 using Opsive.UltimateCharacterController.Character.Abilities.Items;
 using UnityEngine;
 
@@ -45,7 +46,8 @@ namespace Host
             }
             foreach (var locomotion in UnityEngine.Object.FindObjectsOfType<UltimateCharacterLocomotion>(true).Where(x => x.GetAbility<Reload>() == null))
             {
-                locomotion.Abilities = locomotion.Abilities.Append(new Reload()).ToArray();
+                locomotion.Abilities = locomotion.Abilities.Append(new Reload { StartType = Ability.AbilityStartType.ButtonDown }).ToArray();
+                locomotion.gameObject.AddComponent<Opsive.UltimateCharacterController.Inventory.Inventory>();
             }
             return component;
         }

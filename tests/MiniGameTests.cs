@@ -32,6 +32,7 @@ namespace Tests
             var task = StartTasks(GameTaskState.PickupItem);
             Host.Wait(0.1f);
             Host.Run(() => Of<PickupSubtaskLocation>(task).Interact(Local.GameObject));
+            Host.Wait(0.1f);
             Until(() => task.state == GameTaskState.ApplyItem);
             var apply = Of<ApplySubtaskLocation>(task);
             Assert.True(apply.CanInteract(Local.GameObject));
@@ -71,7 +72,6 @@ namespace Tests
             var station = Of<ActionSubtaskLocation>(task);
             station.TaskInfo.gameType = Marker<QTEGame>();
             Host.Wait(0.1f);
-            Console.WriteLine($"DBG {station.IsActive} {station.isActiveAndEnabled} {Local.IsMonsterForm()} {Local.MiniGameAbility.Playing}");
             Until(() => station.IsActive && station.CanInteract(Local.GameObject));
             Host.Run(() => station.Interact(Local.GameObject));
             var view = UnityEngine.Object.FindObjectOfType<QTEGame>().transform.Find("View").gameObject;
