@@ -8,6 +8,7 @@ using Opsive.UltimateCharacterController.Character;
 using Opsive.UltimateCharacterController.Character.Abilities;
 using Opsive.UltimateCharacterController.Character.Abilities.Items;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -27,6 +28,17 @@ namespace Host
                 Set(button, "_image", button.gameObject.AddComponent<UnityEngine.UI.Image>());
                 Set(game, "bonusTime", 2f);
             },
+            [typeof(DisableSecuritySystem)] = (view, game) =>
+            {
+                Set(game, "securityButtons", Buttons<SecurityButton>(view, "Key", 10, (key, i) => Set(key, "currentNumber", i % 10)));
+                Set(game, "confirmButton", Child(view, "Confirm").AddComponent<Button>());
+                Set(game, "deleteButton", Child(view, "Delete").AddComponent<Button>());
+                var data = ScriptableObject.CreateInstance<DisableSecuritySystemData>();
+                Set(data, "<PasswordHints>k__BackingField", new[] { new DisableSecuritySystemData.HintPassword { HintText = "4 2", PasswordValue = "4 2" } });
+                Set(game, "passwordHintsData", data);
+            },
+            [typeof(MineBuilding)] = (view, game) => Set(game, "buttons", Buttons<CombinationButton>(view, "Key", 9, (key, i) => Set(key, "currentNumber", i))),
+
         };
 
         private const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
@@ -64,6 +76,25 @@ namespace Host
             Set(game, "activate", new[] { view });
             data(view, game);
             return new MiniGameInfo { Game = (BaseMiniGame)game, Marker = Data.Marker(type.Name) };
+        }
+
+        /// <summary>
+        /// Buttons named prefix1..count, each with its game component wired to its button.
+        /// </summary>
+        private static T[] Buttons<T>(GameObject view, string prefix, int count, Action<T, int> setup = null) where T : Component
+        {
+            return Enumerable.Range(1, count).Select(i =>
+            {
+                var key = Child(view, prefix + i);
+                var button = key.AddComponent<Button>();
+                var component = (T)Own(key, typeof(T));
+                foreach (var field in typeof(T).GetFields(Any).Where(x => x.FieldType == typeof(Button)))
+                {
+                    field.SetValue(component, button);
+                }
+                setup?.Invoke(component, i);
+                return component;
+            }).ToArray();
         }
 
         private static T Own<T>(GameObject parent, string name) where T : Component => (T)Own(Child(parent, name), typeof(T));

@@ -16,6 +16,7 @@ using ExitGames.Client.Photon;
 using Photon.Pun;
 using Photon.Realtime;
 using UnityEngine;
+using Host;
 using Xunit;
 
 namespace Tests
@@ -78,6 +79,84 @@ namespace Tests
             Until(() => view != null && view.activeInHierarchy);
             return view;
         }
+
+        [Fact]
+        public void G28_QTEGameEndsSoonerWithEachPress()
+        {
+            var model = Play<QTEGame>();
+            Host.Wait(5);
+            Assert.True(model.Playing, "the bars fill over 30 s");
+            for (var i = 0; i < 12; i++)
+            {
+                Host.Execute("press SpeedUpMiniGame");
+            }
+            Host.Wait(1);
+            Assert.True(model.Completed && !model.Playing);
+        }
+
+        [Fact]
+        public void G21_DisableSecuritySystemTakesThePasswordOfTheHint()
+        {
+            var model = Play<DisableSecuritySystem>();
+            Click("Key1", "Confirm");
+            Host.Wait(2);
+            Assert.False(model.Completed);
+            Assert.Equal("", UnityEngine.Object.FindObjectOfType<DisableSecuritySystemView>().GetComponentsInChildren<TMPro.TextMeshProUGUI>()[0].text);
+            Click("Key4", "Key2", "Confirm");
+            UntilDone(model);
+        }
+
+        [Fact]
+        public void G25_MineBuildingCodeIsFoundByTrialAndError()
+        {
+            var model = Play<MineBuilding>();
+            var code = new System.Collections.Generic.List<int>();
+            while (model.Playing && code.Count < 4)
+            {
+                foreach (var digit in Enumerable.Range(1, 9).Except(code))
+                {
+                    Click(code.Select(x => "Key" + x).Append("Key" + digit).ToArray());
+                    if (!GameHost.Find<UnityEngine.UI.Button>("Key" + digit).interactable)
+                    {
+                        code.Add(digit);
+                        break;
+                    }
+                }
+            }
+            UntilDone(model);
+        }
+
+        /// <summary>
+        /// The map's mini games under their host; the game of T is started as MiniGameAbility
+        /// starts it for the local player.
+        /// </summary>
+        private MiniGameModel Play<T>() where T : BaseMiniGame
+        {
+            Host.Run(() =>
+            {
+                var canvas = new GameObject("Canvas");
+                canvas.SetActive(false);
+                Scenes.MiniGames(canvas, canvas, new TaskInfo[0]);
+                canvas.SetActive(true);
+            });
+            var model = new MiniGameModel();
+            model.SetGameType(Marker<T>());
+            model.StartGame();
+            Host.Run(() => EventBus.Dispatch(new MiniGameAbilityUpdated(model)));
+            Host.Frame();
+            Assert.True(UnityEngine.Object.FindObjectOfType<T>().transform.Find("View").gameObject.activeInHierarchy);
+            return model;
+        }
+
+        private void Click(params string[] paths)
+        {
+            foreach (var path in paths)
+            {
+                Host.Execute("click View/" + path);
+            }
+        }
+
+        private void UntilDone(MiniGameModel model) => Until(() => model.Completed && !model.Playing);
 
         private static MiniGameMarker Marker<T>() where T : BaseMiniGame
         {
