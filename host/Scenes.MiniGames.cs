@@ -37,11 +37,28 @@ namespace Host
                 Set(data, "<PasswordHints>k__BackingField", new[] { new DisableSecuritySystemData.HintPassword { HintText = "4 2", PasswordValue = "4 2" } });
                 Set(game, "passwordHintsData", data);
             },
+            [typeof(SetStationToRemoteControl)] = (view, game) =>
+            {
+                Set(game, "buttons", Buttons<ComputerButton>(view, "Key", 4));
+                Set(game, "availableButtonsCount", 2);
+            },
+            [typeof(StartGeneratorGame)] = (view, game) =>
+            {
+                Set(game, "buttons", Buttons<GeneratorButton>(view, "Key", 3, (key, i) => Set(key, "<Index>k__BackingField", i)));
+                var config = ScriptableObject.CreateInstance<GeneratorConfig>();
+                Set(config, "<Sequence>k__BackingField", new[] { 2, 3, 1 });
+                var levels = Array.CreateInstance(typeof(StartGeneratorGame).GetNestedType("LevelData", Any), 1);
+                var level = levels.GetValue(0);
+                Set(level, "Config", config);
+                Set(level, "LevelObject", Child(view, "Hint 2 3 1"));
+                levels.SetValue(level, 0);
+                Set(game, "levels", levels);
+            },
             [typeof(MineBuilding)] = (view, game) => Set(game, "buttons", Buttons<CombinationButton>(view, "Key", 9, (key, i) => Set(key, "currentNumber", i))),
 
         };
 
-        private const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
+        private const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
 
         public static MiniGameHost MiniGames(GameObject level, GameObject canvas, TaskInfo[] tasks)
         {

@@ -126,6 +126,30 @@ namespace Tests
             UntilDone(model);
         }
 
+        [Fact]
+        public void G33_SetStationToRemoteControlTurnsEveryActiveButtonGreen()
+        {
+            var model = Play<SetStationToRemoteControl>();
+            var buttons = UnityEngine.Object.FindObjectsOfType<ComputerButton>();
+            Assert.Equal(2, buttons.Count(x => x.CurrentColor != ComputerButton.ButtonColor.Gray));
+            for (var i = 0; i < 200 && buttons.FirstOrDefault(x => x.CurrentColor is not ComputerButton.ButtonColor.Gray and not ComputerButton.ButtonColor.Green) is { } next; i++)
+            {
+                Click(next.name);
+            }
+            UntilDone(model);
+        }
+
+        [Fact]
+        public void G34_StartGeneratorTakesTheHintsSequenceAndAWrongPressStartsAgain()
+        {
+            var model = Play<StartGeneratorGame>();
+            Click("Key2", "Key1", "Key3", "Key1");
+            Host.Wait(1);
+            Assert.True(model.Playing && !model.Completed);
+            Click("Key2", "Key3", "Key1");
+            UntilDone(model);
+        }
+
         /// <summary>
         /// The map's mini games under their host; the game of T is started as MiniGameAbility
         /// starts it for the local player.
