@@ -54,6 +54,24 @@ namespace Host
                 levels.SetValue(level, 0);
                 Set(game, "levels", levels);
             },
+            [typeof(StopFusionReactor)] = (view, game) =>
+            {
+                Set(game, "tanks", Enumerable.Range(1, 3).Select(i =>
+                {
+                    var tank = Own<FuelTank>(view, "Tank" + i);
+                    var lamp = typeof(FuelTank).GetField("fuelTankLamp", Any);
+                    var data = lamp.GetValue(tank);
+                    Set(data, "image", Child(tank.gameObject, "Lamp").AddComponent<Image>());
+                    Set(data, "greenSprite", new Sprite { name = "green" });
+                    Set(data, "redSprite", new Sprite { name = "red" });
+                    lamp.SetValue(tank, data);
+                    return tank;
+                }).ToArray());
+                Set(game, "checkButton", Child(view, "Check").AddComponent<Button>());
+                Set(game, "timerDuration", 20);
+                Set(game, "minSwitchTime", 0.3f);
+                Set(game, "maxSwitchTime", 0.9f);
+            },
             [typeof(MineBuilding)] = (view, game) => Set(game, "buttons", Buttons<CombinationButton>(view, "Key", 9, (key, i) => Set(key, "currentNumber", i))),
 
         };

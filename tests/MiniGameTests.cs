@@ -150,6 +150,23 @@ namespace Tests
             UntilDone(model);
         }
 
+        [Fact]
+        public void G35_StopFusionReactorLocksEachLitTankBeforeTheTimerEnds()
+        {
+            var model = Play<StopFusionReactor>();
+            Host.Wait(21);
+            Assert.True(model.Playing && !model.Completed, "time ran out: the game starts again, not completed");
+            var tanks = UnityEngine.Object.FindObjectsOfType<FuelTank>();
+            Until(() =>
+            {
+                if (tanks.Any(x => x.GetComponentInChildren<UnityEngine.UI.Image>().sprite.name == "green" && !x.IsSuccess))
+                {
+                    Click("Check");
+                }
+                return model.Completed && !model.Playing;
+            });
+        }
+
         /// <summary>
         /// The map's mini games under their host; the game of T is started as MiniGameAbility
         /// starts it for the local player.

@@ -180,9 +180,9 @@ namespace ElteVan.Mimicry.MiniGames
 
         private IEnumerator ShowResult(bool isSuccess)
         {
-            miniGame.CompleteGame();
             if (isSuccess)
             {
+                miniGame.CompleteGame();
                 sound.PlaySuccess();
             }
             else
