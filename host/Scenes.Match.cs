@@ -150,6 +150,7 @@ namespace Host
             }
             canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
             BuildMonsterLevel(managers, level);
+            MiniGames(level, canvas, tasks);
             managers.SetActive(true);
             level.SetActive(true);
             canvas.SetActive(true);
