@@ -1,5 +1,6 @@
 using System.Linq;
 using ElteVan.Mimicry.Game.Levels;
+using ElteVan.Mimicry.Game.Modes;
 using ElteVan.Mimicry.Game.Tasks;
 using I2.Loc;
 
@@ -7,6 +8,12 @@ namespace Host
 {
     public static partial class Data
     {
+        public static GameModeInfo[] Modes()
+        {
+            return new[] { GameMode.Default, GameMode.Deathmatch }
+                .Select(mode => Asset<GameModeInfo>(mode.ToString(), info => (info.mode, info.title) = (mode, new LocalizedString { mTerm = mode.ToString() }))).ToArray();
+        }
+
         public static TaskInfo[] Tasks()
         {
             return Enumerable.Range(1, 6).Select(i => Asset<TaskInfo>("Task" + i, task =>

@@ -20,7 +20,9 @@ using ElteVan.Mimicry.UI.Game.QuickCommands;
 using ElteVan.Mimicry.UI.Game.Screens;
 using ElteVan.Mimicry.UI.Input;
 using ElteVan.Mimicry.UI.Input.State;
+using ElteVan.Mimicry.UI;
 using ElteVan.Mimicry.UI.Menus;
+using ElteVan.Mimicry.UI.Menus.Popups;
 using ElteVan.Mimicry.UI.Routing;
 using ElteVan.Mimicry.User.PlayFab;
 using ElteVan.Mimicry.User.RemoteConfig;
@@ -90,6 +92,7 @@ namespace Host
             {
                 ((Behaviour)deathmatch.AddComponent(type)).enabled = false;
             }
+            Set(managers.GetComponentInChildren<GameModeManager>(true), "infos", Data.Modes());
             var progress = Child(managers, "ProgressManager").AddComponent<ProgressManager>();
             Set(progress, "strategiesObjects", new[]
             {
@@ -118,8 +121,9 @@ namespace Host
             foreach (var task in tasks)
             {
                 Location<PickupSubtaskLocation>(level, task).gameObject.SetActive(false);
-                Location<ApplySubtaskLocation>(level, task);
-                Location<ActionSubtaskLocation>(level, task);
+                var zone = Child(level, "Zone" + task.name).AddComponent<ActionObjectsZone>();
+                Set(zone, "applyLocation", Location<ApplySubtaskLocation>(level, task));
+                Location<ActionSubtaskLocation>(zone.gameObject, task);
             }
             var hatch = Child(level, "Hatch").AddComponent<Hatch>();
             hatch.enabled = false;
@@ -152,6 +156,18 @@ namespace Host
             managers.SetActive(true);
             level.SetActive(true);
             canvas.SetActive(true);
+        }
+
+        /// <summary>
+        /// The menu's part of a match: the mode infos, the rewards popup and the age prompt before the first play.
+        /// </summary>
+        private static void BuildMatchMenu(GameObject canvas)
+        {
+            var modes = Child(UnityEngine.Object.FindObjectOfType<MatchmakingController>(true).transform.parent.gameObject, "GameModeManager");
+            Set(modes.AddComponent<GameModeManager>(), "infos", Data.Modes());
+            Popup<AdRewardsAlert>(canvas, "AdRewardsAlert");
+            var character = canvas.GetComponentInChildren<CharacterMenu>(true);
+            Set(character, "ageSelectAlert", Popup<AgeConfirmation>(character.gameObject, "ageSelectAlert").GetComponent<Alert>());
         }
 
         private static T Location<T>(GameObject level, TaskInfo task) where T : Component

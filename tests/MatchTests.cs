@@ -23,20 +23,20 @@ namespace Tests
         private static SpawnManager Spawn => SceneSingleton<SpawnManager>.Instance;
 
         [Fact]
-        public void G1_MatchRunsFromLoadingThroughTheRoundToStatisticsAndBackToTheMenu()
+        public void G1_GuestPlaysAMatchWithBotsFromTheLobbyToStatisticsAndBackToTheTeam()
         {
-            StartMatch(GameMode.Default, SceneType.School);
-            UntilPhase(GamePhase.Tasks);
-            Until(() => PhotonNetwork.LocalPlayer.IsMonster());
+            using var host = new HostProcess();
+            host.Play("until authMenu/guestButton [button]", "click authMenu/guestButton", "until characterEditorMenu/saveButton [button]",
+                "type characterEditorMenu/nameInput Bob", "click characterEditorMenu/saveButton", "until rulesMenu/nextButton");
 
-            Host.Run(() => Spawn.GetBots().ForEach(bot => bot.Health.Damage(10000)));
-            UntilPhase(GamePhase.End);
-            Assert.Equal(FinishReason.HumansDead, Room.GetFinishReason());
-            UntilShown("VictoryScreen");
-            UntilShown("StatisticsScreen", 60);
-            Assert.True(Room.IsGamePhase(GamePhase.None));
-            Until(() => UnityEngine.Object.FindObjectOfType<ElteVan.Mimicry.UI.Routing.Startup>() != null, 60);
-            Assert.True(PhotonNetwork.InRoom, "the player stays in the room for the next match");
+            var output = host.Play("until characterMenu/playerNameText \"Bob\"", "click characterMenu/playButton", "until ageSelectAlert/confirmButton",
+                "click characterMenu/ageSelectAlert/confirmButton", "until playerCell0/playerLevelText", "click teamMenu/readyButton",
+                "wait 75", "wait 62", "press Sabotage", "until VictoryScreen/rateMatchText", "until StatisticsScreen", "until teamMenu/roomCodeText");
+
+            Assert.Contains("SetPhase Loot", output);
+            Assert.Contains("SetPhase Tasks", output);
+            Assert.Contains("FinishReason: SabotageCompleted, GamePhase: End", output);
+            Assert.Contains("Router: /team", output[output.IndexOf("Startup: Start after match finish (in room)")..]);
         }
 
         [Fact]
