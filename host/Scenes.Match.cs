@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ElteVan.Mimicry.Character;
 using ElteVan.Mimicry.Character.AI;
 using ElteVan.Mimicry.Character.Skins;
@@ -144,6 +145,8 @@ namespace Host
                 screen.AddComponent(type);
             }
             var statisticsDeathmatch = Child(canvas, "StatisticsDeathmatchScreen").AddComponent<StatisticsScreen>();
+            Cells<ElteVan.Mimicry.UI.Game.Screens.LeaderboardCell>(canvas.GetComponentInChildren<StatisticsScreen>(true), "cells");
+            Cells<LeaderboardDeathmatchCell>(statisticsDeathmatch, "cellsDeathmatch");
             var router = Child(canvas, "Router").AddComponent<Router>();
             router.config = router.gameObject.AddComponent<GameMenuConfig>();
             Child(canvas, "UIController").AddComponent<UIController>();
@@ -168,6 +171,19 @@ namespace Host
             Popup<AdRewardsAlert>(canvas, "AdRewardsAlert");
             var character = canvas.GetComponentInChildren<CharacterMenu>(true);
             Set(character, "ageSelectAlert", Popup<AgeConfirmation>(character.gameObject, "ageSelectAlert").GetComponent<Alert>());
+        }
+
+        /// <summary>
+        /// A leaderboard's hidden row per player.
+        /// </summary>
+        private static void Cells<T>(StatisticsScreen screen, string field) where T : Component
+        {
+            Set(screen, field, Enumerable.Range(0, 9).Select(i =>
+            {
+                var cell = Child(screen.gameObject, "cell" + i);
+                cell.SetActive(false);
+                return cell.AddComponent<T>();
+            }).ToArray());
         }
 
         private static T Location<T>(GameObject level, TaskInfo task) where T : Component
