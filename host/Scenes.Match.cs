@@ -126,6 +126,11 @@ namespace Host
                 Set(zone, "applyLocation", Location<ApplySubtaskLocation>(level, task));
                 Location<ActionSubtaskLocation>(zone.gameObject, task);
             }
+            var holders = Enumerable.Range(0, 12).Select(i => Holder(level, "WeaponHolder" + i)).ToArray();
+            Set(managers.GetComponentInChildren<WeaponManager>(true), "configuration", Data.Weapons());
+            Set(managers.GetComponentInChildren<WeaponManager>(true), "holders", holders);
+            Set(managers.GetComponentInChildren<WeaponManagerDeathmatch>(true), "holders", holders);
+            Set(managers.GetComponentInChildren<WeaponManagerDeathmatch>(true), "maxWeaponsCount", 6);
             var hatch = Child(level, "Hatch").AddComponent<Hatch>();
             hatch.enabled = false;
             Set(managers.GetComponentInChildren<HatchesManager>(true), "hatches", new[] { hatch });
@@ -184,6 +189,22 @@ namespace Host
                 cell.SetActive(false);
                 return cell.AddComponent<T>();
             }).ToArray());
+        }
+
+        /// <summary>
+        /// A weapon holder with a hidden pickup of each kind.
+        /// </summary>
+        private static WeaponHolder Holder(GameObject level, string name)
+        {
+            var holder = Child(level, name).AddComponent<WeaponHolder>();
+            foreach (var weapon in new[] { "pistol", "shotgun", "flamethrower", "rifle" })
+            {
+                var pickup = Child(holder.gameObject, weapon);
+                pickup.SetActive(false);
+                pickup.AddComponent<PhotonView>();
+                Set(holder, weapon, pickup.AddComponent<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>());
+            }
+            return holder;
         }
 
         private static T Location<T>(GameObject level, TaskInfo task) where T : Component
