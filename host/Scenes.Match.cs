@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ElteVan.Mimicry.Character;
 using ElteVan.Mimicry.Character.AI;
 using ElteVan.Mimicry.Character.Skins;
@@ -20,7 +21,9 @@ using ElteVan.Mimicry.UI.Game.QuickCommands;
 using ElteVan.Mimicry.UI.Game.Screens;
 using ElteVan.Mimicry.UI.Input;
 using ElteVan.Mimicry.UI.Input.State;
+using ElteVan.Mimicry.UI;
 using ElteVan.Mimicry.UI.Menus;
+using ElteVan.Mimicry.UI.Menus.Popups;
 using ElteVan.Mimicry.UI.Routing;
 using ElteVan.Mimicry.User.PlayFab;
 using ElteVan.Mimicry.User.RemoteConfig;
@@ -90,6 +93,7 @@ namespace Host
             {
                 ((Behaviour)deathmatch.AddComponent(type)).enabled = false;
             }
+            Set(managers.GetComponentInChildren<GameModeManager>(true), "infos", Data.Modes());
             var progress = Child(managers, "ProgressManager").AddComponent<ProgressManager>();
             Set(progress, "strategiesObjects", new[]
             {
@@ -118,9 +122,15 @@ namespace Host
             foreach (var task in tasks)
             {
                 Location<PickupSubtaskLocation>(level, task).gameObject.SetActive(false);
-                Location<ApplySubtaskLocation>(level, task);
-                Location<ActionSubtaskLocation>(level, task);
+                var zone = Child(level, "Zone" + task.name).AddComponent<ActionObjectsZone>();
+                Set(zone, "applyLocation", Location<ApplySubtaskLocation>(level, task));
+                Location<ActionSubtaskLocation>(zone.gameObject, task);
             }
+            var holders = Enumerable.Range(0, 12).Select(i => Holder(level, "WeaponHolder" + i)).ToArray();
+            Set(managers.GetComponentInChildren<WeaponManager>(true), "configuration", Data.Weapons());
+            Set(managers.GetComponentInChildren<WeaponManager>(true), "holders", holders);
+            Set(managers.GetComponentInChildren<WeaponManagerDeathmatch>(true), "holders", holders);
+            Set(managers.GetComponentInChildren<WeaponManagerDeathmatch>(true), "maxWeaponsCount", 6);
             var hatch = Child(level, "Hatch").AddComponent<Hatch>();
             hatch.enabled = false;
             Set(managers.GetComponentInChildren<HatchesManager>(true), "hatches", new[] { hatch });
@@ -140,6 +150,8 @@ namespace Host
                 screen.AddComponent(type);
             }
             var statisticsDeathmatch = Child(canvas, "StatisticsDeathmatchScreen").AddComponent<StatisticsScreen>();
+            Cells<ElteVan.Mimicry.UI.Game.Screens.LeaderboardCell>(canvas.GetComponentInChildren<StatisticsScreen>(true), "cells");
+            Cells<LeaderboardDeathmatchCell>(statisticsDeathmatch, "cellsDeathmatch");
             var router = Child(canvas, "Router").AddComponent<Router>();
             router.config = router.gameObject.AddComponent<GameMenuConfig>();
             Child(canvas, "UIController").AddComponent<UIController>();
@@ -154,6 +166,47 @@ namespace Host
             managers.SetActive(true);
             level.SetActive(true);
             canvas.SetActive(true);
+        }
+
+        /// <summary>
+        /// The menu's part of a match: the mode infos, the rewards popup and the age prompt before the first play.
+        /// </summary>
+        private static void BuildMatchMenu(GameObject canvas)
+        {
+            var modes = Child(UnityEngine.Object.FindObjectOfType<MatchmakingController>(true).transform.parent.gameObject, "GameModeManager");
+            Set(modes.AddComponent<GameModeManager>(), "infos", Data.Modes());
+            Popup<AdRewardsAlert>(canvas, "AdRewardsAlert");
+            var character = canvas.GetComponentInChildren<CharacterMenu>(true);
+            Set(character, "ageSelectAlert", Popup<AgeConfirmation>(character.gameObject, "ageSelectAlert").GetComponent<Alert>());
+        }
+
+        /// <summary>
+        /// A leaderboard's hidden row per player.
+        /// </summary>
+        private static void Cells<T>(StatisticsScreen screen, string field) where T : Component
+        {
+            Set(screen, field, Enumerable.Range(0, 9).Select(i =>
+            {
+                var cell = Child(screen.gameObject, "cell" + i);
+                cell.SetActive(false);
+                return cell.AddComponent<T>();
+            }).ToArray());
+        }
+
+        /// <summary>
+        /// A weapon holder with a hidden pickup of each kind.
+        /// </summary>
+        private static WeaponHolder Holder(GameObject level, string name)
+        {
+            var holder = Child(level, name).AddComponent<WeaponHolder>();
+            foreach (var weapon in new[] { "pistol", "shotgun", "flamethrower", "rifle" })
+            {
+                var pickup = Child(holder.gameObject, weapon);
+                pickup.SetActive(false);
+                pickup.AddComponent<PhotonView>();
+                Set(holder, weapon, pickup.AddComponent<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>());
+            }
+            return holder;
         }
 
         private static T Location<T>(GameObject level, TaskInfo task) where T : Component
