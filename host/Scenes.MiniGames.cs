@@ -88,8 +88,6 @@ namespace Host
             {
                 tasks[i].gameType = games[i % games.Length].Marker;
                 tasks[i].itemUsed = Data.Asset<Opsive.UltimateCharacterController.Inventory.ItemType>("Item" + tasks[i].name, _ => { });
-                var station = level.transform.Find(nameof(ActionSubtaskLocation) + tasks[i].name).gameObject;
-                Set(station.AddComponent<ActionObjectsZone>(), "applyLocation", level.transform.Find(nameof(ApplySubtaskLocation) + tasks[i].name).GetComponent<ApplySubtaskLocation>());
             }
             foreach (var locomotion in UnityEngine.Object.FindObjectsOfType<UltimateCharacterLocomotion>(true).Where(x => x.GetAbility<Reload>() == null))
             {

@@ -208,43 +208,12 @@ namespace Tests
 
         private GameTask StartTasks(GameTaskState state)
         {
-            StartMatch();
+            StartMatch(GameMode.Default, SceneType.School);
             Until(() => Room != null && Room.IsGamePhase(GamePhase.Tasks), 60);
             Until(() => SceneSingleton<TaskManager>.Instance.Tasks.Length > 0);
             return SceneSingleton<TaskManager>.Instance.Tasks.First(x => x.state == state);
         }
 
         private static Photon.Realtime.Room Room => PhotonNetwork.CurrentRoom;
-
-        /// <summary>
-        /// As MatchTests: a room created as master with MatchmakingController's properties, then
-        /// GameManager.StartMatch.
-        /// </summary>
-        private void StartMatch()
-        {
-            var field = typeof(SceneManagerAsync).GetField("loadedScenes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            ((System.Collections.IDictionary)field.GetValue(null)).Clear();
-            Host.Start();
-            UntilShown("authMenu/guestButton [button]");
-            Host.Run(() => PhotonNetwork.ConnectUsingSettings());
-            Until(() => PhotonNetwork.NetworkClientState is ClientState.ConnectedToMasterServer or ClientState.JoinedLobby);
-            Host.Run(() => PhotonNetwork.CreateRoom("match", new RoomOptions
-            {
-                MaxPlayers = 9,
-                CustomRoomProperties = new Hashtable().SetVersion(SemVer.currentVersion).SetMode(GameMode.Default).SetGamePhase(GamePhase.None).SetMap(SceneType.School).SetRoundCount(3)
-            }));
-            Until(() => PhotonNetwork.InRoom);
-            Host.Run(() => PhotonNetwork.LocalPlayer.SetHumanSkin(new ElteVan.Mimicry.Character.Skins.SkinData()));
-            Host.Run(() => PhotonNetwork.LocalPlayer.SetMonsterSkin(ElteVan.Mimicry.Character.Monsters.MonsterType.Strong));
-            Until(() => PhotonNetwork.LocalPlayer.GetHumanSkin() != null);
-            Host.Run(() => new GameObject("SpawnManager").AddComponent<SpawnManager>());
-            var roster = (System.Collections.Generic.Dictionary<string, BotInfo>)typeof(SpawnManager).GetField("m_Bots", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-            roster.Clear();
-            for (var i = 0; i < 4; i++)
-            {
-                roster["bot" + i] = new BotInfo { Id = "bot" + i, NickName = "Bot" + i, Flag = "ru", Level = 3, Skin = new ElteVan.Mimicry.Character.Skins.SkinData() };
-            }
-            Host.Run(() => GameManager.Instance.StartMatch());
-        }
     }
 }

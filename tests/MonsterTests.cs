@@ -120,36 +120,5 @@ namespace Tests
             Until(() => PhotonNetwork.CurrentRoom != null && PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.Tasks), 60);
             Until(() => PhotonNetwork.LocalPlayer.IsMonster() && SceneSingleton<TaskManager>.Instance.Tasks.Length > 0);
         }
-
-        /// <summary>
-        /// Starts a match as MatchTests does: a room created as master with the lobby's properties.
-        /// </summary>
-        private void StartMatch(GameMode mode, SceneType map)
-        {
-            typeof(SceneManagerAsync).GetField("loadedScenes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
-                .GetValue(null).GetType().GetMethod("Clear").Invoke(typeof(SceneManagerAsync).GetField("loadedScenes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null), null);
-            Host.Start();
-            UntilShown("authMenu/guestButton [button]");
-            Host.Run(() => PhotonNetwork.ConnectUsingSettings());
-            Until(() => PhotonNetwork.NetworkClientState is ClientState.ConnectedToMasterServer or ClientState.JoinedLobby);
-            Host.Run(() => PhotonNetwork.CreateRoom("match", new RoomOptions
-            {
-                MaxPlayers = 9,
-                PlayerTtl = 10_000,
-                CustomRoomProperties = new Hashtable().SetVersion(SemVer.currentVersion).SetMode(mode).SetGamePhase(GamePhase.None).SetMap(map).SetRoundCount(3)
-            }));
-            Until(() => PhotonNetwork.InRoom);
-            Host.Run(() => PhotonNetwork.LocalPlayer.SetHumanSkin(new ElteVan.Mimicry.Character.Skins.SkinData()));
-            Host.Run(() => PhotonNetwork.LocalPlayer.SetMonsterSkin(ElteVan.Mimicry.Character.Monsters.MonsterType.Strong));
-            Until(() => PhotonNetwork.LocalPlayer.GetHumanSkin() != null);
-            Host.Run(() => new UnityEngine.GameObject("SpawnManager").AddComponent<SpawnManager>());
-            var roster = (System.Collections.Generic.Dictionary<string, BotInfo>)typeof(SpawnManager).GetField("m_Bots", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-            roster.Clear();
-            for (var i = 0; i < 4; i++)
-            {
-                roster["bot" + i] = new BotInfo { Id = "bot" + i, NickName = "Bot" + i, Flag = "ru", Level = 3, Skin = new ElteVan.Mimicry.Character.Skins.SkinData() };
-            }
-            Host.Run(() => GameManager.Instance.StartMatch());
-        }
     }
 }

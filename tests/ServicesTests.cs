@@ -261,14 +261,6 @@ namespace Tests
             Assert.Contains("EmptyNotificationManager: ScheduleNotification chest", log);
         }
 
-        private void StartHost()
-        {
-            var field = typeof(ElteVan.Mimicry.Game.Levels.SceneManagerAsync).GetField("loadedScenes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            ((System.Collections.IDictionary)field.GetValue(null)).Clear();
-            Host.Start();
-            UntilShown("authMenu/guestButton [button]");
-        }
-
         private static Sample Read(FileManager files) => files.TryRead<Sample>("settings", out var read) ? read : null;
 
         private string Log(Action action)

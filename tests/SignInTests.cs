@@ -205,11 +205,5 @@ namespace Tests
             Until(() => UserService.GuestId == "");
             Assert.Equal(guestId, UserService.Token);
         }
-
-        private static void ResetScenes()
-        {
-            var field = typeof(ElteVan.Mimicry.Game.Levels.SceneManagerAsync).GetField("loadedScenes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            ((System.Collections.IDictionary)field.GetValue(null)).Clear();
-        }
     }
 }

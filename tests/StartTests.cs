@@ -133,16 +133,6 @@ namespace Tests
             Until(() => Shown<AuthMenu>() && !Shown<RulesMenu>());
         }
 
-        /// <summary>
-        /// The scene registry is static game state that a new process starts without; tests that
-        /// start the host in this process clear it first.
-        /// </summary>
-        private static void ResetScenes()
-        {
-            var field = typeof(ElteVan.Mimicry.Game.Levels.SceneManagerAsync).GetField("loadedScenes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            ((System.Collections.IDictionary)field.GetValue(null)).Clear();
-        }
-
         private static bool Shown<T>() where T : Component => Object.FindObjectOfType<T>() != null;
     }
 }

@@ -2,7 +2,17 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using ElteVan.Mimicry.Game;
+using ElteVan.Mimicry.Game.Levels;
+using ElteVan.Mimicry.Game.Modes;
+using ElteVan.Mimicry.Game.Phases;
+using ElteVan.Mimicry.Game.Spawn;
+using ElteVan.Mimicry.Photon;
+using ElteVan.Mimicry.Utility;
+using ExitGames.Client.Photon;
 using Host;
+using Photon.Pun;
+using Photon.Realtime;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -46,6 +56,55 @@ namespace Tests
         }
 
         protected void UntilShown(string text, double seconds = 15) => Until(() => Host.Screen().Contains(text), seconds);
+
+        /// <summary>
+        /// Starts the game, connects the Photon stand-in, creates a room as master with the
+        /// properties MatchmakingController sets, and starts the match as TeamMenu's master does.
+        /// </summary>
+        protected void StartMatch(GameMode mode, SceneType map, int roundCount = 3, int bots = 4)
+        {
+            StartHost();
+            Host.Run(() => PhotonNetwork.ConnectUsingSettings());
+            Until(() => PhotonNetwork.NetworkClientState is ClientState.ConnectedToMasterServer or ClientState.JoinedLobby);
+            Host.Run(() => PhotonNetwork.CreateRoom("match", new RoomOptions
+            {
+                MaxPlayers = 9,
+                PlayerTtl = 10_000,
+                CustomRoomProperties = new Hashtable().SetVersion(SemVer.currentVersion).SetMode(mode).SetGamePhase(GamePhase.None).SetMap(map).SetRoundCount(roundCount)
+            }));
+            Until(() => PhotonNetwork.InRoom);
+            Host.Run(() => PhotonNetwork.LocalPlayer.SetHumanSkin(new ElteVan.Mimicry.Character.Skins.SkinData()));
+            Host.Run(() => PhotonNetwork.LocalPlayer.SetMonsterSkin(ElteVan.Mimicry.Character.Monsters.MonsterType.Strong));
+            Until(() => PhotonNetwork.LocalPlayer.GetHumanSkin() != null);
+            Host.Run(() => new UnityEngine.GameObject("SpawnManager").AddComponent<SpawnManager>());
+            var roster = (System.Collections.Generic.Dictionary<string, BotInfo>)typeof(SpawnManager).GetField("m_Bots", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+            roster.Clear();
+            for (var i = 0; i < bots; i++)
+            {
+                roster["bot" + i] = new BotInfo { Id = "bot" + i, NickName = "Bot" + i, Flag = "ru", Level = 3, Skin = new ElteVan.Mimicry.Character.Skins.SkinData() };
+            }
+            Host.Run(() => GameManager.Instance.StartMatch());
+        }
+
+        /// <summary>
+        /// Starts the game in this process and waits for the sign-in screen.
+        /// </summary>
+        protected void StartHost()
+        {
+            ResetScenes();
+            Host.Start();
+            UntilShown("authMenu/guestButton [button]");
+        }
+
+        /// <summary>
+        /// The scene registry is static game state that a new process starts without; tests that
+        /// start the host in this process clear it first.
+        /// </summary>
+        protected static void ResetScenes()
+        {
+            var field = typeof(SceneManagerAsync).GetField("loadedScenes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            ((System.Collections.IDictionary)field.GetValue(null)).Clear();
+        }
 
         private static void Empty()
         {
