@@ -30,6 +30,26 @@ namespace Host
             });
         }
 
+        public static ElteVan.Mimicry.Game.Modes.GameModeInfo[] Modes()
+        {
+            return System.Enum.GetValues<ElteVan.Mimicry.Game.Modes.GameMode>()
+                .Select(mode => Asset<ElteVan.Mimicry.Game.Modes.GameModeInfo>(mode.ToString(), m => (m.mode, m.title) = (mode, new I2.Loc.LocalizedString { mTerm = mode.ToString() })))
+                .ToArray();
+        }
+
+        /// <summary>
+        /// The rules pages: two sections, the first of two pages.
+        /// </summary>
+        public static ElteVan.Mimicry.UI.Menus.RuleInfo[] Rules(string prefix)
+        {
+            var goal = new I2.Loc.LocalizedString { mTerm = prefix + "Goal" };
+            return new[] { goal, goal, new I2.Loc.LocalizedString { mTerm = prefix + "Monster" } }.Select((section, i) => new ElteVan.Mimicry.UI.Menus.RuleInfo
+            {
+                section = section,
+                description = new I2.Loc.LocalizedString { mTerm = prefix + "Rule" + i }
+            }).ToArray();
+        }
+
         /// <summary>
         /// What a bot draws its look from: a head and hair per gender where the wardrobe has none,
         /// and one piece in each clothing category.

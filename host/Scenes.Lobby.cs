@@ -38,8 +38,13 @@ namespace Host
             Data.BotSkins(skins);
             BuildLobbyManagers(Object.FindObjectOfType<MatchmakingController>(true).transform.parent.gameObject, skins);
 
-            Popup<TeamInviteAlert>(canvas, "teamInviteAlert");
+            var prefabs = Object.FindObjectOfType<MatchmakingController>(true).transform.parent.Find("Prefabs");
+            Get<Component>(Popup<TeamInviteAlert>(canvas, "teamInviteAlert"), "friendCellPrefab").transform.SetParent(prefabs, false);
             Popup<FriendGiftAlert>(canvas, "friendGiftAlert");
+            if (!canvas.GetComponentInChildren<AdRewardsAlert>(true))
+            {
+                Popup<AdRewardsAlert>(canvas, "AdRewardsAlert");
+            }
 
             if (!canvas.GetComponent<Canvas>())
             {
@@ -57,7 +62,15 @@ namespace Host
             chat.AddComponent<PhotonView>().ViewID = TeamChatViewId;
             chat.AddComponent<TeamChat>();
             Child(team.gameObject, "chatPanel").AddComponent<ChatPanel>();
-            Set(team, "reportAlert", Popup<ReportMenu>(team.gameObject, "reportAlert").GetComponent<Alert>());
+            var report = Popup<ReportMenu>(team.gameObject, "reportAlert");
+            Set(team, "reportAlert", report.GetComponent<Alert>());
+            Get<Component>(report, "playerItemPrefab").transform.SetParent(prefabs, false);
+            Set(report, "reasonOptions", new[] { ReportReason.Inactivity, ReportReason.Abuse }.Select(reason =>
+            {
+                var option = Child(report.gameObject, reason + "Option").AddComponent<ReportReasonOption>();
+                option.reason = reason;
+                return option;
+            }).ToArray());
             var leave = Child(team.gameObject, "leaveConfirmation");
             leave.SetActive(false);
             Set(team, "leaveConfirmation", leave.AddComponent<Confirmation>());
@@ -73,6 +86,12 @@ namespace Host
             window.SetActive(false);
 
             var character = canvas.GetComponentInChildren<CharacterMenu>(true);
+            var age = Popup<AgeConfirmation>(character.gameObject, "ageSelectAlert");
+            (Get<Slider>(age, "ageSlider").minValue, Get<Slider>(age, "ageSlider").maxValue) = (6, 18);
+            Set(character, "ageSelectAlert", age.GetComponent<Alert>());
+            var rules = canvas.GetComponentInChildren<RulesMenu>(true);
+            Set(rules, "rules", Data.Rules("rules"));
+            Set(rules, "rulesDeathmatch", Data.Rules("rulesDeathmatch"));
             Set(character, "playWithFriendsAlert", Popup<PlayWithFriendsMenu>(character.gameObject, "playWithFriendsAlert").GetComponent<Alert>());
 
             var selectMap = canvas.GetComponentInChildren<SelectMapMenu>(true);
@@ -88,8 +107,6 @@ namespace Host
         {
             var cell = Child(parent, $"{mode}{map}Cell").AddComponent<MapModeCell>();
             (cell.map, cell.mode) = (map, mode);
-            cell.toggle = Child(cell.gameObject, "toggle").AddComponent<Toggle>();
-            cell.infoButton = Child(cell.gameObject, "infoButton").AddComponent<Button>();
         }
 
         /// <summary>
@@ -107,6 +124,7 @@ namespace Host
             Set(spawn, "botCharacterDeathmatch", LobbyCharacter(prefabs, "BotDeathmatch", skins));
             Set(spawn, "botNicks", "Alex\nSam\nRobin\nKim\nMax\nLee\nJo\nAsh");
             Set(spawn, "botFlags", new[] { new Sprite { name = "us" } });
+            Set(Child(managers, "GameModeManager").AddComponent<GameModeManager>(), "infos", Data.Modes());
         }
 
         /// <summary>
