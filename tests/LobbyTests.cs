@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ElteVan.Mimicry;
 using ElteVan.Mimicry.Character.Skins;
@@ -25,26 +26,43 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The lobby's jobs on a signed-in account (signed in directly through UserService) and the
-    /// in-process Photon server; rooms of other players are added to the server as they would
-    /// be listed in its lobby.
+    /// The lobby's jobs L1–L4 through the host's console; its rules on a signed-in account (signed in
+    /// directly through UserService) and the in-process Photon server, where rooms of other players
+    /// are added to the server as they would be listed in its lobby.
     /// </summary>
     public class LobbyTests : EngineTest
     {
         private static MatchmakingController Matchmaking => MatchmakingController.Instance;
 
-        [Fact]
-        public void L1_QuickPlayJoinsTheBestRankedRoomOfTheLobby()
+        private static readonly string[] SignUpToCharacter =
         {
-            SignIn();
-            Await(() => Matchmaking.ConnectToPhoton());
-            OtherRoom("far", 8, 40, "de", AgeCategory.Adults);
-            OtherRoom("near", 6, 1, SettingsManager.Instance.PreferredLanguage, AgeHelper.GetCategory(SettingsManager.Instance.Age));
+            "until authMenu/guestButton [button]", "click authMenu/guestButton", "until characterEditorMenu/saveButton [button]",
+            "type characterEditorMenu/nameInput Bob", "click characterEditorMenu/saveButton", "until rulesMenu/nextButton",
+            "click rulesMenu/nextButton", "click rulesMenu/nextButton", "click rulesMenu/completedButton", "until characterMenu/playButton [button]"
+        };
 
-            Await(() => Matchmaking.JoinOrCreateRandomRoom());
+        private static readonly string[] PlayAtFourteen =
+        {
+            "click characterMenu/playButton", "until ageSelectAlert/ageSlider", "slide ageSelectAlert/ageSlider 14",
+            "click ageSelectAlert/confirmButton", "until playerCell0/playerNameText \"Bob\""
+        };
 
-            Assert.Equal("near", PhotonNetwork.CurrentRoom.Name);
-            Assert.Equal(7, PhotonNetwork.CurrentRoom.PlayerCount);
+        private static string Play(params string[] lines)
+        {
+            using var host = new HostProcess();
+            return host.Play(SignUpToCharacter.Concat(lines).ToArray());
+        }
+
+        [Fact]
+        public void L1_PlayButtonAsksTheAgeThenCreatesAPublicRoomWhenNoneFitsAndOpensTheTeamLobby()
+        {
+            var output = Play(PlayAtFourteen);
+
+            Assert.Contains("MatchmakingController: OnRoomListUpdate 0", output);
+            Assert.Contains("MatchmakingController: CreateRoom public", output);
+            Assert.Contains("AgeCategory: " + AgeCategory.Teenagers, output);
+            Assert.Contains("Router: /team", output);
+            Assert.Contains("room_entrance item_value=play_button", output);
         }
 
         [Fact]
@@ -55,8 +73,9 @@ namespace Tests
             var map = SettingsManager.Instance.SelectedMap;
             OtherRoom("full", 9, 1).MaxPlayers = 1;
             OtherRoom("closed", 1, 1).IsOpen = false;
-            OtherRoom("mode", 1, 1).CustomProperties.SetMode(GameMode.Deathmatch);
-            OtherRoom("map", 1, 1).CustomProperties.SetMap(MapExtension.scenes.First(scene => scene != map));
+            var other = MapExtension.scenes.First(scene => scene != map);
+            OtherRoom("mode", 1, 1).CustomProperties.SetMode(GameMode.Deathmatch).SetMap(other);
+            OtherRoom("map", 1, 1).CustomProperties.SetMap(other);
             OtherRoom("version", 1, 1).CustomProperties.SetVersion(SemVer.Parse("0.1.0"));
             OtherRoom("kicked", 1, 1);
             var kicked = typeof(ElteVan.Mimicry.Game.Reports.ReportManager).GetField("kickedRooms", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
@@ -66,6 +85,8 @@ namespace Tests
 
             OtherRoom("fits", 3, 1);
             Assert.Equal("fits", Await(() => Matchmaking.FindRandomRoom()).Name);
+            SettingsManager.Instance.GameMode = GameMode.Deathmatch;
+            Assert.Equal("mode", Await(() => Matchmaking.FindRandomRoom()).Name);
         }
 
         [Fact]
@@ -85,78 +106,73 @@ namespace Tests
             Assert.Equal("filled", Await(() => Matchmaking.FindRandomRoom()).Name);
             PhotonNetwork.Rooms.Remove("filled");
             Assert.Equal("empty", Await(() => Matchmaking.FindRandomRoom()).Name);
+            Await(() => Matchmaking.JoinOrCreateRandomRoom());
+            Assert.Equal(("empty", 2), (PhotonNetwork.CurrentRoom.Name, PhotonNetwork.CurrentRoom.PlayerCount));
         }
 
         [Fact]
-        public void L2_PlayWithFriendsCreatesAPrivateRoomByCodeAndShowsJoinErrors()
+        public void JoiningAFullRoomShowsGameFull()
         {
             SignIn();
             Await(() => Matchmaking.ConnectToPhoton());
-
-            var room = Await(() => Matchmaking.CreateRoom(false));
-
-            Assert.Matches("^[0-9a-z]{5}$", room.Name);
-            Assert.False(room.IsVisible);
-            var code = room.Name;
-            Await(() => Matchmaking.LeaveRoom());
-            Until(() => PhotonNetwork.NetworkClientState == ClientState.ConnectedToMasterServer);
-            OtherRoom(code, 1, 1);
-            Await(() => Matchmaking.JoinRoom(code));
-            Assert.Equal(code, PhotonNetwork.CurrentRoom.Name);
-            Await(() => Matchmaking.LeaveRoom());
-            Until(() => PhotonNetwork.NetworkClientState == ClientState.ConnectedToMasterServer);
-
-            var missing = Assert.IsType<PhotonException>(Failure(() => Matchmaking.JoinRoom("zzzzz")));
-            Assert.Equal(((short)ErrorCode.GameDoesNotExist, (string)GameManager.Instance.LocalizedStrings.gameDoesNotExist), ((short)missing.ErrorCode, missing.LocalizedMessage));
             OtherRoom("full0", 1, 1).MaxPlayers = 1;
             var full = Assert.IsType<PhotonException>(Failure(() => Matchmaking.JoinRoom("full0")));
             Assert.Equal(((short)ErrorCode.GameFull, (string)GameManager.Instance.LocalizedStrings.gameFull), ((short)full.ErrorCode, full.LocalizedMessage));
         }
 
         [Fact]
-        public void L3_MapModeCellSetsTheModeAndMapTheNextRoomIsMadeWith()
+        public void L2_PlayWithFriendsCreatesARoomLeavesItAndAWrongCodeShowsItsError()
         {
-            SignIn();
-            var menu = UnityEngine.Object.FindObjectOfType<SelectMapMenu>(true);
-            menu.gameObject.SetActive(true);
-            var cell = menu.GetComponentsInChildren<MapModeCell>().First(c => c.mode == GameMode.Default && c.map == SceneType.Space);
+            var output = Play("click characterMenu/playWithFriendsButton", "until ageSelectAlert/ageSlider", "click ageSelectAlert/confirmButton",
+                "until playWithFriendsAlert/createButton", "click playWithFriendsAlert/createButton", "until playerCell0/playerNameText \"Bob\"",
+                "screen", "click teamMenu/backButton", "until leaveConfirmation/positiveButton", "click leaveConfirmation/positiveButton",
+                "until characterMenu/playWithFriendsButton [button]", "click characterMenu/playWithFriendsButton",
+                "until playWithFriendsAlert/tokenInput", "type playWithFriendsAlert/tokenInput ZZZZZ", "click playWithFriendsAlert/joinButton",
+                "until DefaultAlert/messageText \"gameDoesNotExist\"");
 
-            cell.toggle.isOn = true;
-
-            Assert.Equal((GameMode.Default, SceneType.Space), (SettingsManager.Instance.GameMode, SettingsManager.Instance.SelectedMap));
-            Await(() => Matchmaking.ConnectToPhoton());
-            var room = Await(() => Matchmaking.CreateRoom(true));
-            Assert.Equal((GameMode.Default, SceneType.Space), (room.GetMode(), room.GetMap()));
-
-            menu.GetComponentsInChildren<MapModeCell>().First(c => c.mode == GameMode.Deathmatch).toggle.isOn = true;
-            Assert.Equal(GameMode.Deathmatch, SettingsManager.Instance.GameMode);
-            Assert.True(GameManager.Instance.LevelManager.FilterMapScene(SceneType.School), "deathmatch takes any map");
+            var code = Regex.Match(output, "teamMenu/roomCodeText \"([0-9a-z]{5})\"").Groups[1].Value;
+            Assert.Contains($"MatchmakingController: OnJoinedRoom {code}", output);
+            Assert.Contains("MatchmakingController: JoinRoom zzzzz", output);
+            Assert.Contains("Router: /character\n", output.Substring(output.IndexOf("> click leaveConfirmation/positiveButton")));
         }
 
         [Fact]
-        public void L4_TeamLobbyFillsWithBotsStartsTheCountdownChatsAndLeaves()
+        public void L3_SelectedMapShowsItsInfoAndMakesTheNextRoom()
         {
-            SignIn();
-            Await(() => Matchmaking.ConnectToPhoton());
-            Await(() => Matchmaking.CreateRoom(true));
-            Host.Run(() => UnityEngine.Object.FindObjectOfType<Router>().Clear("/team"));
+            var output = Play(new[]
+            {
+                "click characterMenu/selectModeButton/button", "until selectMapMenu/DefaultSchoolCell/toggle", "toggle selectMapMenu/DefaultSchoolCell/toggle",
+                "click DefaultSchoolCell/infoButton", "until mapInfoAlert", "screen", "click mapInfoAlert/closeButton", "click selectMapMenu/backButton",
+                "until characterMenu/playButton [button]"
+            }.Concat(PlayAtFourteen).ToArray());
 
-            UntilShown("playerCell0/playerLevelText");
-            Host.Execute("click teamMenu/copyRoomCodeButton");
-            Assert.Equal(PhotonNetwork.CurrentRoom.Name, GUIUtility.systemCopyBuffer);
-            Host.Execute("click chatPanel/chatButton");
-            Host.Execute("type teamChat/window/inputField hello idiot");
-            Host.Execute("click teamChat/window/sendButton");
-            UntilShown(": hello ");
-            Assert.DoesNotContain("idiot", Host.Screen());
+            Assert.Contains("Router: /character/select-map", output);
+            Assert.Contains("mapInfoAlert/messageText \"SchoolDescription\"", output);
+            Assert.Contains("Map: School", output);
+            Assert.Contains("AddScene TeamMenuSchool", output);
+        }
 
-            UntilShown("playerCell8/playerNameText", 60);
-            UntilShown("startMatchTimer/timer");
-            Assert.Equal(8, ElteVan.Mimicry.Game.Spawn.SpawnManager.Instance.BotCount);
-            Host.Execute("click teamMenu/backButton");
-            UntilShown("leaveConfirmation/positiveButton");
-            Host.Execute("click leaveConfirmation/positiveButton");
-            Until(() => !PhotonNetwork.InRoom && UnityEngine.Object.FindObjectOfType<ElteVan.Mimicry.UI.Menus.Team.TeamMenu>() == null && UnityEngine.Object.FindObjectOfType<CharacterMenu>() != null);
+        [Fact]
+        public void L4_TeamLobbyChatsInvitesReportsAndCountsDownWhenFullOfBots()
+        {
+            var output = Play(PlayAtFourteen.Concat(new[]
+            {
+                "click teamMenu/copyRoomCodeButton", "until Notification/messageText \"teamCodeCopied\"",
+                "click chatPanel/chatButton", "type teamChat/window/inputField hello idiot", "click teamChat/window/sendButton",
+                "until teamChat/window/content \"Bob: hello *****\"",
+                "click playerCell1/copyRoomInviteButton", "until teamInviteAlert/infoButton", "click teamInviteAlert/infoButton",
+                "until DefaultAlert/messageText \"teamInviteHint\"", "click DefaultAlert/closeButton", "click teamInviteAlert/closeButton",
+                "until playerCell1/playerLevelText", "click teamMenu/reportButton", "until reportAlert/reportButton",
+                "click reportAlert/playerListContainer/playerItemPrefab(Clone)/selectButton", "toggle reportAlert/AbuseOption/toggle",
+                "click reportAlert/reportButton", "until Notification/messageText \"userReported\"",
+                "until startMatchTimer/timer", "screen"
+            }).ToArray());
+
+            Assert.Contains("TeamChat: SendMessageRPC Bob hello *****", output);
+            Assert.Contains("ReportManager: OnGroupDataChanged 1 reports", output);
+            Assert.Equal(8, Regex.Matches(output, "TeamMenu: AppendPlayerCell: BOT").Count);
+            Assert.Contains("Timer StartMatch 6 is started", output);
+            Assert.Contains("teamMenu/startMatchTimer/timer \"", output);
         }
 
         [Fact]
