@@ -9,12 +9,6 @@ namespace Host
 {
     public static partial class Data
     {
-        public static GameModeInfo[] Modes()
-        {
-            return new[] { GameMode.Default, GameMode.Deathmatch }
-                .Select(mode => Asset<GameModeInfo>(mode.ToString(), info => (info.mode, info.title) = (mode, new LocalizedString { mTerm = mode.ToString() }))).ToArray();
-        }
-
         /// <summary>
         /// The weapons a classic round places, one row per character count.
         /// </summary>

@@ -169,18 +169,6 @@ namespace Host
         }
 
         /// <summary>
-        /// The menu's part of a match: the mode infos, the rewards popup and the age prompt before the first play.
-        /// </summary>
-        private static void BuildMatchMenu(GameObject canvas)
-        {
-            var modes = Child(UnityEngine.Object.FindObjectOfType<MatchmakingController>(true).transform.parent.gameObject, "GameModeManager");
-            Set(modes.AddComponent<GameModeManager>(), "infos", Data.Modes());
-            Popup<AdRewardsAlert>(canvas, "AdRewardsAlert");
-            var character = canvas.GetComponentInChildren<CharacterMenu>(true);
-            Set(character, "ageSelectAlert", Popup<AgeConfirmation>(character.gameObject, "ageSelectAlert").GetComponent<Alert>());
-        }
-
-        /// <summary>
         /// A leaderboard's hidden row per player.
         /// </summary>
         private static void Cells<T>(StatisticsScreen screen, string field) where T : Component

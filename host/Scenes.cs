@@ -136,7 +136,6 @@ namespace Host
             BuildSignIn(managers, canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             BuildLobby(canvas);
-            BuildMatchMenu(canvas);
             AddMenuServices(managers, canvas);
             managers.SetActive(true);
             canvas.SetActive(true);

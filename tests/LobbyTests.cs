@@ -196,10 +196,7 @@ namespace Tests
         /// </summary>
         private void SignIn()
         {
-            var field = typeof(SceneManagerAsync).GetField("loadedScenes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            ((System.Collections.IDictionary)field.GetValue(null)).Clear();
-            Host.Start();
-            UntilShown("authMenu/guestButton [button]");
+            StartHost();
             Await(() => UserService.LoginGuest());
             Host.Run(() =>
             {
