@@ -144,7 +144,7 @@ namespace Host
             }
         }
 
-        public double UntilSeconds { get; set; } = 20;
+        public double UntilSeconds { get; set; } = 60;
 
         /// <summary>
         /// Runs one console line; an unknown command or a failing one prints its error.

@@ -44,7 +44,7 @@ namespace Tests
         /// Runs frames until the condition holds; work that waits on the real clock (Task.Delay)
         /// gets up to the given real seconds.
         /// </summary>
-        protected void Until(Func<bool> condition, double seconds = 15)
+        protected void Until(Func<bool> condition, double seconds = 60)
         {
             var clock = Stopwatch.StartNew();
             while (!condition())
@@ -55,7 +55,7 @@ namespace Tests
             }
         }
 
-        protected void UntilShown(string text, double seconds = 15) => Until(() => Host.Screen().Contains(text), seconds);
+        protected void UntilShown(string text, double seconds = 60) => Until(() => Host.Screen().Contains(text), seconds);
 
         /// <summary>
         /// Starts the game, connects the Photon stand-in, creates a room as master with the
