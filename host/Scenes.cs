@@ -125,6 +125,7 @@ namespace Host
             router.config = router.gameObject.AddComponent<MainMenuConfig>();
             router.fadeDuration = 0.3f;
             BuildSignIn(managers, canvas);
+            BuildMenus(managers, canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             managers.SetActive(true);
             canvas.SetActive(true);

@@ -1,0 +1,84 @@
+using System.Linq;
+using ElteVan.Mimicry.Character.Skins;
+using ElteVan.Mimicry.Shop;
+using ElteVan.Mimicry.UI.Menus;
+using ElteVan.Mimicry.UI.Menus.Components;
+using ElteVan.Mimicry.UI.Menus.SpecialOffers;
+using ElteVan.Mimicry.UI.Routing;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        /// <summary>
+        /// The main menus' part of the menu scene: the shop's data in the managers, the shop's and
+        /// the coins shop's tabs with their category grids.
+        /// </summary>
+        private static void BuildMenus(GameObject managers, GameObject canvas)
+        {
+            var skins = managers.GetComponentInChildren<SkinManager>(true);
+            var shop = Data.Shop(skins);
+            Data.Wardrobe(skins, shop);
+            var shopManager = managers.GetComponentInChildren<ShopManager>(true);
+            Set(shopManager, "categories", shop.Categories.Values.Distinct().ToArray());
+            Set(shopManager, "infos", shop.Items.Where(item => !skins.Skins.Contains(item)).ToList());
+            foreach (var currency in (CurrencyInfo[])typeof(ShopManager).GetField("currencies", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(shopManager))
+            {
+                currency.coinsShopTab = currency.code == "GD" ? CoinsTab.TabGold : CoinsTab.TabSilver;
+            }
+            Set(managers.GetComponentInChildren<SpecialOfferManager>(true), "configs", Data.Offers(shop));
+
+            var shopMenu = canvas.GetComponentInChildren<ShopMenu>(true);
+            Set(shopMenu, "gameCategory", shop.Categories["TabGame"]);
+            Set(shopMenu, "chestCategory", shop.Categories["TabChest"]);
+            Set(shopMenu, "specialOfferCategory", shop.Categories["TabOffer"]);
+            var rowPrefab = ItemRow(canvas);
+            shopMenu.tabs = new[] { "TabCloth", "Suit", "Hat", "Mask", "Glasses", "Body", "Legs", "Foot", "TabMonster", "TabGame", "TabChest", "TabOffer" }
+                .Select(name => (Tab)ShopTab(shopMenu, shop.Categories[name], rowPrefab)).ToArray();
+            ((ShopTab)shopMenu.tabs[0]).content = ((ShopTab)shopMenu.tabs[1]).content;
+
+            var coinsMenu = canvas.GetComponentInChildren<CoinsShopMenu>(true);
+            coinsMenu.tabs = new[] { (CoinsTab.TabSilver, "SilverPack"), (CoinsTab.TabGold, "GoldPack") }.Select(pair =>
+            {
+                var tab = Child(coinsMenu.gameObject, pair.Item1).AddComponent<Tab>();
+                tab.gameObject.AddComponent<Button>();
+                tab.content = Child(coinsMenu.gameObject, pair.Item1 + "Items");
+                var menu = tab.content.AddComponent<CoinsShopCategoryMenu>();
+                var cell = Child(tab.content, pair.Item2).AddComponent<CoinsShopCell>();
+                cell.info = shop.Item(pair.Item2);
+                Set(menu, "category", cell.info.category);
+                Set(menu, "cells", new[] { cell });
+                return tab;
+            }).ToArray();
+        }
+
+        private static ShopTab ShopTab(ShopMenu menu, ShopCategoryInfo category, ShopItemRow rowPrefab)
+        {
+            var name = category.name.StartsWith("Tab") ? category.name : "Tab" + category.name;
+            var tab = Child(menu.gameObject, name).AddComponent<ShopTab>();
+            tab.gameObject.AddComponent<Button>();
+            tab.category = category;
+            tab.content = Child(menu.gameObject, name + "Items");
+            tab.content.AddComponent<ScrollRect>();
+            tab.content.AddComponent<ToggleGroup>();
+            var grid = tab.content.AddComponent<ShopCategoryMenu>();
+            Set(grid, "category", category);
+            Set(grid, "itemRowPrefab", rowPrefab);
+            return tab;
+        }
+
+        /// <summary>
+        /// The grid's row prefab: four cells, kept under an inactive holder.
+        /// </summary>
+        private static ShopItemRow ItemRow(GameObject canvas)
+        {
+            var holder = Child(canvas, "Prefabs");
+            holder.SetActive(false);
+            var row = Child(holder, "itemRow").AddComponent<ShopItemRow>();
+            Set(row, "cells", Enumerable.Range(0, 4).Select(index => Child(row.gameObject, "cell" + index).AddComponent<ShopItemCell>()).ToArray());
+            return row;
+        }
+    }
+}
