@@ -88,6 +88,16 @@ namespace Host
             }
         }
 
+        /// <summary>
+        /// Rules pages per mode: each section's term and page terms.
+        /// </summary>
+        public static ElteVan.Mimicry.UI.Menus.RuleInfo[] Rules(params (string section, string page)[] pages) => pages
+            .Select(page => new ElteVan.Mimicry.UI.Menus.RuleInfo
+            {
+                section = new I2.Loc.LocalizedString { mTerm = page.section }, description = new I2.Loc.LocalizedString { mTerm = page.page }
+            })
+            .ToArray();
+
         public static SpecialOfferConfig[] Offers(ShopData shop) => new[] { new SpecialOfferConfig { info = shop.Item("StarterOffer") } };
     }
 }

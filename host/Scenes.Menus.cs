@@ -30,6 +30,10 @@ namespace Host
             }
             Set(managers.GetComponentInChildren<SpecialOfferManager>(true), "configs", Data.Offers(shop));
 
+            var rules = canvas.GetComponentInChildren<RulesMenu>(true);
+            Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
+            Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
+
             var shopMenu = canvas.GetComponentInChildren<ShopMenu>(true);
             Set(shopMenu, "gameCategory", shop.Categories["TabGame"]);
             Set(shopMenu, "chestCategory", shop.Categories["TabChest"]);
