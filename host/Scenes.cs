@@ -127,6 +127,7 @@ namespace Host
             BuildSignIn(managers, canvas);
             BuildMenus(managers, canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
+            BuildLobby(canvas);
             managers.SetActive(true);
             canvas.SetActive(true);
         }
