@@ -1,5 +1,8 @@
 using System.Linq;
 using ElteVan.Mimicry.Character.Skins;
+using ElteVan.Mimicry.Game.Modes;
+using ElteVan.Mimicry.UI.Menus.Popups;
+using ElteVan.Mimicry.UI.Menus.Seasons.Chests.ChestInfo;
 using ElteVan.Mimicry.Shop;
 using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Components;
@@ -30,6 +33,30 @@ namespace Host
             }
             Set(managers.GetComponentInChildren<SpecialOfferManager>(true), "configs", Data.Offers(shop));
 
+            Child(managers, "GameModeManager").AddComponent<GameModeManager>().Also(modes => Set(modes, "infos", new[] { GameMode.Default, GameMode.Deathmatch }
+                .Select(mode => Data.Asset<GameModeInfo>(mode.ToString(), info => (info.mode, info.title) = (mode, new I2.Loc.LocalizedString { mTerm = "GameModes/" + mode }))).ToArray()));
+            foreach (var type in new[]
+            {
+                typeof(AdRewardsAlert), typeof(SpecialOfferConfirmation), typeof(ChestInfoNotification), typeof(UpgradeConfirmation),
+                typeof(UpgradeNotification), typeof(FriendGiftAlert), typeof(RewardNotification), typeof(TeamInviteAlert),
+                typeof(MonsterCouponConfirmation), typeof(InviteConfirmation), typeof(InviteNotification), typeof(KickNotification), typeof(GiftNotification)
+            })
+            {
+                var popup = Child(canvas, type.Name);
+                foreach (var required in type.GetCustomAttributesData().Where(a => a.AttributeType == typeof(RequireComponent)))
+                {
+                    popup.AddComponent((System.Type)required.ConstructorArguments[0].Value);
+                }
+                popup.AddComponent(type);
+                popup.SetActive(false);
+            }
+            var router = canvas.transform.Find("Router");
+            foreach (var popup in router.GetComponentsInChildren<Alert>(true).Concat<Component>(router.GetComponentsInChildren<SurveyAlert>(true))
+                .Concat(router.GetComponentsInChildren<ReferrerAlert>(true)).Concat(router.GetComponentsInChildren<NewGameHintPanel>(true)))
+            {
+                popup.gameObject.SetActive(false);
+            }
+
             var rules = canvas.GetComponentInChildren<RulesMenu>(true);
             Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
             Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
@@ -56,6 +83,12 @@ namespace Host
                 Set(menu, "cells", new[] { cell });
                 return tab;
             }).ToArray();
+        }
+
+        private static T Also<T>(this T value, System.Action<T> action)
+        {
+            action(value);
+            return value;
         }
 
         private static ShopTab ShopTab(ShopMenu menu, ShopCategoryInfo category, ShopItemRow rowPrefab)
