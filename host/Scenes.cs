@@ -32,6 +32,7 @@ namespace Host
             SceneManager.RegisterBuilder(First, _ => BuildFirst());
             SceneManager.RegisterBuilder("PreloadingUI", _ => BuildPreloadingUI());
             SceneManager.RegisterBuilder(SceneType.Menu.GetPrimarySceneName(), _ => BuildMenu());
+            RegisterMatch();
         }
 
         /// <summary>
@@ -71,10 +72,13 @@ namespace Host
             loader.SetActive(false);
             var gameManager = new GameObject("GameManager");
             gameManager.SetActive(false);
+            gameManager.AddComponent<Photon.Pun.PhotonView>();
             var manager = gameManager.AddComponent<GameManager>();
+            Set(manager.LevelManager, "maps", Data.Maps());
             Set(manager.LoadingHintManager, "hints", Data.Texts("hint"));
             Set(manager.LoadingHintManager, "hintsDeathmatch", Data.Texts("hintDeathmatch"));
             Set(manager.LoadingHintManager, "hintsMobile", Data.Texts("hintMobile"));
+            AddServices(manager);
             var holder = loader.AddComponent<GameManagerLoader>();
             Set(holder, "gameManager", manager);
 
@@ -92,7 +96,11 @@ namespace Host
         {
             Create<EscHandler>("EscHandler");
             var canvas = new GameObject("Canvas");
-            Create<Router>("Router", canvas.transform, r => r.config = r.gameObject.AddComponent<PreloadingMenuConfig>());
+            Create<Router>("Router", canvas.transform, r =>
+            {
+                r.config = r.gameObject.AddComponent<PreloadingMenuConfig>();
+                Rows(r.gameObject);
+            });
             Create<PreloadingStartup>("PreloadingStartup", canvas.transform);
         }
 
@@ -124,12 +132,29 @@ namespace Host
             var router = Child(canvas, "Router").AddComponent<Router>();
             router.config = router.gameObject.AddComponent<MainMenuConfig>();
             router.fadeDuration = 0.3f;
+            Rows(canvas);
             BuildSignIn(managers, canvas);
             BuildMenus(managers, canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             BuildLobby(canvas);
+            AddMenuServices(managers, canvas);
             managers.SetActive(true);
             canvas.SetActive(true);
+        }
+
+        /// <summary>
+        /// Puts the widgets that the code shows and hides by their parent row into a row of their
+        /// own, as the scenes lay them out (SettingsMenu's microphone sensitivity).
+        /// </summary>
+        public static void Rows(GameObject root)
+        {
+            foreach (var settings in root.GetComponentsInChildren<SettingsMenu>(true))
+            {
+                var slider = (Component)typeof(SettingsMenu).GetField("microphoneSensitivity", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(settings);
+                var row = new GameObject(slider.name + "Row");
+                row.transform.SetParent(slider.transform.parent, false);
+                slider.transform.SetParent(row.transform, false);
+            }
         }
 
         private static GameObject Root(string name)
