@@ -57,6 +57,13 @@ namespace Host
                 popup.gameObject.SetActive(false);
             }
 
+            Child(managers, "MainCamera").Also(camera => camera.tag = "MainCamera").AddComponent<Camera>();
+            var settings = canvas.GetComponentInChildren<SettingsMenu>(true);
+            foreach (var volume in new[] { "soundsSlider", "musicSlider", "voiceVolumeSlider" })
+            {
+                Get<Slider>(settings, volume).maxValue = 6400;
+            }
+            Get<Slider>(settings, "ageSlider").maxValue = 18;
             var rules = canvas.GetComponentInChildren<RulesMenu>(true);
             Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
             Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
@@ -69,6 +76,11 @@ namespace Host
             shopMenu.tabs = new[] { "TabCloth", "Suit", "Hat", "Mask", "Glasses", "Body", "Legs", "Foot", "TabMonster", "TabGame", "TabChest", "TabOffer" }
                 .Select(name => (Tab)ShopTab(shopMenu, shop.Categories[name], rowPrefab)).ToArray();
             ((ShopTab)shopMenu.tabs[0]).content = ((ShopTab)shopMenu.tabs[1]).content;
+            // The scene keeps the shop hidden: its before-activate hook needs a signed-in player.
+            shopMenu.initialTab = shopMenu.tabs[0];
+            shopMenu.gameObject.SetActive(false);
+            Get<Component>(shopMenu, "purchaseConfirmation").gameObject.SetActive(false);
+            canvas.GetComponentInChildren<InsufficientFundsConfirmation>(true).gameObject.SetActive(false);
 
             var coinsMenu = canvas.GetComponentInChildren<CoinsShopMenu>(true);
             coinsMenu.tabs = new[] { (CoinsTab.TabSilver, "SilverPack"), (CoinsTab.TabGold, "GoldPack") }.Select(pair =>
@@ -83,6 +95,7 @@ namespace Host
                 Set(menu, "cells", new[] { cell });
                 return tab;
             }).ToArray();
+            coinsMenu.initialTab = coinsMenu.tabs[0];
         }
 
         private static T Also<T>(this T value, System.Action<T> action)

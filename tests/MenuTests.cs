@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ElteVan.Mimicry.Seasons.Chests;
 using ElteVan.Mimicry.Seasons.Rewards;
 using ElteVan.Mimicry.Shop;
@@ -48,6 +49,54 @@ namespace Tests
             Assert.Contains("rulesMenu/sectionText \"Rules/Humans\"", output);
             Assert.Contains("rulesMenu/sectionText \"Rules/Monster\"", output);
             Assert.Contains("Router: /character", output);
+        }
+
+        private static string Play(HostProcess host, params string[] lines) => host.Play(SignedIn.Concat(lines).ToArray());
+
+        [Fact]
+        public void M4_SettingsAreSavedToTheSettingsFileAndShownAgainOnTheNextStart()
+        {
+            using var host = new HostProcess();
+
+            Play(host, "click characterMenu/settingsButton", "slide settingsMenu/musicSlider 3600", "toggle settingsMenu/vibrationToggle",
+                "slide settingsMenu/ageSlider 18", "wait 120");
+            var next = host.Play("until characterMenu/settingsButton", "click characterMenu/settingsButton", "wait 1", "screen");
+
+            Assert.Contains("\"musicLevel\": -20.0", host.ReadData("settings.json"));
+            Assert.Contains("settingsMenu/musicSlider [slider 3600]", next);
+            Assert.Contains("settingsMenu/vibrationToggle [toggle off]", next);
+            Assert.Contains("settingsMenu/ageTitle \"18+\"", next);
+        }
+
+        [Fact]
+        public void M6_ShopBuysWithCoinsAndWithTooFewCoinsOffersTheCoinsShop()
+        {
+            using var host = new HostProcess();
+            const string cell = "Items/itemRowsContainer/itemRow(Clone)/cell";
+
+            var output = Play(host, "click characterMenu/shopButton", "click shopMenu/TabHat/button", "click TabHat" + cell + "0/toggle",
+                "click shopMenu/buyButton", "click purchaseConfirmation/positiveButton", "until Notification/messageText \"purchaseSucceed\"",
+                "click shopMenu/TabMonster/button", "click TabMonster" + cell + "1/toggle", "click shopMenu/buyButton",
+                "click purchaseConfirmation/positiveButton", "until InsufficientFundsConfirmation/positiveButton", "click InsufficientFundsConfirmation/positiveButton",
+                "until coinsShopMenu/TabGoldItems/GoldPack/priceText");
+
+            var store = host.ReadData("playfab-store.json");
+            Assert.Contains("\"GD\":0", store);
+            Assert.Contains("\"ItemId\":\"Cowboy\"", store);
+            Assert.DoesNotContain("\"ItemId\":\"Fast\"", store);
+            Assert.Contains("Router: /character/shop/coins#TabGold", output);
+        }
+
+        [Fact]
+        public void M7_CoinsShopBundleForRealMoneyAnswersUnpaid()
+        {
+            using var host = new HostProcess();
+
+            var output = Play(host, "click characterMenu/shopButton", "click shopMenu/coinShopButton",
+                "click coinsShopMenu/TabSilverItems/SilverPack/buyButton", "until DefaultAlert/messageText");
+
+            Assert.Contains("SteamPaymentNotAvailable", output);
+            Assert.Contains("\"SL\":300", host.ReadData("playfab-store.json"));
         }
 
         private static CurrencyInfo Currency(string code, bool isVirtual)
