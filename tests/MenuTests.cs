@@ -58,14 +58,14 @@ namespace Tests
         {
             using var host = new HostProcess();
 
-            Play(host, "click characterMenu/settingsButton", "slide settingsMenu/musicSlider 3600", "toggle settingsMenu/vibrationToggle",
+            Play(host, "click characterMenu/settingsButton", "until settingsMenu/musicSlider", "slide settingsMenu/musicSlider 3600", "toggle settingsMenu/vibrationToggle",
                 "slide settingsMenu/ageSlider 18", "wait 120");
-            var next = host.Play("until characterMenu/settingsButton", "click characterMenu/settingsButton", "wait 1", "screen");
+            var next = host.Play("until characterMenu/settingsButton", "click characterMenu/settingsButton", "until settingsMenu/musicSlider", "screen");
 
             Assert.Contains("\"musicLevel\": -20.0", host.ReadData("settings.json"));
             Assert.Contains("settingsMenu/musicSlider [slider 3600]", next);
             Assert.Contains("settingsMenu/vibrationToggle [toggle off]", next);
-            Assert.Contains("settingsMenu/ageTitle \"18+\"", next);
+            Assert.Contains("settingsMenu/ageSlider [slider 18]", next);
         }
 
         [Fact]
@@ -74,9 +74,10 @@ namespace Tests
             using var host = new HostProcess();
             const string cell = "Items/itemRowsContainer/itemRow(Clone)/cell";
 
-            var output = Play(host, "click characterMenu/shopButton", "click shopMenu/TabHat/button", "click TabHat" + cell + "0/toggle",
-                "click shopMenu/buyButton", "click purchaseConfirmation/positiveButton", "until Notification/messageText \"purchaseSucceed\"",
-                "click shopMenu/TabMonster/button", "click TabMonster" + cell + "1/toggle", "click shopMenu/buyButton",
+            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabHat/button", "click shopMenu/TabHat/button",
+                "until TabHat" + cell + "0/toggle", "click TabHat" + cell + "0/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
+                "click purchaseConfirmation/positiveButton", "until Notification/messageText \"purchaseSucceed\"", "click shopMenu/TabMonster/button",
+                "until TabMonster" + cell + "1/toggle", "click TabMonster" + cell + "1/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
                 "click purchaseConfirmation/positiveButton", "until InsufficientFundsConfirmation/positiveButton", "click InsufficientFundsConfirmation/positiveButton",
                 "until coinsShopMenu/TabGoldItems/GoldPack/priceText");
 
@@ -92,8 +93,8 @@ namespace Tests
         {
             using var host = new HostProcess();
 
-            var output = Play(host, "click characterMenu/shopButton", "click shopMenu/coinShopButton",
-                "click coinsShopMenu/TabSilverItems/SilverPack/buyButton", "until DefaultAlert/messageText");
+            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/coinShopButton", "click shopMenu/coinShopButton",
+                "until SilverPack/buyButton", "click coinsShopMenu/TabSilverItems/SilverPack/buyButton", "until DefaultAlert/messageText");
 
             Assert.Contains("SteamPaymentNotAvailable", output);
             Assert.Contains("\"SL\":300", host.ReadData("playfab-store.json"));
