@@ -1,4 +1,5 @@
 using System.Linq;
+using ElteVan.Mimicry.Character;
 using ElteVan.Mimicry.Character.Skins;
 using ElteVan.Mimicry.Game.Modes;
 using ElteVan.Mimicry.UI.Menus.Popups;
@@ -7,6 +8,7 @@ using ElteVan.Mimicry.Shop;
 using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Components;
 using ElteVan.Mimicry.UI.Menus.SpecialOffers;
+using ElteVan.Mimicry.UI.Menus.Upgrade;
 using ElteVan.Mimicry.UI.Routing;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,10 +29,6 @@ namespace Host
             var shopManager = managers.GetComponentInChildren<ShopManager>(true);
             Set(shopManager, "categories", shop.Categories.Values.Distinct().ToArray());
             Set(shopManager, "infos", shop.Items.Where(item => !skins.Skins.Contains(item)).ToList());
-            foreach (var currency in (CurrencyInfo[])typeof(ShopManager).GetField("currencies", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(shopManager))
-            {
-                currency.coinsShopTab = currency.code == "GD" ? CoinsTab.TabGold : CoinsTab.TabSilver;
-            }
             Set(managers.GetComponentInChildren<SpecialOfferManager>(true), "configs", Data.Offers(shop));
 
             Child(managers, "GameModeManager").AddComponent<GameModeManager>().Also(modes => Set(modes, "infos", new[] { GameMode.Default, GameMode.Deathmatch }
@@ -64,6 +62,19 @@ namespace Host
                 Get<Slider>(settings, volume).maxValue = 6400;
             }
             Get<Slider>(settings, "ageSlider").maxValue = 18;
+            var currencies = Get<CurrencyInfo[]>(shopManager, "currencies");
+            var upgrade = canvas.GetComponentInChildren<UpgradeMenu>(true);
+            Set(upgrade, "skillsPanels", new[] { (CharacterType.Human, "regeneration"), (CharacterType.Monster, "damage") }.Select(pair =>
+            {
+                var panel = Child(upgrade.gameObject, pair.Item1 + "Skills").AddComponent<UpgradeSkillsPanel>();
+                Set(panel, "type", pair.Item1);
+                Set(panel, "silverCoin", currencies.Single(c => c.code == "SL"));
+                Set(panel, "goldCoin", currencies.Single(c => c.code == "GD"));
+                Set(panel, "cells", new[] { Child(panel.gameObject, pair.Item2).AddComponent<UpgradeSkillCell>().Also(cell => Set(cell, "skillId", pair.Item2)) });
+                return panel;
+            }).ToArray());
+            Get<Button>(upgrade, "humanButton").gameObject.AddComponent<Image>();
+            Get<Button>(upgrade, "monsterButton").gameObject.AddComponent<Image>();
             var rules = canvas.GetComponentInChildren<RulesMenu>(true);
             Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
             Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));

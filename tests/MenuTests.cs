@@ -100,6 +100,19 @@ namespace Tests
             Assert.Contains("\"SL\":300", host.ReadData("playfab-store.json"));
         }
 
+        [Fact]
+        public void M11_UpgradeSpendsSilverAndAPointForTheSkillsNextLevel()
+        {
+            using var host = new HostProcess();
+
+            var output = Play(host, "click characterMenu/upgradeButton", "until regeneration/price \"50\"", "click regeneration/buyButton",
+                "until UpgradeConfirmation/positiveButton", "click UpgradeConfirmation/positiveButton", "until regeneration/price \"100\"", "screen");
+
+            Assert.Contains("regeneration/currentLevel \"+5 %\"", output);
+            Assert.Contains("upgradeMenu/pointCounter \"2\"", output);
+            Assert.Contains("\"SL\":250", host.ReadData("playfab-store.json"));
+        }
+
         private static CurrencyInfo Currency(string code, bool isVirtual)
         {
             var currency = ScriptableObject.CreateInstance<CurrencyInfo>();
