@@ -1,5 +1,6 @@
 using System.Linq;
 using ElteVan.Mimicry.Character;
+using ElteVan.Mimicry.Character.Monsters;
 using ElteVan.Mimicry.Character.Skins;
 using ElteVan.Mimicry.Game.Modes;
 using ElteVan.Mimicry.UI.Menus.Popups;
@@ -7,6 +8,7 @@ using ElteVan.Mimicry.UI.Menus.Seasons.Chests.ChestInfo;
 using ElteVan.Mimicry.Shop;
 using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Components;
+using ElteVan.Mimicry.UI.Menus.Monster;
 using ElteVan.Mimicry.UI.Menus.SpecialOffers;
 using ElteVan.Mimicry.UI.Menus.Upgrade;
 using ElteVan.Mimicry.UI.Routing;
@@ -75,6 +77,14 @@ namespace Host
             }).ToArray());
             Get<Button>(upgrade, "humanButton").gameObject.AddComponent<Image>();
             Get<Button>(upgrade, "monsterButton").gameObject.AddComponent<Image>();
+            var monsters = canvas.GetComponentInChildren<MonsterSettingsMenu>(true);
+            Set(monsters, "cells", new[] { MonsterType.Strong, MonsterType.Fast, MonsterType.Tenacious, MonsterType.Insectum }.Select(type =>
+            {
+                var cell = Child(monsters.gameObject, type.ToString()).AddComponent<MonsterTypeCell>();
+                Set(cell, "type", type);
+                Set(cell, "itemInfo", shop.Item(type.ToString()));
+                return cell;
+            }).ToArray());
             var rules = canvas.GetComponentInChildren<RulesMenu>(true);
             Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
             Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));

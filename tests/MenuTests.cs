@@ -113,6 +113,18 @@ namespace Tests
             Assert.Contains("\"SL\":250", host.ReadData("playfab-store.json"));
         }
 
+        [Fact]
+        public void M12_ALockedMonsterOpensTheMonsterShop()
+        {
+            using var host = new HostProcess();
+
+            var output = Play(host, "click characterMenu/monsterSettingsButton", "until monsterSettingsMenu/Fast/buyButton",
+                "click monsterSettingsMenu/Fast/confirmButton", "until TabMonsterItems/itemRowsContainer/itemRow(Clone)/cell3/priceText \"120\"", "screen");
+
+            Assert.Contains("Router: /character/monster/shop#TabMonster", output);
+            Assert.DoesNotContain("monsterSettingsMenu/Strong/buyButton", output);
+        }
+
         private static CurrencyInfo Currency(string code, bool isVirtual)
         {
             var currency = ScriptableObject.CreateInstance<CurrencyInfo>();
