@@ -125,6 +125,18 @@ namespace Tests
             Assert.DoesNotContain("monsterSettingsMenu/Strong/buyButton", output);
         }
 
+        [Fact]
+        public void M14_LeaderboardShowsTheSeasonTabAndThePlayersOwnRow()
+        {
+            using var host = new HostProcess();
+
+            var output = Play(host, "click characterMenu/leaderboardButton", "until leaderboardMenu/localCell/nameText", "screen");
+
+            Assert.Contains("tabPrefab(Clone)/seasonTitleText \"currentSeason\"", output);
+            Assert.Contains("leaderboardMenu/localCell/placeText \"1\"", output);
+            Assert.Contains("leaderboardMenu/localCell/nameText \"Tester\"", output);
+        }
+
         private static CurrencyInfo Currency(string code, bool isVirtual)
         {
             var currency = ScriptableObject.CreateInstance<CurrencyInfo>();
