@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using ElteVan.Mimicry.Character.Skins;
+using ElteVan.Mimicry.Seasons.Rewards;
 using ElteVan.Mimicry.Shop;
 using ElteVan.Mimicry.UI.Menus.SpecialOffers;
 using UnityEngine;
@@ -97,6 +98,14 @@ namespace Host
                 section = new I2.Loc.LocalizedString { mTerm = page.section }, description = new I2.Loc.LocalizedString { mTerm = page.page }
             })
             .ToArray();
+
+        /// <summary>
+        /// One reward info per reward kind; chests per chest type, skins by the unknown id.
+        /// </summary>
+        public static List<RewardInfo> Rewards() => new[] { RewardType.Silver, RewardType.Gold, RewardType.XpSeason, RewardType.Jeton }
+            .Select(type => (type, (string)null)).Concat(new[] { "Free", "Bronze" }.Select(id => (RewardType.Chest, id))).Append((RewardType.Skin, "unknown"))
+            .Select(reward => Asset<RewardInfo>(reward.Item1.ToString(), info => (info.type, info.id, info.icon) = (reward.Item1, reward.Item2, new Sprite { name = reward.Item1 + "Icon" })))
+            .ToList();
 
         public static SpecialOfferConfig[] Offers(ShopData shop) => new[] { new SpecialOfferConfig { info = shop.Item("StarterOffer") } };
     }

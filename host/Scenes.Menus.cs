@@ -5,6 +5,7 @@ using ElteVan.Mimicry.Character.Skins;
 using ElteVan.Mimicry.Game.Modes;
 using ElteVan.Mimicry.UI.Menus.Popups;
 using ElteVan.Mimicry.UI.Menus.Seasons.Chests.ChestInfo;
+using ElteVan.Mimicry.Seasons.Rewards;
 using ElteVan.Mimicry.Shop;
 using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Components;
@@ -85,6 +86,10 @@ namespace Host
                 Set(cell, "itemInfo", shop.Item(type.ToString()));
                 return cell;
             }).ToArray());
+            Set(managers.GetComponentInChildren<RewardsManager>(true), "rewards", Data.Rewards());
+            var adRewards = canvas.GetComponentInChildren<AdRewardsAlert>(true);
+            Set(adRewards, "cells", Enumerable.Range(1, 3).Select(index =>
+                Child(adRewards.gameObject, "ad_reward_" + index).AddComponent<AdPlacementCell>().Also(cell => cell.placementName = cell.name)).ToArray());
             var rules = canvas.GetComponentInChildren<RulesMenu>(true);
             Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
             Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));

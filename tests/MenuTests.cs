@@ -137,6 +137,18 @@ namespace Tests
             Assert.Contains("leaderboardMenu/localCell/nameText \"Tester\"", output);
         }
 
+        [Fact]
+        public void M17_AdRewardsAlertShowsTheLadderAndNoAdIsLoadedInThisBuild()
+        {
+            using var host = new HostProcess();
+
+            var output = Play(host, "click characterMenu/getRewardsButton", "until AdRewardsAlert/ad_reward_3/rewardText", "screen");
+
+            Assert.Contains("AdRewardsAlert/ad_reward_1/rewardText \"x50\"", output);
+            Assert.Contains("AdRewardsAlert/ad_reward_3/rewardText \"x5\"", output);
+            Assert.Contains("AdRewardsAlert/watchButton [button, disabled]", output);
+        }
+
         private static CurrencyInfo Currency(string code, bool isVirtual)
         {
             var currency = ScriptableObject.CreateInstance<CurrencyInfo>();
