@@ -100,10 +100,10 @@ namespace Host
             .ToArray();
 
         /// <summary>
-        /// One reward info per reward kind; chests per chest type, skins by the unknown id.
+        /// One reward info per reward kind; chests per chest type, skins per skin (the season's Tuxedo).
         /// </summary>
         public static List<RewardInfo> Rewards() => new[] { RewardType.Silver, RewardType.Gold, RewardType.XpSeason, RewardType.Jeton }
-            .Select(type => (type, (string)null)).Concat(new[] { "Free", "Bronze" }.Select(id => (RewardType.Chest, id))).Append((RewardType.Skin, "unknown"))
+            .Select(type => (type, (string)null)).Concat(new[] { "Free", "Bronze" }.Select(id => (RewardType.Chest, id))).Append((RewardType.Skin, "unknown")).Append((RewardType.Skin, "Tuxedo"))
             .Select(reward => Asset<RewardInfo>(reward.Item1.ToString(), info => (info.type, info.id, info.icon) = (reward.Item1, reward.Item2, new Sprite { name = reward.Item1 + "Icon" })))
             .ToList();
 

@@ -4,6 +4,10 @@ using ElteVan.Mimicry.Character.Monsters;
 using ElteVan.Mimicry.Character.Skins;
 using ElteVan.Mimicry.Game.Modes;
 using ElteVan.Mimicry.UI.Menus.Popups;
+using ElteVan.Mimicry.UI.Menus.Seasons;
+using ElteVan.Mimicry.UI.Menus.Seasons.Chests.MainMenu;
+using ElteVan.Mimicry.UI.Menus.Seasons.Rewards;
+using ElteVan.Mimicry.UI.Menus.Seasons.Tasks;
 using ElteVan.Mimicry.UI.Menus.Seasons.Chests.ChestInfo;
 using ElteVan.Mimicry.Seasons.Rewards;
 using ElteVan.Mimicry.Shop;
@@ -90,6 +94,29 @@ namespace Host
             var adRewards = canvas.GetComponentInChildren<AdRewardsAlert>(true);
             Set(adRewards, "cells", Enumerable.Range(1, 3).Select(index =>
                 Child(adRewards.gameObject, "ad_reward_" + index).AddComponent<AdPlacementCell>().Also(cell => cell.placementName = cell.name)).ToArray());
+            var battlePass = canvas.GetComponentInChildren<BattlePassMenu>(true);
+            battlePass.tabs = new[] { typeof(SeasonRewardsMenu), typeof(SeasonTaskMenu), typeof(ChestsPanel) }.Select(type =>
+            {
+                var tab = Child(battlePass.gameObject, "Tab" + type.Name).AddComponent<Tab>();
+                tab.content = Child(battlePass.gameObject, type.Name);
+                var content = tab.content.AddComponent(type);
+                if (content is SeasonRewardsMenu rewards)
+                {
+                    Set(rewards, "cellPrefab", SeasonRow(canvas));
+                    Get<Slider>(rewards, "sliderProgress").gameObject.AddComponent<RectTransform>();
+                }
+                if (content is SeasonTaskMenu tasks)
+                {
+                    var icons = System.Enum.GetValues<ElteVan.Mimicry.Seasons.Tasks.TaskLevel>().Select(level => new SeasonTaskIcon { level = level, icon = new Sprite() }).ToArray();
+                    Set(tasks, "taskPrefab", Prefab(canvas, "taskItem").AddComponent<SeasonTaskItem>().Also(item => Set(item, "taskIcons", icons)));
+                    Set(tasks, "premiumTaskPrefab", Prefab(canvas, "premiumTaskItem").AddComponent<SeasonPremiumTaskItem>().Also(item => Set(item, "taskIcons", icons)));
+                    tasks.tabs = new[] { "contentTodayTask", "contentYesterdayTask" }.Select(field =>
+                        Child(tasks.gameObject, "Tab" + field).AddComponent<Tab>().Also(day => day.content = Get<Transform>(tasks, field).gameObject)).ToArray();
+                    tasks.initialTab = tasks.tabs[0];
+                }
+                return tab;
+            }).ToArray();
+            battlePass.initialTab = battlePass.tabs[0];
             var rules = canvas.GetComponentInChildren<RulesMenu>(true);
             Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
             Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
@@ -124,6 +151,16 @@ namespace Host
             coinsMenu.initialTab = coinsMenu.tabs[0];
         }
 
+        /// <summary>
+        /// A prefab's object, kept under an inactive holder.
+        /// </summary>
+        private static GameObject Prefab(GameObject canvas, string name)
+        {
+            var holder = canvas.transform.Find("Prefabs")?.gameObject ?? Child(canvas, "Prefabs");
+            holder.SetActive(false);
+            return Child(holder, name);
+        }
+
         private static T Also<T>(this T value, System.Action<T> action)
         {
             action(value);
@@ -146,13 +183,31 @@ namespace Host
         }
 
         /// <summary>
-        /// The grid's row prefab: four cells, kept under an inactive holder.
+        /// The season track's row prefab: the level with a free and a premium reward cell.
+        /// </summary>
+        private static SeasonRewardsCell SeasonRow(GameObject canvas)
+        {
+            var row = Prefab(canvas, "seasonRow").AddComponent<SeasonRewardsCell>();
+            foreach (var track in new[] { SeasonTrack.Free, SeasonTrack.Premium })
+            {
+                var cell = Child(row.gameObject, track + "Cell").AddComponent<SeasonRewardCell>();
+                Set(cell, "track", track);
+                Set(cell, "backgrounds", new[] { new Sprite(), new Sprite() });
+                Set(cell, "backgroundColors", new[] { Color.white, new Color(0.5f, 0.5f, 0.5f, 1) });
+                var name = Child(cell.gameObject, "nameText");
+                name.AddComponent<TMPro.TextMeshProUGUI>();
+                Set(cell, "nameText", name.AddComponent<I2.Loc.Localize>());
+                Set(row, track == SeasonTrack.Free ? "freeCell" : "premiumCell", cell);
+            }
+            return row;
+        }
+
+        /// <summary>
+        /// The grid's row prefab: four cells.
         /// </summary>
         private static ShopItemRow ItemRow(GameObject canvas)
         {
-            var holder = Child(canvas, "Prefabs");
-            holder.SetActive(false);
-            var row = Child(holder, "itemRow").AddComponent<ShopItemRow>();
+            var row = Prefab(canvas, "itemRow").AddComponent<ShopItemRow>();
             Set(row, "cells", Enumerable.Range(0, 4).Select(index => Child(row.gameObject, "cell" + index).AddComponent<ShopItemCell>()).ToArray());
             return row;
         }

@@ -4,6 +4,7 @@ using ElteVan.Mimicry.Seasons.Chests;
 using ElteVan.Mimicry.Seasons.Rewards;
 using ElteVan.Mimicry.Shop;
 using ElteVan.Mimicry.User;
+using Newtonsoft.Json.Linq;
 using PlayFab.ClientModels;
 using UnityEngine;
 using Xunit;
@@ -147,6 +148,22 @@ namespace Tests
             Assert.Contains("AdRewardsAlert/ad_reward_1/rewardText \"x50\"", output);
             Assert.Contains("AdRewardsAlert/ad_reward_3/rewardText \"x5\"", output);
             Assert.Contains("AdRewardsAlert/watchButton [button, disabled]", output);
+        }
+
+        [Fact]
+        public void M10_BattlePassClaimsTheFirstSeasonRewardShowsTheDailyTasksAndOpensTheFreeChest()
+        {
+            using var host = new HostProcess();
+
+            var output = Play(host, "click characterMenu/trainingSeasonsButton", "until seasonRow(Clone)/levelText \"3\"",
+                "click seasonRow(Clone)/FreeCell/buttonReward", "until RewardNotification/rewardText \"100\"", "click battlePassMenu/TabSeasonTaskMenu/button",
+                "until taskItem(Clone)/taskCountText \"0/3\"", "click battlePassMenu/TabChestsPanel/button", "until ChestsPanel/freeCell/buttonOpen",
+                "click ChestsPanel/freeCell/buttonOpen", "wait 1");
+
+            Assert.Contains("ExecuteCloudScript rewardSeason", output);
+            Assert.Contains("ExecuteCloudScript rewardFreeChest", output);
+            var silver = (int)JObject.Parse(JArray.Parse(host.ReadData("playfab-store.json"))[0]["Currencies"].ToString())["SL"];
+            Assert.InRange(silver, 300 + 100 + 10, 300 + 100 + 30);
         }
 
         private static CurrencyInfo Currency(string code, bool isVirtual)
