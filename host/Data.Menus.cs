@@ -64,7 +64,7 @@ namespace Host
             }
             foreach (var (name, category) in new[]
             {
-                ("Premium", "TabGame"), ("MonsterCoupon", "TabGame"), ("Bronze", "TabChest"), ("StarterOffer", "TabOffer"),
+                ("Premium", "TabGame"), ("MonsterCoupon", "TabGame"), ("Bronze", "TabChest"), ("offer_gold_50_silver_500", "TabOffer"),
                 ("SilverPack", "silver"), ("GoldPack", "gold")
             })
             {
@@ -107,6 +107,6 @@ namespace Host
             .Select(reward => Asset<RewardInfo>(reward.Item1.ToString(), info => (info.type, info.id, info.icon) = (reward.Item1, reward.Item2, new Sprite { name = reward.Item1 + "Icon" })))
             .ToList();
 
-        public static SpecialOfferConfig[] Offers(ShopData shop) => new[] { new SpecialOfferConfig { info = shop.Item("StarterOffer") } };
+        public static SpecialOfferConfig[] Offers(ShopData shop) => new[] { new SpecialOfferConfig { info = shop.Item("offer_gold_50_silver_500"), profit = 3, rewardOverrides = new SpecialOfferRewardOverride[0] } };
     }
 }

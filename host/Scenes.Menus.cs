@@ -19,6 +19,7 @@ using ElteVan.Mimicry.UI.Menus.Upgrade;
 using ElteVan.Mimicry.UI.Routing;
 using UnityEngine;
 using UnityEngine.UI;
+using SpecialOfferCell = ElteVan.Mimicry.UI.Menus.SpecialOffers.SpecialOfferCell;
 
 namespace Host
 {
@@ -117,6 +118,15 @@ namespace Host
                 return tab;
             }).ToArray();
             battlePass.initialTab = battlePass.tabs[0];
+            Set(canvas.GetComponentInChildren<PremiumMenu>(true), "premiumInfo", shop.Item("Premium"));
+            var offers = canvas.GetComponentInChildren<SpecialOffersMenu>(true);
+            var offerConfirmation = canvas.GetComponentInChildren<SpecialOfferConfirmation>(true);
+            for (var count = 1; count <= 3; count++)
+            {
+                Get<Component>(offers, $"offerCell{count}Prefab").gameObject.SetActive(false);
+                Set(offers, $"offerCell{count}Prefab", OfferCell(Prefab(canvas, $"offerCell{count}"), count));
+                Set(offerConfirmation, $"offerCell{count}", OfferCell(Child(offerConfirmation.gameObject, $"offerCell{count}"), count));
+            }
             var rules = canvas.GetComponentInChildren<RulesMenu>(true);
             Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
             Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
@@ -180,6 +190,13 @@ namespace Host
             Set(grid, "category", category);
             Set(grid, "itemRowPrefab", rowPrefab);
             return tab;
+        }
+
+        private static SpecialOfferCell OfferCell(GameObject cell, int rewards)
+        {
+            var offerCell = cell.AddComponent<SpecialOfferCell>();
+            offerCell.rewardCells = Enumerable.Range(1, rewards).Select(index => Child(cell, "reward" + index).AddComponent<SpecialOfferCellReward>()).ToArray();
+            return offerCell;
         }
 
         /// <summary>

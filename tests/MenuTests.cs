@@ -166,6 +166,21 @@ namespace Tests
             Assert.InRange(silver, 300 + 100 + 10, 300 + 100 + 30);
         }
 
+        [Fact]
+        public void M8_SpecialOfferCardShowsItsRewardsAndBuyingForRealMoneyAnswersUnpaid()
+        {
+            using var host = new HostProcess();
+            const string card = "offerCellsContainer/offerCell2(Clone)/";
+
+            var output = Play(host, "click characterMenu/offerButton/button", "until " + card + "buyButton", "screen", "click " + card + "buyButton",
+                "until DefaultAlert/messageText");
+
+            Assert.Contains(card + "reward1/titleText \"50 Seasons/Gold\"", output);
+            Assert.Contains(card + "reward2/titleText \"500 Seasons/Silver\"", output);
+            Assert.Contains(card + "buyButtonText \"$1.99\"", output);
+            Assert.Contains("SteamPaymentNotAvailable", output);
+        }
+
         private static CurrencyInfo Currency(string code, bool isVirtual)
         {
             var currency = ScriptableObject.CreateInstance<CurrencyInfo>();
