@@ -181,6 +181,20 @@ namespace Tests
             Assert.Contains("SteamPaymentNotAvailable", output);
         }
 
+        [Fact]
+        public void M9_PremiumFromTheShopOpensThePremiumScreenWhereBuyingAnswersUnpaid()
+        {
+            using var host = new HostProcess();
+            const string cell = "TabGameItems/itemRowsContainer/itemRow(Clone)/cell0/toggle";
+
+            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabGame/button", "click shopMenu/TabGame/button", "until " + cell,
+                "click " + cell, "click shopMenu/buyButton", "until premiumMenu/activateButton", "click premiumMenu/activateButton", "until DefaultAlert/messageText");
+
+            Assert.Contains("Router: /character/shop/premium", output);
+            Assert.Contains("SteamPaymentNotAvailable", output);
+            Assert.DoesNotContain("\"ItemId\":\"Premium\"", host.ReadData("playfab-store.json"));
+        }
+
         private static CurrencyInfo Currency(string code, bool isVirtual)
         {
             var currency = ScriptableObject.CreateInstance<CurrencyInfo>();
