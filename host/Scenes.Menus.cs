@@ -127,6 +127,12 @@ namespace Host
                 Set(offers, $"offerCell{count}Prefab", OfferCell(Prefab(canvas, $"offerCell{count}"), count));
                 Set(offerConfirmation, $"offerCell{count}", OfferCell(Child(offerConfirmation.gameObject, $"offerCell{count}"), count));
             }
+            var flags = ElteVan.Mimicry.Game.GameManager.Instance.FlagsManager;
+            Set(flags, "flags", new[] { "fr", "de", "jp" }.Select(name => new Sprite { name = name }).ToArray());
+            Set(flags, "defaultFlag", new Sprite { name = "defaultFlag" });
+            var flagRow = Prefab(canvas, "flagRow").AddComponent<FlagRow>();
+            Set(flagRow, "cells", Enumerable.Range(0, 4).Select(index => Child(flagRow.gameObject, "flag" + index).AddComponent<FlagCell>()).ToArray());
+            Set(canvas.GetComponentInChildren<FlagsMenu>(true), "flagRowPrefab", flagRow);
             var rules = canvas.GetComponentInChildren<RulesMenu>(true);
             Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
             Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));

@@ -192,7 +192,22 @@ namespace Tests
 
             Assert.Contains("Router: /character/shop/premium", output);
             Assert.Contains("SteamPaymentNotAvailable", output);
-            Assert.DoesNotContain("\"ItemId\":\"Premium\"", host.ReadData("playfab-store.json"));
+            Assert.Empty(JArray.Parse(host.ReadData("playfab-store.json"))[0]["Inventory"]);
+        }
+
+        [Fact]
+        public void M2_EditRenamesAndPicksAFlagThatTheServerKeeps()
+        {
+            using var host = new HostProcess();
+
+            var output = Play(host, "click characterMenu/editCharacterButton", "until characterEditorMenu/flagButton", "click characterEditorMenu/flagButton",
+                "until flagRow(Clone)/flag1/flagText \"de\"", "click flagRow(Clone)/flag1/flagToggle", "until characterEditorMenu/saveButton",
+                "type characterEditorMenu/nameInput Renamed", "click characterEditorMenu/saveButton", "until characterMenu/playerNameText \"Renamed\"");
+
+            Assert.Contains("Router: /character/edit/flags", output);
+            var store = host.ReadData("playfab-store.json");
+            Assert.Contains("\"DisplayName\":\"Renamed\"", store);
+            Assert.Contains("\"Flag\":\"de\"", store);
         }
 
         private static CurrencyInfo Currency(string code, bool isVirtual)
