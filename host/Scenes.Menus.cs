@@ -133,6 +133,22 @@ namespace Host
             var flagRow = Prefab(canvas, "flagRow").AddComponent<FlagRow>();
             Set(flagRow, "cells", Enumerable.Range(0, 4).Select(index => Child(flagRow.gameObject, "flag" + index).AddComponent<FlagCell>()).ToArray());
             Set(canvas.GetComponentInChildren<FlagsMenu>(true), "flagRowPrefab", flagRow);
+            var hub = canvas.GetComponentInChildren<CharacterMenu>(true);
+            var regions = Child(canvas, "RegionSelectAlert").AddComponent<RegionSelectionMenu>();
+            Set(regions, "regionToggles", new[] { "eu", "us", "asia" }.Select(code =>
+            {
+                var toggle = Child(regions.gameObject, code).AddComponent<RegionToggle>();
+                toggle.gameObject.AddComponent<Toggle>();
+                Set(toggle, "regionCode", code);
+                return toggle;
+            }).ToArray());
+            var languages = Child(canvas, "LanguageSelectAlert").AddComponent<PreferedLanguageSelectionMenu>();
+            Get<Dropdown>(languages, "languageDropdown").options.AddRange(new[] { "English", "Russian" }.Select(name => new Dropdown.OptionData(name)));
+            foreach (var (field, alert) in new[] { ("regionSelectAlert", (Component)regions), ("languageSelectAlert", languages) })
+            {
+                Set(hub, field, alert.GetComponent<Alert>());
+                alert.gameObject.SetActive(false);
+            }
             var rules = canvas.GetComponentInChildren<RulesMenu>(true);
             Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
             Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));

@@ -210,6 +210,20 @@ namespace Tests
             Assert.Contains("\"Flag\":\"de\"", store);
         }
 
+        [Fact]
+        public void M16_RegionAndPreferredLanguageChosenFromTheHubAreSaved()
+        {
+            using var host = new HostProcess();
+
+            Play(host, "click characterMenu/regionSelectButton", "until RegionSelectAlert/us/pingText", "click RegionSelectAlert/us",
+                "click RegionSelectAlert/confirmButton", "until characterMenu/languageSelectButton", "click characterMenu/languageSelectButton",
+                "until LanguageSelectAlert/languageDropdown", "select LanguageSelectAlert/languageDropdown 1", "click LanguageSelectAlert/confirmButton", "wait 1");
+
+            var settings = host.ReadData("settings.json");
+            Assert.Contains("\"region\": \"us\"", settings);
+            Assert.Contains("\"preferredLanguage\": \"ru\"", settings);
+        }
+
         private static CurrencyInfo Currency(string code, bool isVirtual)
         {
             var currency = ScriptableObject.CreateInstance<CurrencyInfo>();
