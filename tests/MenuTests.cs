@@ -224,6 +224,20 @@ namespace Tests
             Assert.Contains("\"preferredLanguage\": \"ru\"", settings);
         }
 
+        [Fact]
+        public void M15_ReferrerAlertShowsTheOwnCodeAndItsRewardsAndCopiesTheCode()
+        {
+            using var host = new HostProcess();
+
+            var output = Play(host, "click characterMenu/friendListButton", "until friendListMenu/inviteReferralButton", "click friendListMenu/inviteReferralButton",
+                "until socialsAlert/copyReferrerIdButton", "screen", "click socialsAlert/copyReferrerIdButton", "until Notification/messageText \"referrerIdCopied\"");
+
+            var id = (string)JArray.Parse(host.ReadData("playfab-store.json"))[0]["PlayFabId"];
+            Assert.Contains($"socialsAlert/referrerIdText \"{id}\"", output);
+            Assert.Contains("socialsAlert/referrerRewardAmountText \"10\"", output);
+            Assert.Contains("socialsAlert/referralRewardAmountText \"5\"", output);
+        }
+
         private static CurrencyInfo Currency(string code, bool isVirtual)
         {
             var currency = ScriptableObject.CreateInstance<CurrencyInfo>();
