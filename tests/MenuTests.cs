@@ -238,6 +238,20 @@ namespace Tests
             Assert.Contains("socialsAlert/referralRewardAmountText \"5\"", output);
         }
 
+        [Fact]
+        public void M5_ControlsOpenAndTheMapperSavesLayoutB()
+        {
+            using var host = new HostProcess();
+
+            var output = Play(host, "click characterMenu/settingsButton", "until settingsMenu/mapperButton", "click settingsMenu/controlsButtonSteam",
+                "until controlsMenu/backButton", "click controlsMenu/backButton", "wait 1", "click settingsMenu/mapperButton", "until mapperHandler/buttonB", "click mapperHandler/buttonB",
+                "click mapperHandler/save", "until Notification/messageText \"savesChanged\"");
+
+            Assert.Contains("Router: /character/settings/controls", output);
+            Assert.Contains("Router: /character/settings/mapper", output);
+            Assert.Contains("\"mapId\": \"OptionB\"", host.ReadData("settings.json"));
+        }
+
         private static CurrencyInfo Currency(string code, bool isVirtual)
         {
             var currency = ScriptableObject.CreateInstance<CurrencyInfo>();
