@@ -44,7 +44,7 @@ namespace Host
             foreach (var type in new[]
             {
                 typeof(AdRewardsAlert), typeof(SpecialOfferConfirmation), typeof(ChestInfoNotification), typeof(UpgradeConfirmation),
-                typeof(UpgradeNotification), typeof(FriendGiftAlert), typeof(RewardNotification), typeof(TeamInviteAlert),
+                typeof(UpgradeNotification), typeof(RewardNotification),
                 typeof(MonsterCouponConfirmation), typeof(InviteConfirmation), typeof(InviteNotification), typeof(KickNotification), typeof(GiftNotification)
             })
             {
@@ -149,6 +149,8 @@ namespace Host
                 Set(hub, field, alert.GetComponent<Alert>());
                 alert.gameObject.SetActive(false);
             }
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= SliderButtons;
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += SliderButtons;
             var rules = canvas.GetComponentInChildren<RulesMenu>(true);
             Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
             Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
@@ -181,6 +183,22 @@ namespace Host
                 return tab;
             }).ToArray();
             coinsMenu.initialTab = coinsMenu.tabs[0];
+        }
+
+        /// <summary>
+        /// Once the menu scene is built: the slider buttons' pointer down and up triggers (the gift alert's).
+        /// </summary>
+        private static void SliderButtons(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
+        {
+            foreach (var slider in Object.FindObjectsOfType<ExtendedSlider>(true))
+            {
+                foreach (var button in new[] { Get<Button>(slider, "decButton"), Get<Button>(slider, "incButton") }.Where(button => !button.GetComponent<UnityEngine.EventSystems.EventTrigger>()))
+                {
+                    button.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>().triggers.AddRange(
+                        new[] { UnityEngine.EventSystems.EventTriggerType.PointerDown, UnityEngine.EventSystems.EventTriggerType.PointerUp }
+                            .Select(id => new UnityEngine.EventSystems.EventTrigger.Entry { eventID = id }));
+                }
+            }
         }
 
         /// <summary>

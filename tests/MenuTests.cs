@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using ElteVan.Mimicry.Seasons.Chests;
 using ElteVan.Mimicry.Seasons.Rewards;
@@ -250,6 +251,28 @@ namespace Tests
             Assert.Contains("Router: /character/settings/controls", output);
             Assert.Contains("Router: /character/settings/mapper", output);
             Assert.Contains("\"mapId\": \"OptionB\"", host.ReadData("settings.json"));
+        }
+
+        [Fact]
+        public void M13_FriendListShowsAFriendOffersAGiftAndRemovesTheFriend()
+        {
+            using var host = new HostProcess();
+            host.Play(SignedIn);
+            File.Delete(Path.Combine(host.DataFolder, "playerprefs.json"));
+            host.Play(SignedIn.Take(5).Select(line => line.Replace("Tester", "Buddy")).Append("until characterMenu/playButton").ToArray());
+            // The server's state after an accepted friend request (requests travel between two clients in one room).
+            var store = JArray.Parse(host.ReadData("playfab-store.json"));
+            store[0]["Friends"] = new JArray(store[1]["PlayFabId"]);
+            store[1]["Friends"] = new JArray(store[0]["PlayFabId"]);
+            File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
+
+            var output = host.Play("until characterMenu/friendListButton", "click characterMenu/friendListButton", "until cellPrefab(Clone)/playerNameText \"Tester\"",
+                "click cellPrefab(Clone)/giftButton", "until friendGiftAlert/premiumButton", "screen", "click friendGiftAlert/closeButton",
+                "click cellPrefab(Clone)/joinButton", "until DefaultConfirmation/positiveButton", "click DefaultConfirmation/positiveButton", "wait 1");
+
+            Assert.Contains("friendGiftAlert/friendDisplayNameText \"Tester\"", output);
+            Assert.Contains("ExecuteCloudScript revokeFriendship", output);
+            Assert.All(JArray.Parse(host.ReadData("playfab-store.json")), account => Assert.Empty(account["Friends"]));
         }
 
         private static CurrencyInfo Currency(string code, bool isVirtual)
