@@ -275,6 +275,46 @@ namespace Tests
             Assert.All(JArray.Parse(host.ReadData("playfab-store.json")), account => Assert.Empty(account["Friends"]));
         }
 
+        [Fact]
+        public void LevelComesFromJetonsAndUpgradePointsAreThreePerLevelLessTheSpentSkillLevels()
+        {
+            using var host = new HostProcess();
+            host.Play(SignedIn);
+            var store = JArray.Parse(host.ReadData("playfab-store.json"));
+            store[0]["Statistics"] = new JObject { ["JETON"] = 350 };
+            store[0]["ReadOnlyData"]["player_skills"] = "{\"human\":[{\"name\":\"regeneration\",\"level\":10}],\"monster\":[]}";
+            File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
+
+            var output = host.Play("until characterMenu/playerLevelText \"3\"", "screen", "click characterMenu/upgradeButton", "until regeneration/price", "screen");
+
+            Assert.Contains("characterMenu/playerXpText \"50/300\"", output);
+            Assert.Contains("characterMenu/upgradePointCounter \"-1\"", output);
+            Assert.Contains("upgradeMenu/nextPointsLevelText \"4\"", output);
+            Assert.Contains("regeneration/price \"55\"", output);
+        }
+
+        [Fact]
+        public void OffersStayOffForHalfAnHourAfterTheirEndAndThenOpenANewHour()
+        {
+            using var host = new HostProcess();
+            host.Play(SignedIn);
+            string EndedAgo(int minutes)
+            {
+                var settings = JObject.Parse(host.ReadData("settings.json"));
+                settings["offerEndTime"] = DateTime.Now.AddMinutes(-minutes).ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                File.WriteAllText(Path.Combine(host.DataFolder, "settings.json"), settings.ToString());
+                return host.Play("until characterMenu/playButton", "wait 1", "screen");
+            }
+
+            var paused = EndedAgo(10);
+            var renewed = EndedAgo(40);
+
+            Assert.DoesNotContain("characterMenu/offerButton", paused);
+            Assert.Contains("characterMenu/offerButton/timer/text \"00:59:", renewed);
+            var end = DateTime.Parse((string)JObject.Parse(host.ReadData("settings.json"))["offerEndTime"], System.Globalization.CultureInfo.InvariantCulture);
+            Assert.InRange(end, DateTime.Now.AddMinutes(55), DateTime.Now.AddMinutes(61));
+        }
+
         private static CurrencyInfo Currency(string code, bool isVirtual)
         {
             var currency = ScriptableObject.CreateInstance<CurrencyInfo>();
