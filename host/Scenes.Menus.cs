@@ -56,6 +56,8 @@ namespace Host
                 popup.AddComponent(type);
                 popup.SetActive(false);
             }
+            var chestInfo = canvas.GetComponentInChildren<ChestInfoNotification>(true);
+            Set(chestInfo, "cells", Enumerable.Range(1, 3).Select(index => Child(chestInfo.gameObject, "reward" + index).AddComponent<ChestRewardInfo>()).ToArray());
             var router = canvas.transform.Find("Router");
             foreach (var popup in router.GetComponentsInChildren<Alert>(true).Concat<Component>(router.GetComponentsInChildren<SurveyAlert>(true))
                 .Concat(router.GetComponentsInChildren<ReferrerAlert>(true)).Concat(router.GetComponentsInChildren<NewGameHintPanel>(true)))
@@ -105,6 +107,10 @@ namespace Host
                 {
                     Set(rewards, "cellPrefab", SeasonRow(canvas));
                     Get<Slider>(rewards, "sliderProgress").gameObject.AddComponent<RectTransform>();
+                }
+                if (content is ChestsPanel chests)
+                {
+                    Set(chests, "cells", Enumerable.Range(1, 3).Select(index => Child(chests.gameObject, "chest" + index).AddComponent<ChestCell>()).ToArray());
                 }
                 if (content is SeasonTaskMenu tasks)
                 {

@@ -276,6 +276,31 @@ namespace Tests
         }
 
         [Fact]
+        public void M10_GameChestStartsOpeningIsOpenedForGoldAndClaimed()
+        {
+            using var host = new HostProcess();
+            host.Play(SignedIn);
+            // A chest won in a match, as the server keeps it.
+            var store = JArray.Parse(host.ReadData("playfab-store.json"));
+            store[0]["ScriptData"]["ChestsState"]["game"] = JArray.Parse("[{\"id\":\"g1\",\"type\":\"Bronze\",\"status\":\"Closed\",\"duration\":3600000}]");
+            File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
+
+            var output = host.Play("until characterMenu/playButton", "click characterMenu/trainingSeasonsButton", "until battlePassMenu/TabChestsPanel/button",
+                "click battlePassMenu/TabChestsPanel/button", "until ChestsPanel/chest1/priceText \"6\"", "click ChestsPanel/chest1/buttonOpen",
+                "until ChestInfoNotification/unlockButton", "screen", "click ChestInfoNotification/unlockButton", "wait 1", "click ChestInfoNotification/openButton", "wait 1",
+                "click ChestInfoNotification/closeButton", "wait 1");
+
+            Assert.Contains("ChestInfoNotification/reward1/nameText \"Seasons/Silver: 50-100\"", output);
+            Assert.Contains("ExecuteCloudScript openGameChest", output);
+            Assert.Contains("ExecuteCloudScript buyGameChest", output);
+            Assert.Contains("ExecuteCloudScript rewardGameChest", output);
+            var account = JArray.Parse(host.ReadData("playfab-store.json"))[0];
+            Assert.Equal(20 - 6 + 2, (int)account["Currencies"]["GD"]);
+            Assert.InRange((int)account["Currencies"]["SL"], 350, 400);
+            Assert.Empty(account["ScriptData"]["ChestsState"]["game"]);
+        }
+
+        [Fact]
         public void LevelComesFromJetonsAndUpgradePointsAreThreePerLevelLessTheSpentSkillLevels()
         {
             using var host = new HostProcess();
