@@ -137,6 +137,7 @@ namespace Host
             BuildMenus(managers, canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             BuildLobby(canvas);
+            BuildMatchMenu(canvas);
             AddMenuServices(managers, canvas);
             managers.SetActive(true);
             canvas.SetActive(true);
