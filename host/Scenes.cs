@@ -134,6 +134,7 @@ namespace Host
             router.fadeDuration = 0.3f;
             Rows(canvas);
             BuildSignIn(managers, canvas);
+            BuildMenus(managers, canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             BuildLobby(canvas);
             AddMenuServices(managers, canvas);
