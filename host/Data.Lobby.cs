@@ -38,19 +38,6 @@ namespace Host
         }
 
         /// <summary>
-        /// The rules pages: two sections, the first of two pages.
-        /// </summary>
-        public static ElteVan.Mimicry.UI.Menus.RuleInfo[] Rules(string prefix)
-        {
-            var goal = new I2.Loc.LocalizedString { mTerm = prefix + "Goal" };
-            return new[] { goal, goal, new I2.Loc.LocalizedString { mTerm = prefix + "Monster" } }.Select((section, i) => new ElteVan.Mimicry.UI.Menus.RuleInfo
-            {
-                section = section,
-                description = new I2.Loc.LocalizedString { mTerm = prefix + "Rule" + i }
-            }).ToArray();
-        }
-
-        /// <summary>
         /// What a bot draws its look from: a head and hair per gender where the wardrobe has none,
         /// and one piece in each clothing category.
         /// </summary>

@@ -89,9 +89,6 @@ namespace Host
             var age = Popup<AgeConfirmation>(character.gameObject, "ageSelectAlert");
             (Get<Slider>(age, "ageSlider").minValue, Get<Slider>(age, "ageSlider").maxValue) = (6, 18);
             Set(character, "ageSelectAlert", age.GetComponent<Alert>());
-            var rules = canvas.GetComponentInChildren<RulesMenu>(true);
-            Set(rules, "rules", Data.Rules("rules"));
-            Set(rules, "rulesDeathmatch", Data.Rules("rulesDeathmatch"));
             Set(character, "playWithFriendsAlert", Popup<PlayWithFriendsMenu>(character.gameObject, "playWithFriendsAlert").GetComponent<Alert>());
 
             var selectMap = canvas.GetComponentInChildren<SelectMapMenu>(true);

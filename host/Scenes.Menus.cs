@@ -39,8 +39,6 @@ namespace Host
             Set(shopManager, "infos", shop.Items.Where(item => !skins.Skins.Contains(item)).ToList());
             Set(managers.GetComponentInChildren<SpecialOfferManager>(true), "configs", Data.Offers(shop));
 
-            Child(managers, "GameModeManager").AddComponent<GameModeManager>().Also(modes => Set(modes, "infos", new[] { GameMode.Default, GameMode.Deathmatch }
-                .Select(mode => Data.Asset<GameModeInfo>(mode.ToString(), info => (info.mode, info.title) = (mode, new I2.Loc.LocalizedString { mTerm = "GameModes/" + mode }))).ToArray()));
             foreach (var type in new[]
             {
                 typeof(AdRewardsAlert), typeof(SpecialOfferConfirmation), typeof(ChestInfoNotification), typeof(UpgradeConfirmation),

@@ -37,7 +37,7 @@ namespace Tests
             Assert.Contains("SetPhase Tasks", output);
             Assert.Contains("FinishReason: SabotageCompleted, GamePhase: End", output);
             Assert.Contains("PlayFabGameEventHandler: player_sabotage_complete {\"xp\":50,\"silver\":10", output);
-            Assert.Contains("\"SL\":10", host.ReadData("playfab-store.json").Replace(" ", ""));
+            Assert.Contains("\"SL\":310", host.ReadData("playfab-store.json").Replace(" ", ""));
             Assert.Contains("Router: /team", output[output.IndexOf("Startup: Start after match finish (in room)")..]);
         }
 
