@@ -52,7 +52,9 @@ namespace UnityEngine
             Invokes.Clear();
             Destroys.Clear();
             Time.Reset();
-            context?.Clear();
+            // Pending continuations still run (against destroyed objects they fail and are logged),
+            // so what they hold, such as an async lock, is released for the next start.
+            context?.Drain();
         }
 
         /// <summary>
@@ -471,14 +473,6 @@ namespace UnityEngine
             public override void Send(SendOrPostCallback d, object state) => d(state);
 
             public override SynchronizationContext CreateCopy() => this;
-
-            public void Clear()
-            {
-                lock (queue)
-                {
-                    queue.Clear();
-                }
-            }
 
             public void Drain()
             {
