@@ -474,27 +474,39 @@ namespace UnityEngine
 
             public override SynchronizationContext CreateCopy() => this;
 
+            /// <summary>
+            /// Runs the posted work with this context current, so what it awaits comes back here.
+            /// </summary>
             public void Drain()
             {
-                for (var i = 0; i < 100000; i++)
+                var previous = Current;
+                SetSynchronizationContext(this);
+                try
                 {
-                    (SendOrPostCallback callback, object state) item;
-                    lock (queue)
+                    for (var i = 0; i < 100000; i++)
                     {
-                        if (queue.Count == 0)
+                        (SendOrPostCallback callback, object state) item;
+                        lock (queue)
                         {
-                            return;
+                            if (queue.Count == 0)
+                            {
+                                return;
+                            }
+                            item = queue.Dequeue();
                         }
-                        item = queue.Dequeue();
+                        try
+                        {
+                            item.callback(item.state);
+                        }
+                        catch (Exception e)
+                        {
+                            Debug.LogException(e);
+                        }
                     }
-                    try
-                    {
-                        item.callback(item.state);
-                    }
-                    catch (Exception e)
-                    {
-                        Debug.LogException(e);
-                    }
+                }
+                finally
+                {
+                    SetSynchronizationContext(previous);
                 }
             }
         }
