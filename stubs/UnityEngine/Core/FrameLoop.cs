@@ -53,8 +53,10 @@ namespace UnityEngine
             Destroys.Clear();
             Time.Reset();
             // Pending continuations still run (against destroyed objects they fail and are logged),
-            // so what they hold, such as an async lock, is released for the next start.
+            // so what they hold, such as an async lock, is released for the next start; work that
+            // the old start posts later goes to its own context and is not run.
             context?.Drain();
+            context = new LoopContext();
         }
 
         /// <summary>
