@@ -151,16 +151,5 @@ namespace Host
             var alert = go.AddComponent<Alert>();
             return alert as T ?? go.AddComponent<T>();
         }
-
-        private static T Get<T>(object owner, string field) where T : class
-        {
-            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
-            var type = owner.GetType();
-            while (type.GetField(field, flags) == null)
-            {
-                type = type.BaseType;
-            }
-            return (T)type.GetField(field, flags).GetValue(owner);
-        }
     }
 }

@@ -24,7 +24,7 @@ namespace Host
             {
                 var qte = Own<QTEGameView>(view, "QTEGameView");
                 Set(game, "view", qte);
-                var button = (Rewired.ComponentControls.TouchButton)typeof(QTEGameView).GetField("speedButton", Any).GetValue(qte);
+                var button = Get<Rewired.ComponentControls.TouchButton>(qte, "speedButton");
                 Set(button, "_image", button.gameObject.AddComponent<UnityEngine.UI.Image>());
                 Set(game, "bonusTime", 2f);
             },

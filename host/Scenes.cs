@@ -50,18 +50,22 @@ namespace Host
             return component;
         }
 
-        public static void Set(object target, string field, object value)
+        public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+
+        public static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);
+
+        /// <summary>
+        /// An instance field of the target's type or its bases, private ones too.
+        /// </summary>
+        private static System.Reflection.FieldInfo Field(object target, string field)
         {
-            var type = target.GetType();
-            while (type != null)
+            for (var type = target.GetType(); type != null; type = type.BaseType)
             {
                 var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                 if (info != null)
                 {
-                    info.SetValue(target, value);
-                    return;
+                    return info;
                 }
-                type = type.BaseType;
             }
             throw new ArgumentException($"{target.GetType().Name} has no field {field}");
         }
@@ -150,7 +154,7 @@ namespace Host
         {
             foreach (var settings in root.GetComponentsInChildren<SettingsMenu>(true))
             {
-                var slider = (Component)typeof(SettingsMenu).GetField("microphoneSensitivity", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(settings);
+                var slider = Get<Component>(settings, "microphoneSensitivity");
                 var row = new GameObject(slider.name + "Row");
                 row.transform.SetParent(slider.transform.parent, false);
                 slider.transform.SetParent(row.transform, false);
