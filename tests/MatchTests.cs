@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class MatchTests : EngineTest
+    public partial class MatchTests : EngineTest
     {
         private static Photon.Realtime.Room Room => PhotonNetwork.CurrentRoom;
 

@@ -21,7 +21,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class MiniGameTests : EngineTest
+    public partial class MiniGameTests : EngineTest
     {
         private static SpawnedCharacter Local => SceneSingleton<SpawnManager>.Instance.GetLocalCharacter();
 

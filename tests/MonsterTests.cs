@@ -19,7 +19,7 @@ using EventHandler = Opsive.Shared.Events.EventHandler;
 
 namespace Tests
 {
-    public class MonsterTests : EngineTest
+    public partial class MonsterTests : EngineTest
     {
         private static SpawnManager Spawn => SceneSingleton<SpawnManager>.Instance;
 
