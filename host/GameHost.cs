@@ -41,7 +41,8 @@ namespace Host
                 ["toggle"] = args => Find<Toggle>(args[0]).isOn = !Find<Toggle>(args[0]).isOn,
                 ["slide"] = args => Find<Slider>(args[0]).value = Number(args[1]),
                 ["select"] = args => Select(args[0], int.Parse(args[1], CultureInfo.InvariantCulture)),
-                ["drag"] = args => Drag(args[0], Number(args[1]), Number(args[2])),
+                ["drag"] = args => Drag(args[0], Number(args[1]), Number(args[2]), () => Wait(args.Length > 3 ? Number(args[3]) : 0)),
+                ["spin"] = args => Spin(args[0], Number(args[1]), Number(args[2])),
                 ["press"] = args => Press(args[0]),
                 ["wait"] = args => Wait(Number(args[0])),
                 ["until"] = args => Until(string.Join(" ", args)),
@@ -302,7 +303,11 @@ namespace Host
             Find<Dropdown>(path).value = index;
         }
 
-        public static void Drag(string path, float dx, float dy)
+        /// <summary>
+        /// Presses the object, moves the pointer by (dx, dy), holds it there while `hold` runs (drag's
+        /// optional fourth argument: seconds), then lifts it.
+        /// </summary>
+        public static void Drag(string path, float dx, float dy, Action hold = null)
         {
             var target = Find(path);
             var pointer = Pointer(target);
@@ -320,9 +325,41 @@ namespace Host
             {
                 handler.OnDrag(pointer);
             }
+            hold?.Invoke();
             foreach (var handler in target.GetComponents<IEndDragHandler>())
             {
                 handler.OnEndDrag(pointer);
+            }
+            foreach (var handler in target.GetComponents<IPointerUpHandler>())
+            {
+                handler.OnPointerUp(pointer);
+            }
+        }
+
+        /// <summary>
+        /// Holds the pointer on the object and circles it around the object's centre by the degrees
+        /// (clockwise when positive) over the seconds, one step a frame, then lifts it.
+        /// </summary>
+        private void Spin(string path, float degrees, float seconds)
+        {
+            var target = Find(path);
+            var pointer = Pointer(target);
+            var centre = pointer.position;
+            pointer.position = centre + new Vector2(10, 0);
+            foreach (var handler in target.GetComponents<IPointerDownHandler>())
+            {
+                handler.OnPointerDown(pointer);
+            }
+            var frames = Math.Max(1, (int)Math.Round(seconds / FrameSeconds));
+            for (var i = 1; i <= frames; i++)
+            {
+                var angle = -degrees * i / frames * Mathf.Deg2Rad;
+                pointer.position = centre + 10 * new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
+                foreach (var handler in target.GetComponents<IDragHandler>())
+                {
+                    handler.OnDrag(pointer);
+                }
+                Frame();
             }
             foreach (var handler in target.GetComponents<IPointerUpHandler>())
             {

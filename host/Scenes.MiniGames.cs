@@ -28,6 +28,15 @@ namespace Host
                 Set(button, "_image", button.gameObject.AddComponent<UnityEngine.UI.Image>());
                 Set(game, "bonusTime", 2f);
             },
+            [typeof(ActivateComputer)] = ActivateComputerData,
+            [typeof(ActivateDefence)] = ActivateDefenceData,
+            [typeof(TurnOnCryocapsules)] = TurnOnCryocapsulesData,
+            [typeof(CloseCircuit)] = CloseCircuitData,
+            [typeof(CloseMeteoriteGame)] = CloseMeteoriteData,
+            [typeof(CloseWaterGame)] = CloseWaterData,
+            [typeof(CollectBloodSamples)] = CollectBloodSamplesData,
+            [typeof(CollectCrewAnalyzes)] = CollectCrewAnalyzesData,
+            [typeof(CollectExperimentalPlants)] = CollectExperimentalPlantsData,
             [typeof(DisableSecuritySystem)] = (view, game) =>
             {
                 Set(game, "securityButtons", Buttons<SecurityButton>(view, "Key", 10, (key, i) => Set(key, "currentNumber", i % 10)));
