@@ -75,10 +75,13 @@ namespace Host
         }
 
         /// <summary>
-        /// One instruction: two turns clockwise.
+        /// One instruction: two turns clockwise. The game shows with its view: it turns its dial
+        /// from the instructions a start gives.
         /// </summary>
         private static void CloseMeteoriteData(GameObject view, Component game)
         {
+            Set(game, "activate", new[] { view, game.gameObject });
+            game.gameObject.SetActive(false);
             var input = SpinInput(view, game);
             Set(input, "direction", SpinDirection.Both);
             var data = ScriptableObject.CreateInstance<CloseMeteoriteDataSet>();
@@ -137,6 +140,8 @@ namespace Host
             Set(target, "<FillPartial>k__BackingField", true);
             Set(game, "targetAmpoule", target);
             Set(game, "returnButton", Child(view, "Return").AddComponent<Button>());
+            var sound = Get<Component>(game, "sound");
+            Set(sound, "waterDripping", new[] { Get<AudioClip>(sound, "restart") });
         }
 
         private static void CollectCrewAnalyzesData(GameObject view, Component game)

@@ -18,10 +18,11 @@ namespace Tests
             var model = Play<ActivateComputer>();
             var view = Object.FindObjectOfType<ActivateComputerView>();
             var attempts = Scenes.Get<TextMeshProUGUI>(view, "currentAttemptsText");
+            // A wrong pick is a word not picked before (renamed to its text when picked).
             void Pick(bool right)
             {
                 var shown = Scenes.Get<TextMeshProUGUI>(view, "rightText").text;
-                var cell = Object.FindObjectsOfType<TextCell>().First(x => x.CurrentText.All(char.IsLetter) && x.CurrentText == shown == right);
+                var cell = GameHost.Find("View/Cells").GetComponentsInChildren<TextCell>().First(x => x.CurrentText.All(char.IsLetter) && (right ? x.CurrentText == shown : x.CurrentText != shown && x.name != x.CurrentText));
                 cell.name = cell.CurrentText;
                 Click("Cells/" + cell.name);
             }
@@ -65,7 +66,7 @@ namespace Tests
         public void G10_CloseCircuitLightsTheLampWhenTheTurnedTileJoinsItToTheStart()
         {
             var model = Play<CloseCircuit>();
-            var cells = Object.FindObjectsOfType<СircuitCell>();
+            var cells = GameHost.Find("View/Tiles").GetComponentsInChildren<СircuitCell>();
             cells.Single(x => x.Type == СircuitCellType.Default).name = "Middle";
             for (var i = 0; i < 2 && !model.Completed; i++)
             {
@@ -119,7 +120,7 @@ namespace Tests
         {
             var model = Play<CollectBloodSamples>();
             var target = GameHost.Find<Ampoule>("View/Target");
-            var samples = Object.FindObjectsOfType<Ampoule>().Where(x => x != target).ToArray();
+            var samples = GameHost.Find("View/Ampoules").GetComponentsInChildren<Ampoule>();
             samples[0].name = "Sample1";
             samples[1].name = "Sample2";
             DragTo("Sample1", target);
