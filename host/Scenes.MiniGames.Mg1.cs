@@ -93,7 +93,7 @@ namespace Host
         }
 
         /// <summary>
-        /// Without pressure drift: the valve's speed alone must stay in the band.
+        /// Without pressure drift: the valve's speed alone must stay in the band. The water sound loops.
         /// </summary>
         private static void CloseWaterData(GameObject view, Component game)
         {
@@ -101,6 +101,9 @@ namespace Host
             Set(game, "minPressure", 0f);
             Set(game, "maxPressure", 0f);
             Set(game, "minPressureModule", 0f);
+            var water = Get<AudioSource>(Get<Component>(game, "sound"), "waterSource");
+            water.clip = new AudioClip { name = "Water" };
+            water.loop = true;
         }
 
         /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using ElteVan.Mimicry.MiniGames;
+using ElteVan.Mimicry.Objects.Interactive.Events;
+using ElteVan.Mimicry.Utility.Events;
 using Host;
 using TMPro;
 using UnityEngine;
@@ -102,6 +104,9 @@ namespace Tests
             Assert.Equal(0f, bar.fillAmount);
             Host.Execute("spin View/Joystick 1440 16");
             UntilDone(model);
+            var water = Scenes.Get<AudioSource>(Object.FindObjectOfType<CloseWaterSound>(), "waterSource");
+            Host.Run(() => EventBus.Dispatch(new MiniGameAbilityUpdated(model)));
+            Assert.False(water.isPlaying, "the closed game's water sound stops");
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace ElteVan.Mimicry.MiniGames
         public void StopSound()
         {
             spinSource.Stop();
-            waterSource.Play();
+            waterSource.Stop();
         }
 
         /// <summary>
