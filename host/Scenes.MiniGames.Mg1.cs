@@ -16,8 +16,8 @@ namespace Host
             var cells = Child(view, "Cells").AddComponent<RectTransform>();
             cells.sizeDelta = new Vector2(1000, 400);
             Set(game, "cellParent", cells);
-            Set(game, "textCellObj", TextCell(game, "Word"));
-            Set(game, "noiseCellObj", TextCell(game, "Noise"));
+            Set(game, "textCellObj", WordCell(game, "Word"));
+            Set(game, "noiseCellObj", WordCell(game, "Noise"));
             Set(game, "words", new[] { "ALPHA", "BRAVO", "DELTA" });
             Set(game, "noiseSymbols", new[] { '#', '%' });
             Set(game, "minNoiseCharCount", 1);
@@ -25,7 +25,7 @@ namespace Host
             Set(game, "attemptsCount", 2);
         }
 
-        private static TextCell TextCell(Component game, string name)
+        private static TextCell WordCell(Component game, string name)
         {
             var cell = Prefab(game, name);
             cell.AddComponent<RectTransform>();
