@@ -41,7 +41,7 @@ namespace Host
                 ["toggle"] = args => Find<Toggle>(args[0]).isOn = !Find<Toggle>(args[0]).isOn,
                 ["slide"] = args => Find<Slider>(args[0]).value = Number(args[1]),
                 ["select"] = args => Select(args[0], int.Parse(args[1], CultureInfo.InvariantCulture)),
-                ["drag"] = args => Drag(args[0], Number(args[1]), Number(args[2])),
+                ["drag"] = args => Drag(args[0], Number(args[1]), Number(args[2]), args.Length > 3 ? Math.Max(1, (int)(Number(args[3]) / FrameSeconds)) : 1, Frame),
                 ["press"] = args => Press(args[0]),
                 ["wait"] = args => Wait(Number(args[0])),
                 ["until"] = args => Until(string.Join(" ", args)),
@@ -302,7 +302,10 @@ namespace Host
             Find<Dropdown>(path).value = index;
         }
 
-        public static void Drag(string path, float dx, float dy)
+        /// <summary>
+        /// Drags over the given number of frames (e.g. "drag PATH dx dy seconds"), the pointer moving evenly.
+        /// </summary>
+        public static void Drag(string path, float dx, float dy, int frames = 1, Action frame = null)
         {
             var target = Find(path);
             var pointer = Pointer(target);
@@ -314,11 +317,18 @@ namespace Host
             {
                 handler.OnBeginDrag(pointer);
             }
-            pointer.delta = new Vector2(dx, dy);
-            pointer.position += pointer.delta;
-            foreach (var handler in target.GetComponents<IDragHandler>())
+            for (var i = 0; i < frames; i++)
             {
-                handler.OnDrag(pointer);
+                if (i > 0)
+                {
+                    frame();
+                }
+                pointer.delta = new Vector2(dx, dy) / frames;
+                pointer.position += pointer.delta;
+                foreach (var handler in target.GetComponents<IDragHandler>())
+                {
+                    handler.OnDrag(pointer);
+                }
             }
             foreach (var handler in target.GetComponents<IEndDragHandler>())
             {

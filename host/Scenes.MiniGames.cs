@@ -72,6 +72,14 @@ namespace Host
                 Set(game, "minSwitchTime", 0.3f);
                 Set(game, "maxSwitchTime", 0.9f);
             },
+            [typeof(PowerOffRoverGame)] = PowerOffRoverData,
+            [typeof(RepairElectricBox)] = RepairElectricBoxData,
+            [typeof(RetrievePersonalRecords)] = SamplesData,
+            [typeof(TakeSamples)] = SamplesData,
+            [typeof(SendSOS)] = SendSOSData,
+            [typeof(TakeDocuments)] = TakeDocumentsData,
+            [typeof(TakeFilms)] = TakeFilmsData,
+            [typeof(TurnOnAntennas)] = TurnOnAntennasData,
             [typeof(MineBuilding)] = (view, game) => Set(game, "buttons", Buttons<CombinationButton>(view, "Key", 9, (key, i) => Set(key, "currentNumber", i))),
 
         };
