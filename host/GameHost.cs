@@ -256,7 +256,7 @@ namespace Host
             return component != null ? component : throw new ArgumentException($"no {typeof(T).Name} at {path}");
         }
 
-        private static PointerEventData Pointer(GameObject target) => new PointerEventData(EventSystem.current) { position = target.transform.position };
+        private static PointerEventData Pointer(GameObject target) => new PointerEventData(EventSystem.current) { position = target.transform.position, pressEventCamera = target.GetComponentInParent<Camera>() };
 
         public static void Click(string path)
         {

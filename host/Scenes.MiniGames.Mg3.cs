@@ -144,6 +144,33 @@ namespace Host
         }
 
         /// <summary>
+        /// A board seen by its own camera; the trail runs right from the start through two nodes to
+        /// the finish.
+        /// </summary>
+        private static void TrailGameData(GameObject view, Component game)
+        {
+            view.AddComponent<Camera>();
+            var board = Child(view, "Board");
+            board.AddComponent<RectTransform>().sizeDelta = new Vector2(1000, 1000);
+            board.AddComponent<Collider>();
+            Set(game, "startPosition", Child(view, "Start").transform);
+            var circle = Own<TrailGameView>(view, "Circle");
+            Set(circle, "circle", circle.gameObject.AddComponent<SpriteRenderer>());
+            circle.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(10, 10);
+            circle.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            Set(game, "view", circle);
+            Set(game, "nodes", new[] { 100, 200, 300 }.Select(x =>
+            {
+                var node = Own<TrailNode>(view, x < 300 ? "Node" + x / 100 : "Finish");
+                node.transform.localPosition = new Vector3(x, 0, 0);
+                var area = node.gameObject.AddComponent<BoxCollider2D>();
+                (area.isTrigger, area.size) = (true, new Vector2(20, 20));
+                Set(node, "<Type>k__BackingField", x < 300 ? TrailNodeType.Default : TrailNodeType.Finish);
+                return node;
+            }).ToArray());
+        }
+
+        /// <summary>
         /// The stick's centre lies 50 px below where a drag starts, so a sideways drag turns it.
         /// </summary>
         private static void TurnOnAntennasData(GameObject view, Component game)

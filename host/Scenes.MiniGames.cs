@@ -79,6 +79,7 @@ namespace Host
             [typeof(SendSOS)] = SendSOSData,
             [typeof(TakeDocuments)] = TakeDocumentsData,
             [typeof(TakeFilms)] = TakeFilmsData,
+            [typeof(TrailGame)] = TrailGameData,
             [typeof(TurnOnAntennas)] = TurnOnAntennasData,
             [typeof(MineBuilding)] = (view, game) => Set(game, "buttons", Buttons<CombinationButton>(view, "Key", 9, (key, i) => Set(key, "currentNumber", i))),
 

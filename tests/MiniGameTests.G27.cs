@@ -116,6 +116,16 @@ namespace Tests
         }
 
         [Fact]
+        public void G38_TrailGameIsDraggedThroughTheNodesToTheFinishAndAReleaseOnTheWayStartsAgain()
+        {
+            var model = Play<TrailGame>();
+            Host.Execute("drag Circle 150 0 0.5");
+            Assert.Equal(Vector3.zero, GameHost.Find("Circle").transform.localPosition);
+            Host.Execute("drag Circle 350 0 1");
+            UntilDone(model);
+        }
+
+        [Fact]
         public void G39_TurnOnAntennasIsTurnedUntilTheTestShowsASignal()
         {
             var model = Play<TurnOnAntennas>();

@@ -107,6 +107,7 @@ namespace ElteVan.Mimicry.MiniGames
             else if (node.Type == TrailNodeType.Finish)
             {
                 miniGame.CompleteGame();
+                miniGame.CloseGame();
             }
         }
 

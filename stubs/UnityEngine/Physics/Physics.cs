@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.Physics (plain stand-in: the world has no geometry, so every query hits
-// nothing).
+// nothing, except that a ray hits a collider on a UI element where it crosses the element's rect).
+using System.Linq;
+
 namespace UnityEngine
 {
     public static class Physics
@@ -9,9 +11,12 @@ namespace UnityEngine
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            hitInfo = default;
-            return false;
+            var hit = Object.FindObjectsOfType<Collider>().FirstOrDefault(c => c.enabled && c.transform is RectTransform rect && Inside(rect.rect, rect.InverseTransformPoint(ray.origin)));
+            hitInfo = hit == null ? default : new RaycastHit { point = ray.origin, collider = hit, transform = hit.transform };
+            return hit != null;
         }
+
+        private static bool Inside(Rect rect, Vector3 point) => point.x >= rect.xMin && point.x <= rect.xMax && point.y >= rect.yMin && point.y <= rect.yMax;
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
