@@ -41,7 +41,7 @@ namespace Host
                 ["toggle"] = args => Find<Toggle>(args[0]).isOn = !Find<Toggle>(args[0]).isOn,
                 ["slide"] = args => Find<Slider>(args[0]).value = Number(args[1]),
                 ["select"] = args => Select(args[0], int.Parse(args[1], CultureInfo.InvariantCulture)),
-                ["drag"] = args => Drag(args[0], Number(args[1]), Number(args[2]), () => Wait(args.Length > 3 ? Number(args[3]) : 0)),
+                ["drag"] = args => Drag(args[0], Number(args[1]), Number(args[2]), args.Length > 3 ? Math.Max(1, (int)(Number(args[3]) / FrameSeconds)) : 1, Frame, () => Wait(args.Length > 4 ? Number(args[4]) : 0)),
                 ["spin"] = args => Spin(args[0], Number(args[1]), Number(args[2])),
                 ["press"] = args => Press(args[0]),
                 ["wait"] = args => Wait(Number(args[0])),
@@ -257,7 +257,7 @@ namespace Host
             return component != null ? component : throw new ArgumentException($"no {typeof(T).Name} at {path}");
         }
 
-        private static PointerEventData Pointer(GameObject target) => new PointerEventData(EventSystem.current) { position = target.transform.position };
+        private static PointerEventData Pointer(GameObject target) => new PointerEventData(EventSystem.current) { position = target.transform.position, pressEventCamera = target.GetComponentInParent<Camera>() };
 
         public static void Click(string path)
         {
@@ -304,10 +304,10 @@ namespace Host
         }
 
         /// <summary>
-        /// Presses the object, moves the pointer by (dx, dy), holds it there while `hold` runs (drag's
-        /// optional fourth argument: seconds), then lifts it.
+        /// Drags over the given number of frames (e.g. "drag PATH dx dy seconds"), the pointer moving evenly,
+        /// then holds it there while `hold` runs (the fifth argument: seconds) before lifting it.
         /// </summary>
-        public static void Drag(string path, float dx, float dy, Action hold = null)
+        public static void Drag(string path, float dx, float dy, int frames = 1, Action frame = null, Action hold = null)
         {
             var target = Find(path);
             var pointer = Pointer(target);
@@ -319,11 +319,18 @@ namespace Host
             {
                 handler.OnBeginDrag(pointer);
             }
-            pointer.delta = new Vector2(dx, dy);
-            pointer.position += pointer.delta;
-            foreach (var handler in target.GetComponents<IDragHandler>())
+            for (var i = 0; i < frames; i++)
             {
-                handler.OnDrag(pointer);
+                if (i > 0)
+                {
+                    frame();
+                }
+                pointer.delta = new Vector2(dx, dy) / frames;
+                pointer.position += pointer.delta;
+                foreach (var handler in target.GetComponents<IDragHandler>())
+                {
+                    handler.OnDrag(pointer);
+                }
             }
             hold?.Invoke();
             foreach (var handler in target.GetComponents<IEndDragHandler>())

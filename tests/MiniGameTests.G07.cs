@@ -181,7 +181,7 @@ namespace Tests
         private void DragTo(string name, Component to)
         {
             var offset = to.transform.position - GameHost.Find(name).transform.position;
-            Host.Execute(FormattableString.Invariant($"drag {name} {offset.x} {offset.y} 1"));
+            Host.Execute(FormattableString.Invariant($"drag {name} {offset.x} {offset.y} 0 1"));
         }
     }
 }
