@@ -41,7 +41,8 @@ namespace Host
                 ["toggle"] = args => Find<Toggle>(args[0]).isOn = !Find<Toggle>(args[0]).isOn,
                 ["slide"] = args => Find<Slider>(args[0]).value = Number(args[1]),
                 ["select"] = args => Select(args[0], int.Parse(args[1], CultureInfo.InvariantCulture)),
-                ["drag"] = args => Drag(args[0], Number(args[1]), Number(args[2])),
+                ["drag"] = args => Drag(args[0], Number(args[1]), Number(args[2]), args.Length > 3 ? Number(args[3]) : 0, Frame),
+                ["spin"] = args => Spin(args[0], Number(args[1]), Number(args[2])),
                 ["press"] = args => Press(args[0]),
                 ["wait"] = args => Wait(Number(args[0])),
                 ["until"] = args => Until(string.Join(" ", args)),
@@ -302,7 +303,11 @@ namespace Host
             Find<Dropdown>(path).value = index;
         }
 
-        public static void Drag(string path, float dx, float dy)
+        /// <summary>
+        /// Presses the target and moves the pointer by (dx, dy), spread over the seconds' frames
+        /// (frame runs one frame), then releases it.
+        /// </summary>
+        public static void Drag(string path, float dx, float dy, float seconds = 0, Action frame = null)
         {
             var target = Find(path);
             var pointer = Pointer(target);
@@ -314,15 +319,51 @@ namespace Host
             {
                 handler.OnBeginDrag(pointer);
             }
-            pointer.delta = new Vector2(dx, dy);
-            pointer.position += pointer.delta;
-            foreach (var handler in target.GetComponents<IDragHandler>())
+            var steps = frame == null ? 1 : Math.Max(1, (int)(seconds / FrameSeconds));
+            for (var i = 0; i < steps; i++)
             {
-                handler.OnDrag(pointer);
+                pointer.delta = new Vector2(dx, dy) / steps;
+                pointer.position += pointer.delta;
+                foreach (var handler in target.GetComponents<IDragHandler>())
+                {
+                    handler.OnDrag(pointer);
+                }
+                frame?.Invoke();
             }
             foreach (var handler in target.GetComponents<IEndDragHandler>())
             {
                 handler.OnEndDrag(pointer);
+            }
+            foreach (var handler in target.GetComponents<IPointerUpHandler>())
+            {
+                handler.OnPointerUp(pointer);
+            }
+        }
+
+        /// <summary>
+        /// Holds the pointer 50 units off the target's centre and circles it the given turns
+        /// (negative: counter-clockwise) over the seconds, then releases it.
+        /// </summary>
+        private void Spin(string path, float turns, float seconds)
+        {
+            var target = Find(path);
+            var pointer = Pointer(target);
+            var centre = pointer.position;
+            var steps = Math.Max(1, (int)(seconds / FrameSeconds));
+            pointer.position = centre + new Vector2(50, 0);
+            foreach (var handler in target.GetComponents<IPointerDownHandler>())
+            {
+                handler.OnPointerDown(pointer);
+            }
+            for (var i = 1; i <= steps; i++)
+            {
+                var angle = -turns * 2 * Mathf.PI * i / steps;
+                pointer.position = centre + 50 * new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
+                foreach (var handler in target.GetComponents<IDragHandler>())
+                {
+                    handler.OnDrag(pointer);
+                }
+                Frame();
             }
             foreach (var handler in target.GetComponents<IPointerUpHandler>())
             {

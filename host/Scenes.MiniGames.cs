@@ -37,6 +37,9 @@ namespace Host
                 Set(data, "<PasswordHints>k__BackingField", new[] { new DisableSecuritySystemData.HintPassword { HintText = "4 2", PasswordValue = "4 2" } });
                 Set(game, "passwordHintsData", data);
             },
+            [typeof(PlaceEmbryosInHibernators)] = PlaceEmbryosData,
+            [typeof(KeysGame)] = KeysData,
+            [typeof(DisinfectVentilation)] = DisinfectVentilationData,
             [typeof(SetStationToRemoteControl)] = (view, game) =>
             {
                 Set(game, "buttons", Buttons<ComputerButton>(view, "Key", 4));
