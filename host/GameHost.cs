@@ -305,7 +305,7 @@ namespace Host
 
         /// <summary>
         /// Presses the target and moves the pointer by (dx, dy), spread over the seconds' frames
-        /// (frame runs one frame), then releases it.
+        /// (frame runs one frame); given frames, it holds still for a quarter second before release.
         /// </summary>
         public static void Drag(string path, float dx, float dy, float seconds = 0, Action frame = null)
         {
@@ -320,13 +320,16 @@ namespace Host
                 handler.OnBeginDrag(pointer);
             }
             var steps = frame == null ? 1 : Math.Max(1, (int)(seconds / FrameSeconds));
-            for (var i = 0; i < steps; i++)
+            for (var i = 0; i < steps + (frame == null ? 0 : 15); i++)
             {
-                pointer.delta = new Vector2(dx, dy) / steps;
-                pointer.position += pointer.delta;
-                foreach (var handler in target.GetComponents<IDragHandler>())
+                if (i < steps)
                 {
-                    handler.OnDrag(pointer);
+                    pointer.delta = new Vector2(dx, dy) / steps;
+                    pointer.position += pointer.delta;
+                    foreach (var handler in target.GetComponents<IDragHandler>())
+                    {
+                        handler.OnDrag(pointer);
+                    }
                 }
                 frame?.Invoke();
             }
