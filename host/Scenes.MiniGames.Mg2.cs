@@ -48,6 +48,137 @@ namespace Host
             Mine(game);
         }
 
+        private static void DynamiteData(GameObject view, Component game)
+        {
+            var spawner = Get<DynamiteSpawner>(game, "spawner");
+            var places = Child(view, "Places").transform;
+            Set(game, "places", places);
+            Set(spawner, "placesParent", places);
+            Set(spawner, "parent", view.transform);
+            Set(spawner, "spawnAreas", new[] { Item<RectTransform>(view, "Table", 0, -200) });
+            Set(spawner, "wrongAngleOffset", 20f);
+            var sticks = Item<SticksPlace>(places.gameObject, "Sticks", -150, 200);
+            Set(sticks, "sticksPoints", new[] { Child(sticks.gameObject, "Point1").transform, Child(sticks.gameObject, "Point2").transform });
+            var scotch = Item<ScotchPlace>(places.gameObject, "Scotch", 150, 200);
+            foreach (var place in new DynamitePlace[] { sticks, scotch })
+            {
+                Set(place, "Collider", Box(place.gameObject));
+                Set(place, "grabDuration", 0.2f);
+            }
+            Set(game, "sticksPlace", sticks);
+            Set(game, "scotchPlace", scotch);
+            Set(spawner, "stick", new DynamiteSpawner.ElementData { Prefab = Draggable(Prefab<DynamiteElement>(spawner, "Stick")), ValidElements = 2, MinVrongElements = 1, MaxVrongElements = 2 });
+            Set(spawner, "scotch", new DynamiteSpawner.ElementData { Prefab = Draggable(Prefab<DynamiteElement>(spawner, "Scotch")), ValidElements = 1 });
+            Mine(game);
+        }
+
+        private static void CopyDataData(GameObject view, Component game)
+        {
+            var spawner = Get<FilesSpawner>(game, "spawner");
+            Set(game, "startStorage", Item<DataStorage>(view, "Start", -200, 0));
+            Set(game, "targetStorage", Item<DataStorage>(view, "Target", 200, 0));
+            foreach (var storage in view.GetComponentsInChildren<DataStorage>(true))
+            {
+                Box(storage.gameObject).size = new Vector2(200, 400);
+            }
+            Draggable(Prefab<FileBehaviour>(spawner, "prefab"));
+            Set(spawner, "parent", Get<DataStorage>(game, "startStorage").transform);
+            Set(spawner, "dataSets", new[] { ScriptableObject.CreateInstance<FillingGameData>() });
+            Mine(game);
+        }
+
+        /// <summary>
+        /// A one-obstacle track of Length 6 s; the character leaves its lane when swiped up.
+        /// </summary>
+        private static void ContactEarthData(GameObject view, Component game)
+        {
+            var input = Item<SwipeInput>(view, "Swipe", 0, 0);
+            Set(input, "sensetivity", 1f);
+            Set(input, "smooth", 10f);
+            Set(game, "input", input);
+            var character = Item<RunnerCharacter>(view, "Character", 0, 0);
+            Set(character, "body", character.gameObject.AddComponent<Rigidbody2D>());
+            Box(character.gameObject).size = new Vector2(50, 50);
+            Set(character, "mask", (LayerMask)(1 << 8));
+            Set(character, "speed", 3000f);
+            Set(game, "character", character);
+            Set(game, "startPoint", Child(view, "StartPoint").transform);
+            var field = Get<RunnerField>(game, "field");
+            Set(field, "<Length>k__BackingField", 6f);
+            Set(field, "startTrackkPoint", Item<RectTransform>(view, "TrackStart", 300, 0));
+            Set(field, "level", Item<RectTransform>(view, "Level", 300, 0));
+            Set(field, "obstaclesSpaceMin", 200f);
+            Set(field, "obstaclesSpaceMax", 200f);
+            Set(field, "obstaclesCount", 1);
+            var spawner = Get<RunnerObstacleSpawner>(field, "spawner");
+            Set(spawner, "parent", Get<RectTransform>(field, "level"));
+            var slot = Prefab<RectTransform>(spawner, "Slot");
+            slot.gameObject.layer = 8;
+            Box(slot.gameObject);
+            Set(spawner, "obstacles", new[] { slot });
+            var obstacle = Prefab<ObstacleView>(spawner, "Obstacle");
+            var sprite = new Sprite { name = "rock" };
+            Set(sprite, "<rect>k__BackingField", new Rect(0, 0, 100, 100));
+            Get<Image>(obstacle, "image").sprite = sprite;
+            Set(obstacle, "rectTransform", obstacle.gameObject.AddComponent<RectTransform>());
+            Set(spawner, "obstacleViews", new[] { obstacle });
+            Mine(game);
+        }
+
+        /// <summary>
+        /// Two still infected cells to scan for a second each (CollectTissueSamples, SearchingGame).
+        /// </summary>
+        private static void ScanData(GameObject view, Component game)
+        {
+            var glass = Draggable(Item<SearchingGlass>(view, "Glass", 0, -200));
+            Box(glass.gameObject).size = new Vector2(50, 50);
+            Set(game, "glass", glass);
+            Set(game, "startGlassPosition", Child(view, "GlassStart").transform);
+            Get<Transform>(game, "startGlassPosition").position = glass.transform.position;
+            var area = Item<RectTransform>(view, "Tissue", 0, 100);
+            Set(game, "spawnArea", area);
+            var cells = Enumerable.Range(1, 2).Select(i =>
+            {
+                var cell = Item<InfectedCell>(view, "Cell" + i, 0, 100);
+                Set(cell, "body", cell.gameObject.AddComponent<Rigidbody2D>());
+                Set(cell, "speed", 0f);
+                Box(cell.gameObject).size = new Vector2(30, 30);
+                return cell;
+            }).ToArray();
+            Set(game, "infectedCells", cells);
+            Set(game, "cells", cells.Cast<OrganicCell>().ToArray());
+            Set(game, "timeToDetect", 1f);
+            if (game is CollectTissueSamples)
+            {
+                Set(game, "positionsAreas", new[] { area });
+                Set(Get<CollectTissueSamplesView>(game, "view"), "counterImages", cells.Select(x => Child(x.gameObject, "Counter").AddComponent<Image>()).ToArray());
+            }
+            else
+            {
+                Set(Get<SearchingGameView>(game, "view"), "collectedImages", cells.Select(x => Own<DetectedCellView>(view, "Slot" + x.name)).ToArray());
+            }
+            Mine(game);
+        }
+
+        /// <summary>
+        /// Each handle turns with its own spin joystick; the input follows the stick at once.
+        /// </summary>
+        private static void CollectWaterSamplesData(GameObject view, Component game)
+        {
+            foreach (var side in new[] { "Left", "Right" })
+            {
+                var input = Item<SpinInput>(view, side, side == "Left" ? -150 : 150, 0);
+                var joystick = input.gameObject.AddComponent<SpinJoystick>();
+                Get<RectTransform>(joystick, "handle").sizeDelta = Vector2.zero;
+                Set(joystick, "stickDistance", 1f);
+                Set(input, "joystick", joystick);
+                Set(input, "smoothInput", 0.01f);
+                Set(game, "input" + side, input);
+            }
+            Set(game, "infelicityAngle", 10);
+            Mine(game);
+        }
+
         /// <summary>
         /// The game's component T on a new object at (x, y).
         /// </summary>
@@ -83,13 +214,19 @@ namespace Host
         }
 
         /// <summary>
-        /// The owner's placeholder in the field, kept as a prefab under an inactive holder.
+        /// A prefab under the owner's inactive holder: the owner's placeholder in the field of
+        /// that name, else a new one.
         /// </summary>
-        private static T Prefab<T>(Component owner, string field) where T : Component
+        private static T Prefab<T>(Component owner, string name) where T : Component
         {
             var holder = Child(owner.gameObject, "Prefabs");
             holder.SetActive(false);
-            var prefab = Get<T>(owner, field);
+            System.Reflection.FieldInfo field = null;
+            for (var type = owner.GetType(); type != null && field == null; type = type.BaseType)
+            {
+                field = type.GetField(name, Any);
+            }
+            var prefab = field != null ? (T)field.GetValue(owner) : Item<T>(holder, name, 0, 0);
             prefab.transform.SetParent(holder.transform, false);
             return prefab;
         }

@@ -40,6 +40,12 @@ namespace Host
             [typeof(PlaceEmbryosInHibernators)] = PlaceEmbryosData,
             [typeof(KeysGame)] = KeysData,
             [typeof(DisinfectVentilation)] = DisinfectVentilationData,
+            [typeof(DynamiteGame)] = DynamiteData,
+            [typeof(CopyDataGame)] = CopyDataData,
+            [typeof(ContactEarthGame)] = ContactEarthData,
+            [typeof(CollectTissueSamples)] = ScanData,
+            [typeof(SearchingGame)] = ScanData,
+            [typeof(CollectWaterSamples)] = CollectWaterSamplesData,
             [typeof(SetStationToRemoteControl)] = (view, game) =>
             {
                 Set(game, "buttons", Buttons<ComputerButton>(view, "Key", 4));

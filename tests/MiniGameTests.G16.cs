@@ -61,6 +61,122 @@ namespace Tests
             UntilDone(model);
         }
 
+        [Fact]
+        public void G23_DynamiteTakesOnlyPiecesTurnedLikeThePlaces()
+        {
+            var model = Play<DynamiteGame>();
+            var places = GameHost.Find("View/Places").transform;
+            var pieces = Object.FindObjectsOfType<DynamiteElement>().Where(x => x.gameObject.activeInHierarchy).ToArray();
+            Host.Run(() => pieces.Select((x, i) => x.name = x.name.Replace("(Clone)", i.ToString())).ToList());
+            var wrong = pieces.First(x => Quaternion.Angle(x.transform.rotation, places.rotation) > 1);
+            DragTo(wrong, GameHost.Find("View/Places/Sticks").transform.position, 0.5f);
+            Host.Wait(1);
+            Assert.False(wrong.transform.IsChildOf(places));
+            foreach (var piece in pieces.Where(x => x != wrong && Quaternion.Angle(x.transform.rotation, places.rotation) < 1))
+            {
+                DragTo(piece, GameHost.Find(piece.name.StartsWith("Stick") ? "View/Places/Sticks" : "View/Places/Scotch").transform.position, 0.5f);
+                Host.Wait(0.5f);
+            }
+            UntilDone(model);
+        }
+
+        [Fact]
+        public void G20_CopyDataTakesFilesThatAddUpToTheTargetExactly()
+        {
+            var model = Play<CopyDataGame>();
+            var target = Scenes.Get<decimal>(Object.FindObjectOfType<CopyDataGame>(), "targetMemory");
+            var files = Object.FindObjectsOfType<FileBehaviour>().Where(x => x.gameObject.activeInHierarchy).ToArray();
+            Host.Run(() => files.Select((x, i) => x.name = "File" + i).ToList());
+            var subset = Enumerable.Range(1, (1 << files.Length) - 1).Select(mask => files.Where((_, i) => (mask & (1 << i)) != 0).ToArray()).First(x => x.Sum(f => f.Memory) == target);
+            var wrong = files.First(x => !subset.Contains(x) && x.Memory != target);
+            DragTo(wrong, GameHost.Find("View/Target").transform.position, 0.5f);
+            Assert.False(model.Completed);
+            foreach (var file in subset)
+            {
+                DragTo(file, GameHost.Find("View/Target").transform.position, 0.5f);
+            }
+            DragTo(wrong, GameHost.Find("View/Start").transform.position, 0.5f);
+            UntilDone(model);
+        }
+
+        [Fact]
+        public void FillingGameSpawnerTargetIsTheSumOfSomeOfTheSpawnedValues()
+        {
+            Host.Run(() =>
+            {
+                var data = ScriptableObject.CreateInstance<FillingGameData>();
+                Scenes.Set(data, "changeEndingAfterRound", true);
+                Scenes.Set(data, "endingForAll", true);
+                Scenes.Set(data, "endingNumber", 5);
+                var spawner = new GameObject("Spawner").AddComponent<FilesSpawner>();
+                var prefab = new GameObject("File").AddComponent<FileBehaviour>();
+                Scenes.Set(spawner, "prefab", prefab);
+                Scenes.Set(spawner, "dataSets", new[] { data });
+                Scenes.Set(spawner, "maxSamples", 5);
+                var values = spawner.Spawn(out var sum).Select(x => x.Memory).ToArray();
+                Assert.Equal(5, values.Length);
+                Assert.All(values, x => Assert.Equal(0.5m, x % 1));
+                Assert.Equal(values.OrderByDescending(x => x), values);
+                Assert.Contains(Enumerable.Range(0, 1 << 5), mask => Enumerable.Range(0, 5).Count(i => (mask & (1 << i)) != 0) is 3 or 4 && values.Where((_, i) => (mask & (1 << i)) != 0).Sum() == sum);
+            });
+        }
+
+        [Fact]
+        public void G19_ContactEarthRunnerSurvivesTheTrackWhenSwipedOutOfTheObstaclesLane()
+        {
+            var model = Play<ContactEarthGame>();
+            Host.Wait(7);
+            Assert.False(model.Completed, "the obstacle hit the runner: the track started again");
+            Host.Execute("drag View/Swipe 0 200 0.5");
+            Assert.True(GameHost.Find("View/Character").transform.position.y > 100);
+            UntilDone(model);
+        }
+
+        [Fact]
+        public void G16_CollectTissueSamplesScansEachCellUnderTheGlass() => Scan<CollectTissueSamples>();
+
+        [Fact]
+        public void G17_SearchingGameScansEachCellUnderTheGlass() => Scan<SearchingGame>();
+
+        /// <summary>
+        /// A cell left before its scan ends stays unscanned; each one held under the glass for
+        /// the scan time is scanned.
+        /// </summary>
+        private void Scan<T>() where T : BaseMiniGame
+        {
+            var model = Play<T>();
+            var glass = GameHost.Find<SearchingGlass>("View/Glass");
+            var cells = Object.FindObjectsOfType<InfectedCell>();
+            var start = glass.transform.position;
+            DragTo(glass, cells[0].transform.position, 0.3f);
+            DragTo(glass, start, 0.3f);
+            Host.Wait(1.5f);
+            Assert.All(cells, x => Assert.True(x.Active));
+            while (cells.FirstOrDefault(x => x.Active) is { } cell)
+            {
+                DragTo(glass, cell.transform.position, 0.3f);
+                Host.Wait(2);
+            }
+            UntilDone(model);
+        }
+
+        [Fact]
+        public void G18_CollectWaterSamplesDripsWithOneHandleRightAndFlowsWithBoth()
+        {
+            var model = Play<CollectWaterSamples>();
+            var drops = Scenes.Get<ParticleSystem>(Object.FindObjectOfType<CollectWaterSamplesView>(), "waterDropParticles");
+            for (var i = 0; i < 40 && !drops.isPlaying; i++)
+            {
+                Host.Execute("spin View/Left 0.05 0.2");
+            }
+            Assert.True(drops.isPlaying && !model.Completed);
+            for (var i = 0; i < 40 && !model.Completed; i++)
+            {
+                Host.Execute("spin View/Right -0.05 0.2");
+            }
+            UntilDone(model);
+        }
+
         /// <summary>
         /// Drags the object from where it is to the position, over the seconds.
         /// </summary>
