@@ -103,6 +103,8 @@ namespace Host
             Set(character, "speed", 3000f);
             Set(game, "character", character);
             Set(game, "startPoint", Child(view, "StartPoint").transform);
+            Set(game, "activate", new[] { view, game.gameObject });
+            game.gameObject.SetActive(false);
             var field = Get<RunnerField>(game, "field");
             Set(field, "<Length>k__BackingField", 6f);
             Set(field, "startTrackkPoint", Item<RectTransform>(view, "TrackStart", 300, 0));
@@ -173,6 +175,7 @@ namespace Host
                 Set(joystick, "stickDistance", 1f);
                 Set(input, "joystick", joystick);
                 Set(input, "smoothInput", 0.01f);
+                Set(input, "direction", SpinDirection.Both);
                 Set(game, "input" + side, input);
             }
             Set(game, "infelicityAngle", 10);
