@@ -41,8 +41,8 @@ namespace Host
                 ["toggle"] = args => Find<Toggle>(args[0]).isOn = !Find<Toggle>(args[0]).isOn,
                 ["slide"] = args => Find<Slider>(args[0]).value = Number(args[1]),
                 ["select"] = args => Select(args[0], int.Parse(args[1], CultureInfo.InvariantCulture)),
-                ["drag"] = args => Drag(args[0], Number(args[1]), Number(args[2]), args.Length > 3 ? Number(args[3]) : 0, Frame),
-                ["spin"] = args => Spin(args[0], Number(args[1]), Number(args[2])),
+                ["drag"] = args => Drag(args[0], t => t * new Vector2(Number(args[1]), Number(args[2])), args.Length > 3 ? Number(args[3]) : 0, Frame),
+                ["spin"] = args => Drag(args[0], t => 50 * new Vector2(Mathf.Cos(-2 * Mathf.PI * Number(args[1]) * t), Mathf.Sin(-2 * Mathf.PI * Number(args[1]) * t)), Number(args[2]), Frame),
                 ["press"] = args => Press(args[0]),
                 ["wait"] = args => Wait(Number(args[0])),
                 ["until"] = args => Until(string.Join(" ", args)),
@@ -303,14 +303,18 @@ namespace Host
             Find<Dropdown>(path).value = index;
         }
 
+        public static void Drag(string path, float dx, float dy) => Drag(path, t => t * new Vector2(dx, dy), 0, null);
+
         /// <summary>
-        /// Presses the target and moves the pointer by (dx, dy), spread over the seconds' frames
-        /// (frame runs one frame); given frames, it holds still for a quarter second before release.
+        /// Presses the target and moves the pointer along the path (offsets for 0..1); given
+        /// seconds, over their frames and then still for a quarter second, before release.
         /// </summary>
-        public static void Drag(string path, float dx, float dy, float seconds = 0, Action frame = null)
+        private static void Drag(string path, Func<float, Vector2> along, float seconds, Action frame)
         {
             var target = Find(path);
             var pointer = Pointer(target);
+            var origin = pointer.position;
+            pointer.position += along(0);
             foreach (var handler in target.GetComponents<IPointerDownHandler>())
             {
                 handler.OnPointerDown(pointer);
@@ -319,54 +323,26 @@ namespace Host
             {
                 handler.OnBeginDrag(pointer);
             }
-            var steps = frame == null ? 1 : Math.Max(1, (int)(seconds / FrameSeconds));
-            for (var i = 0; i < steps + (frame == null ? 0 : 15); i++)
+            var steps = seconds > 0 ? Math.Max(1, (int)(seconds / FrameSeconds)) : 1;
+            for (var i = 1; i <= steps + (seconds > 0 ? 15 : 0); i++)
             {
-                if (i < steps)
+                if (i <= steps)
                 {
-                    pointer.delta = new Vector2(dx, dy) / steps;
+                    pointer.delta = origin + along((float)i / steps) - pointer.position;
                     pointer.position += pointer.delta;
                     foreach (var handler in target.GetComponents<IDragHandler>())
                     {
                         handler.OnDrag(pointer);
                     }
                 }
-                frame?.Invoke();
+                if (seconds > 0)
+                {
+                    frame();
+                }
             }
             foreach (var handler in target.GetComponents<IEndDragHandler>())
             {
                 handler.OnEndDrag(pointer);
-            }
-            foreach (var handler in target.GetComponents<IPointerUpHandler>())
-            {
-                handler.OnPointerUp(pointer);
-            }
-        }
-
-        /// <summary>
-        /// Holds the pointer 50 units off the target's centre and circles it the given turns
-        /// (negative: counter-clockwise) over the seconds, then releases it.
-        /// </summary>
-        private void Spin(string path, float turns, float seconds)
-        {
-            var target = Find(path);
-            var pointer = Pointer(target);
-            var centre = pointer.position;
-            var steps = Math.Max(1, (int)(seconds / FrameSeconds));
-            pointer.position = centre + new Vector2(50, 0);
-            foreach (var handler in target.GetComponents<IPointerDownHandler>())
-            {
-                handler.OnPointerDown(pointer);
-            }
-            for (var i = 1; i <= steps; i++)
-            {
-                var angle = -turns * 2 * Mathf.PI * i / steps;
-                pointer.position = centre + 50 * new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
-                foreach (var handler in target.GetComponents<IDragHandler>())
-                {
-                    handler.OnDrag(pointer);
-                }
-                Frame();
             }
             foreach (var handler in target.GetComponents<IPointerUpHandler>())
             {

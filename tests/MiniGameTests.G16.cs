@@ -177,6 +177,27 @@ namespace Tests
             UntilDone(model);
         }
 
+        [Fact]
+        public void SwipeInputFollowsTheDragEasesBackWhenHeldStillAndStopsOnRelease()
+        {
+            SwipeInput swipe = null;
+            Host.Run(() => swipe = new GameObject("Swipe").AddComponent<SwipeInput>());
+            Scenes.Set(swipe, "sensetivity", 1f);
+            Scenes.Set(swipe, "smooth", 10f);
+            Host.Frame();
+            var pointer = new UnityEngine.EventSystems.PointerEventData(null) { position = Vector2.zero };
+            swipe.OnBeginDrag(pointer);
+            pointer.position = new Vector2(0, 12);
+            swipe.OnDrag(pointer);
+            Assert.Equal(2f, swipe.Direction.y, 2);
+            Host.Wait(0.5f);
+            Assert.InRange(swipe.Direction.y, 0f, 0.05f);
+            pointer.position = new Vector2(0, 24);
+            swipe.OnDrag(pointer);
+            swipe.OnEndDrag(pointer);
+            Assert.Equal(Vector2.zero, swipe.Direction);
+        }
+
         /// <summary>
         /// Drags the object from where it is to the position, over the seconds.
         /// </summary>
