@@ -46,6 +46,15 @@ namespace Host
                 Set(data, "<PasswordHints>k__BackingField", new[] { new DisableSecuritySystemData.HintPassword { HintText = "4 2", PasswordValue = "4 2" } });
                 Set(game, "passwordHintsData", data);
             },
+            [typeof(PlaceEmbryosInHibernators)] = PlaceEmbryosData,
+            [typeof(KeysGame)] = KeysData,
+            [typeof(DisinfectVentilation)] = DisinfectVentilationData,
+            [typeof(DynamiteGame)] = DynamiteData,
+            [typeof(CopyDataGame)] = CopyDataData,
+            [typeof(ContactEarthGame)] = ContactEarthData,
+            [typeof(CollectTissueSamples)] = ScanData,
+            [typeof(SearchingGame)] = ScanData,
+            [typeof(CollectWaterSamples)] = CollectWaterSamplesData,
             [typeof(SetStationToRemoteControl)] = (view, game) =>
             {
                 Set(game, "buttons", Buttons<ComputerButton>(view, "Key", 4));
