@@ -45,6 +45,7 @@ namespace Host
             // A bot's view is a room object: the Photon stand-in gives it no owner to read the monster form from.
             colliders.enabled = !bot;
 
+            HumanAbilities(character);
             var form = new MonsterForm();
             Set(form, "humanObject", human);
             Set(form, "colliderController", colliders);
@@ -134,6 +135,7 @@ namespace Host
             var trigger = Child(door, "Trigger");
             trigger.AddComponent<CapsuleCollider>();
             Set(door.AddComponent<DoorLock>(), "trigger", trigger.AddComponent<SwitchTrigger>());
+            AidStation(level);
         }
     }
 }

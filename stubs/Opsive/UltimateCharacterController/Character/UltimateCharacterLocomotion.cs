@@ -99,24 +99,38 @@ namespace Opsive.UltimateCharacterController.Character
             {
                 foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
                 {
-                    var target = field.GetValue(ability) switch { GameObject o when o != null => o.transform, Component c when c != null => c.transform, _ => null };
-                    var source = target == null ? null : target.GetComponentInParent<UltimateCharacterLocomotion>(true);
-                    if (source == null || source == this)
+                    if (field.GetValue(ability) is Array array && field.FieldType.GetElementType().IsSubclassOf(typeof(UnityEngine.Object)))
                     {
-                        continue;
+                        var copy = Array.CreateInstance(field.FieldType.GetElementType(), array.Length);
+                        for (var i = 0; i < array.Length; i++)
+                        {
+                            copy.SetValue(Mine(array.GetValue(i), field.FieldType.GetElementType()), i);
+                        }
+                        field.SetValue(ability, copy);
                     }
-                    var path = "";
-                    for (var t = target; t != source.transform; t = t.parent)
+                    else
                     {
-                        path = path.Length == 0 ? t.name : t.name + "/" + path;
-                    }
-                    var mine = path.Length == 0 ? transform : transform.Find(path);
-                    if (mine != null)
-                    {
-                        field.SetValue(ability, field.FieldType == typeof(GameObject) ? mine.gameObject : mine.GetComponent(field.FieldType));
+                        field.SetValue(ability, Mine(field.GetValue(ability), field.FieldType));
                     }
                 }
             }
+        }
+
+        private object Mine(object value, Type type)
+        {
+            var target = value switch { GameObject o when o != null => o.transform, Component c when c != null => c.transform, _ => null };
+            var source = target == null ? null : target.GetComponentInParent<UltimateCharacterLocomotion>(true);
+            if (source == null || source == this)
+            {
+                return value;
+            }
+            var path = "";
+            for (var t = target; t != source.transform; t = t.parent)
+            {
+                path = path.Length == 0 ? t.name : t.name + "/" + path;
+            }
+            var mine = path.Length == 0 ? transform : transform.Find(path);
+            return mine == null ? value : type == typeof(GameObject) ? mine.gameObject : mine.GetComponent(type);
         }
 
         public virtual void Start()

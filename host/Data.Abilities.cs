@@ -1,0 +1,21 @@
+using ElteVan.Mimicry.Shop;
+using Opsive.Shared.Inventory;
+
+namespace Host
+{
+    public static partial class Data
+    {
+        /// <summary>
+        /// The items and suits the human abilities spend, carry or wear; one set per map, shared by its characters.
+        /// </summary>
+        public class AbilityItems
+        {
+            public ItemDefinitionBase AidKit = Asset<ItemDefinitionBase>("AidKit", _ => { });
+            public ItemDefinitionBase EnergyDrink = Asset<ItemDefinitionBase>("EnergyDrink", _ => { });
+            public ItemDefinitionBase Box = Asset<ItemDefinitionBase>("Box", _ => { });
+            public ItemDefinitionBase Flamethrower = Asset<ItemDefinitionBase>("Flamethrower", _ => { });
+            public ShopItemInfo Suit = Asset<ShopItemInfo>("SpaceSuit", _ => { });
+            public ShopItemInfo PremiumSuit = Asset<ShopItemInfo>("SpaceSuitGlow", _ => { });
+        }
+    }
+}

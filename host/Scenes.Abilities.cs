@@ -1,0 +1,80 @@
+using System.Linq;
+using ElteVan.Mimicry.Character;
+using ElteVan.Mimicry.Character.Abilities;
+using ElteVan.Mimicry.Objects.Interactive;
+using ElteVan.Mimicry.UI.Game.Character;
+using ElteVan.Mimicry.Vibration;
+using Opsive.UltimateCharacterController.Character;
+using Opsive.UltimateCharacterController.Character.Abilities;
+using Opsive.UltimateCharacterController.Items;
+using Photon.Pun;
+using UnityEngine;
+using UnityEngine.Audio;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        private static Data.AbilityItems abilityItems;
+
+        /// <summary>
+        /// The human abilities with their items: crouch and stealth, aid kit, energy drink, grab, spacewalk,
+        /// radio voice, skin change and aim; the carried items and the weapon that kills a stunned monster.
+        /// </summary>
+        private static void HumanAbilities(GameObject character)
+        {
+            if (abilityItems == null || abilityItems.AidKit == null)
+            {
+                abilityItems = new Data.AbilityItems();
+            }
+            var items = abilityItems;
+            var legs = Child(character, "Legs");
+            legs.AddComponent<AudioSource>();
+            Child(character, "PlayerInfo").AddComponent<PlayerInfo>();
+            var abilities = new Ability[]
+            {
+                new Crouch(), new Stealth(), new UseAidKit(), new UseEnergyDrink(), new Grab(), new Spacewalk(), new RadioVoice(),
+                new SkinChange(), new ElteVan.Mimicry.Character.Abilities.Aim()
+            };
+            Set(abilities[1], "legs", new[] { legs });
+            Set(abilities[1], "volumeCrouch", 0.2f);
+            Set(abilities[1], "volumeRun", 1f);
+            Set(abilities[2], "itemDefinition", items.AidKit);
+            Set(abilities[2], "delay", 2f);
+            Set(abilities[2], "healthAmount", 50f);
+            Set(abilities[3], "itemDefinition", items.EnergyDrink);
+            Set(abilities[3], "delay", 1f);
+            Set(abilities[3], "boostMultiplier", 1.5f);
+            Set(abilities[3], "boostDuration", 5f);
+            Set(abilities[4], "boostMultiplier", 1.2f);
+            Set(abilities[5], "defaultSuit", items.Suit);
+            Set(abilities[5], "premiumSuit", items.PremiumSuit);
+            Set(abilities[6], "speaker", character.GetComponentInChildren<AudioSource>(true));
+            Set(abilities[6], "radioMixerGroup", new AudioMixerGroup());
+            var locomotion = character.GetComponent<UltimateCharacterLocomotion>();
+            locomotion.Abilities = locomotion.Abilities.Concat(abilities).ToArray();
+
+            foreach (var definition in new[] { items.Box, items.Flamethrower })
+            {
+                var item = Child(character, definition.name).AddComponent<Item>();
+                item.ItemDefinition = definition;
+            }
+            var controller = character.GetComponent<ItemController>();
+            Set(controller, "taskItems", new[] { items.Box });
+            Set(controller, "weaponsImpact", new[] { new ItemDefinitionImpact { ItemDefinition = items.Flamethrower, VibrationImpact = VibrationImpact.Light } });
+            Set(controller, "maxUsableCount", 3);
+            Set(character.GetComponent<MimicryHealth>(), "weaponToKillMonster", items.Flamethrower);
+        }
+
+        /// <summary>
+        /// An aid station on the map.
+        /// </summary>
+        private static void AidStation(GameObject level)
+        {
+            var station = Child(level, "AidStation");
+            station.AddComponent<PhotonView>();
+            station.AddComponent<CapsuleCollider>();
+            station.AddComponent<AidKit>();
+        }
+    }
+}

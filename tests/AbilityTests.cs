@@ -1,0 +1,112 @@
+using System.Linq;
+using ElteVan.Mimicry.Character;
+using ElteVan.Mimicry.Character.Abilities;
+using ElteVan.Mimicry.Game;
+using ElteVan.Mimicry.Game.Levels;
+using ElteVan.Mimicry.Game.Modes;
+using ElteVan.Mimicry.Game.Phases;
+using ElteVan.Mimicry.Game.Spawn;
+using ElteVan.Mimicry.Game.Tasks;
+using ElteVan.Mimicry.Objects.Interactive;
+using ElteVan.Mimicry.Photon;
+using ElteVan.Mimicry.Utility;
+using Opsive.Shared.Inventory;
+using Opsive.UltimateCharacterController.Character.Abilities;
+using Photon.Pun;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class AbilityTests : EngineTest
+    {
+        private static SpawnManager Spawn => SceneSingleton<SpawnManager>.Instance;
+
+        private static SpawnedCharacter Local => Spawn.GetLocalCharacter();
+
+        [Fact]
+        public void G41_CrouchQuietsTheFootstepsThroughStealth()
+        {
+            StartTasks();
+            var legs = Local.GameObject.transform.Find("Legs").GetComponent<AudioSource>();
+            Host.Execute("press Crouch");
+            Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<Crouch>());
+            Assert.Equal(0.2f, legs.volume);
+            Host.Run(() => Local.CharacterLocomotion.GetAbility<Crouch>().StopAbility());
+            Assert.Equal(1f, legs.volume);
+        }
+
+        [Fact]
+        public void G41_AidKitHealsAfterItsDelayAndSpendsTheKitWhileTheEnergyDrinkBoostsTheSpeed()
+        {
+            StartTasks();
+            var health = Local.Health.HealthAttribute;
+            Host.Run(() => Local.ItemController.AddItem(Item("AidKit")));
+            Host.Execute("press UseAidKit");
+            Assert.False(Local.CharacterLocomotion.IsAbilityTypeActive<UseAidKit>());
+
+            Host.Run(() => Local.Health.Damage(100));
+            Host.Run(() => Local.ItemController.AddItem(Item("EnergyDrink")));
+            Host.Execute("press UseAidKit");
+            Host.Execute("press UseEnergyDrink");
+            var speed = Local.CharacterLocomotion.GetAbility<SpeedChange>();
+            var normal = speed.SpeedChangeMultiplier;
+            Host.Wait(1.5f);
+            Assert.Equal(normal * 1.5f, speed.SpeedChangeMultiplier, 3);
+            Assert.Equal(200, health.Value);
+            Host.Wait(1);
+            Assert.Equal(250, health.Value);
+            Assert.False(Local.ItemController.HasItem(Item("AidKit")));
+            Host.Wait(5);
+            Assert.Equal(normal, speed.SpeedChangeMultiplier, 3);
+        }
+
+        [Fact]
+        public void G41_AidStationHoldsTheBotStillAndHealsItToFull()
+        {
+            StartTasks();
+            var bot = Spawn.GetBots()[0];
+            var station = Object.FindObjectOfType<AidKit>();
+            Host.Run(() => bot.Health.Damage(60));
+            Host.Run(() => station.Interact(bot.GameObject));
+            Until(() => bot.CharacterLocomotion.IsAbilityTypeActive<StopMovement>());
+            Host.Wait(3.5f);
+            Assert.Equal(bot.Health.HealthAttribute.MaxValue, bot.Health.HealthAttribute.Value);
+            Assert.False(bot.CharacterLocomotion.IsAbilityTypeActive<StopMovement>());
+        }
+
+        [Fact]
+        public void G41_BotCarryingABoxGrabsItFasterAndWearsTheSuitAndRadioOnTheSpacewalk()
+        {
+            StartTasks();
+            var bot = Spawn.GetBots()[0];
+            var speed = bot.CharacterLocomotion.GetAbility<SpeedChange>();
+            var normal = speed.SpeedChangeMultiplier;
+            Host.Run(() => bot.ItemController.AddItem(Item("Box")));
+            Assert.True(bot.CharacterLocomotion.IsAbilityTypeActive<Grab>());
+            Assert.Equal(normal * 1.2f, speed.SpeedChangeMultiplier, 3);
+            Host.Run(() => bot.ItemController.RemoveItem(Item("Box")));
+            Assert.False(bot.CharacterLocomotion.IsAbilityTypeActive<Grab>());
+            Assert.Equal(normal, speed.SpeedChangeMultiplier, 3);
+
+            var speaker = bot.GameObject.GetComponentInChildren<AudioSource>();
+            Host.Run(() => bot.CharacterLocomotion.GetAbility<Spacewalk>().StartAbility());
+            Host.Run(() => bot.CharacterLocomotion.GetAbility<RadioVoice>().StartAbility());
+            Assert.Equal(new[] { "SpaceSuit" }, bot.GetHumanSkin().skins);
+            Assert.Equal(0f, speaker.spatialBlend);
+            Host.Run(() => bot.CharacterLocomotion.GetAbility<RadioVoice>().StopAbility());
+            Assert.Equal(1f, speaker.spatialBlend);
+        }
+
+        private static ItemDefinitionBase Item(string name) => Local.ItemController.GetComponentsInChildren<Opsive.UltimateCharacterController.Items.Item>(true).Select(i => i.ItemDefinition)
+            .Concat(Local.CharacterLocomotion.GetAbilities<Ability>().Select(a => a switch { UseAidKit or UseEnergyDrink => global::Host.Scenes.Get<ItemDefinitionBase>(a, "itemDefinition"), _ => null }))
+            .First(d => d != null && d.name == name);
+
+        private void StartTasks()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase);
+            Until(() => PhotonNetwork.CurrentRoom != null && PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.Tasks), 60);
+            Until(() => PhotonNetwork.LocalPlayer.IsMonster() && SceneSingleton<TaskManager>.Instance.Tasks.Length > 0);
+        }
+    }
+}
