@@ -14,6 +14,7 @@ namespace Host
             public ItemDefinitionBase EnergyDrink = Asset<ItemDefinitionBase>("EnergyDrink", _ => { });
             public ItemDefinitionBase Box = Asset<ItemDefinitionBase>("Box", _ => { });
             public ItemDefinitionBase Flamethrower = Asset<ItemDefinitionBase>("Flamethrower", _ => { });
+            public ItemDefinitionBase Pistol = Asset<ItemDefinitionBase>("Pistol", _ => { });
             public ShopItemInfo Suit = Asset<ShopItemInfo>("SpaceSuit", _ => { });
             public ShopItemInfo PremiumSuit = Asset<ShopItemInfo>("SpaceSuitGlow", _ => { });
         }

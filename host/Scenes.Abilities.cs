@@ -19,7 +19,7 @@ namespace Host
 
         /// <summary>
         /// The human abilities with their items: crouch and stealth, aid kit, energy drink, grab, spacewalk,
-        /// radio voice, skin change and aim; the carried items and the weapon that kills a stunned monster.
+        /// radio voice, skin change, aim and equip; the carried items and the weapon that kills a stunned monster.
         /// </summary>
         private static void HumanAbilities(GameObject character)
         {
@@ -34,7 +34,7 @@ namespace Host
             var abilities = new Ability[]
             {
                 new Crouch(), new Stealth(), new UseAidKit(), new UseEnergyDrink(), new Grab(), new Spacewalk(), new RadioVoice(),
-                new SkinChange(), new ElteVan.Mimicry.Character.Abilities.Aim()
+                new SkinChange(), new ElteVan.Mimicry.Character.Abilities.Aim(), new ElteVan.Mimicry.Character.Abilities.EquipUnequip()
             };
             Set(abilities[1], "legs", new[] { legs });
             Set(abilities[1], "volumeCrouch", 0.2f);
@@ -54,14 +54,15 @@ namespace Host
             var locomotion = character.GetComponent<UltimateCharacterLocomotion>();
             locomotion.Abilities = locomotion.Abilities.Concat(abilities).ToArray();
 
-            foreach (var definition in new[] { items.Box, items.Flamethrower })
+            foreach (var definition in new[] { items.Box, items.Flamethrower, items.Pistol })
             {
                 var item = Child(character, definition.name).AddComponent<Item>();
                 item.ItemDefinition = definition;
             }
+            character.AddComponent<Opsive.UltimateCharacterController.Inventory.ItemSetManager>();
             var controller = character.GetComponent<ItemController>();
             Set(controller, "taskItems", new[] { items.Box });
-            Set(controller, "weaponsImpact", new[] { new ItemDefinitionImpact { ItemDefinition = items.Flamethrower, VibrationImpact = VibrationImpact.Light } });
+            Set(controller, "weaponsImpact", new[] { items.Flamethrower, items.Pistol }.Select(weapon => new ItemDefinitionImpact { ItemDefinition = weapon, VibrationImpact = VibrationImpact.Light }).ToArray());
             Set(controller, "maxUsableCount", 3);
             Set(character.GetComponent<MimicryHealth>(), "weaponToKillMonster", items.Flamethrower);
         }

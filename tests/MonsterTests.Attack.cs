@@ -1,0 +1,65 @@
+using System.Linq;
+using ElteVan.Mimicry.Character.Abilities;
+using ElteVan.Mimicry.Photon;
+using Opsive.Shared.Inventory;
+using Photon.Pun;
+using UnityEngine;
+using Xunit;
+using EventHandler = Opsive.Shared.Events.EventHandler;
+
+namespace Tests
+{
+    public partial class MonsterTests
+    {
+        [Fact]
+        public void G40_StunnedMonsterDiesOnlyToTheKillWeaponAfterItsFall()
+        {
+            StartTasks();
+            var bot = Spawn.GetBots()[0];
+            TakeForm();
+            Host.Run(() => Monster.Health.Damage(1000));
+            Until(() => Monster.IsStunned());
+            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnStunningFall"));
+            Host.Run(() => bot.ItemController.AddItem(Weapon(bot, "Pistol")));
+            Host.Run(() => Monster.Health.Damage(50, Monster.Position, Vector3.forward, 0, bot.GameObject));
+            Host.Wait(1);
+            Assert.True(Monster.Health.IsAlive());
+
+            Host.Run(() => bot.ItemController.AddItem(Weapon(bot, "Flamethrower")));
+            Assert.Equal("Flamethrower", bot.ItemController.GetActiveWeapon().ItemDefinition.name);
+            Host.Run(() => Monster.Health.Damage(50, Monster.Position, Vector3.forward, 0, bot.GameObject));
+            Until(() => !PhotonNetwork.LocalPlayer.IsAlive());
+            Assert.Equal(bot.Id, Monster.Killer.Id);
+        }
+
+        [Fact]
+        public void G40_MonsterKillsAHumanInItsFormAndThenTakesItsLook()
+        {
+            StartTasks();
+            var bot = Spawn.GetBots()[0];
+            TakeForm();
+            Host.Run(() => bot.Health.Die(bot.Position, Vector3.zero, Monster.GameObject));
+            Assert.False(bot.IsAlive());
+            Host.Execute("press HumanForm");
+            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoHumanComplete"));
+            Until(() => !Monster.IsMonsterForm());
+
+            Host.Execute("press SkinChange");
+            var skinChange = Monster.CharacterLocomotion.GetAbility<SkinChange>();
+            Until(() => skinChange.CurrentName == bot.NickName);
+            Assert.Same(bot.Info.Skin, skinChange.CurrentSkin);
+        }
+
+        private static ItemDefinitionBase Weapon(ElteVan.Mimicry.Game.Spawn.SpawnedCharacter character, string name)
+        {
+            return character.ItemController.GetComponentsInChildren<Opsive.UltimateCharacterController.Items.Item>(true).Single(i => i.ItemDefinition.name == name).ItemDefinition;
+        }
+
+        private void TakeForm()
+        {
+            Host.Execute("press MonsterForm");
+            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoMonsterComplete"));
+            Until(() => Monster.IsMonsterForm());
+        }
+    }
+}
