@@ -1,6 +1,7 @@
 using System.Linq;
 using ElteVan.Mimicry.Character;
 using ElteVan.Mimicry.Character.Abilities;
+using ElteVan.Mimicry.Character.Monsters;
 using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.UI.Game.Character;
 using ElteVan.Mimicry.Vibration;
@@ -65,6 +66,25 @@ namespace Host
             Set(controller, "weaponsImpact", new[] { items.Flamethrower, items.Pistol }.Select(weapon => new ItemDefinitionImpact { ItemDefinition = weapon, VibrationImpact = VibrationImpact.Light }).ToArray());
             Set(controller, "maxUsableCount", 3);
             Set(character.GetComponent<MimicryHealth>(), "weaponToKillMonster", items.Flamethrower);
+        }
+
+        /// <summary>
+        /// The deathmatch's hidden monster tokens; each turns the human that takes it into a monster.
+        /// </summary>
+        private static void MonsterTokens(GameObject managers, GameObject level)
+        {
+            var tokens = Child(level, "MonsterTokens");
+            for (var i = 0; i < 3; i++)
+            {
+                var token = Child(tokens, "Token" + i);
+                token.SetActive(false);
+                token.AddComponent<PhotonView>();
+                token.AddComponent<CapsuleCollider>();
+                token.AddComponent<MonsterTokenInteractable>();
+            }
+            var manager = Child(managers, "MonsterTokenManager").AddComponent<MonsterTokenManager>();
+            Set(manager, "parentTokens", tokens);
+            Set(manager, "maxTokensCount", 2);
         }
 
         /// <summary>

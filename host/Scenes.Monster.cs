@@ -136,6 +136,7 @@ namespace Host
             trigger.AddComponent<CapsuleCollider>();
             Set(door.AddComponent<DoorLock>(), "trigger", trigger.AddComponent<SwitchTrigger>());
             AidStation(level);
+            MonsterTokens(managers, level);
         }
     }
 }

@@ -50,6 +50,20 @@ namespace Tests
             Assert.Same(bot.Info.Skin, skinChange.CurrentSkin);
         }
 
+        [Fact]
+        public void G40_DeathmatchShowsAMonsterTokenThatTurnsItsTakerIntoTheMonster()
+        {
+            StartMatch(ElteVan.Mimicry.Game.Modes.GameMode.Deathmatch, ElteVan.Mimicry.Game.Levels.SceneType.PolarBase);
+            Until(() => PhotonNetwork.CurrentRoom.IsGamePhase(ElteVan.Mimicry.Game.Phases.GamePhase.Tasks) && Monster != null, 60);
+            var tokens = Object.FindObjectsOfType<ElteVan.Mimicry.Objects.Interactive.MonsterTokenInteractable>(true);
+            var token = Assert.Single(tokens, t => t.IsActive);
+            Host.Run(() => ((Opsive.UltimateCharacterController.Traits.IInteractableTarget)token).Interact(Monster.GameObject));
+            Assert.False(token.IsActive);
+            Until(() => Monster.CharacterLocomotion.IsAbilityTypeActive<MonsterForm>());
+            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoMonsterComplete"));
+            Until(() => Monster.IsMonsterForm());
+        }
+
         private static ItemDefinitionBase Weapon(ElteVan.Mimicry.Game.Spawn.SpawnedCharacter character, string name)
         {
             return character.ItemController.GetComponentsInChildren<Opsive.UltimateCharacterController.Items.Item>(true).Single(i => i.ItemDefinition.name == name).ItemDefinition;
