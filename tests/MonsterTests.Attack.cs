@@ -51,7 +51,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G40_DeathmatchShowsAMonsterTokenThatTurnsItsTakerIntoTheMonster()
+        public void G40_DeathmatchShowsMonsterTokensUpToItsCapAndATokenTurnsItsTakerIntoTheMonster()
         {
             StartMatch(ElteVan.Mimicry.Game.Modes.GameMode.Deathmatch, ElteVan.Mimicry.Game.Levels.SceneType.PolarBase);
             Until(() => PhotonNetwork.CurrentRoom.IsGamePhase(ElteVan.Mimicry.Game.Phases.GamePhase.Tasks) && Monster != null, 60);
@@ -62,6 +62,11 @@ namespace Tests
             Until(() => Monster.CharacterLocomotion.IsAbilityTypeActive<MonsterForm>());
             Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoMonsterComplete"));
             Until(() => Monster.IsMonsterForm());
+
+            Host.Wait(21);
+            Assert.Single(tokens, t => t.IsActive);
+            Host.Wait(20);
+            Assert.Single(tokens, t => t.IsActive);
         }
 
         private static ItemDefinitionBase Weapon(ElteVan.Mimicry.Game.Spawn.SpawnedCharacter character, string name)
