@@ -69,7 +69,7 @@ namespace Host
         }
 
         /// <summary>
-        /// The deathmatch's hidden monster tokens; each turns the human that takes it into a monster.
+        /// The camera's aim assist, and the deathmatch's hidden monster tokens; each turns the human that takes it into a monster.
         /// </summary>
         private static void MonsterTokens(GameObject managers, GameObject level)
         {
@@ -82,6 +82,9 @@ namespace Host
                 token.AddComponent<CapsuleCollider>();
                 token.AddComponent<MonsterTokenInteractable>();
             }
+            var camera = managers.transform.Find("CharacterCamera").gameObject;
+            camera.AddComponent<Opsive.UltimateCharacterController.Camera.AimAssist>();
+            camera.AddComponent<ElteVan.Mimicry.Character.Camera.AutoAimController>();
             var manager = Child(managers, "MonsterTokenManager").AddComponent<MonsterTokenManager>();
             Set(manager, "parentTokens", tokens);
             Set(manager, "maxTokensCount", 2);

@@ -9,6 +9,7 @@ using ElteVan.Mimicry.Game.Spawn;
 using ElteVan.Mimicry.Game.Tasks;
 using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.Photon;
+using ElteVan.Mimicry.User.Settings;
 using ElteVan.Mimicry.Utility;
 using Opsive.Shared.Inventory;
 using Opsive.UltimateCharacterController.Character.Abilities;
@@ -96,6 +97,23 @@ namespace Tests
             Assert.Equal(0f, speaker.spatialBlend);
             Host.Run(() => bot.CharacterLocomotion.GetAbility<RadioVoice>().StopAbility());
             Assert.Equal(1f, speaker.spatialBlend);
+        }
+
+        [Fact]
+        public void G41_AimOnlyWithAWeaponAndTheCameraAssistsTheAimAsTheSettingSays()
+        {
+            StartTasks();
+            var aim = Local.CharacterLocomotion.GetAbility<ElteVan.Mimicry.Character.Abilities.Aim>();
+            Host.Execute("press Fire2");
+            Assert.False(aim.IsActive);
+            Host.Run(() => Local.ItemController.AddItem(Item("Pistol")));
+            Host.Execute("press Fire2");
+            Until(() => aim.IsActive);
+
+            var assist = Object.FindObjectOfType<Opsive.UltimateCharacterController.Camera.AimAssist>();
+            Assert.Equal(SettingsManager.Instance.AutoAim, assist.AssistAim);
+            Host.Run(() => SettingsManager.Instance.AutoAim = !assist.AssistAim);
+            Assert.Equal(SettingsManager.Instance.AutoAim, assist.AssistAim);
         }
 
         private static ItemDefinitionBase Item(string name) => Local.ItemController.GetComponentsInChildren<Opsive.UltimateCharacterController.Items.Item>(true).Select(i => i.ItemDefinition)

@@ -69,6 +69,7 @@ namespace Opsive.UltimateCharacterController.Character.Abilities.Items
         public override bool IsConcurrent => true;
     }
 
+    [DefaultInputName("Fire2")]
     public class Aim : ItemAbility
     {
     }

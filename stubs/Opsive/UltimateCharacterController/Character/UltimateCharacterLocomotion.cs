@@ -153,7 +153,7 @@ namespace Opsive.UltimateCharacterController.Character
                 {
                     TryStartAbility(ability);
                 }
-                else if (ability.StartType == Ability.AbilityStartType.ButtonDown && !string.IsNullOrEmpty(ability.InputName) && IsInputButtonDown(ability.InputName))
+                else if (ability.StartType is Ability.AbilityStartType.ButtonDown or Ability.AbilityStartType.ButtonDownContinuous && !string.IsNullOrEmpty(ability.InputName) && IsInputButtonDown(ability.InputName))
                 {
                     TryStartAbility(ability);
                 }
