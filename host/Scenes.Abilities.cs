@@ -4,6 +4,7 @@ using ElteVan.Mimicry.Character.Abilities;
 using ElteVan.Mimicry.Character.Monsters;
 using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.UI.Game.Character;
+using ElteVan.Mimicry.UI.Game.Inventory;
 using ElteVan.Mimicry.Vibration;
 using Opsive.UltimateCharacterController.Character;
 using Opsive.UltimateCharacterController.Character.Abilities;
@@ -88,6 +89,38 @@ namespace Host
             var manager = Child(managers, "MonsterTokenManager").AddComponent<MonsterTokenManager>();
             Set(manager, "parentTokens", tokens);
             Set(manager, "maxTokensCount", 2);
+        }
+
+        /// <summary>
+        /// The inventory panel: two cells for usable items on their own keys, two for the rest.
+        /// </summary>
+        private static void InventoryUI(GameObject canvas)
+        {
+            var panel = Child(canvas, "Inventory");
+            panel.AddComponent<AudioSource>();
+            var prefabs = Child(panel, "Items");
+            prefabs.SetActive(false);
+            var items = new[] { (abilityItems.AidKit, "UseAidKit"), (abilityItems.EnergyDrink, "UseEnergyDrink") }.Select(entry =>
+            {
+                var item = Child(prefabs, entry.Item1.name);
+                item.AddComponent<InventoryIcon>();
+                var component = item.AddComponent<InventoryItem>();
+                Set(component, "itemDefinition", entry.Item1);
+                Set(component, "usable", true);
+                Set(component, "abilityName", entry.Item2);
+                return component;
+            }).ToArray();
+            var cells = Enumerable.Range(0, 4).Select(i =>
+            {
+                var cell = Child(panel, "Cell" + i).AddComponent<InventoryCell>();
+                Set(cell, "usable", i < 2);
+                Set(cell, "actionName", "UseItem" + (i + 1));
+                return cell;
+            }).ToArray();
+            var controller = panel.AddComponent<InventoryController>();
+            Set(controller, "items", items);
+            Set(controller, "cells", cells);
+            Set(controller, "weaponIcon", Child(panel, "Weapon").AddComponent<InventoryIcon>());
         }
 
         /// <summary>

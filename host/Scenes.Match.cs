@@ -162,6 +162,7 @@ namespace Host
             }
             canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
             BuildMonsterLevel(managers, level);
+            InventoryUI(canvas);
             MiniGames(level, canvas, tasks);
             managers.SetActive(true);
             level.SetActive(true);

@@ -63,6 +63,17 @@ namespace Tests
         }
 
         [Fact]
+        public void G41_InventoryShowsThePickedUpAidKitAndItsKeyUsesIt()
+        {
+            StartTasks();
+            Host.Run(() => Local.Health.Damage(100));
+            Host.Run(() => Local.ItemController.AddItem(Item("AidKit")));
+            Assert.Contains("Inventory/Cell0/countText \"1/3\"", Host.Screen());
+            Host.Execute("press UseItem1");
+            Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<UseAidKit>());
+        }
+
+        [Fact]
         public void G41_AidStationHoldsTheBotStillAndHealsItToFull()
         {
             StartTasks();
