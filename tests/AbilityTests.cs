@@ -74,12 +74,14 @@ namespace Tests
         }
 
         [Fact]
-        public void G41_AidStationHoldsTheBotStillAndHealsItToFull()
+        public void G41_AidStationHoldsTheBotStillAndHealsItToFullWhileTheMonsterIsStunned()
         {
             StartTasks();
             var bot = Spawn.GetBots()[0];
             var station = Object.FindObjectOfType<AidKit>();
             Host.Run(() => bot.Health.Damage(60));
+            Host.Run(() => PhotonNetwork.LocalPlayer.Stun(bot));
+            Until(() => Local.IsStunned());
             Host.Run(() => station.Interact(bot.GameObject));
             Until(() => bot.CharacterLocomotion.IsAbilityTypeActive<StopMovement>());
             Host.Wait(3.5f);
