@@ -33,6 +33,23 @@ namespace Tests
         }
 
         [Fact]
+        public void G40_StunLastsItsThirtySecondsLessHalfASecondPerSpeedUpPress()
+        {
+            StartTasks();
+            TakeForm();
+            Host.Run(() => Monster.Health.Damage(1000));
+            Until(() => Monster.CharacterLocomotion.IsAbilityTypeActive<Stunning>());
+            for (var i = 0; i < 4; i++)
+            {
+                Host.Execute("press SpeedUpStunning");
+            }
+            Host.Wait(27.5f);
+            Assert.True(Monster.Health.HealthAttribute.Value < 300);
+            Host.Wait(1);
+            Assert.Equal(300, Monster.Health.HealthAttribute.Value);
+        }
+
+        [Fact]
         public void G40_MonsterKillsAHumanInItsFormAndThenTakesItsLook()
         {
             StartTasks();
