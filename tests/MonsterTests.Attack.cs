@@ -1,0 +1,101 @@
+using System.Linq;
+using ElteVan.Mimicry.Character.Abilities;
+using ElteVan.Mimicry.Photon;
+using Opsive.Shared.Inventory;
+using Photon.Pun;
+using UnityEngine;
+using Xunit;
+using EventHandler = Opsive.Shared.Events.EventHandler;
+
+namespace Tests
+{
+    public partial class MonsterTests
+    {
+        [Fact]
+        public void G40_StunnedMonsterDiesOnlyToTheKillWeaponAfterItsFall()
+        {
+            StartTasks();
+            var bot = Spawn.GetBots()[0];
+            TakeForm();
+            Host.Run(() => Monster.Health.Damage(1000));
+            Until(() => Monster.IsStunned());
+            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnStunningFall"));
+            Host.Run(() => bot.ItemController.AddItem(Weapon(bot, "Pistol")));
+            Host.Run(() => Monster.Health.Damage(50, Monster.Position, Vector3.forward, 0, bot.GameObject));
+            Host.Wait(1);
+            Assert.True(Monster.Health.IsAlive());
+
+            Host.Run(() => bot.ItemController.AddItem(Weapon(bot, "Flamethrower")));
+            Assert.Equal("Flamethrower", bot.ItemController.GetActiveWeapon().ItemDefinition.name);
+            Host.Run(() => Monster.Health.Damage(50, Monster.Position, Vector3.forward, 0, bot.GameObject));
+            Until(() => !PhotonNetwork.LocalPlayer.IsAlive());
+            Assert.Equal(bot.Id, Monster.Killer.Id);
+        }
+
+        [Fact]
+        public void G40_StunLastsItsThirtySecondsLessHalfASecondPerSpeedUpPress()
+        {
+            StartTasks();
+            TakeForm();
+            Host.Run(() => Monster.Health.Damage(1000));
+            Until(() => Monster.CharacterLocomotion.IsAbilityTypeActive<Stunning>());
+            for (var i = 0; i < 4; i++)
+            {
+                Host.Execute("press SpeedUpStunning");
+            }
+            Host.Wait(27.5f);
+            Assert.True(Monster.Health.HealthAttribute.Value < 300);
+            Host.Wait(1);
+            Assert.Equal(300, Monster.Health.HealthAttribute.Value);
+        }
+
+        [Fact]
+        public void G40_MonsterKillsAHumanInItsFormAndThenTakesItsLook()
+        {
+            StartTasks();
+            var bot = Spawn.GetBots()[0];
+            TakeForm();
+            Host.Run(() => bot.Health.Die(bot.Position, Vector3.zero, Monster.GameObject));
+            Assert.False(bot.IsAlive());
+            Host.Execute("press HumanForm");
+            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoHumanComplete"));
+            Until(() => !Monster.IsMonsterForm());
+
+            Host.Execute("press SkinChange");
+            var skinChange = Monster.CharacterLocomotion.GetAbility<SkinChange>();
+            Until(() => skinChange.CurrentName == bot.NickName);
+            Assert.Same(bot.Info.Skin, skinChange.CurrentSkin);
+        }
+
+        [Fact]
+        public void G40_DeathmatchShowsMonsterTokensUpToItsCapAndATokenTurnsItsTakerIntoTheMonster()
+        {
+            StartMatch(ElteVan.Mimicry.Game.Modes.GameMode.Deathmatch, ElteVan.Mimicry.Game.Levels.SceneType.PolarBase);
+            Until(() => PhotonNetwork.CurrentRoom.IsGamePhase(ElteVan.Mimicry.Game.Phases.GamePhase.Tasks) && Monster != null, 60);
+            var tokens = Object.FindObjectsOfType<ElteVan.Mimicry.Objects.Interactive.MonsterTokenInteractable>(true);
+            var token = Assert.Single(tokens, t => t.IsActive);
+            Host.Run(() => ((Opsive.UltimateCharacterController.Traits.IInteractableTarget)token).Interact(Monster.GameObject));
+            Assert.False(token.IsActive);
+            Until(() => Monster.CharacterLocomotion.IsAbilityTypeActive<MonsterForm>());
+            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoMonsterComplete"));
+            Until(() => Monster.IsMonsterForm());
+
+            Host.Wait(21);
+            Assert.Single(tokens, t => t.IsActive);
+            Host.Wait(20);
+            Assert.Single(tokens, t => t.IsActive);
+        }
+
+        private static ItemDefinitionBase Weapon(ElteVan.Mimicry.Game.Spawn.SpawnedCharacter character, string name)
+        {
+            return character.ItemController.GetComponentsInChildren<Opsive.UltimateCharacterController.Items.Item>(true).Single(i => i.ItemDefinition.name == name).ItemDefinition;
+        }
+
+        private void TakeForm()
+        {
+            Host.Execute("press MonsterForm");
+            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoMonsterComplete"));
+            Until(() => Monster.IsMonsterForm());
+        }
+    }
+}
