@@ -1,0 +1,62 @@
+using System.Linq;
+using ElteVan.Mimicry.Character;
+using ElteVan.Mimicry.Character.Monsters;
+using ElteVan.Mimicry.Objects.Interactive;
+using ElteVan.Mimicry.Objects.Weapons;
+using ElteVan.Mimicry.UI.Game.Messages;
+using Opsive.UltimateCharacterController.Inventory;
+using Opsive.UltimateCharacterController.Items;
+using Opsive.UltimateCharacterController.Objects.CharacterAssist;
+using Photon.Pun;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// What the deathmatch and the match's HUD need on a map scene: monster tokens, weapon items
+    /// the holders' pickups hand out, and the HUD's panels.
+    /// </summary>
+    public static partial class Scenes
+    {
+        private static void BuildMatchHud(GameObject managers, GameObject level, GameObject canvas)
+        {
+            var tokens = Child(level, "MonsterTokens");
+            for (var i = 0; i < 3; i++)
+            {
+                var token = Child(tokens, "MonsterToken" + i);
+                token.AddComponent<CapsuleCollider>();
+                token.AddComponent<PhotonView>();
+                token.AddComponent<MonsterTokenInteractable>();
+            }
+            var tokenManager = Child(managers, nameof(MonsterTokenManager)).AddComponent<MonsterTokenManager>();
+            Set(tokenManager, "parentTokens", tokens);
+            Set(tokenManager, "maxTokensCount", 2);
+
+            var weapons = Data.WeaponItems();
+            foreach (var controller in managers.GetComponentsInChildren<ItemController>(true))
+            {
+                Set(controller, "weaponsImpact", weapons.Select(weapon => new ItemDefinitionImpact { ItemDefinition = weapon }).ToArray());
+                foreach (var weapon in weapons)
+                {
+                    var item = Child(controller.gameObject, weapon.name).AddComponent<Item>();
+                    item.ItemDefinition = weapon;
+                    item.Icon = new Sprite { name = weapon.name };
+                }
+            }
+            foreach (var holder in level.GetComponentsInChildren<WeaponHolder>(true))
+            {
+                foreach (var weapon in weapons)
+                {
+                    holder.transform.Find(weapon.name).GetComponent<ItemPickupBase>().SetItemDefinitionAmounts(new[] { new ItemDefinitionAmount(weapon, 1) });
+                }
+            }
+            var panel = Child(canvas, nameof(DeathmatchPanel)).AddComponent<DeathmatchPanel>();
+            foreach (var message in new[] { "killMessagePrefab", "suicideMessagePrefab" }.Select(field => Get<SpecialMessageInfo>(panel, field)))
+            {
+                message.gameObject.SetActive(false);
+                Set(message, "showTime", 4f);
+                Set(message, "hideDuration", 1f);
+            }
+        }
+    }
+}

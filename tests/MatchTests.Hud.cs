@@ -1,0 +1,44 @@
+using System.Linq;
+using ElteVan.Mimicry.Game;
+using ElteVan.Mimicry.Game.Levels;
+using ElteVan.Mimicry.Game.Modes;
+using ElteVan.Mimicry.Game.Phases;
+using ElteVan.Mimicry.Objects.Interactive;
+using ElteVan.Mimicry.Objects.Weapons;
+using ElteVan.Mimicry.Utility;
+using Opsive.UltimateCharacterController.Inventory;
+using Opsive.UltimateCharacterController.Objects.CharacterAssist;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public partial class MatchTests
+    {
+        [Fact]
+        public void G4_DeathmatchArmsThePlayersShowsTheKillsAndEndsOnItsTimer()
+        {
+            StartMatch(GameMode.Deathmatch, SceneType.PolarBase, 1);
+            Until(() => SceneSingleton<ElteVan.Mimicry.Game.Spawn.SpawnManager>.HasInstance && Spawn.GetLocalCharacter() != null);
+            Host.Wait(0.1f);
+            Assert.True(Spawn.GetLocalCharacter().Health.Invincible);
+            UntilPhase(GamePhase.Tasks);
+            Host.Wait(0.1f);
+            var local = Spawn.GetLocalCharacter();
+            Assert.False(local.Health.Invincible);
+            var holders = Object.FindObjectsOfType<WeaponHolder>().Where(holder => holder.IsActiveWeapon).ToArray();
+            Assert.Equal(6, holders.Length);
+            Assert.Single(Object.FindObjectsOfType<MonsterTokenInteractable>());
+
+            var pickup = holders[0].GetComponentInChildren<ItemPickupBase>();
+            Host.Run(() => pickup.DoItemPickup(local.GameObject, local.GameObject.GetComponent<InventoryBase>(), 0, true, true));
+            var bot = Spawn.GetBots()[0];
+            Host.Run(() => bot.Health.Damage(10000, bot.Position, Vector3.zero, 0, local.GameObject));
+            UntilShown("DeathmatchPanel/killMessagePrefab(Clone)/victimText \"Bot0\"");
+
+            Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.StartTimer("DeathmatchPhase", 2));
+            UntilFinished(FinishReason.HumansDead);
+            UntilShown("StatisticsDeathmatchScreen/timerText");
+        }
+    }
+}
