@@ -36,7 +36,7 @@ namespace Tests
             Host.Run(() => bot.Health.Damage(10000, bot.Position, Vector3.zero, 0, local.GameObject));
             UntilShown("DeathmatchPanel/killMessagePrefab(Clone)/victimText \"Bot0\"");
 
-            Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.StartTimer("DeathmatchPhase", 2));
+            Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.RestartTimer("DeathmatchPhase", 2));
             UntilFinished(FinishReason.HumansDead);
             UntilShown("StatisticsDeathmatchScreen/timerText");
         }
