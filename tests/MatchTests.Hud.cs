@@ -5,6 +5,8 @@ using ElteVan.Mimicry.Game.Modes;
 using ElteVan.Mimicry.Game.Phases;
 using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.Objects.Weapons;
+using ElteVan.Mimicry.Photon;
+using Photon.Pun;
 using ElteVan.Mimicry.Utility;
 using Opsive.UltimateCharacterController.Inventory;
 using Opsive.UltimateCharacterController.Objects.CharacterAssist;
@@ -39,6 +41,26 @@ namespace Tests
             Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.RestartTimer("DeathmatchPhase", 2));
             UntilFinished(FinishReason.HumansDead);
             UntilShown("StatisticsDeathmatchScreen/timerText");
+        }
+    
+        [Fact]
+        public void G47_RatedVictoryThenStatisticsListThePlayersAndLoadTheMenu()
+        {
+            Host.Run(() => PlayFab.PlayFabClientAPI.LoginWithCustomID(new PlayFab.ClientModels.LoginWithCustomIDRequest { CustomId = "me", CreateAccount = true }, _ => { }, _ => { }));
+            StartMatch(GameMode.Default, SceneType.PolarBase, 1);
+            UntilPhase(GamePhase.Tasks);
+            Until(() => PhotonNetwork.LocalPlayer.IsMonster());
+            Host.Run(() => PhotonNetwork.LocalPlayer.Kill(null));
+            UntilShown("VictoryScreen/rateMatchText");
+            Host.Execute("click VictoryScreen/positiveRateButton");
+            Assert.True(PhotonNetwork.LocalPlayer.TryGetGameRating(out var rating) && rating == 1);
+
+            // The rows wait a second of the real clock: the frames follow it meanwhile.
+            UntilShown("StatisticsScreen/timerText");
+            Host.FixedStep = false;
+            UntilShown("StatisticsScreen/cell4/playerName \"Bot3\"");
+            Host.FixedStep = true;
+            UntilShown("teamMenu/");
         }
     }
 }

@@ -34,7 +34,7 @@ namespace PlayFab
                     {
                         rows[(string)c["characterId"]] = new Dictionary<string, object>
                         {
-                            ["playerId"] = c["characterId"], ["nickName"] = c["characterNickName"], ["level"] = c["characterLevel"], ["flag"] = c["characterFlag"],
+                            ["playerId"] = c["characterId"], ["nickName"] = Get(c, "characterNickName"), ["level"] = Get(c, "characterLevel"), ["flag"] = Get(c, "characterFlag"),
                             ["xp"] = 0, ["silver"] = 0, ["deathCount"] = 0, ["killCount"] = 0
                         };
                     }
