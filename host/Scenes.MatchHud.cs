@@ -7,6 +7,15 @@ using ElteVan.Mimicry.UI.Game.Messages;
 using Opsive.UltimateCharacterController.Inventory;
 using Opsive.UltimateCharacterController.Items;
 using Opsive.UltimateCharacterController.Objects.CharacterAssist;
+using ElteVan.Mimicry.Game.Reports;
+using ElteVan.Mimicry.UI.Menus.Components;
+using ElteVan.Mimicry.UI;
+using ElteVan.Mimicry.UI.Game.QuickCommands;
+using ElteVan.Mimicry.UI.Menus;
+using ElteVan.Mimicry.UI.Menus.Components;
+using ElteVan.Mimicry.UI.Menus.Popups;
+using ElteVan.Mimicry.UI.Routing;
+using ElteVan.Mimicry.User.Friends;
 using Photon.Pun;
 using UnityEngine;
 
@@ -50,6 +59,32 @@ namespace Host
                     holder.transform.Find(weapon.name).GetComponent<ItemPickupBase>().SetItemDefinitionAmounts(new[] { new ItemDefinitionAmount(weapon, 1) });
                 }
             }
+            Child(managers, nameof(FriendsManager)).AddComponent<FriendsManager>();
+            var pause = Get<PauseMenu>(canvas.GetComponentInChildren<GameMenuConfig>(true), "pauseMenu");
+            Set(pause, "playerCells", Enumerable.Range(0, 9).Select(i => Child(pause.gameObject, "playerCell" + i).AddComponent<PauseMenuPlayerCell>()).ToArray());
+            Get<Confirmation>(pause, "leaveConfirmation").gameObject.SetActive(false);
+            var report = Get<ReportAlert>(pause, "reportAlert");
+            report.gameObject.SetActive(false);
+            report.gameObject.AddComponent<Alert>();
+            Set(report, "reasonOptions", new[] { ReportReason.Inactivity, ReportReason.Abuse }.Select(reason =>
+            {
+                var option = Child(report.gameObject, reason + "Option").AddComponent<ReportReasonOption>();
+                option.reason = reason;
+                return option;
+            }).ToArray());
+            Child(canvas, "QuickCommands").AddComponent<QuickCommandsController>();
+            var sender = managers.GetComponentInChildren<QuickCommandSender>(true);
+            Set(sender, "sendingRadius", 10f);
+            foreach (var field in new[] { "quickCommandsPanelMobile", "quickCommandsPanelSteam" })
+            {
+                var commands = Child(canvas, field).AddComponent<QuickCommandsPanel>();
+                Set(commands, "showTime", 4f);
+                Set(commands, "hideDuration", 1f);
+                Set(sender, field, commands);
+            }
+            Child(canvas, nameof(Notification)).AddComponent<Notification>();
+            Child(canvas, nameof(DefaultAlert)).AddComponent<DefaultAlert>().gameObject.SetActive(false);
+
             var panel = Child(canvas, nameof(DeathmatchPanel)).AddComponent<DeathmatchPanel>();
             foreach (var message in new[] { "killMessagePrefab", "suicideMessagePrefab" }.Select(field => Get<SpecialMessageInfo>(panel, field)))
             {

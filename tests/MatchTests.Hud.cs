@@ -62,5 +62,42 @@ namespace Tests
             Host.FixedStep = true;
             UntilShown("teamMenu/");
         }
+    
+        [Fact]
+        public void G46_HudPausesMutesReportsOpensTheMapChatsAndLeaves()
+        {
+            Host.Run(() => PlayFab.PlayFabClientAPI.LoginWithCustomID(new PlayFab.ClientModels.LoginWithCustomIDRequest { CustomId = "me", CreateAccount = true }, _ => { }, _ => { }));
+            StartMatch(GameMode.Default, SceneType.PolarBase, 1);
+            UntilPhase(GamePhase.Tasks);
+            Host.Execute("press Pause");
+            UntilShown("pauseMenu/playerCell1/playerNameText \"Bot0\"");
+            Host.Execute("click pauseMenu/playerCell1/muteButton");
+            Assert.True(GameManager.Instance.VoiceManager.IsMuted(Spawn.GetBots()[0]));
+            Host.Execute("click pauseMenu/playerCell1/addFriendButton");
+            Host.Execute("click pauseMenu/playerCell1/reportButton");
+            Host.Execute("toggle reportAlert/AbuseOption/toggle");
+            Host.Execute("click reportAlert/reportButton");
+            UntilShown("Notification/messageText \"userReported\"");
+            UntilShown("pauseMenu/playerCell1/reportText \"1/3\"");
+            Assert.DoesNotContain("playerCell1/addFriendButton", Host.Screen());
+
+            Host.Execute("click pauseMenu/resumeButton");
+            Host.Wait(0.2f);
+            Host.Execute("press Map");
+            UntilShown("mapMenu/backButton");
+            Host.Execute("click mapMenu/backButton");
+            Host.Wait(0.2f);
+            Host.Execute("press QuickCommands");
+            Host.Wait(0.1f);
+            Host.Execute("type quickCommandsList/inputField hello all");
+            Host.Execute("click quickCommandsList/sendButton");
+            UntilShown("quickCommandsPanelSteam/messagePanel \": hello all\"");
+
+            Host.Execute("press Pause");
+            UntilShown("pauseMenu/leaveButton");
+            Host.Execute("click pauseMenu/leaveButton");
+            Host.Execute("click pauseMenu/leaveConfirmation/positiveButton");
+            Until(() => !PhotonNetwork.InRoom);
+        }
     }
 }
