@@ -1,5 +1,7 @@
 using System.Linq;
 using ElteVan.Mimicry.Game;
+using ElteVan.Mimicry.Game.Reports;
+using Host;
 using ElteVan.Mimicry.Game.Levels;
 using ElteVan.Mimicry.Game.Modes;
 using ElteVan.Mimicry.Game.Phases;
@@ -98,6 +100,31 @@ namespace Tests
             Host.Execute("click pauseMenu/leaveButton");
             Host.Execute("click pauseMenu/leaveConfirmation/positiveButton");
             Until(() => !PhotonNetwork.InRoom);
+        }
+    
+        [Fact]
+        public void G45_GroupDataKicksTheReportedBotAndTheMonsterPlayerWhoseRoundThenEnds()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase, 1);
+            UntilPhase(GamePhase.Tasks);
+            var reports = GameManager.Instance.ReportManager;
+            var group = Scenes.Get<ElteVan.Mimicry.Utility.Observables.MutableObservable<GroupData>>(reports, "groupDataCache");
+            Host.Run(() => group.SetValue(new GroupData { kicks = new[] { "bot0", PhotonNetwork.LocalPlayer.UserId } }));
+            // The kicked player is the round's monster: the humans win.
+            UntilFinished(FinishReason.MonstersDead);
+            Assert.DoesNotContain(Spawn.GetBots(), bot => bot.Id == "bot0");
+            Assert.Equal(KickReason.Reports, reports.RecentKickReason);
+            Assert.True(reports.IsKickedRoom("match"));
+        }
+
+        [Fact]
+        public void G45_PlayerNotLoadedWhenTheLootEndsKicksItselfOut()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase, 1);
+            Until(() => PhotonNetwork.LocalPlayer.IsGameLoaded());
+            Host.Run(() => PhotonNetwork.LocalPlayer.SetCustomProperties(new ExitGames.Client.Photon.Hashtable().SetGameLoaded(false)));
+            UntilFinished(FinishReason.Unknown);
+            Assert.True(PhotonNetwork.LocalPlayer.IsKicked());
         }
     }
 }
