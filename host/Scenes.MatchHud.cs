@@ -10,6 +10,7 @@ using Opsive.UltimateCharacterController.Objects.CharacterAssist;
 using ElteVan.Mimicry.Game.Reports;
 using ElteVan.Mimicry.UI.Menus.Components;
 using ElteVan.Mimicry.UI;
+using ElteVan.Mimicry.UI.Game.Monitors;
 using ElteVan.Mimicry.UI.Game.QuickCommands;
 using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Components;
@@ -82,6 +83,7 @@ namespace Host
                 Set(commands, "hideDuration", 1f);
                 Set(sender, field, commands);
             }
+            Child(canvas, nameof(DeathmatchMonitor)).AddComponent<DeathmatchMonitor>();
             Child(canvas, nameof(Notification)).AddComponent<Notification>();
             Child(canvas, nameof(DefaultAlert)).AddComponent<DefaultAlert>().gameObject.SetActive(false);
 

@@ -33,6 +33,7 @@ namespace Tests
             var holders = Object.FindObjectsOfType<WeaponHolder>().Where(holder => holder.IsActiveWeapon).ToArray();
             Assert.Equal(6, holders.Length);
             Assert.Single(Object.FindObjectsOfType<MonsterTokenInteractable>());
+            UntilShown("DeathmatchMonitor/timerEndText \"4:5");
 
             var pickup = holders[0].GetComponentInChildren<ItemPickupBase>();
             Host.Run(() => pickup.DoItemPickup(local.GameObject, local.GameObject.GetComponent<InventoryBase>(), 0, true, true));
