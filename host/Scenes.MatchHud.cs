@@ -10,6 +10,8 @@ using Opsive.UltimateCharacterController.Objects.CharacterAssist;
 using ElteVan.Mimicry.Game.Reports;
 using ElteVan.Mimicry.UI.Menus.Components;
 using ElteVan.Mimicry.UI;
+using ElteVan.Mimicry.Game.Map;
+using ElteVan.Mimicry.UI.Game.Inventory;
 using ElteVan.Mimicry.UI.Game.Monitors;
 using ElteVan.Mimicry.UI.Game.QuickCommands;
 using ElteVan.Mimicry.UI.Menus;
@@ -30,6 +32,7 @@ namespace Host
     {
         private static void BuildMatchHud(GameObject managers, GameObject level, GameObject canvas)
         {
+            var prefabs = managers.transform.Find("Prefabs").gameObject;
             var tokens = Child(level, "MonsterTokens");
             for (var i = 0; i < 3; i++)
             {
@@ -83,6 +86,19 @@ namespace Host
                 Set(commands, "hideDuration", 1f);
                 Set(sender, field, commands);
             }
+            Child(level, nameof(MinimapController)).AddComponent<MinimapController>();
+            var inventory = Child(canvas, "Inventory");
+            inventory.AddComponent<AudioSource>();
+            var items = Child(prefabs, "InventoryItems");
+            Set(inventory.AddComponent<InventoryController>(), "items", weapons.Select(weapon =>
+            {
+                var item = Child(items, weapon.name);
+                item.AddComponent<InventoryIcon>();
+                var inventoryItem = item.AddComponent<InventoryItem>();
+                Set(inventoryItem, "itemDefinition", weapon);
+                return inventoryItem;
+            }).ToArray());
+            Set(inventory.GetComponent<InventoryController>(), "cells", Enumerable.Range(0, 4).Select(i => Child(inventory, "cell" + i).AddComponent<InventoryCell>()).ToArray());
             Child(canvas, nameof(DeathmatchMonitor)).AddComponent<DeathmatchMonitor>();
             Child(canvas, nameof(Notification)).AddComponent<Notification>();
             Child(canvas, nameof(DefaultAlert)).AddComponent<DefaultAlert>().gameObject.SetActive(false);

@@ -67,11 +67,16 @@ namespace Tests
         }
     
         [Fact]
-        public void G46_HudPausesMutesReportsOpensTheMapChatsAndLeaves()
+        public void G46_HudCountsTheInventoryPausesMutesReportsOpensTheMapChatsAndLeaves()
         {
             Host.Run(() => PlayFab.PlayFabClientAPI.LoginWithCustomID(new PlayFab.ClientModels.LoginWithCustomIDRequest { CustomId = "me", CreateAccount = true }, _ => { }, _ => { }));
             StartMatch(GameMode.Default, SceneType.PolarBase, 1);
             UntilPhase(GamePhase.Tasks);
+            var local = Spawn.GetLocalCharacter();
+            var pickup = Object.FindObjectsOfType<WeaponHolder>().First(holder => holder.IsActiveWeapon).GetComponentInChildren<ItemPickupBase>();
+            Host.Run(() => pickup.DoItemPickup(local.GameObject, local.GameObject.GetComponent<InventoryBase>(), 0, true, true));
+            UntilShown("Inventory/cell0/countText \"1\"");
+
             Host.Execute("press Pause");
             UntilShown("pauseMenu/playerCell1/playerNameText \"Bot0\"");
             Host.Execute("click pauseMenu/playerCell1/muteButton");
@@ -88,8 +93,11 @@ namespace Tests
             Host.Wait(0.2f);
             Host.Execute("press Map");
             UntilShown("mapMenu/backButton");
+            var minimap = Object.FindObjectOfType<ElteVan.Mimicry.Game.Map.MinimapController>();
+            Assert.True(Scenes.Get<Camera>(minimap, "mapCamera").enabled);
             Host.Execute("click mapMenu/backButton");
             Host.Wait(0.2f);
+            Assert.False(Scenes.Get<Camera>(minimap, "mapCamera").enabled);
             Host.Execute("press QuickCommands");
             Host.Wait(0.1f);
             Host.Execute("type quickCommandsList/inputField hello all");
