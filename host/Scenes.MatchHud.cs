@@ -1,0 +1,115 @@
+using System.Linq;
+using ElteVan.Mimicry.Character;
+using ElteVan.Mimicry.Character.Monsters;
+using ElteVan.Mimicry.Objects.Interactive;
+using ElteVan.Mimicry.Objects.Weapons;
+using ElteVan.Mimicry.UI.Game.Messages;
+using Opsive.UltimateCharacterController.Inventory;
+using Opsive.UltimateCharacterController.Items;
+using Opsive.UltimateCharacterController.Objects.CharacterAssist;
+using ElteVan.Mimicry.Game.Reports;
+using ElteVan.Mimicry.UI.Menus.Components;
+using ElteVan.Mimicry.UI;
+using ElteVan.Mimicry.Game.Map;
+using ElteVan.Mimicry.UI.Game.Inventory;
+using ElteVan.Mimicry.UI.Game.Monitors;
+using ElteVan.Mimicry.UI.Game.QuickCommands;
+using ElteVan.Mimicry.UI.Menus;
+using ElteVan.Mimicry.UI.Menus.Components;
+using ElteVan.Mimicry.UI.Menus.Popups;
+using ElteVan.Mimicry.UI.Routing;
+using ElteVan.Mimicry.User.Friends;
+using Photon.Pun;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// What the deathmatch and the match's HUD need on a map scene: monster tokens, weapon items
+    /// the holders' pickups hand out, and the HUD's panels.
+    /// </summary>
+    public static partial class Scenes
+    {
+        private static void BuildMatchHud(GameObject managers, GameObject level, GameObject canvas)
+        {
+            var prefabs = managers.transform.Find("Prefabs").gameObject;
+            var tokens = Child(level, "MonsterTokens");
+            for (var i = 0; i < 3; i++)
+            {
+                var token = Child(tokens, "MonsterToken" + i);
+                token.AddComponent<CapsuleCollider>();
+                token.AddComponent<PhotonView>();
+                token.AddComponent<MonsterTokenInteractable>();
+            }
+            var tokenManager = Child(managers, nameof(MonsterTokenManager)).AddComponent<MonsterTokenManager>();
+            Set(tokenManager, "parentTokens", tokens);
+            Set(tokenManager, "maxTokensCount", 2);
+
+            var weapons = Data.WeaponItems();
+            foreach (var controller in managers.GetComponentsInChildren<ItemController>(true))
+            {
+                Set(controller, "weaponsImpact", weapons.Select(weapon => new ItemDefinitionImpact { ItemDefinition = weapon }).ToArray());
+                foreach (var weapon in weapons)
+                {
+                    var item = Child(controller.gameObject, weapon.name).AddComponent<Item>();
+                    item.ItemDefinition = weapon;
+                    item.Icon = new Sprite { name = weapon.name };
+                }
+            }
+            foreach (var holder in level.GetComponentsInChildren<WeaponHolder>(true))
+            {
+                foreach (var weapon in weapons)
+                {
+                    holder.transform.Find(weapon.name).GetComponent<ItemPickupBase>().SetItemDefinitionAmounts(new[] { new ItemDefinitionAmount(weapon, 1) });
+                }
+            }
+            Child(managers, nameof(FriendsManager)).AddComponent<FriendsManager>();
+            var pause = Get<PauseMenu>(canvas.GetComponentInChildren<GameMenuConfig>(true), "pauseMenu");
+            Set(pause, "playerCells", Enumerable.Range(0, 9).Select(i => Child(pause.gameObject, "playerCell" + i).AddComponent<PauseMenuPlayerCell>()).ToArray());
+            Get<Confirmation>(pause, "leaveConfirmation").gameObject.SetActive(false);
+            var report = Get<ReportAlert>(pause, "reportAlert");
+            report.gameObject.SetActive(false);
+            report.gameObject.AddComponent<Alert>();
+            Set(report, "reasonOptions", new[] { ReportReason.Inactivity, ReportReason.Abuse }.Select(reason =>
+            {
+                var option = Child(report.gameObject, reason + "Option").AddComponent<ReportReasonOption>();
+                option.reason = reason;
+                return option;
+            }).ToArray());
+            Child(canvas, "QuickCommands").AddComponent<QuickCommandsController>();
+            var sender = managers.GetComponentInChildren<QuickCommandSender>(true);
+            Set(sender, "sendingRadius", 10f);
+            foreach (var field in new[] { "quickCommandsPanelMobile", "quickCommandsPanelSteam" })
+            {
+                var commands = Child(canvas, field).AddComponent<QuickCommandsPanel>();
+                Set(commands, "showTime", 4f);
+                Set(commands, "hideDuration", 1f);
+                Set(sender, field, commands);
+            }
+            Child(level, nameof(MinimapController)).AddComponent<MinimapController>();
+            var inventory = Child(canvas, "Inventory");
+            inventory.AddComponent<AudioSource>();
+            var items = Child(prefabs, "InventoryItems");
+            Set(inventory.AddComponent<InventoryController>(), "items", weapons.Select(weapon =>
+            {
+                var item = Child(items, weapon.name);
+                item.AddComponent<InventoryIcon>();
+                var inventoryItem = item.AddComponent<InventoryItem>();
+                Set(inventoryItem, "itemDefinition", weapon);
+                return inventoryItem;
+            }).ToArray());
+            Set(inventory.GetComponent<InventoryController>(), "cells", Enumerable.Range(0, 4).Select(i => Child(inventory, "cell" + i).AddComponent<InventoryCell>()).ToArray());
+            Child(canvas, nameof(DeathmatchMonitor)).AddComponent<DeathmatchMonitor>();
+            Child(canvas, nameof(Notification)).AddComponent<Notification>();
+            Child(canvas, nameof(DefaultAlert)).AddComponent<DefaultAlert>().gameObject.SetActive(false);
+
+            var panel = Child(canvas, nameof(DeathmatchPanel)).AddComponent<DeathmatchPanel>();
+            foreach (var message in new[] { "killMessagePrefab", "suicideMessagePrefab" }.Select(field => Get<SpecialMessageInfo>(panel, field)))
+            {
+                message.gameObject.SetActive(false);
+                Set(message, "showTime", 4f);
+                Set(message, "hideDuration", 1f);
+            }
+        }
+    }
+}

@@ -1,0 +1,139 @@
+using System.Linq;
+using ElteVan.Mimicry.Game;
+using ElteVan.Mimicry.Game.Reports;
+using Host;
+using ElteVan.Mimicry.Game.Levels;
+using ElteVan.Mimicry.Game.Modes;
+using ElteVan.Mimicry.Game.Phases;
+using ElteVan.Mimicry.Objects.Interactive;
+using ElteVan.Mimicry.Objects.Weapons;
+using ElteVan.Mimicry.Photon;
+using Photon.Pun;
+using ElteVan.Mimicry.Utility;
+using Opsive.UltimateCharacterController.Inventory;
+using Opsive.UltimateCharacterController.Objects.CharacterAssist;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public partial class MatchTests
+    {
+        [Fact]
+        public void G4_DeathmatchArmsThePlayersShowsTheKillsAndEndsOnItsTimer()
+        {
+            StartMatch(GameMode.Deathmatch, SceneType.PolarBase, 1);
+            Until(() => SceneSingleton<ElteVan.Mimicry.Game.Spawn.SpawnManager>.HasInstance && Spawn.GetLocalCharacter() != null);
+            Host.Wait(0.1f);
+            Assert.True(Spawn.GetLocalCharacter().Health.Invincible);
+            UntilPhase(GamePhase.Tasks);
+            Host.Wait(0.1f);
+            var local = Spawn.GetLocalCharacter();
+            Assert.False(local.Health.Invincible);
+            var holders = Object.FindObjectsOfType<WeaponHolder>().Where(holder => holder.IsActiveWeapon).ToArray();
+            Assert.Equal(6, holders.Length);
+            Assert.Single(Object.FindObjectsOfType<MonsterTokenInteractable>());
+            UntilShown("DeathmatchMonitor/timerEndText \"4:5");
+
+            var pickup = holders[0].GetComponentInChildren<ItemPickupBase>();
+            Host.Run(() => pickup.DoItemPickup(local.GameObject, local.GameObject.GetComponent<InventoryBase>(), 0, true, true));
+            var bot = Spawn.GetBots()[0];
+            Host.Run(() => bot.Health.Damage(10000, bot.Position, Vector3.zero, 0, local.GameObject));
+            UntilShown("DeathmatchPanel/killMessagePrefab(Clone)/victimText \"Bot0\"");
+
+            Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.RestartTimer("DeathmatchPhase", 2));
+            UntilFinished(FinishReason.HumansDead);
+            UntilShown("StatisticsDeathmatchScreen/timerText");
+        }
+    
+        [Fact]
+        public void G47_RatedVictoryThenStatisticsListThePlayersAndLoadTheMenu()
+        {
+            Host.Run(() => PlayFab.PlayFabClientAPI.LoginWithCustomID(new PlayFab.ClientModels.LoginWithCustomIDRequest { CustomId = "me", CreateAccount = true }, _ => { }, _ => { }));
+            StartMatch(GameMode.Default, SceneType.PolarBase, 1);
+            UntilPhase(GamePhase.Tasks);
+            Until(() => PhotonNetwork.LocalPlayer.IsMonster());
+            Host.Run(() => PhotonNetwork.LocalPlayer.Kill(null));
+            UntilShown("VictoryScreen/rateMatchText");
+            Host.Execute("click VictoryScreen/positiveRateButton");
+            Assert.True(PhotonNetwork.LocalPlayer.TryGetGameRating(out var rating) && rating == 1);
+
+            // The rows wait a second of the real clock: the frames follow it meanwhile.
+            UntilShown("StatisticsScreen/timerText");
+            Host.FixedStep = false;
+            UntilShown("StatisticsScreen/cell4/playerName \"Bot3\"");
+            Host.FixedStep = true;
+            UntilShown("teamMenu/");
+        }
+    
+        [Fact]
+        public void G46_HudCountsTheInventoryPausesMutesReportsOpensTheMapChatsAndLeaves()
+        {
+            Host.Run(() => PlayFab.PlayFabClientAPI.LoginWithCustomID(new PlayFab.ClientModels.LoginWithCustomIDRequest { CustomId = "me", CreateAccount = true }, _ => { }, _ => { }));
+            StartMatch(GameMode.Default, SceneType.PolarBase, 1);
+            UntilPhase(GamePhase.Tasks);
+            var local = Spawn.GetLocalCharacter();
+            var pickup = Object.FindObjectsOfType<WeaponHolder>().First(holder => holder.IsActiveWeapon).GetComponentInChildren<ItemPickupBase>();
+            Host.Run(() => pickup.DoItemPickup(local.GameObject, local.GameObject.GetComponent<InventoryBase>(), 0, true, true));
+            UntilShown("Inventory/cell0/countText \"1\"");
+
+            Host.Execute("press Pause");
+            UntilShown("pauseMenu/playerCell1/playerNameText \"Bot0\"");
+            Host.Execute("click pauseMenu/playerCell1/muteButton");
+            Assert.True(GameManager.Instance.VoiceManager.IsMuted(Spawn.GetBots()[0]));
+            Host.Execute("click pauseMenu/playerCell1/addFriendButton");
+            Host.Execute("click pauseMenu/playerCell1/reportButton");
+            Host.Execute("toggle reportAlert/AbuseOption/toggle");
+            Host.Execute("click reportAlert/reportButton");
+            UntilShown("Notification/messageText \"userReported\"");
+            UntilShown("pauseMenu/playerCell1/reportText \"1/3\"");
+            Assert.DoesNotContain("playerCell1/addFriendButton", Host.Screen());
+
+            Host.Execute("click pauseMenu/resumeButton");
+            Host.Wait(0.2f);
+            Host.Execute("press Map");
+            UntilShown("mapMenu/backButton");
+            var minimap = Object.FindObjectOfType<ElteVan.Mimicry.Game.Map.MinimapController>();
+            Assert.True(Scenes.Get<Camera>(minimap, "mapCamera").enabled);
+            Host.Execute("click mapMenu/backButton");
+            Host.Wait(0.2f);
+            Assert.False(Scenes.Get<Camera>(minimap, "mapCamera").enabled);
+            Host.Execute("press QuickCommands");
+            Host.Wait(0.1f);
+            Host.Execute("type quickCommandsList/inputField hello all");
+            Host.Execute("click quickCommandsList/sendButton");
+            UntilShown("quickCommandsPanelSteam/messagePanel \": hello all\"");
+
+            Host.Execute("press Pause");
+            UntilShown("pauseMenu/leaveButton");
+            Host.Execute("click pauseMenu/leaveButton");
+            Host.Execute("click pauseMenu/leaveConfirmation/positiveButton");
+            Until(() => !PhotonNetwork.InRoom);
+        }
+    
+        [Fact]
+        public void G45_GroupDataKicksTheReportedBotAndTheMonsterPlayerWhoseRoundThenEnds()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase, 1);
+            UntilPhase(GamePhase.Tasks);
+            var reports = GameManager.Instance.ReportManager;
+            var group = Scenes.Get<ElteVan.Mimicry.Utility.Observables.MutableObservable<GroupData>>(reports, "groupDataCache");
+            Host.Run(() => group.SetValue(new GroupData { kicks = new[] { "bot0", PhotonNetwork.LocalPlayer.UserId } }));
+            // The kicked player is the round's monster: the humans win.
+            UntilFinished(FinishReason.MonstersDead);
+            Assert.DoesNotContain(Spawn.GetBots(), bot => bot.Id == "bot0");
+            Assert.Equal(KickReason.Reports, reports.RecentKickReason);
+            Assert.True(reports.IsKickedRoom("match"));
+        }
+
+        [Fact]
+        public void G45_PlayerNotLoadedWhenTheLootEndsKicksItselfOut()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase, 1);
+            Until(() => PhotonNetwork.LocalPlayer.IsGameLoaded());
+            Host.Run(() => PhotonNetwork.LocalPlayer.SetCustomProperties(new ExitGames.Client.Photon.Hashtable().SetGameLoaded(false)));
+            UntilFinished(FinishReason.Unknown);
+            Assert.True(PhotonNetwork.LocalPlayer.IsKicked());
+        }
+    }
+}
