@@ -13,8 +13,9 @@ namespace Host
             public ItemDefinitionBase AidKit = Asset<ItemDefinitionBase>("AidKit", _ => { });
             public ItemDefinitionBase EnergyDrink = Asset<ItemDefinitionBase>("EnergyDrink", _ => { });
             public ItemDefinitionBase Box = Asset<ItemDefinitionBase>("Box", _ => { });
-            public ItemDefinitionBase Flamethrower = Asset<ItemDefinitionBase>("Flamethrower", _ => { });
-            public ItemDefinitionBase Pistol = Asset<ItemDefinitionBase>("Pistol", _ => { });
+            public Opsive.UltimateCharacterController.Inventory.ItemType[] Weapons = WeaponItems();
+            public ItemDefinitionBase Flamethrower => Weapons[2];
+            public ItemDefinitionBase Pistol => Weapons[0];
             public ShopItemInfo Suit = Asset<ShopItemInfo>("SpaceSuit", _ => { });
             public ShopItemInfo PremiumSuit = Asset<ShopItemInfo>("SpaceSuitGlow", _ => { });
         }

@@ -56,7 +56,7 @@ namespace Host
             var locomotion = character.GetComponent<UltimateCharacterLocomotion>();
             locomotion.Abilities = locomotion.Abilities.Concat(abilities).ToArray();
 
-            foreach (var definition in new[] { items.Box, items.Flamethrower, items.Pistol })
+            foreach (var definition in new[] { items.Box })
             {
                 var item = Child(character, definition.name).AddComponent<Item>();
                 item.ItemDefinition = definition;
@@ -64,7 +64,6 @@ namespace Host
             character.AddComponent<Opsive.UltimateCharacterController.Inventory.ItemSetManager>();
             var controller = character.GetComponent<ItemController>();
             Set(controller, "taskItems", new[] { items.Box });
-            Set(controller, "weaponsImpact", new[] { items.Flamethrower, items.Pistol }.Select(weapon => new ItemDefinitionImpact { ItemDefinition = weapon, VibrationImpact = VibrationImpact.Light }).ToArray());
             Set(controller, "maxUsableCount", 3);
             Set(character.GetComponent<MimicryHealth>(), "weaponToKillMonster", items.Flamethrower);
         }

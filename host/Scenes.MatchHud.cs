@@ -25,7 +25,7 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// What the deathmatch and the match's HUD need on a map scene: monster tokens, weapon items
+    /// What the deathmatch and the match's HUD need on a map scene: weapon items
     /// the holders' pickups hand out, and the HUD's panels.
     /// </summary>
     public static partial class Scenes
@@ -33,19 +33,7 @@ namespace Host
         private static void BuildMatchHud(GameObject managers, GameObject level, GameObject canvas)
         {
             var prefabs = managers.transform.Find("Prefabs").gameObject;
-            var tokens = Child(level, "MonsterTokens");
-            for (var i = 0; i < 3; i++)
-            {
-                var token = Child(tokens, "MonsterToken" + i);
-                token.AddComponent<CapsuleCollider>();
-                token.AddComponent<PhotonView>();
-                token.AddComponent<MonsterTokenInteractable>();
-            }
-            var tokenManager = Child(managers, nameof(MonsterTokenManager)).AddComponent<MonsterTokenManager>();
-            Set(tokenManager, "parentTokens", tokens);
-            Set(tokenManager, "maxTokensCount", 2);
-
-            var weapons = Data.WeaponItems();
+            var weapons = abilityItems.Weapons;
             foreach (var controller in managers.GetComponentsInChildren<ItemController>(true))
             {
                 Set(controller, "weaponsImpact", weapons.Select(weapon => new ItemDefinitionImpact { ItemDefinition = weapon }).ToArray());

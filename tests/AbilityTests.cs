@@ -119,7 +119,7 @@ namespace Tests
             var aim = Local.CharacterLocomotion.GetAbility<ElteVan.Mimicry.Character.Abilities.Aim>();
             Host.Execute("press Fire2");
             Assert.False(aim.IsActive);
-            Host.Run(() => Local.ItemController.AddItem(Item("Pistol")));
+            Host.Run(() => Local.ItemController.AddItem(Item("pistol")));
             Host.Execute("press Fire2");
             Until(() => aim.IsActive);
 

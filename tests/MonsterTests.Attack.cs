@@ -20,13 +20,13 @@ namespace Tests
             Host.Run(() => Monster.Health.Damage(1000));
             Until(() => Monster.IsStunned());
             Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnStunningFall"));
-            Host.Run(() => bot.ItemController.AddItem(Weapon(bot, "Pistol")));
+            Host.Run(() => bot.ItemController.AddItem(Weapon(bot, "pistol")));
             Host.Run(() => Monster.Health.Damage(50, Monster.Position, Vector3.forward, 0, bot.GameObject));
             Host.Wait(1);
             Assert.True(Monster.Health.IsAlive());
 
-            Host.Run(() => bot.ItemController.AddItem(Weapon(bot, "Flamethrower")));
-            Assert.Equal("Flamethrower", bot.ItemController.GetActiveWeapon().ItemDefinition.name);
+            Host.Run(() => bot.ItemController.AddItem(Weapon(bot, "flamethrower")));
+            Assert.Equal("flamethrower", bot.ItemController.GetActiveWeapon().ItemDefinition.name);
             Host.Run(() => Monster.Health.Damage(50, Monster.Position, Vector3.forward, 0, bot.GameObject));
             Until(() => !PhotonNetwork.LocalPlayer.IsAlive());
             Assert.Equal(bot.Id, Monster.Killer.Id);
