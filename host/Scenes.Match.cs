@@ -163,6 +163,7 @@ namespace Host
             canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
             BuildMonsterLevel(managers, level);
             MiniGames(level, canvas, tasks);
+            BuildObjects(managers, level);
             managers.SetActive(true);
             level.SetActive(true);
             canvas.SetActive(true);

@@ -103,6 +103,7 @@ namespace Host
                     Transitions = { new AITransition { Decision = near, FalseState = "Patrol" } }
                 }
             });
+            BrainTasks(character, Get<List<AIState>>(brain, "states"));
         }
 
         /// <summary>

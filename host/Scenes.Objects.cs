@@ -1,0 +1,126 @@
+using System.Collections.Generic;
+using System.Linq;
+using ElteVan.Mimicry.AI;
+using ElteVan.Mimicry.Character;
+using ElteVan.Mimicry.Character.AI;
+using ElteVan.Mimicry.Character.AI.Actions;
+using ElteVan.Mimicry.Character.AI.Decisions;
+using ElteVan.Mimicry.Game.Hatches;
+using ElteVan.Mimicry.Game.Sabotage;
+using ElteVan.Mimicry.Game.Tasks;
+using ElteVan.Mimicry.Objects;
+using ElteVan.Mimicry.Objects.Doors;
+using ElteVan.Mimicry.Objects.Interactive;
+using ElteVan.Mimicry.Objects.Interactive.Tasks;
+using ElteVan.Mimicry.UI.Markers;
+using ElteVan.Mimicry.User.RemoteConfig;
+using Opsive.UltimateCharacterController.Character;
+using Opsive.UltimateCharacterController.Character.Abilities.Items;
+using Photon.Pun;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// The bots' task, sabotage and escape states, and the map's objects they go to.
+    /// </summary>
+    public static partial class Scenes
+    {
+        /// <summary>
+        /// From patrol a bot fixes an active sabotage, carries a held box, after a while of patrol
+        /// looks for a free subtask, or heads for the hatch or the gate in their phases.
+        /// </summary>
+        private static void BrainTasks(GameObject bot, List<AIState> states)
+        {
+            var locomotion = bot.GetComponent<UltimateCharacterLocomotion>();
+            locomotion.Abilities = locomotion.Abilities.Append(new Drop()).ToArray();
+            bot.transform.Find("Capsule").gameObject.tag = "Bot";
+            var patrol = states.First(x => x.StateName == "Patrol");
+            var near = patrol.Transitions[0].Decision;
+            var timer = Child(bot, "PatrolTime").AddComponent<AIDecisionTimer>();
+            Set(timer, "minTime", 10f);
+            Set(timer, "maxTime", 20f);
+            var sabotage = Child(bot, "SabotageActive").AddComponent<AIDecisionSabotageActive>();
+            Set(sabotage, "minDelay", 1f);
+            Set(sabotage, "maxDelay", 2f);
+            var box = Child(bot, "HasBox").AddComponent<AIDecisionHasBox>();
+            var subtask = Child(bot, "Subtask");
+            var hasSubtask = subtask.AddComponent<AIDecisionHasSubtask>();
+            Set(hasSubtask, "checkPeriod", 1f);
+            patrol.Actions.Add(Child(bot, "Escape").AddComponent<AIActionEscape>());
+            patrol.Transitions.AddRange(new[] { Go(sabotage, "Sabotage"), Go(box, "CarryBox"), Go(timer, "Subtask") });
+            states.AddRange(new[]
+            {
+                State(Child(bot, "Sabotage").AddComponent<AIActionSabotage>(), Go(near, "Flee"), Go(sabotage, null, "Patrol")),
+                State(Child(bot, "CarryBox").AddComponent<AIActionCarryBox>(), Go(box, null, "Patrol")),
+                State(subtask.AddComponent<AIActionSubtask>(), Go(near, "Flee"), Go(sabotage, "Sabotage"), Go(hasSubtask, null, "Patrol")),
+                State(Child(bot, "HatchEscape").AddComponent<AIActionHatchEscape>(), Go(near, "Flee")),
+                State(Child(bot, "GateEscape").AddComponent<AIActionGateEscape>(), Go(near, "Flee"))
+            });
+        }
+
+        private static AITransition Go(AIDecision decision, string trueState, string falseState = null) =>
+            new AITransition { Decision = decision, TrueState = trueState, FalseState = falseState };
+
+        private static AIState State(AIAction action, params AITransition[] transitions) => new AIState
+        {
+            StateName = action.gameObject.name, Actions = { action }, Transitions = transitions.ToList()
+        };
+
+        /// <summary>
+        /// The task stations with their markers, the hatch, the sabotage panels and the gate with its
+        /// panel and escape zone stand far from the spawn points (about a minute's walk), each
+        /// group at its own place.
+        /// </summary>
+        private static void BuildObjects(GameObject managers, GameObject level)
+        {
+            // The map's remote config starts as the signed-in menu's does (AuthCallbacksMenu), for the bots' switches.
+            managers.GetComponentInChildren<RemoteConfigManager>(true).Init();
+            var boxes = managers.GetComponentInChildren<TaskManager>(true).Infos.Select(x => x.itemUsed).ToArray();
+            foreach (var items in managers.GetComponentsInChildren<ItemController>(true))
+            {
+                Set(items, "taskItems", boxes);
+            }
+            var zones = level.GetComponentsInChildren<ActionObjectsZone>(true);
+            for (var i = 0; i < zones.Length; i++)
+            {
+                var place = new Vector3(200 + i * 10, 0, 200);
+                zones[i].transform.position = place;
+                Get<ApplySubtaskLocation>(zones[i], "applyLocation").transform.position = place + new Vector3(0, 0, -3);
+                var station = zones[i].GetComponentInChildren<ActionSubtaskLocation>(true);
+                Set(Child(station.gameObject, "Marker").AddComponent<ActionSubtaskMarker>(), "actionSubtask", station);
+            }
+            level.GetComponentInChildren<Hatch>(true).transform.position = new Vector3(-200, 0, 0);
+            var panels = level.GetComponentsInChildren<SabotageDeactivationPoint>(true);
+            for (var i = 0; i < panels.Length; i++)
+            {
+                panels[i].transform.position = new Vector3(i * 10, 0, -200);
+            }
+
+            var gate = level.GetComponentInChildren<Gate>(true);
+            gate.transform.position = new Vector3(0, 0, 250);
+            var panel = Child(gate.gameObject, "GatePanel");
+            panel.transform.position = new Vector3(10, 0, 240);
+            panel.AddComponent<PhotonView>();
+            var gatePanel = panel.AddComponent<GatePanel>();
+            gatePanel.Targets = new MonoBehaviour[] { gate };
+            Set(gate, "switches", new[] { Child(gate.gameObject, "Door").AddComponent<Switch>() });
+            Set(gate, "panels", new[] { gatePanel });
+            var safe = Child(gate.gameObject, "SafeZone");
+            safe.transform.position = new Vector3(0, 0, 260);
+            safe.AddComponent<CapsuleCollider>();
+            Set(safe.AddComponent<SafeZone>(), "pointAfterEscape", Child(safe, "AfterEscape").transform);
+            var points = level.GetComponentInChildren<AIMovePointManager>(true);
+            Set(points, "gatePanelPoints", new[] { Point(panel, panel.transform.position + Vector3.back) });
+            Set(points, "beforeGatePoint", Point(gate.gameObject, new Vector3(0, 0, 245)));
+            Set(points, "gatePoint", Point(safe, safe.transform.position));
+        }
+
+        private static PatrolPoint Point(GameObject parent, Vector3 position)
+        {
+            var point = Child(parent, "MovePoint").AddComponent<PatrolPoint>();
+            point.transform.position = position;
+            return point;
+        }
+    }
+}
