@@ -110,10 +110,28 @@ namespace Host
             safe.transform.position = new Vector3(0, 0, 260);
             safe.AddComponent<CapsuleCollider>();
             Set(safe.AddComponent<SafeZone>(), "pointAfterEscape", Child(safe, "AfterEscape").transform);
+            WeaponPickups(level);
             var points = level.GetComponentInChildren<AIMovePointManager>(true);
             Set(points, "gatePanelPoints", new[] { Point(panel, panel.transform.position + Vector3.back) });
             Set(points, "beforeGatePoint", Point(gate.gameObject, new Vector3(0, 0, 245)));
             Set(points, "gatePoint", Point(safe, safe.transform.position));
+        }
+
+        /// <summary>
+        /// Each weapon holder's pickups hand their weapon over on interaction.
+        /// </summary>
+        private static void WeaponPickups(GameObject level)
+        {
+            foreach (var holder in level.GetComponentsInChildren<ElteVan.Mimicry.Objects.Weapons.WeaponHolder>(true))
+            {
+                foreach (var name in new[] { "pistol", "shotgun", "flamethrower", "rifle" })
+                {
+                    var pickup = Get<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>(holder, name);
+                    var weapon = Data.Asset<Opsive.UltimateCharacterController.Inventory.ItemType>(name, _ => { });
+                    pickup.SetItemDefinitionAmounts(new[] { new Opsive.UltimateCharacterController.Inventory.ItemDefinitionAmount(weapon, 1) });
+                    pickup.gameObject.AddComponent<PickupInteractable>();
+                }
+            }
         }
 
         private static PatrolPoint Point(GameObject parent, Vector3 position)

@@ -1,0 +1,62 @@
+using System.Linq;
+using ElteVan.Mimicry.Game.Levels;
+using ElteVan.Mimicry.Game.Modes;
+using ElteVan.Mimicry.Game.Phases;
+using ElteVan.Mimicry.Game.Sabotage;
+using ElteVan.Mimicry.Game.Spawn;
+using ElteVan.Mimicry.Game.Tasks;
+using ElteVan.Mimicry.Objects.Interactive;
+using ElteVan.Mimicry.Objects.Weapons;
+using ElteVan.Mimicry.Photon;
+using ElteVan.Mimicry.Utility;
+using Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects;
+using Opsive.UltimateCharacterController.Traits;
+using Photon.Pun;
+using Xunit;
+
+namespace Tests
+{
+    public class ObjectTests : EngineTest
+    {
+        private static SpawnManager Spawn => SceneSingleton<SpawnManager>.Instance;
+
+        [Fact]
+        public void G44_LootPlacesTheWeaponsForFiveCharactersAndABotPicksOneUp()
+        {
+            var bot = StartTasks(SceneType.PolarBase);
+            var pickups = UnityEngine.Object.FindObjectsOfType<PickupInteractable>().Where(x => x.gameObject.activeInHierarchy).Select(x => x.GetComponent<PunItemPickup>()).ToArray();
+            Assert.Equal(new[] { "flamethrower", "pistol", "pistol", "pistol", "rifle", "shotgun" }, pickups.Select(x => x.name).OrderBy(x => x));
+            Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<WeaponHolder>().Count(x => x.IsActiveWeapon));
+
+            var pistol = pickups.First(x => x.name == "pistol");
+            Host.Run(() => pistol.GetComponent<PickupInteractable>().Interact(bot.GameObject));
+            Until(() => !pistol.gameObject.activeSelf);
+            Assert.True(bot.ItemController.HasItem(pistol.GetItemDefinitionAmounts()[0].ItemDefinition));
+        }
+
+        [Fact]
+        public void G43_APanelNobodyFollowsUpFallsBackAfterItsPendingTime()
+        {
+            var bot = StartTasks(SceneType.PolarBase);
+            var sabotage = SceneSingleton<SabotageManager>.Instance;
+            Host.Wait(61);
+            Host.Execute("press Sabotage");
+            Until(() => sabotage.State == SabotageState.Active);
+            Host.Run(() => ((IInteractableTarget)sabotage.Points[0]).Interact(bot.GameObject));
+            Assert.All(sabotage.Points, point => Assert.Equal(SabotageDeactivationPointState.Pending, point.State));
+            Host.Wait(12);
+            Assert.Equal(SabotageDeactivationPointState.Pending, sabotage.Points[1].State);
+            Host.Wait(2);
+            Assert.All(sabotage.Points, point => Assert.Equal(SabotageDeactivationPointState.Disabled, point.State));
+            Assert.Equal(SabotageState.Active, sabotage.State);
+        }
+
+        private SpawnedCharacter StartTasks(SceneType map)
+        {
+            StartMatch(GameMode.Default, map);
+            Until(() => PhotonNetwork.CurrentRoom != null && PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.Tasks), 60);
+            Until(() => PhotonNetwork.LocalPlayer.IsMonster() && SceneSingleton<TaskManager>.Instance.Tasks.Length > 0);
+            return Spawn.GetBots()[0];
+        }
+    }
+}
