@@ -163,7 +163,7 @@ namespace Host
             canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
             BuildMonsterLevel(managers, level);
             MiniGames(level, canvas, tasks);
-            BuildObjects(managers, level);
+            BuildObjects(managers, level, map);
             managers.SetActive(true);
             level.SetActive(true);
             canvas.SetActive(true);

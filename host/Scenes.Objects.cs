@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ElteVan.Mimicry.AI;
 using ElteVan.Mimicry.Character;
+using ElteVan.Mimicry.Character.Abilities;
 using ElteVan.Mimicry.Character.AI;
 using ElteVan.Mimicry.Character.AI.Actions;
 using ElteVan.Mimicry.Character.AI.Decisions;
@@ -12,6 +13,7 @@ using ElteVan.Mimicry.Objects;
 using ElteVan.Mimicry.Objects.Doors;
 using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.Objects.Interactive.Tasks;
+using ElteVan.Mimicry.Objects.SpaceGateway;
 using ElteVan.Mimicry.UI.Markers;
 using ElteVan.Mimicry.User.RemoteConfig;
 using Opsive.UltimateCharacterController.Character;
@@ -33,7 +35,10 @@ namespace Host
         private static void BrainTasks(GameObject bot, List<AIState> states)
         {
             var locomotion = bot.GetComponent<UltimateCharacterLocomotion>();
-            locomotion.Abilities = locomotion.Abilities.Append(new Drop()).ToArray();
+            var spacewalk = new Spacewalk();
+            Set(spacewalk, "defaultSuit", Data.Asset<ElteVan.Mimicry.Shop.ShopItemInfo>("SpaceSuit", _ => { }));
+            Set(spacewalk, "premiumSuit", Data.Asset<ElteVan.Mimicry.Shop.ShopItemInfo>("SpaceSuitGlow", _ => { }));
+            locomotion.Abilities = locomotion.Abilities.Append(new Drop()).Append(spacewalk).ToArray();
             bot.transform.Find("Capsule").gameObject.tag = "Bot";
             var patrol = states.First(x => x.StateName == "Patrol");
             var near = patrol.Transitions[0].Decision;
@@ -72,8 +77,12 @@ namespace Host
         /// panel and escape zone stand far from the spawn points (about a minute's walk), each
         /// group at its own place.
         /// </summary>
-        private static void BuildObjects(GameObject managers, GameObject level)
+        private static void BuildObjects(GameObject managers, GameObject level, ElteVan.Mimicry.Game.Levels.SceneType map)
         {
+            if (map == ElteVan.Mimicry.Game.Levels.SceneType.Space)
+            {
+                Airlock(level);
+            }
             // The map's remote config starts as the signed-in menu's does (AuthCallbacksMenu), for the bots' switches.
             managers.GetComponentInChildren<RemoteConfigManager>(true).Init();
             var boxes = managers.GetComponentInChildren<TaskManager>(true).Infos.Select(x => x.itemUsed).ToArray();
@@ -132,6 +141,25 @@ namespace Host
                     pickup.gameObject.AddComponent<PickupInteractable>();
                 }
             }
+        }
+
+        /// <summary>
+        /// The space map's airlock: its zone suits those inside on the way out and unsuits them on
+        /// the way back, with a door to the base and one to space.
+        /// </summary>
+        private static void Airlock(GameObject level)
+        {
+            var airlock = Child(level, "SpaceGateway");
+            airlock.transform.position = new Vector3(-100, 0, 100);
+            airlock.AddComponent<PhotonView>();
+            var zone = Child(airlock, "Zone");
+            zone.AddComponent<CapsuleCollider>();
+            var controller = airlock.AddComponent<SpaceGatewayController>();
+            Set(controller, "gatewayZone", zone.AddComponent<SpaceGatewayZone>());
+            Set(controller, "doorsBase", new[] { Child(airlock, "DoorBase").AddComponent<Switch>() });
+            Set(controller, "doorsSpace", new[] { Child(airlock, "DoorSpace").AddComponent<Switch>() });
+            Set(controller, "doorOpenDelay", 5);
+            Set(controller, "disinfectionDelay", 3);
         }
 
         private static PatrolPoint Point(GameObject parent, Vector3 position)

@@ -5,7 +5,10 @@ using ElteVan.Mimicry.Game.Phases;
 using ElteVan.Mimicry.Game.Sabotage;
 using ElteVan.Mimicry.Game.Spawn;
 using ElteVan.Mimicry.Game.Tasks;
+using ElteVan.Mimicry.Character.Abilities;
+using ElteVan.Mimicry.Objects.Doors;
 using ElteVan.Mimicry.Objects.Interactive;
+using ElteVan.Mimicry.Objects.SpaceGateway;
 using ElteVan.Mimicry.Objects.Weapons;
 using ElteVan.Mimicry.Photon;
 using ElteVan.Mimicry.Utility;
@@ -49,6 +52,22 @@ namespace Tests
             Host.Wait(2);
             Assert.All(sabotage.Points, point => Assert.Equal(SabotageDeactivationPointState.Disabled, point.State));
             Assert.Equal(SabotageState.Active, sabotage.State);
+        }
+
+        [Fact]
+        public void G44_AirlockSuitsTheBotInsideOnTheWayOutAndUnsuitsItOnTheWayBack()
+        {
+            var bot = StartTasks(SceneType.Space);
+            var zone = UnityEngine.Object.FindObjectOfType<SpaceGatewayZone>();
+            var spacewalk = bot.CharacterLocomotion.GetAbility<Spacewalk>();
+            Host.Run(() => zone.SendMessage("OnTriggerEnter", bot.GameObject.transform.Find("Capsule").GetComponent<UnityEngine.Collider>()));
+            var doors = UnityEngine.Object.FindObjectsOfType<Switch>().Where(x => x.transform.parent == zone.transform.parent).ToArray();
+            Until(() => doors.All(x => x.state == SwitchState.CLOSED), 10);
+            Assert.False(spacewalk.IsActive);
+            Until(() => spacewalk.IsActive, 10);
+            Until(() => doors.Single(x => x.name == "DoorSpace").state == SwitchState.OPENED, 5);
+            Until(() => !spacewalk.IsActive, 15);
+            Until(() => doors.Single(x => x.name == "DoorBase").state == SwitchState.OPENED, 5);
         }
 
         private SpawnedCharacter StartTasks(SceneType map)
