@@ -11,6 +11,7 @@ using ElteVan.Mimicry.Game.Sabotage;
 using ElteVan.Mimicry.Game.Tasks;
 using ElteVan.Mimicry.Objects;
 using ElteVan.Mimicry.Objects.Doors;
+using ElteVan.Mimicry.Objects.Floor;
 using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.Objects.Interactive.Tasks;
 using ElteVan.Mimicry.Objects.SpaceGateway;
@@ -39,7 +40,6 @@ namespace Host
             Set(spacewalk, "defaultSuit", Data.Asset<ElteVan.Mimicry.Shop.ShopItemInfo>("SpaceSuit", _ => { }));
             Set(spacewalk, "premiumSuit", Data.Asset<ElteVan.Mimicry.Shop.ShopItemInfo>("SpaceSuitGlow", _ => { }));
             locomotion.Abilities = locomotion.Abilities.Append(new Drop()).Append(spacewalk).ToArray();
-            bot.transform.Find("Capsule").gameObject.tag = "Bot";
             var patrol = states.First(x => x.StateName == "Patrol");
             var near = patrol.Transitions[0].Decision;
             var timer = Child(bot, "PatrolTime").AddComponent<AIDecisionTimer>();
@@ -79,9 +79,15 @@ namespace Host
         /// </summary>
         private static void BuildObjects(GameObject managers, GameObject level, ElteVan.Mimicry.Game.Levels.SceneType map)
         {
+            foreach (var character in managers.GetComponentsInChildren<UltimateCharacterLocomotion>(true))
+            {
+                Child(character.gameObject, "Marker").AddComponent<Marker>();
+                character.transform.Find("Capsule").gameObject.tag = character.GetComponent<AIBrain>() ? "Bot" : "Player";
+            }
             if (map == ElteVan.Mimicry.Game.Levels.SceneType.Space)
             {
                 Airlock(level);
+                Floors(managers, level);
             }
             // The map's remote config starts as the signed-in menu's does (AuthCallbacksMenu), for the bots' switches.
             managers.GetComponentInChildren<RemoteConfigManager>(true).Init();
@@ -160,6 +166,21 @@ namespace Host
             Set(controller, "doorsSpace", new[] { Child(airlock, "DoorSpace").AddComponent<Switch>() });
             Set(controller, "doorOpenDelay", 5);
             Set(controller, "disinfectionDelay", 3);
+        }
+
+        /// <summary>
+        /// Two floors with a zone each, and a radar screen that shows the monster's floor.
+        /// </summary>
+        private static void Floors(GameObject managers, GameObject level)
+        {
+            Set(Child(managers, "FloorManager").AddComponent<FloorManager>(), "floorMarkers", new[] { new FloorMarkers(1), new FloorMarkers(2) });
+            for (var floor = 1; floor <= 2; floor++)
+            {
+                var zone = Child(level, "Floor" + floor);
+                zone.AddComponent<CapsuleCollider>();
+                Set(zone.AddComponent<FloorZone>(), "floor", floor);
+            }
+            Child(level, "Radar").AddComponent<ElteVan.Mimicry.Objects.Interactive.Tasks.Space.SpaceMonitor>();
         }
 
         private static PatrolPoint Point(GameObject parent, Vector3 position)

@@ -7,7 +7,9 @@ using ElteVan.Mimicry.Game.Spawn;
 using ElteVan.Mimicry.Game.Tasks;
 using ElteVan.Mimicry.Character.Abilities;
 using ElteVan.Mimicry.Objects.Doors;
+using ElteVan.Mimicry.Objects.Floor;
 using ElteVan.Mimicry.Objects.Interactive;
+using ElteVan.Mimicry.Objects.Interactive.Tasks.Space;
 using ElteVan.Mimicry.Objects.SpaceGateway;
 using ElteVan.Mimicry.Objects.Weapons;
 using ElteVan.Mimicry.Photon;
@@ -68,6 +70,24 @@ namespace Tests
             Until(() => doors.Single(x => x.name == "DoorSpace").state == SwitchState.OPENED, 5);
             Until(() => !spacewalk.IsActive, 15);
             Until(() => doors.Single(x => x.name == "DoorBase").state == SwitchState.OPENED, 5);
+        }
+
+        [Fact]
+        public void G44_RadarShowsTheFloorTheMonsterInItsFormEntered()
+        {
+            StartTasks(SceneType.Space);
+            var monster = Spawn.GetLocalCharacter();
+            var radar = UnityEngine.Object.FindObjectOfType<SpaceMonitor>();
+            var floor2 = radar.transform.Find("roomNamesFloor2").gameObject;
+            var zone = UnityEngine.Object.FindObjectsOfType<FloorZone>().Single(x => x.name == "Floor2");
+            Host.Run(() => zone.SendMessage("OnTriggerEnter", monster.GameObject.transform.Find("Capsule").GetComponent<UnityEngine.Collider>()));
+            Assert.Equal(2, SceneSingleton<FloorManager>.Instance.CurrentPlayerFloor);
+            Host.Wait(0.2f);
+            Assert.False(floor2.activeSelf);
+
+            Host.Execute("press MonsterForm");
+            Host.Run(() => Opsive.Shared.Events.EventHandler.ExecuteEvent(monster.GameObject, "OnTransformationIntoMonsterComplete"));
+            Until(() => floor2.activeSelf, 5);
         }
 
         private SpawnedCharacter StartTasks(SceneType map)
