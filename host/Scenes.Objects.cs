@@ -12,6 +12,7 @@ using ElteVan.Mimicry.Game.Tasks;
 using ElteVan.Mimicry.Objects;
 using ElteVan.Mimicry.Objects.Doors;
 using ElteVan.Mimicry.Objects.Floor;
+using ElteVan.Mimicry.Objects.Rain;
 using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.Objects.Interactive.Tasks;
 using ElteVan.Mimicry.Objects.SpaceGateway;
@@ -83,6 +84,13 @@ namespace Host
             {
                 Child(character.gameObject, "Marker").AddComponent<Marker>();
                 character.transform.Find("Capsule").gameObject.tag = character.GetComponent<AIBrain>() ? "Bot" : "Player";
+                var view = Child(character.gameObject, "RenderController");
+                view.AddComponent<CapsuleCollider>();
+                view.tag = "RenderController";
+            }
+            if (map == ElteVan.Mimicry.Game.Levels.SceneType.School)
+            {
+                RainAndRoom(level);
             }
             if (map == ElteVan.Mimicry.Game.Levels.SceneType.Space)
             {
@@ -181,6 +189,36 @@ namespace Host
                 Set(zone.AddComponent<FloorZone>(), "floor", floor);
             }
             Child(level, "Radar").AddComponent<ElteVan.Mimicry.Objects.Interactive.Tasks.Space.SpaceMonitor>();
+        }
+
+        /// <summary>
+        /// Rain over the yard, and a room whose insides show while a character looks in through its
+        /// open door or stands inside.
+        /// </summary>
+        private static void RainAndRoom(GameObject level)
+        {
+            var yard = Child(level, "RainZone");
+            yard.AddComponent<RainActivationZone>();
+            var trigger = Child(yard, "Trigger");
+            trigger.AddComponent<CapsuleCollider>();
+            trigger.AddComponent<TriggerZone>();
+            var rain = Child(level, "Rain");
+            var follow = rain.AddComponent<RainCameraFollow>();
+            follow.RainFallParticleSystem = Child(rain, "RainFall").AddComponent<ParticleSystem>();
+            follow.RainSoundAudioMixer = new UnityEngine.Audio.AudioMixerGroup { name = "Rain" };
+            Set(rain.AddComponent<RainController>(), "soundStopDelay", 2f);
+
+            var room = Child(level, "Room");
+            room.AddComponent<CapsuleCollider>();
+            var zone = room.AddComponent<RenderersEnabledZone>();
+            Set(zone, "renderers", new Renderer[] { Child(room, "Inside").AddComponent<MeshRenderer>() });
+            foreach (var name in new[] { "outerTrigger", "innerTrigger" })
+            {
+                var part = Child(room, name);
+                part.AddComponent<CapsuleCollider>();
+                Set(zone, name, part.AddComponent<TriggerZone>());
+            }
+            Set(zone, "doors", new[] { Child(room, "Door").AddComponent<Switch>() });
         }
 
         private static PatrolPoint Point(GameObject parent, Vector3 position)

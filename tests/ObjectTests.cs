@@ -7,7 +7,9 @@ using ElteVan.Mimicry.Game.Spawn;
 using ElteVan.Mimicry.Game.Tasks;
 using ElteVan.Mimicry.Character.Abilities;
 using ElteVan.Mimicry.Objects.Doors;
+using ElteVan.Mimicry.Objects;
 using ElteVan.Mimicry.Objects.Floor;
+using ElteVan.Mimicry.Objects.Rain;
 using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.Objects.Interactive.Tasks.Space;
 using ElteVan.Mimicry.Objects.SpaceGateway;
@@ -88,6 +90,49 @@ namespace Tests
             Host.Execute("press MonsterForm");
             Host.Run(() => Opsive.Shared.Events.EventHandler.ExecuteEvent(monster.GameObject, "OnTransformationIntoMonsterComplete"));
             Until(() => floor2.activeSelf, 5);
+        }
+
+        [Fact]
+        public void G44_RainFallsWhileACharacterIsInTheYardAndFadesOutAfter()
+        {
+            StartTasks(SceneType.School);
+            var view = Spawn.GetLocalCharacter().GameObject.transform.Find("RenderController").GetComponent<UnityEngine.Collider>();
+            var yard = UnityEngine.Object.FindObjectOfType<RainActivationZone>().GetComponentInChildren<TriggerZone>();
+            var follow = UnityEngine.Object.FindObjectOfType<RainCameraFollow>();
+            Assert.False(follow.RainFallParticleSystem.emission.enabled);
+            Host.Run(() => yard.SendMessage("OnTriggerEnter", view));
+            Assert.True(follow.RainFallParticleSystem.emission.enabled);
+            Assert.True(follow.RainSoundAudioMixer.audioMixer.GetFloat("RainVolume", out var volume) && volume == 0);
+
+            Host.Run(() => yard.SendMessage("OnTriggerExit", view));
+            Assert.False(follow.RainFallParticleSystem.emission.enabled);
+            Host.Wait(1);
+            follow.RainSoundAudioMixer.audioMixer.GetFloat("RainVolume", out volume);
+            Assert.InRange(volume, -60, -20);
+            Host.Wait(1.2f);
+            follow.RainSoundAudioMixer.audioMixer.GetFloat("RainVolume", out volume);
+            Assert.Equal(-80, volume);
+        }
+
+        [Fact]
+        public void G44_RoomShowsItsInsidesThroughTheOpenDoorOrFromInside()
+        {
+            StartTasks(SceneType.School);
+            var view = Spawn.GetLocalCharacter().GameObject.transform.Find("RenderController").GetComponent<UnityEngine.Collider>();
+            var room = UnityEngine.Object.FindObjectOfType<RenderersEnabledZone>().transform;
+            var inside = room.Find("Inside").GetComponent<UnityEngine.Renderer>();
+            var door = room.Find("Door").GetComponent<Switch>();
+            Host.Wait(1.1f);
+            Assert.False(inside.enabled);
+            Host.Run(() => room.Find("outerTrigger").SendMessage("OnTriggerEnter", view));
+            Assert.False(inside.enabled);
+            Host.Run(() => door.Open());
+            Assert.True(inside.enabled);
+            Host.Run(() => door.Close());
+            Until(() => door.state == SwitchState.CLOSED, 5);
+            Assert.False(inside.enabled);
+            Host.Run(() => room.Find("innerTrigger").SendMessage("OnTriggerEnter", view));
+            Assert.True(inside.enabled);
         }
 
         private SpawnedCharacter StartTasks(SceneType map)
