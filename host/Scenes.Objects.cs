@@ -74,9 +74,10 @@ namespace Host
         };
 
         /// <summary>
-        /// The task stations with their markers, the hatch, the sabotage panels and the gate with its
-        /// panel and escape zone stand far from the spawn points (about a minute's walk), each
-        /// group at its own place.
+        /// Characters get a marker, their tag and a view collider; the task stations with their
+        /// markers, the hatch, the sabotage panels and the gate with its panel and escape zone stand
+        /// far from the spawn points (a minute or two of walk); the school has rain and a room, space
+        /// an airlock, floors and a radar.
         /// </summary>
         private static void BuildObjects(GameObject managers, GameObject level, ElteVan.Mimicry.Game.Levels.SceneType map)
         {
@@ -113,7 +114,7 @@ namespace Host
                 var station = zones[i].GetComponentInChildren<ActionSubtaskLocation>(true);
                 Set(Child(station.gameObject, "Marker").AddComponent<ActionSubtaskMarker>(), "actionSubtask", station);
             }
-            level.GetComponentInChildren<Hatch>(true).transform.position = new Vector3(-200, 0, 0);
+            level.GetComponentInChildren<Hatch>(true).transform.position = new Vector3(-400, 0, 0);
             var panels = level.GetComponentsInChildren<SabotageDeactivationPoint>(true);
             for (var i = 0; i < panels.Length; i++)
             {
