@@ -164,6 +164,7 @@ namespace Host
             BuildMonsterLevel(managers, level);
             InventoryUI(canvas);
             MiniGames(level, canvas, tasks);
+            BuildObjects(managers, level, map);
             BuildMatchHud(managers, level, canvas);
             managers.SetActive(true);
             level.SetActive(true);

@@ -25,8 +25,8 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// What the deathmatch and the match's HUD need on a map scene: weapon items
-    /// the holders' pickups hand out, and the HUD's panels.
+    /// What the deathmatch and the match's HUD need on a map scene: the characters' weapon items
+    /// and the HUD's panels.
     /// </summary>
     public static partial class Scenes
     {
@@ -42,13 +42,6 @@ namespace Host
                     var item = Child(controller.gameObject, weapon.name).AddComponent<Item>();
                     item.ItemDefinition = weapon;
                     item.Icon = new Sprite { name = weapon.name };
-                }
-            }
-            foreach (var holder in level.GetComponentsInChildren<WeaponHolder>(true))
-            {
-                foreach (var weapon in weapons)
-                {
-                    holder.transform.Find(weapon.name).GetComponent<ItemPickupBase>().SetItemDefinitionAmounts(new[] { new ItemDefinitionAmount(weapon, 1) });
                 }
             }
             Child(managers, nameof(FriendsManager)).AddComponent<FriendsManager>();

@@ -104,6 +104,7 @@ namespace Host
                     Transitions = { new AITransition { Decision = near, FalseState = "Patrol" } }
                 }
             });
+            BrainTasks(character, Get<List<AIState>>(brain, "states"));
         }
 
         /// <summary>

@@ -1,0 +1,146 @@
+using System.Linq;
+using ElteVan.Mimicry.Game.Levels;
+using ElteVan.Mimicry.Game.Modes;
+using ElteVan.Mimicry.Game.Phases;
+using ElteVan.Mimicry.Game.Sabotage;
+using ElteVan.Mimicry.Game.Spawn;
+using ElteVan.Mimicry.Game.Tasks;
+using ElteVan.Mimicry.Character.Abilities;
+using ElteVan.Mimicry.Objects.Doors;
+using ElteVan.Mimicry.Objects;
+using ElteVan.Mimicry.Objects.Floor;
+using ElteVan.Mimicry.Objects.Rain;
+using ElteVan.Mimicry.Objects.Interactive;
+using ElteVan.Mimicry.Objects.Interactive.Tasks.Space;
+using ElteVan.Mimicry.Objects.SpaceGateway;
+using ElteVan.Mimicry.Objects.Weapons;
+using ElteVan.Mimicry.Photon;
+using ElteVan.Mimicry.Utility;
+using Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects;
+using Opsive.UltimateCharacterController.Traits;
+using Photon.Pun;
+using Xunit;
+
+namespace Tests
+{
+    public class ObjectTests : EngineTest
+    {
+        private static SpawnManager Spawn => SceneSingleton<SpawnManager>.Instance;
+
+        [Fact]
+        public void G44_LootPlacesTheWeaponsForFiveCharactersAndABotPicksOneUp()
+        {
+            var bot = StartTasks(SceneType.PolarBase);
+            var pickups = UnityEngine.Object.FindObjectsOfType<PickupInteractable>().Where(x => x.gameObject.activeInHierarchy).Select(x => x.GetComponent<PunItemPickup>()).ToArray();
+            Assert.Equal(new[] { "flamethrower", "pistol", "pistol", "pistol", "rifle", "shotgun" }, pickups.Select(x => x.name).OrderBy(x => x));
+            Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<WeaponHolder>().Count(x => x.IsActiveWeapon));
+
+            var pistol = pickups.First(x => x.name == "pistol");
+            Host.Run(() => pistol.GetComponent<PickupInteractable>().Interact(bot.GameObject));
+            Until(() => !pistol.gameObject.activeSelf);
+            Assert.True(bot.ItemController.HasItem(pistol.GetItemDefinitionAmounts()[0].ItemDefinition));
+        }
+
+        [Fact]
+        public void G43_APanelNobodyFollowsUpFallsBackAfterItsPendingTime()
+        {
+            var bot = StartTasks(SceneType.PolarBase);
+            var sabotage = SceneSingleton<SabotageManager>.Instance;
+            Host.Wait(61);
+            Host.Execute("press Sabotage");
+            Until(() => sabotage.State == SabotageState.Active);
+            Host.Run(() => ((IInteractableTarget)sabotage.Points[0]).Interact(bot.GameObject));
+            Assert.All(sabotage.Points, point => Assert.Equal(SabotageDeactivationPointState.Pending, point.State));
+            Host.Wait(12);
+            Assert.Equal(SabotageDeactivationPointState.Pending, sabotage.Points[1].State);
+            Host.Wait(2);
+            Assert.All(sabotage.Points, point => Assert.Equal(SabotageDeactivationPointState.Disabled, point.State));
+            Assert.Equal(SabotageState.Active, sabotage.State);
+        }
+
+        [Fact]
+        public void G44_AirlockSuitsTheBotInsideOnTheWayOutAndUnsuitsItOnTheWayBack()
+        {
+            var bot = StartTasks(SceneType.Space);
+            var zone = UnityEngine.Object.FindObjectOfType<SpaceGatewayZone>();
+            var spacewalk = bot.CharacterLocomotion.GetAbility<Spacewalk>();
+            Host.Run(() => zone.SendMessage("OnTriggerEnter", bot.GameObject.transform.Find("Capsule").GetComponent<UnityEngine.Collider>()));
+            var doors = UnityEngine.Object.FindObjectsOfType<Switch>().Where(x => x.transform.parent == zone.transform.parent).ToArray();
+            Until(() => doors.All(x => x.state == SwitchState.CLOSED), 10);
+            Assert.False(spacewalk.IsActive);
+            Until(() => spacewalk.IsActive, 10);
+            Until(() => doors.Single(x => x.name == "DoorSpace").state == SwitchState.OPENED, 5);
+            Until(() => !spacewalk.IsActive, 15);
+            Until(() => doors.Single(x => x.name == "DoorBase").state == SwitchState.OPENED, 5);
+        }
+
+        [Fact]
+        public void G44_RadarShowsTheFloorTheMonsterInItsFormEntered()
+        {
+            StartTasks(SceneType.Space);
+            var monster = Spawn.GetLocalCharacter();
+            var radar = UnityEngine.Object.FindObjectOfType<SpaceMonitor>();
+            var floor2 = radar.transform.Find("roomNamesFloor2").gameObject;
+            var zone = UnityEngine.Object.FindObjectsOfType<FloorZone>().Single(x => x.name == "Floor2");
+            Host.Run(() => zone.SendMessage("OnTriggerEnter", monster.GameObject.transform.Find("Capsule").GetComponent<UnityEngine.Collider>()));
+            Assert.Equal(2, SceneSingleton<FloorManager>.Instance.CurrentPlayerFloor);
+            Host.Wait(0.2f);
+            Assert.False(floor2.activeSelf);
+
+            Host.Execute("press MonsterForm");
+            Host.Run(() => Opsive.Shared.Events.EventHandler.ExecuteEvent(monster.GameObject, "OnTransformationIntoMonsterComplete"));
+            Until(() => floor2.activeSelf, 5);
+        }
+
+        [Fact]
+        public void G44_RainFallsWhileACharacterIsInTheYardAndFadesOutAfter()
+        {
+            StartTasks(SceneType.School);
+            var view = Spawn.GetLocalCharacter().GameObject.transform.Find("RenderController").GetComponent<UnityEngine.Collider>();
+            var yard = UnityEngine.Object.FindObjectOfType<RainActivationZone>().GetComponentInChildren<TriggerZone>();
+            var follow = UnityEngine.Object.FindObjectOfType<RainCameraFollow>();
+            Assert.False(follow.RainFallParticleSystem.emission.enabled);
+            Host.Run(() => yard.SendMessage("OnTriggerEnter", view));
+            Assert.True(follow.RainFallParticleSystem.emission.enabled);
+            Assert.True(follow.RainSoundAudioMixer.audioMixer.GetFloat("RainVolume", out var volume) && volume == 0);
+
+            Host.Run(() => yard.SendMessage("OnTriggerExit", view));
+            Assert.False(follow.RainFallParticleSystem.emission.enabled);
+            Host.Wait(1);
+            follow.RainSoundAudioMixer.audioMixer.GetFloat("RainVolume", out volume);
+            Assert.InRange(volume, -60, -20);
+            Host.Wait(1.2f);
+            follow.RainSoundAudioMixer.audioMixer.GetFloat("RainVolume", out volume);
+            Assert.Equal(-80, volume);
+        }
+
+        [Fact]
+        public void G44_RoomShowsItsInsidesThroughTheOpenDoorOrFromInside()
+        {
+            StartTasks(SceneType.School);
+            var view = Spawn.GetLocalCharacter().GameObject.transform.Find("RenderController").GetComponent<UnityEngine.Collider>();
+            var room = UnityEngine.Object.FindObjectOfType<RenderersEnabledZone>().transform;
+            var inside = room.Find("Inside").GetComponent<UnityEngine.Renderer>();
+            var door = room.Find("Door").GetComponent<Switch>();
+            Host.Wait(1.1f);
+            Assert.False(inside.enabled);
+            Host.Run(() => room.Find("outerTrigger").SendMessage("OnTriggerEnter", view));
+            Assert.False(inside.enabled);
+            Host.Run(() => door.Open());
+            Assert.True(inside.enabled);
+            Host.Run(() => door.Close());
+            Until(() => door.state == SwitchState.CLOSED, 5);
+            Assert.False(inside.enabled);
+            Host.Run(() => room.Find("innerTrigger").SendMessage("OnTriggerEnter", view));
+            Assert.True(inside.enabled);
+        }
+
+        private SpawnedCharacter StartTasks(SceneType map)
+        {
+            StartMatch(GameMode.Default, map);
+            Until(() => PhotonNetwork.CurrentRoom != null && PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.Tasks), 60);
+            Until(() => PhotonNetwork.LocalPlayer.IsMonster() && SceneSingleton<TaskManager>.Instance.Tasks.Length > 0);
+            return Spawn.GetBots()[0];
+        }
+    }
+}
