@@ -6,13 +6,12 @@ namespace Host
     public static partial class Data
     {
         /// <summary>
-        /// The items and suits the human abilities spend, carry or wear; one set per map, shared by its characters.
+        /// The items, weapons and suits the human abilities spend, wield or wear; one set per map, shared by its characters.
         /// </summary>
         public class AbilityItems
         {
             public ItemDefinitionBase AidKit = Asset<ItemDefinitionBase>("AidKit", _ => { });
             public ItemDefinitionBase EnergyDrink = Asset<ItemDefinitionBase>("EnergyDrink", _ => { });
-            public ItemDefinitionBase Box = Asset<ItemDefinitionBase>("Box", _ => { });
             public Opsive.UltimateCharacterController.Inventory.ItemType[] Weapons = WeaponItems();
             public ItemDefinitionBase Flamethrower => Weapons[2];
             public ItemDefinitionBase Pistol => Weapons[0];

@@ -21,7 +21,7 @@ namespace Host
 
         /// <summary>
         /// The human abilities with their items: crouch and stealth, aid kit, energy drink, grab, spacewalk,
-        /// radio voice, skin change, aim and equip; the carried items and the weapon that kills a stunned monster.
+        /// radio voice, skin change, aim and equip, and the weapon that kills a stunned monster.
         /// </summary>
         private static void HumanAbilities(GameObject character)
         {
@@ -56,14 +56,8 @@ namespace Host
             var locomotion = character.GetComponent<UltimateCharacterLocomotion>();
             locomotion.Abilities = locomotion.Abilities.Concat(abilities).ToArray();
 
-            foreach (var definition in new[] { items.Box })
-            {
-                var item = Child(character, definition.name).AddComponent<Item>();
-                item.ItemDefinition = definition;
-            }
             character.AddComponent<Opsive.UltimateCharacterController.Inventory.ItemSetManager>();
             var controller = character.GetComponent<ItemController>();
-            Set(controller, "taskItems", new[] { items.Box });
             Set(controller, "maxUsableCount", 3);
             Set(character.GetComponent<MimicryHealth>(), "weaponToKillMonster", items.Flamethrower);
         }

@@ -101,6 +101,7 @@ namespace Host
                 new StrategyGameMode { gameMode = GameMode.Deathmatch, strategyObject = deathmatch }
             });
             var camera = Child(managers, "CharacterCamera");
+            camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             camera.AddComponent<CharacterCamera>();
             var spawn = Child(managers, "SpawnManager").AddComponent<SpawnManager>();
@@ -192,10 +193,9 @@ namespace Host
             var holder = Child(level, name).AddComponent<WeaponHolder>();
             foreach (var weapon in new[] { "pistol", "shotgun", "flamethrower", "rifle" })
             {
-                var pickup = Child(holder.gameObject, weapon);
+                var pickup = Get<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>(holder, weapon).gameObject;
                 pickup.SetActive(false);
                 pickup.AddComponent<PhotonView>();
-                Set(holder, weapon, pickup.AddComponent<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>());
             }
             return holder;
         }

@@ -101,6 +101,10 @@ namespace Host
             foreach (var items in managers.GetComponentsInChildren<ItemController>(true))
             {
                 Set(items, "taskItems", boxes);
+                foreach (var box in boxes)
+                {
+                    Child(items.gameObject, box.name).AddComponent<Opsive.UltimateCharacterController.Items.Item>().ItemDefinition = box;
+                }
             }
             var zones = level.GetComponentsInChildren<ActionObjectsZone>(true);
             for (var i = 0; i < zones.Length; i++)

@@ -96,10 +96,11 @@ namespace Tests
             var bot = Spawn.GetBots()[0];
             var speed = bot.CharacterLocomotion.GetAbility<SpeedChange>();
             var normal = speed.SpeedChangeMultiplier;
-            Host.Run(() => bot.ItemController.AddItem(Item("Box")));
+            var box = SceneSingleton<TaskManager>.Instance.Infos[0].itemUsed;
+            Host.Run(() => bot.ItemController.AddItem(box));
             Assert.True(bot.CharacterLocomotion.IsAbilityTypeActive<Grab>());
             Assert.Equal(normal * 1.2f, speed.SpeedChangeMultiplier, 3);
-            Host.Run(() => bot.ItemController.RemoveItem(Item("Box")));
+            Host.Run(() => bot.ItemController.RemoveItem(box));
             Assert.False(bot.CharacterLocomotion.IsAbilityTypeActive<Grab>());
             Assert.Equal(normal, speed.SpeedChangeMultiplier, 3);
 
