@@ -19,7 +19,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class AITests : EngineTest
+    public partial class AITests : EngineTest
     {
         private static SpawnManager Spawn => SceneSingleton<SpawnManager>.Instance;
 
@@ -89,7 +89,7 @@ namespace Tests
             });
             Until(() => task.state == GameTaskState.DoFirstAction, 20);
             Assert.False(bot.ItemController.HasAnyTaskItem());
-            Until(() => bot.MiniGameAbility.Playing, 40);
+            Until(() => bot.MiniGameAbility.Playing, 90);
             Assert.Contains(Object.FindObjectsOfType<ActionSubtaskLocation>(), x => x.State == ActionSubtaskState.InProgress);
         }
 

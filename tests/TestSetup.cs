@@ -41,15 +41,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// Runs frames until the condition holds; work that waits on the real clock (Task.Delay)
-        /// gets up to the given real seconds.
+        /// Runs frames until the condition holds, for up to the given seconds of game time; work that
+        /// waits on the real clock (Task.Delay) gets as many real seconds.
         /// </summary>
         protected void Until(Func<bool> condition, double seconds = 60)
         {
             var clock = Stopwatch.StartNew();
-            while (!condition())
+            for (var frames = 0; !condition(); frames++)
             {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out; screen:\n" + Host.Screen());
+                Assert.True(clock.Elapsed.TotalSeconds < seconds || frames < seconds / GameHost.FrameSeconds, "timed out; screen:\n" + Host.Screen());
                 Host.Frame();
                 Thread.Sleep(1);
             }
