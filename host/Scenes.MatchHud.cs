@@ -41,6 +41,9 @@ namespace Host
                 {
                     var item = Child(controller.gameObject, weapon.name).AddComponent<Item>();
                     item.ItemDefinition = weapon;
+                    var gun = item.gameObject.AddComponent<Opsive.UltimateCharacterController.Items.Actions.ShootableWeapon>();
+                    gun.ConsumableItemDefinition = Data.Asset<ItemType>(weapon.name + "Ammo", _ => { });
+                    Set(gun, "m_ClipRemaining", 12);
                     item.Icon = new Sprite { name = weapon.name };
                 }
             }

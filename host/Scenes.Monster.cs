@@ -36,7 +36,9 @@ namespace Host
             attackZone.AddComponent<CapsuleCollider>();
             var zone = attackZone.AddComponent<TriggerZoneStay>();
             var capsule = Child(character, "Capsule");
-            capsule.AddComponent<CapsuleCollider>();
+            capsule.AddComponent<CapsuleCollider>().center = Vector3.up;
+            capsule.layer = Opsive.UltimateCharacterController.Game.LayerManager.Character;
+            character.AddComponent<ElteVan.Mimicry.Character.Camera.AimAssistOffset>();
             var trigger = Child(capsule, "Trigger");
             trigger.AddComponent<CapsuleCollider>();
             var colliders = capsule.AddComponent<CapsuleColliderController>();
@@ -60,6 +62,7 @@ namespace Host
                     Set(ability, field, value);
                 }
             }
+            Set(character.GetComponent<MimicryHealth>(), "monsterDamageLayers", Characters);
             foreach (var monster in character.GetComponentsInChildren<Monster>(true))
             {
                 Set(monster, "health", 300f);
@@ -105,6 +108,7 @@ namespace Host
                 }
             });
             BrainTasks(character, Get<List<AIState>>(brain, "states"));
+            BrainAttack(character, Get<List<AIState>>(brain, "states"));
         }
 
         /// <summary>

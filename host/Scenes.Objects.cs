@@ -150,6 +150,7 @@ namespace Host
                     var pickup = Get<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>(holder, weapon.name);
                     pickup.SetItemDefinitionAmounts(new[] { new Opsive.UltimateCharacterController.Inventory.ItemDefinitionAmount(weapon, 1) });
                     pickup.gameObject.AddComponent<PickupInteractable>();
+                    pickup.gameObject.AddComponent<CapsuleCollider>().isTrigger = true;
                 }
             }
         }

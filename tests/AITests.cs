@@ -19,7 +19,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class AITests : EngineTest
+    public partial class AITests : EngineTest
     {
         private static SpawnManager Spawn => SceneSingleton<SpawnManager>.Instance;
 

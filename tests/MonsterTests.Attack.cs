@@ -50,12 +50,22 @@ namespace Tests
         }
 
         [Fact]
-        public void G40_MonsterKillsAHumanInItsFormAndThenTakesItsLook()
+        public void G40_MonsterKillsAHumanWithinReachInItsFormAndThenTakesItsLook()
         {
             StartTasks();
             var bot = Spawn.GetBots()[0];
             TakeForm();
-            Host.Run(() => bot.Health.Die(bot.Position, Vector3.zero, Monster.GameObject));
+            Host.Run(() =>
+            {
+                bot.GameObject.transform.position = Monster.Position + new Vector3(0, 0, 6);
+                bot.Health.Damage(1000, bot.Position, Vector3.forward, 0, Monster.GameObject);
+            });
+            Assert.True(bot.IsAlive());
+            Host.Run(() =>
+            {
+                bot.GameObject.transform.position = Monster.Position + new Vector3(0, 0, 2);
+                bot.Health.Damage(1000, bot.Position, Vector3.forward, 0, Monster.GameObject);
+            });
             Assert.False(bot.IsAlive());
             Host.Execute("press HumanForm");
             Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoHumanComplete"));
