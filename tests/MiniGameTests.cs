@@ -211,7 +211,7 @@ namespace Tests
             StartMatch(GameMode.Default, SceneType.School);
             Until(() => Room != null && Room.IsGamePhase(GamePhase.Tasks), 60);
             Until(() => SceneSingleton<TaskManager>.Instance.Tasks.Length > 0);
-            return SceneSingleton<TaskManager>.Instance.Tasks.First(x => x.state == state);
+            return SceneSingleton<TaskManager>.Instance.Tasks.Where(x => x.state == state).OrderByDescending(x => Of<ActionSubtaskLocation>(x).IsActive).First();
         }
 
         private static Photon.Realtime.Room Room => PhotonNetwork.CurrentRoom;

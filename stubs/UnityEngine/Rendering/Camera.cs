@@ -6,7 +6,11 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
+        private static Camera lastMain;
+
+        public static Camera main => lastMain != null && lastMain.isActiveAndEnabled && lastMain.CompareTag("MainCamera")
+            ? lastMain
+            : lastMain = FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
 
         public float fieldOfView { get; set; } = 60f;
         public float farClipPlane { get; set; } = 1000f;
