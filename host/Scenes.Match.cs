@@ -167,6 +167,7 @@ namespace Host
             MiniGames(level, canvas, tasks);
             BuildObjects(managers, level, map);
             BuildMatchHud(managers, level, canvas);
+            BuildExecution(Get<GameObject[]>(spawn, "characters")[0], camera, canvas);
             managers.SetActive(true);
             level.SetActive(true);
             canvas.SetActive(true);
@@ -246,6 +247,7 @@ namespace Host
                 character.AddComponent<PunBot>();
             }
             CompleteCharacter(character, bot);
+            LookAtOthers(character, bot);
             return character;
         }
     }

@@ -44,6 +44,7 @@ namespace Host
                     var gun = item.gameObject.AddComponent<Opsive.UltimateCharacterController.Items.Actions.ShootableWeapon>();
                     gun.ConsumableItemDefinition = Data.Asset<ItemType>(weapon.name + "Ammo", _ => { });
                     Set(gun, "m_ClipRemaining", 12);
+                    gun.ImpactLayers = Characters | 1 << Opsive.UltimateCharacterController.Game.LayerManager.RemoteCharacter;
                     item.Icon = new Sprite { name = weapon.name };
                 }
             }

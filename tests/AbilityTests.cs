@@ -130,6 +130,53 @@ namespace Tests
             Assert.Equal(SettingsManager.Instance.AutoAim, assist.AssistAim);
         }
 
+        [Fact]
+        public void G41_LookingAtARemoteCharacterShowsItsNameUntilTheLookTurnsAway()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Other", "Monster");
+            OthersLoad();
+            var other = Spawn.GetCharacter(PhotonNetwork.CurrentRoom.GetPlayer(2));
+            var lookAt = Local.CharacterLocomotion.GetAbility<LookAtRemoteCharacter>();
+            var name = global::Host.Scenes.Get<TMPro.TMP_Text>(other.GameObject.GetComponentInChildren<ElteVan.Mimicry.UI.Game.Character.PlayerInfo>(), "nameText");
+            Host.Run(() =>
+            {
+                Local.GameObject.transform.SetPositionAndRotation(Vector3.zero, Quaternion.identity);
+                other.GameObject.transform.position = new Vector3(0, 0, 3);
+            });
+            Until(() => lookAt.IsActive, 2);
+            Assert.Equal(other.PhotonView, lookAt.RemoteCharacter);
+            Until(() => name.text == "Other", 2);
+            Assert.Equal(1f, name.color.a);
+
+            Host.Run(() => Local.GameObject.transform.rotation = Quaternion.Euler(0, 180, 0));
+            Until(() => !lookAt.IsActive, 2);
+            Host.Wait(2.7f);
+            Assert.True(name.color.a <= 0);
+        }
+
+        [Fact]
+        public void G41_ShotFromTheActiveWeaponTakesItsDamageFromTheCharacterAhead()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
+            OthersLoad();
+            var bot = Spawn.GetBots()[0];
+            Host.Run(() =>
+            {
+                Local.ItemController.AddItem(Item("pistol"));
+                Local.GameObject.transform.SetPositionAndRotation(Vector3.zero, Quaternion.identity);
+                bot.GameObject.transform.position = new Vector3(0, 0, 3);
+            });
+            var bullets = Local.ItemController.GetWeaponBullets();
+            var damage = Local.ItemController.GetActiveWeapon().GetComponent<Opsive.UltimateCharacterController.Items.Actions.ShootableWeapon>().DamageAmount;
+            var health = bot.Health.HealthAttribute;
+            var before = health.Value;
+
+            Host.Execute("press Fire1");
+            Until(() => health.Value < before, 2);
+            Assert.Equal(before - damage, health.Value);
+            Assert.Equal(bullets - 1, Local.ItemController.GetWeaponBullets());
+        }
+
         private static ItemDefinitionBase Item(string name) => Local.ItemController.GetComponentsInChildren<Opsive.UltimateCharacterController.Items.Item>(true).Select(i => i.ItemDefinition)
             .Concat(Local.CharacterLocomotion.GetAbilities<Ability>().Select(a => a switch { UseAidKit or UseEnergyDrink => global::Host.Scenes.Get<ItemDefinitionBase>(a, "itemDefinition"), _ => null }))
             .First(d => d != null && d.name == name);

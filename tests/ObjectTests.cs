@@ -135,6 +135,24 @@ namespace Tests
             Assert.True(inside.enabled);
         }
 
+        [Fact]
+        public void G44_LocalHumanLeftAloneEscapesThroughTheHatchOnlyInTheHatchPhase()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
+            OthersLoad();
+            var me = Spawn.GetLocalCharacter();
+            var hatch = (IInteractableTarget)UnityEngine.Object.FindObjectOfType<ElteVan.Mimicry.Game.Hatches.Hatch>(true);
+            Assert.False(hatch.CanInteract(me.GameObject));
+
+            Host.Run(() => Spawn.GetBots().ForEach(bot => bot.Health.Damage(10000)));
+            Until(() => PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.Hatch), 10);
+            Until(() => hatch.CanInteract(me.GameObject), 5);
+            Host.Run(() => hatch.Interact(me.GameObject));
+            Until(() => PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.End), 10);
+            Assert.True(PhotonNetwork.LocalPlayer.IsHatchEscaped());
+            Assert.Equal(FinishReason.HumansHatchEscaped, PhotonNetwork.CurrentRoom.GetFinishReason());
+        }
+
         private SpawnedCharacter StartTasks(SceneType map)
         {
             StartMatch(GameMode.Default, map);

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using ElteVan.Mimicry.Game;
 using ElteVan.Mimicry.Game.Levels;
@@ -61,9 +62,17 @@ namespace Tests
         /// Starts the game, connects the Photon stand-in, creates a room as master with the
         /// properties MatchmakingController sets, and starts the match as TeamMenu's master does.
         /// </summary>
-        protected void StartMatch(GameMode mode, SceneType map, int roundCount = 3, int bots = 4)
+        protected void StartMatch(GameMode mode, SceneType map, int roundCount = 3, int bots = 4, params string[] others)
         {
             StartHost();
+            OpenMatch(mode, map, roundCount, bots, others);
+        }
+
+        /// <summary>
+        /// StartMatch's steps after the game's start, for a test that signs in first.
+        /// </summary>
+        protected void OpenMatch(GameMode mode, SceneType map, int roundCount, int bots, params string[] others)
+        {
             Host.Run(() => PhotonNetwork.ConnectUsingSettings());
             Until(() => PhotonNetwork.NetworkClientState is ClientState.ConnectedToMasterServer or ClientState.JoinedLobby);
             Host.Run(() => PhotonNetwork.CreateRoom("match", new RoomOptions
@@ -76,6 +85,10 @@ namespace Tests
             Host.Run(() => PhotonNetwork.LocalPlayer.SetHumanSkin(new ElteVan.Mimicry.Character.Skins.SkinData()));
             Host.Run(() => PhotonNetwork.LocalPlayer.SetMonsterSkin(ElteVan.Mimicry.Character.Monsters.MonsterType.Strong));
             Until(() => PhotonNetwork.LocalPlayer.GetHumanSkin() != null);
+            foreach (var nickName in others)
+            {
+                JoinOther(nickName);
+            }
             Host.Run(() => new UnityEngine.GameObject("SpawnManager").AddComponent<SpawnManager>());
             var roster = (System.Collections.Generic.Dictionary<string, BotInfo>)typeof(SpawnManager).GetField("m_Bots", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
             roster.Clear();
@@ -84,6 +97,42 @@ namespace Tests
                 roster["bot" + i] = new BotInfo { Id = "bot" + i, NickName = "Bot" + i, Flag = "ru", Level = 3, Skin = new ElteVan.Mimicry.Character.Skins.SkinData() };
             }
             Host.Run(() => GameManager.Instance.StartMatch());
+        }
+
+        /// <summary>
+        /// Puts another client's player in the current room, as the server does when that client
+        /// joins, with the skin its team menu sets. The master then spawns its character as a
+        /// remote one; what that client sends later, the test sends in its name.
+        /// </summary>
+        protected Player JoinOther(string nickName)
+        {
+            var room = PhotonNetwork.CurrentRoom;
+            var player = new Player(room.Players.Keys.Max() + 1, nickName, false);
+            typeof(Player).GetProperty(nameof(Player.UserId)).SetValue(player, nickName);
+            room.Players[player.ActorNumber] = player;
+            Host.Run(() => player.SetHumanSkin(new ElteVan.Mimicry.Character.Skins.SkinData()));
+            Until(() => player.GetHumanSkin() != null);
+            return player;
+        }
+
+        /// <summary>
+        /// The other clients' part of the match start: each marks its game loaded once the master
+        /// has spawned its character, and the last one is the monster (the master's pick then
+        /// keeps it). Returns when the tasks phase begins.
+        /// </summary>
+        protected void OthersLoad()
+        {
+            var others = PhotonNetwork.PlayerListOthers;
+            Until(() => PhotonNetwork.LocalPlayer.IsGameLoaded() && others.All(player => SceneSingleton<SpawnManager>.Instance.GetCharacter(player) != null));
+            Host.Run(() =>
+            {
+                foreach (var player in others)
+                {
+                    player.SetGameLoaded();
+                }
+                others.Last().SetMonster();
+            });
+            Until(() => PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.Tasks), 60);
         }
 
         /// <summary>

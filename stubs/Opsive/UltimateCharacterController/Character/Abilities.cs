@@ -1,8 +1,10 @@
-// Opsive UCC built-in abilities stand-in — plain stand-in: the ability types the game derives from or looks up, with the members it calls.
+// Opsive UCC built-in abilities stand-in — plain stand-in: the ability types the game derives from or looks up, with the members it calls;
+// detection by a forward ray and a use that fires the active weapon.
 using System.Linq;
 using Opsive.Shared.Events;
 using Opsive.Shared.Inventory;
 using Opsive.UltimateCharacterController.Items;
+using Opsive.UltimateCharacterController.Items.Actions;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -23,11 +25,23 @@ namespace Opsive.UltimateCharacterController.Character.Abilities
     {
     }
 
+    /// <summary>
+    /// Detects by a ray from the character along its forward direction (the cast modes; no trigger detection).
+    /// </summary>
     public abstract class DetectObjectAbilityBase : Ability
     {
+        [SerializeField] protected LayerMask m_DetectLayers = ~0;
+        [SerializeField] protected float m_CastDistance = 1;
+        [SerializeField] protected Vector3 m_CastOffset = new Vector3(0, 1, 0);
+
         public GameObject DetectedObject { get; protected set; }
 
-        public override bool CanStartAbility() => DetectedObject != null && base.CanStartAbility();
+        public override bool CanStartAbility()
+        {
+            DetectedObject = Physics.Raycast(m_Transform.TransformPoint(m_CastOffset), m_Transform.forward, out var hit, m_CastDistance, m_DetectLayers, QueryTriggerInteraction.Ignore)
+                && ValidateObject(hit.collider.gameObject, hit) ? hit.collider.gameObject : null;
+            return DetectedObject != null && base.CanStartAbility();
+        }
 
         protected virtual bool ValidateObject(GameObject obj, RaycastHit? raycastHit) => obj != null;
     }
@@ -74,8 +88,31 @@ namespace Opsive.UltimateCharacterController.Character.Abilities.Items
     {
     }
 
+    /// <summary>
+    /// A use fires the active item's shootable weapon once along the character's look direction and completes
+    /// after the weapon's use rate.
+    /// </summary>
     public class Use : ItemAbility
     {
+        private float useCompleteTime;
+
+        protected override void AbilityStarted()
+        {
+            base.AbilityStarted();
+            var weapon = m_Inventory?.GetActiveItem(0)?.GetComponent<ShootableWeapon>();
+            useCompleteTime = Time.time + (weapon != null ? weapon.UseRate : 0);
+            var look = m_CharacterLocomotion.LookSource;
+            weapon?.Fire(m_GameObject, look?.LookPosition() ?? m_Transform.position, look?.LookDirection(true) ?? m_Transform.forward);
+        }
+
+        public override void Update()
+        {
+            base.Update();
+            if (Time.time >= useCompleteTime)
+            {
+                StopAbility();
+            }
+        }
     }
 
     public class Reload : ItemAbility

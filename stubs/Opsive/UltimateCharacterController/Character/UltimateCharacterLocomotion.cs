@@ -143,17 +143,20 @@ namespace Opsive.UltimateCharacterController.Character
 
         protected virtual void Update()
         {
+            // A copy that another client owns starts nothing by itself: its owner's starts come over the network.
+            var view = GetComponent<Photon.Pun.PhotonView>();
+            var owned = view == null || view.IsMine;
             foreach (var ability in m_Abilities)
             {
                 if (ability.IsActive)
                 {
                     ability.Update();
                 }
-                else if (ability.StartType == Ability.AbilityStartType.Automatic && ability.Enabled)
+                else if (owned && ability.StartType == Ability.AbilityStartType.Automatic && ability.Enabled)
                 {
                     TryStartAbility(ability);
                 }
-                else if (ability.StartType is Ability.AbilityStartType.ButtonDown or Ability.AbilityStartType.ButtonDownContinuous && !string.IsNullOrEmpty(ability.InputName) && IsInputButtonDown(ability.InputName))
+                else if (owned && ability.StartType is Ability.AbilityStartType.ButtonDown or Ability.AbilityStartType.ButtonDownContinuous && !string.IsNullOrEmpty(ability.InputName) && IsInputButtonDown(ability.InputName))
                 {
                     TryStartAbility(ability);
                 }

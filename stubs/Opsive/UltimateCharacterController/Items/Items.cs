@@ -1,4 +1,5 @@
-// Opsive UCC items and item actions stand-in — plain stand-in: items keep their definition and settings; weapons keep their values.
+// Opsive UCC items and item actions stand-in — plain stand-in: items keep their definition and settings; weapons keep their values
+// and a shootable weapon fires a hitscan shot from its clip.
 using System;
 using Opsive.Shared.Inventory;
 using Opsive.UltimateCharacterController.Utility;
@@ -65,6 +66,23 @@ namespace Opsive.UltimateCharacterController.Items.Actions
         public ItemDefinitionBase ConsumableItemDefinition { get => m_ConsumableItemDefinition; set => m_ConsumableItemDefinition = value; }
 
         public int GetConsumableItemIdentifierAmount() => m_ClipRemaining;
+
+        /// <summary>
+        /// One hitscan shot from the clip: the health of what the ray hits first on the impact layers takes the damage amount.
+        /// </summary>
+        internal void Fire(GameObject character, Vector3 origin, Vector3 direction)
+        {
+            if (m_ClipRemaining <= 0)
+            {
+                return;
+            }
+            m_ClipRemaining--;
+            if (Physics.Raycast(origin, direction, out var hit, 1000f, m_ImpactLayers, QueryTriggerInteraction.Ignore)
+                && hit.collider.GetComponentInParent<Traits.Health>() is { } health)
+            {
+                health.OnDamage(m_DamageAmount, hit.point, direction, 0, 1, 0, character, this, hit.collider);
+            }
+        }
     }
 
     public class MeleeWeapon : ItemAction
