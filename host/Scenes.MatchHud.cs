@@ -85,6 +85,12 @@ namespace Host
             }).ToArray());
             Set(inventory.GetComponent<InventoryController>(), "cells", Enumerable.Range(0, 4).Select(i => Child(inventory, "cell" + i).AddComponent<InventoryCell>()).ToArray());
             Child(canvas, nameof(DeathmatchMonitor)).AddComponent<DeathmatchMonitor>();
+            Set(Child(canvas, nameof(ClassicMonitor)).AddComponent<ClassicMonitor>(), "delay", 3f);
+            Child(canvas, nameof(EscapeMonitor)).AddComponent<EscapeMonitor>();
+            Child(canvas, nameof(SabotageMonitor)).AddComponent<SabotageMonitor>();
+            Child(canvas, nameof(MonsterFlashMonitor)).AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<MonsterFlashMonitor>();
+            Child(canvas, nameof(BoostFlashMonitor)).AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<BoostFlashMonitor>();
+            Child(canvas, nameof(FreezingFlashMonitor)).AddComponent<FreezingFlashMonitor>();
             Child(canvas, nameof(Notification)).AddComponent<Notification>();
             Child(canvas, nameof(DefaultAlert)).AddComponent<DefaultAlert>().gameObject.SetActive(false);
 

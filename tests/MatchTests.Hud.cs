@@ -8,6 +8,7 @@ using ElteVan.Mimicry.Game.Phases;
 using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.Objects.Weapons;
 using ElteVan.Mimicry.Photon;
+using ElteVan.Mimicry.UI.Game.Monitors;
 using Photon.Pun;
 using ElteVan.Mimicry.Utility;
 using Opsive.UltimateCharacterController.Inventory;
@@ -46,6 +47,31 @@ namespace Tests
             UntilShown("StatisticsDeathmatchScreen/timerText");
         }
     
+        [Fact]
+        public void G46_MonitorsFlashTheMonsterFormAndTheFreezingAndCountDownTheEscape()
+        {
+            StartTasks();
+            var monster = Spawn.GetLocalCharacter();
+            var monsterFlash = Object.FindObjectOfType<MonsterFlashMonitor>().GetComponent<UnityEngine.UI.Image>();
+            Host.Wait(0.1f);
+            Assert.False(monsterFlash.enabled);
+            Host.Execute("press MonsterForm");
+            Host.Run(() => Opsive.Shared.Events.EventHandler.ExecuteEvent(monster.GameObject, "OnTransformationIntoMonsterComplete"));
+            Until(() => monsterFlash.enabled);
+
+            var escape = Object.FindObjectOfType<EscapeMonitor>();
+            Assert.False(Scenes.Get<GameObject>(escape, "panel").activeSelf);
+            Host.Run(() => Spawn.GetBots().Skip(1).ToList().ForEach(bot => bot.Health.Damage(10000)));
+            UntilPhase(GamePhase.Hatch);
+            Until(() => Scenes.Get<GameObject>(escape, "panel").activeSelf && int.TryParse(Scenes.Get<TMPro.TMP_Text>(escape, "timerText").text, out var seconds) && seconds > 0, 3);
+
+            var freezingFlash = Scenes.Get<UnityEngine.UI.Image>(Object.FindObjectOfType<FreezingFlashMonitor>(), "flashImage");
+            Assert.Equal(0f, freezingFlash.color.a);
+            Host.Run(() => monster.CharacterLocomotion.GetAbility<ElteVan.Mimicry.Character.Abilities.Freezing>().Freeze());
+            Host.Wait(1);
+            Assert.InRange(freezingFlash.color.a, 0.1f, 0.99f);
+        }
+
         [Fact]
         public void G47_RatedVictoryThenStatisticsListThePlayersAndLoadTheMenu()
         {

@@ -91,6 +91,8 @@ namespace Tests
             Host.Execute("press Sabotage");
             Until(() => sabotage.State == SabotageState.Active);
             Assert.All(sabotage.Points, point => Assert.Equal(SabotageDeactivationPointState.Disabled, point.State));
+            var monitor = UnityEngine.Object.FindObjectOfType<ElteVan.Mimicry.UI.Game.Monitors.SabotageMonitor>();
+            Until(() => global::Host.Scenes.Get<UnityEngine.GameObject>(monitor, "panel").activeSelf && int.TryParse(global::Host.Scenes.Get<TMPro.TMP_Text>(monitor, "timerText").text, out _), 2);
 
             var human = Spawn.GetBots()[0].GameObject;
             Host.Run(() => ((IInteractableTarget)sabotage.Points[0]).Interact(human));
