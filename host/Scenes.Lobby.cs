@@ -108,12 +108,15 @@ namespace Host
 
         /// <summary>
         /// The lobby's spawn manager (characters side by side at one spot, the bot prefabs and
-        /// names), beside the menu scene's other managers.
+        /// names, its character camera), beside the menu scene's other managers.
         /// </summary>
         private static void BuildLobbyManagers(GameObject managers, SkinManager skins)
         {
             var prefabs = Child(managers, "Prefabs");
             prefabs.SetActive(false);
+            var camera = Child(managers, "CharacterCamera");
+            camera.AddComponent<Camera>();
+            camera.AddComponent<ElteVan.Mimicry.Character.Camera.CharacterCamera>();
             var spawn = Child(managers, "SpawnManager").AddComponent<SpawnManager>();
             Set(spawn, "m_Mode", SpawnManager.SpawnMode.FixedLocation);
             Set(spawn, "characters", new[] { LobbyCharacter(prefabs, "Character", skins) });
