@@ -52,14 +52,17 @@ namespace Tests
             Host.Execute("press UseEnergyDrink");
             var speed = Local.CharacterLocomotion.GetAbility<SpeedChange>();
             var normal = speed.SpeedChangeMultiplier;
+            var boostFlash = Object.FindObjectOfType<ElteVan.Mimicry.UI.Game.Monitors.BoostFlashMonitor>().GetComponent<UnityEngine.UI.Image>();
             Host.Wait(1.5f);
             Assert.Equal(normal * 1.5f, speed.SpeedChangeMultiplier, 3);
+            Assert.True(boostFlash.enabled);
             Assert.Equal(200, health.Value);
             Host.Wait(1);
             Assert.Equal(250, health.Value);
             Assert.False(Local.ItemController.HasItem(Item("AidKit")));
             Host.Wait(5);
             Assert.Equal(normal, speed.SpeedChangeMultiplier, 3);
+            Assert.False(boostFlash.enabled);
         }
 
         [Fact]
