@@ -104,7 +104,7 @@ namespace Tests
         /// joins, with the skin its team menu sets. The master then spawns its character as a
         /// remote one; what that client sends later, the test sends in its name.
         /// </summary>
-        protected Player JoinOther(string nickName)
+        private void JoinOther(string nickName)
         {
             var room = PhotonNetwork.CurrentRoom;
             var player = new Player(room.Players.Keys.Max() + 1, nickName, false);
@@ -112,7 +112,6 @@ namespace Tests
             room.Players[player.ActorNumber] = player;
             Host.Run(() => player.SetHumanSkin(new ElteVan.Mimicry.Character.Skins.SkinData()));
             Until(() => player.GetHumanSkin() != null);
-            return player;
         }
 
         /// <summary>
