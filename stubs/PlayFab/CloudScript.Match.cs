@@ -40,14 +40,23 @@ namespace PlayFab
                     }
                     return new Dictionary<string, object>();
                 case "player_kill":
-                    Count(rows, args["playerId"] as string, "killCount", 1);
-                    Count(rows, args["victimId"] as string, "deathCount", 1);
+                    // A bot's or the environment's kill has no killer: the client leaves playerId out, and no one is rewarded.
+                    Count(rows, Get(args, "playerId") as string, "killCount", 1);
+                    Count(rows, Get(args, "victimId") as string, "deathCount", 1);
+                    if (Get(args, "playerId") == null)
+                    {
+                        return new Dictionary<string, object>();
+                    }
+                    // The reward is keyed as the client's toast reads it, a human's kill of a human (a deathmatch's players).
+                    type = "player_human_kill";
                     break;
                 case "match_finish":
                     account.ScriptData["LastMatchReward"] = new Dictionary<string, object>
                     {
                         ["initial"] = new Dictionary<string, object> { ["xp"] = Get(account.ScriptData, "MatchXp") ?? 0 },
-                        ["final"] = new Dictionary<string, object> { ["xp"] = Xp(account) }
+                        ["final"] = new Dictionary<string, object> { ["xp"] = Xp(account) },
+                        // The chest bar fills with the XP held; a match grants no chest here.
+                        ["chest"] = new Dictionary<string, object> { ["xp"] = Xp(account) }
                     };
                     return new Dictionary<string, object>();
             }

@@ -38,6 +38,7 @@ namespace PlayFab
             CloudScript.Add("redeemReferral", RedeemReferral);
             CloudScript.Add("rewardPromoActivity", RewardPromo);
             CloudScript.Add("consumeItem", ConsumeItem);
+            CloudScript.Add("purchaseItem", PurchaseItem);
             CloudScript.Add("consumeAdRewards", ConsumeAdRewards);
             CloudScript.Add("handleGoldPurchase", (account, _) => Stored(account, "CurrentOffer", "getCurrentOffer"));
         }
@@ -231,6 +232,37 @@ namespace PlayFab
             return Grant(account, Obj(((JsonObject)entry["task"])["reward"]));
         }
 
+        /// <summary>
+        /// A player without premium membership is answered as the client reads it (code 1331, "Premium").
+        /// </summary>
+        private static void RequirePremium(Account account)
+        {
+            if (account.ScriptData.GetValueOrDefault("PremiumMembership") == null)
+            {
+                throw Error("Premium", (PlayFabErrorCode)1331);
+            }
+        }
+
+        /// <summary>
+        /// Sells an item of the title's own catalog (getCatalogItems) at its price; one with premium prices only to a premium member.
+        /// </summary>
+        private static object PurchaseItem(Account account, object args)
+        {
+            var request = Obj(args);
+            var itemId = Str(request, "itemId");
+            var item = (Config("getCatalogItems") as JsonArray ?? new JsonArray()).Cast<JsonObject>().FirstOrDefault(candidate => Str(candidate, "ItemId") == itemId)
+                ?? throw Error("Item " + itemId + " not found", PlayFabErrorCode.ItemNotFound);
+            var premiumPrices = Obj(PlayFabSimpleJson.DeserializeObject<object>(Str(item, "CustomData") ?? "{}")).GetValueOrDefault("premiumVirtualCurrencyPrices");
+            if (premiumPrices != null)
+            {
+                RequirePremium(account);
+            }
+            var currency = Str(Obj(request.GetValueOrDefault("price")), "currency") ?? "";
+            var price = Obj(premiumPrices ?? item.GetValueOrDefault("VirtualCurrencyPrices")).GetValueOrDefault(currency) ?? throw Error("Invalid input parameters: price");
+            Pay(account, currency, Int(price));
+            return new JsonObject { ["rewards"] = new JsonArray { Grant(account, Reward("Skin", 1, itemId)) }, ["token"] = Token() };
+        }
+
         private static object RewardSeason(Account account, object args)
         {
             var request = Obj(args);
@@ -241,9 +273,9 @@ namespace PlayFab
             var rewards = Obj(Obj(cursor["season"])["rewards"]);
             var xp = (JsonArray)rewards["xp"];
             var trackRewards = (JsonArray)rewards[track == "Premium" ? "rewardsPremium" : "rewardsFree"];
-            if (track == "Premium" && account.ScriptData.GetValueOrDefault("PremiumMembership") == null)
+            if (track == "Premium")
             {
-                throw Error("Premium", (PlayFabErrorCode)1331);
+                RequirePremium(account);
             }
             var states = Arr(account, "SeasonsStates");
             var state = states.Cast<JsonObject>().FirstOrDefault(candidate => Int(candidate["seasonIndex"]) == Int(cursor["index"]));
@@ -432,18 +464,19 @@ namespace PlayFab
 
         private static object RedeemReferral(Account account, object args)
         {
-            var referrerId = Str(Obj(args), "referrerId");
-            if (account.ReadOnlyData.ContainsKey("referrer"))
+            // "referrer" in the read-only data marks a player who came by a referral (it opens /referral); the redeemed code is kept apart.
+            if (account.ScriptData.ContainsKey("ReferralRedeemed"))
             {
                 throw Error("ReferralAlreadyUsed");
             }
-            if (referrerId == account.PlayFabId || PlayFabStore.FindPlayer(referrerId) == null)
+            var referrer = Player(Str(Obj(args), "referrerId"));
+            if (referrer == account)
             {
                 throw Error("ReferralNotAvailable");
             }
-            account.ReadOnlyData["referrer"] = PlayFabSimpleJson.SerializeObject(referrerId);
+            account.ScriptData["ReferralRedeemed"] = referrer.PlayFabId;
             var config = Obj(Config("getReferralConfig"));
-            GrantPlayerReward(PlayFabStore.FindPlayer(referrerId), Obj(config.GetValueOrDefault("referrerReward")));
+            GrantPlayerReward(referrer, Obj(config.GetValueOrDefault("referrerReward")));
             return new JsonObject { ["reward"] = GrantPlayerReward(account, Obj(config.GetValueOrDefault("referralReward"))), ["token"] = Token() };
         }
 

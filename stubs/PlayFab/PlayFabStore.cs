@@ -180,12 +180,17 @@ namespace PlayFab
             return account;
         }
 
+        /// <summary>
+        /// A ban with a reason and no end is permanent.
+        /// </summary>
+        private static bool IsBanned(Account account) => account.BannedUntil == null ? account.BanReason != null : account.BannedUntil > DateTime.UtcNow;
+
         private static LoginResult Login(Account account, bool created, GetPlayerCombinedInfoRequestParams infoRequest)
         {
-            if (account.BannedUntil > DateTime.UtcNow)
+            if (IsBanned(account))
             {
                 throw new PlayFabStoreException(PlayFabErrorCode.AccountBanned, "The account making this request is currently banned",
-                    new Dictionary<string, List<string>> { [account.BanReason ?? ""] = new() { account.BannedUntil.Value.ToString("yyyy-MM-ddTHH:mm:ss") } });
+                    new Dictionary<string, List<string>> { [account.BanReason ?? ""] = new() { account.BannedUntil?.ToString("yyyy-MM-ddTHH:mm:ss") ?? "Indefinite" } });
             }
             Session = new PlayFabAuthenticationContext
             {
@@ -389,7 +394,7 @@ namespace PlayFab
             PlayFabId = account.PlayFabId,
             Created = account.Created,
             Username = account.Username,
-            TitleInfo = new UserTitleInfo { Created = account.Created, DisplayName = account.DisplayName, isBanned = account.BannedUntil > DateTime.UtcNow },
+            TitleInfo = new UserTitleInfo { Created = account.Created, DisplayName = account.DisplayName, isBanned = IsBanned(account) },
             PrivateInfo = new UserPrivateAccountInfo { Email = account.Email },
             CustomIdInfo = account.CustomId == null ? null : new UserCustomIdInfo { CustomId = account.CustomId },
             SteamInfo = account.SteamId == null ? null : new UserSteamInfo { SteamId = account.SteamId }
@@ -437,7 +442,7 @@ namespace PlayFab
             Title.Catalog.FirstOrDefault(item => item.ItemId == itemId)
             ?? throw new PlayFabStoreException(PlayFabErrorCode.ItemNotFound, "Item " + itemId + " not found");
 
-        private static Dictionary<string, uint> Prices(CatalogItem item, string storeId, bool real)
+        private static Dictionary<string, uint> Prices(CatalogItem item, string storeId)
         {
             StoreItem storeItem = null;
             if (storeId != null)
@@ -449,8 +454,7 @@ namespace PlayFab
                 storeItem = store.FirstOrDefault(candidate => candidate.ItemId == item.ItemId)
                     ?? throw new PlayFabStoreException(PlayFabErrorCode.ItemNotFound, "Item " + item.ItemId + " is not in store " + storeId);
             }
-            return (real ? storeItem?.RealCurrencyPrices ?? item.RealCurrencyPrices : storeItem?.VirtualCurrencyPrices ?? item.VirtualCurrencyPrices)
-                ?? new Dictionary<string, uint>();
+            return storeItem?.VirtualCurrencyPrices ?? item.VirtualCurrencyPrices ?? new Dictionary<string, uint>();
         }
 
         /// <summary>
@@ -502,7 +506,7 @@ namespace PlayFab
         {
             var account = Current;
             var item = CatalogItem(request.ItemId);
-            var prices = Prices(item, request.StoreId, false);
+            var prices = Prices(item, request.StoreId);
             if (request.VirtualCurrency == null || !prices.TryGetValue(request.VirtualCurrency, out var price))
             {
                 throw new PlayFabStoreException(PlayFabErrorCode.WrongVirtualCurrency, "This item cannot be bought with " + request.VirtualCurrency);
@@ -527,9 +531,11 @@ namespace PlayFab
             uint total = 0;
             foreach (var item in items)
             {
-                total += Prices(item, request.StoreId, true).GetValueOrDefault("RM");
+                // Real money is priced in "RM" among the virtual currency prices, as PlayFab keeps it.
+                total += Prices(item, request.StoreId).GetValueOrDefault("RM");
             }
-            var orderId = NewId(8);
+            // A Steam order id is a 64-bit number; written without leading zeros, as the client writes Steam's.
+            var orderId = OrderNumber(NewId(8)).ToString("X");
             account.Orders[orderId] = new Order { StoreId = request.StoreId, Items = request.Items, Status = TransactionStatus.Init };
             return new StartPurchaseResult
             {
@@ -540,7 +546,7 @@ namespace PlayFab
                     ItemClass = item.ItemClass,
                     DisplayName = item.DisplayName,
                     Description = item.Description,
-                    VirtualCurrencyPrices = Prices(item, request.StoreId, false)
+                    VirtualCurrencyPrices = Prices(item, request.StoreId)
                 }).ToList(),
                 PaymentOptions = total == 0 ? new List<PaymentOption>() : Title.PaymentProviders
                     .Select(provider => new PaymentOption { ProviderName = provider, Currency = "RM", Price = total }).ToList(),
@@ -548,12 +554,14 @@ namespace PlayFab
             };
         }
 
+        private static ulong OrderNumber(string orderId) => ulong.Parse(orderId, System.Globalization.NumberStyles.HexNumber);
+
         private static Order GetOrder(string orderId) =>
             orderId != null && Current.Orders.TryGetValue(orderId, out var order) ? order
                 : throw new PlayFabStoreException(PlayFabErrorCode.PurchaseDoesNotExist, "Purchase " + orderId + " does not exist");
 
         /// <summary>
-        /// Real-money providers never pay here: the order stays waiting for the provider.
+        /// Paying with Steam asks the Steam client to authorize the order; the order stays waiting until then.
         /// </summary>
         public static PayForPurchaseResult PayForPurchase(PayForPurchaseRequest request)
         {
@@ -566,13 +574,14 @@ namespace PlayFab
             {
                 throw new PlayFabStoreException(PlayFabErrorCode.InvalidPurchaseTransactionStatus, "Purchase is not waiting for payment");
             }
+            Steamworks.SteamUser.RequestMicroTxnAuthorization(OrderNumber(request.OrderId));
             return new PayForPurchaseResult { OrderId = request.OrderId, Status = order.Status, PurchaseCurrency = request.Currency };
         }
 
         public static ConfirmPurchaseResult ConfirmPurchase(ConfirmPurchaseRequest request)
         {
             var order = GetOrder(request.OrderId);
-            if (order.Status != TransactionStatus.Approved)
+            if (order.Status != TransactionStatus.Init || !Steamworks.SteamUser.IsMicroTxnAuthorized(OrderNumber(request.OrderId)))
             {
                 throw new PlayFabStoreException(PlayFabErrorCode.FailedByPaymentProvider, "The payment provider did not approve this purchase");
             }

@@ -49,6 +49,7 @@ namespace Steamworks
     public static class SteamUser
     {
         private static readonly Queue<ulong> pendingOrders = new Queue<ulong>();
+        private static readonly HashSet<ulong> authorizedOrders = new HashSet<ulong>();
 
         public static event Action<AppId, ulong, bool> OnMicroTxnAuthorizationResponse;
 
@@ -63,6 +64,14 @@ namespace Steamworks
         public static void RequestMicroTxnAuthorization(ulong orderId)
         {
             lock (pendingOrders) pendingOrders.Enqueue(orderId);
+        }
+
+        /// <summary>
+        /// Whether the user authorized the order (as Steam's server tells the store when it finalizes it).
+        /// </summary>
+        internal static bool IsMicroTxnAuthorized(ulong orderId)
+        {
+            lock (pendingOrders) return authorizedOrders.Contains(orderId);
         }
 
         /// <summary>
@@ -82,11 +91,13 @@ namespace Steamworks
             while (true)
             {
                 ulong orderId;
+                var authorized = AuthorizesMicroTxn;
                 lock (pendingOrders)
                 {
                     if (!pendingOrders.TryDequeue(out orderId)) return;
+                    if (authorized) authorizedOrders.Add(orderId);
                 }
-                OnMicroTxnAuthorizationResponse?.Invoke(SteamClient.AppId, orderId, AuthorizesMicroTxn);
+                OnMicroTxnAuthorizationResponse?.Invoke(SteamClient.AppId, orderId, authorized);
             }
         }
     }
