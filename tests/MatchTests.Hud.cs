@@ -9,6 +9,7 @@ using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.Objects.Weapons;
 using ElteVan.Mimicry.Photon;
 using ElteVan.Mimicry.UI.Game.Monitors;
+using ElteVan.Mimicry.UI.Game.Screens;
 using Photon.Pun;
 using ElteVan.Mimicry.Utility;
 using Opsive.UltimateCharacterController.Inventory;
@@ -73,7 +74,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G47_RatedVictoryThenStatisticsListThePlayersAndLoadTheMenu()
+        public void G47_RatedVictoryThenStatisticsListThePlayersFillTheChestBarAndLoadTheMenu()
         {
             Host.Run(() => PlayFab.PlayFabClientAPI.LoginWithCustomID(new PlayFab.ClientModels.LoginWithCustomIDRequest { CustomId = "me", CreateAccount = true }, _ => { }, _ => { }));
             StartMatch(GameMode.Default, SceneType.PolarBase, 1);
@@ -88,6 +89,8 @@ namespace Tests
             UntilShown("StatisticsScreen/timerText");
             Host.FixedStep = false;
             UntilShown("StatisticsScreen/cell4/playerName \"Bot3\"");
+            // The last match's reward holds the chest bar, whose top is the Gold chest's XP plus 400.
+            Until(() => Scenes.Get<NewGameChest>(Object.FindObjectOfType<StatisticsScreen>(), "newChest").slider.maxValue == 1400);
             Host.FixedStep = true;
             UntilShown("teamMenu/");
         }

@@ -71,14 +71,16 @@ namespace Tests
         }
 
         [Fact]
-        public void M6_ShopBuysWithCoinsAndWithTooFewCoinsOffersTheCoinsShop()
+        public void M6_ShopBuysWithCoinsOffersPremiumForAPremiumOnlyItemAndTheCoinsShopWhenShort()
         {
             using var host = new HostProcess();
             const string cell = "Items/itemRowsContainer/itemRow(Clone)/cell";
 
             var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabHat/button", "click shopMenu/TabHat/button",
                 "until TabHat" + cell + "0/toggle", "click TabHat" + cell + "0/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
-                "click purchaseConfirmation/positiveButton", "until Notification/messageText \"purchaseSucceed\"", "click shopMenu/TabMonster/button",
+                "click purchaseConfirmation/positiveButton", "until Notification/messageText \"purchaseSucceed\"", "click shopMenu/TabSuit/button",
+                "until TabSuit" + cell + "0/toggle", "click TabSuit" + cell + "0/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
+                "click purchaseConfirmation/positiveButton", "until premiumMenu/activateButton", "press Pause", "wait 1", "click shopMenu/TabMonster/button",
                 "until TabMonster" + cell + "1/toggle", "click TabMonster" + cell + "1/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
                 "click purchaseConfirmation/positiveButton", "until InsufficientFundsConfirmation/positiveButton", "click InsufficientFundsConfirmation/positiveButton",
                 "until coinsShopMenu/TabGoldItems/GoldPack/priceText");
@@ -87,6 +89,8 @@ namespace Tests
             Assert.Contains("\"GD\":0", store);
             Assert.Contains("\"ItemId\":\"Cowboy\"", store);
             Assert.DoesNotContain("\"ItemId\":\"Fast\"", store);
+            Assert.DoesNotContain("\"ItemId\":\"Tuxedo\"", store);
+            Assert.Contains("Router: /character/shop/premium", output);
             Assert.Contains("Router: /character/shop/coins#TabGold", output);
         }
 
@@ -96,10 +100,21 @@ namespace Tests
             using var host = new HostProcess();
 
             var output = Play(host, "click characterMenu/shopButton", "until shopMenu/coinShopButton", "click shopMenu/coinShopButton",
-                "until SilverPack/buyButton", "click coinsShopMenu/TabSilverItems/SilverPack/buyButton", "until DefaultAlert/messageText");
+                "until SilverPack/buyButton", "click coinsShopMenu/TabSilverItems/SilverPack/buyButton", "wait 3");
 
-            Assert.Contains("SteamPaymentNotAvailable", output);
-            Assert.Contains("\"SL\":300", host.ReadData("playfab-store.json"));
+            AssertSteamCancelled(host, output);
+        }
+
+        /// <summary>
+        /// Steam's authorization answered unpaid: SteamManager cancelled the purchase, the balances stayed and the order was not confirmed.
+        /// </summary>
+        private static void AssertSteamCancelled(HostProcess host, string output)
+        {
+            Assert.Contains("SteamManager: OnMicroTxnAuthorizationResponded 1804170 ", output);
+            Assert.Contains("PurchaseItem Canceled", output);
+            var store = host.ReadData("playfab-store.json");
+            Assert.Contains("\"Currencies\":{\"GD\":20,\"SL\":300}", store);
+            Assert.Contains("\"Status\":\"Init\"", store);
         }
 
         [Fact]
@@ -173,13 +188,12 @@ namespace Tests
             using var host = new HostProcess();
             const string card = "offerCellsContainer/offerCell2(Clone)/";
 
-            var output = Play(host, "click characterMenu/offerButton/button", "until " + card + "buyButton", "screen", "click " + card + "buyButton",
-                "until DefaultAlert/messageText");
+            var output = Play(host, "click characterMenu/offerButton/button", "until " + card + "buyButton", "screen", "click " + card + "buyButton", "wait 3");
 
             Assert.Contains(card + "reward1/titleText \"50 Seasons/Gold\"", output);
             Assert.Contains(card + "reward2/titleText \"500 Seasons/Silver\"", output);
             Assert.Contains(card + "buyButtonText \"$1.99\"", output);
-            Assert.Contains("SteamPaymentNotAvailable", output);
+            AssertSteamCancelled(host, output);
         }
 
         [Fact]
@@ -189,10 +203,10 @@ namespace Tests
             const string cell = "TabGameItems/itemRowsContainer/itemRow(Clone)/cell0/toggle";
 
             var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabGame/button", "click shopMenu/TabGame/button", "until " + cell,
-                "click " + cell, "click shopMenu/buyButton", "until premiumMenu/activateButton", "click premiumMenu/activateButton", "until DefaultAlert/messageText");
+                "click " + cell, "click shopMenu/buyButton", "until premiumMenu/activateButton", "click premiumMenu/activateButton", "wait 3");
 
             Assert.Contains("Router: /character/shop/premium", output);
-            Assert.Contains("SteamPaymentNotAvailable", output);
+            AssertSteamCancelled(host, output);
             Assert.Empty(JArray.Parse(host.ReadData("playfab-store.json"))[0]["Inventory"]);
         }
 
@@ -226,14 +240,25 @@ namespace Tests
         }
 
         [Fact]
-        public void M15_ReferrerAlertShowsTheOwnCodeAndItsRewardsAndCopiesTheCode()
+        public void M15_ReferralRefusesTheOwnCodeRedeemsAnothersAndTheReferrerAlertCopiesTheOwnCode()
         {
             using var host = new HostProcess();
+            host.Play(SignedIn.Take(3).ToArray());
+            // The server marks a player who came by a referral; another player's code is then redeemed.
+            var store = JArray.Parse(host.ReadData("playfab-store.json"));
+            var id = (string)store[0]["PlayFabId"];
+            store[0]["ReadOnlyData"]["referrer"] = "\"REFERRER1\"";
+            store.Add(new JObject { ["PlayFabId"] = "REFERRER1" });
+            File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
 
-            var output = Play(host, "click characterMenu/friendListButton", "until friendListMenu/inviteReferralButton", "click friendListMenu/inviteReferralButton",
+            var output = host.Play("until referralMenu/redeemReferralButton", "type referralMenu/referrerIdField " + id, "click referralMenu/redeemReferralButton",
+                "until DefaultAlert/messageText \"invalidParamsReferralNotAvailable\"", "click DefaultAlert/closeButton", "type referralMenu/referrerIdField REFERRER1",
+                "click referralMenu/redeemReferralButton", "until RewardNotification/rewardText \"5\"", "until characterEditorMenu/saveButton",
+                "type characterEditorMenu/nameInput Tester", "click characterEditorMenu/saveButton", "until characterMenu/friendListButton", "wait 3",
+                "click characterMenu/friendListButton", "until friendListMenu/inviteReferralButton", "click friendListMenu/inviteReferralButton",
                 "until socialsAlert/copyReferrerIdButton", "screen", "click socialsAlert/copyReferrerIdButton", "until Notification/messageText \"referrerIdCopied\"");
 
-            var id = (string)JArray.Parse(host.ReadData("playfab-store.json"))[0]["PlayFabId"];
+            Assert.Equal(10, (int)JArray.Parse(host.ReadData("playfab-store.json"))[1]["Currencies"]["GD"]);
             Assert.Contains($"socialsAlert/referrerIdText \"{id}\"", output);
             Assert.Contains("socialsAlert/referrerRewardAmountText \"10\"", output);
             Assert.Contains("socialsAlert/referralRewardAmountText \"5\"", output);

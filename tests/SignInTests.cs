@@ -109,18 +109,18 @@ namespace Tests
         }
 
         [Fact]
-        public void A4_BannedAccountShowsBanAlertAndAnOutdatedVersionTakesTheOutdatedPath()
+        public void A4_PermanentlyBannedAccountShowsBanAlertAndAnOutdatedVersionTakesTheOutdatedPath()
         {
             using var host = new HostProcess();
             host.Play(GuestToCreate);
             var store = JArray.Parse(host.ReadData("playfab-store.json"));
             store[0]["BanReason"] = "cheating";
-            store[0]["BannedUntil"] = "2099-01-01T00:00:00Z";
             File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
 
             var banned = host.Play("until BanAlert/userIdText", "screen", "click BanAlert/infoButton", "until DefaultAlert/messageText \"banInfo\"");
 
-            Assert.Contains("BanAlert/expiresText \"", banned);
+            // A ban with no end reads as DateTime.MinValue, for which BanAlert hides the expiry.
+            Assert.Matches("BanAlert/expiresText \"[^\"]*0001", banned);
             Assert.Contains("BanAlert/userIdText \"UID: " + store[0]["PlayFabId"], banned);
 
             using var outdated = new HostProcess();
