@@ -145,21 +145,23 @@ namespace Tests
             var reports = GameManager.Instance.ReportManager;
             var group = Scenes.Get<ElteVan.Mimicry.Utility.Observables.MutableObservable<GroupData>>(reports, "groupDataCache");
             Host.Run(() => group.SetValue(new GroupData { kicks = new[] { "bot0", PhotonNetwork.LocalPlayer.UserId } }));
-            // The kicked player is the round's monster: the humans win.
-            UntilFinished(FinishReason.MonstersDead);
+            Until(() => !PhotonNetwork.InRoom);
             Assert.DoesNotContain(Spawn.GetBots(), bot => bot.Id == "bot0");
-            Assert.Equal(KickReason.Reports, reports.RecentKickReason);
             Assert.True(reports.IsKickedRoom("match"));
+            UntilShown("userBlocked\"");
         }
 
         [Fact]
-        public void G45_PlayerNotLoadedWhenTheLootEndsKicksItselfOut()
+        public void G45_PlayerNotLoadedWhenTheLootEndsLeavesForTheMenuWhileTheOthersPlayOn()
         {
-            StartMatch(GameMode.Default, SceneType.PolarBase, 1);
+            StartMatch(GameMode.Default, SceneType.PolarBase, 1, 4, "Ann");
+            var room = Room;
             Until(() => PhotonNetwork.LocalPlayer.IsGameLoaded());
             Host.Run(() => PhotonNetwork.LocalPlayer.SetCustomProperties(new ExitGames.Client.Photon.Hashtable().SetGameLoaded(false)));
-            UntilFinished(FinishReason.Unknown);
-            Assert.True(PhotonNetwork.LocalPlayer.IsKicked());
+            UntilShown("userBlockedTimeout");
+            Assert.False(PhotonNetwork.InRoom);
+            Assert.True(room.IsGamePhase(GamePhase.Tasks));
+            Assert.Equal("Ann", room.GetPlayer(room.MasterClientId).NickName);
         }
     }
 }

@@ -42,6 +42,21 @@ namespace Tests
         }
 
         [Fact]
+        public void G1_FivePlayersPlayThreeRoundsThenSeeTheStatistics()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase, 3, 0, "Ann", "Ben", "Cid", "Dan");
+            for (var round = 1; round <= 3; round++)
+            {
+                UntilPhase(GamePhase.Loot);
+                OthersLoad();
+                Assert.Equal(round, GameManager.Instance.CurrentRound);
+                Host.Run(() => PhotonNetwork.PlayerListOthers.Last().Kill(null));
+                UntilFinished(FinishReason.MonstersDead);
+            }
+            UntilShown("StatisticsScreen/timerText");
+        }
+
+        [Fact]
         public void G2_PlayerAndBotsSpawnAtSeparateSpawnPoints()
         {
             StartMatch(GameMode.Default, SceneType.Space);

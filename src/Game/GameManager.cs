@@ -331,8 +331,8 @@ namespace ElteVan.Mimicry.Game
         private void StartRoundMaster()
         {
             // Guards against starting twice, for example from both the load finishing and a master
-            // client switch; only a room in phase None gets a new round.
-            if (!PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.None))
+            // client switch; only a room in phase None, or in End between rounds, gets a new round.
+            if (PhotonNetwork.CurrentRoom.GetGamePhase() is not (GamePhase.None or GamePhase.End))
                 return;
 
             // Each round gets a new id with no dashes, made of 32 hex characters.

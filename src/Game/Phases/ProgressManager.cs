@@ -146,9 +146,11 @@ namespace ElteVan.Mimicry.Game.Phases
         private async void OnLocalPlayerKicked()
         {
             // The wait of 16 frames lets the current frame's updates settle before the game is
-            // finished for this client.
+            // finished for this client: it leaves for the menu, which tells why, and the others
+            // play on. A report kick has its reason already; a kick without one is the timeout's.
             await UniTask.DelayFrame(16);
-            PhotonNetwork.CurrentRoom.FinishGame(FinishReason.Unknown);
+            GameManager.ReportManager.RecentKickReason = PhotonNetwork.LocalPlayer.IsKicked(KickReason.Reports) ? KickReason.Reports : KickReason.Timeout;
+            GameManager.LeaveMatch();
         }
 
         private void OnBotKicked(SpawnedCharacter character)
