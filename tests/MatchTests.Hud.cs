@@ -138,7 +138,7 @@ namespace Tests
         }
     
         [Fact]
-        public void G45_GroupDataKicksTheReportedBotAndTheMonsterPlayerWhoseRoundThenEnds()
+        public void G45_GroupDataKicksTheReportedBotAndTheLocalPlayerWhoLeavesForTheMenu()
         {
             StartMatch(GameMode.Default, SceneType.PolarBase, 1);
             UntilPhase(GamePhase.Tasks);
@@ -157,6 +157,7 @@ namespace Tests
             StartMatch(GameMode.Default, SceneType.PolarBase, 1, 4, "Ann");
             var room = Room;
             Until(() => PhotonNetwork.LocalPlayer.IsGameLoaded());
+            Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.RestartTimer("LootPhase", 2));
             Host.Run(() => PhotonNetwork.LocalPlayer.SetCustomProperties(new ExitGames.Client.Photon.Hashtable().SetGameLoaded(false)));
             UntilShown("userBlockedTimeout");
             Assert.False(PhotonNetwork.InRoom);

@@ -48,6 +48,8 @@ namespace Tests
             for (var round = 1; round <= 3; round++)
             {
                 UntilPhase(GamePhase.Loot);
+                Until(() => PhotonNetwork.LocalPlayer.IsGameLoaded());
+                Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.RestartTimer("LootPhase", 3));
                 OthersLoad();
                 Assert.Equal(round, GameManager.Instance.CurrentRound);
                 Host.Run(() => PhotonNetwork.PlayerListOthers.Last().Kill(null));

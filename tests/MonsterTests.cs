@@ -76,6 +76,13 @@ namespace Tests
             var distance = UnityEngine.Vector3.Distance(bot.Position, Monster.Position);
             Host.Wait(2);
             Assert.True(UnityEngine.Vector3.Distance(bot.Position, Monster.Position) > distance);
+
+            Host.Run(() => bot.Health.Damage(10000));
+            Host.Wait(0.1f);
+            var position = bot.Position;
+            Host.Wait(2);
+            Assert.Equal(position, bot.Position);
+            Assert.DoesNotContain(bot.GameObject.GetComponentsInChildren<AIAction>(), action => action.ActionInProgress);
         }
 
         [Fact]

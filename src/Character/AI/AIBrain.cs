@@ -55,6 +55,14 @@ namespace ElteVan.Mimicry.Character.AI
                 return;
             }
 
+            // A dead bot stops walking and leaves its state until its respawn starts it again.
+            if (!Owner.IsAlive())
+            {
+                Owner.CharacterLocomotion.GetAbility<PunNavMeshAgentMovement>().StopMovement();
+                ResetBrain();
+                return;
+            }
+
             var state = _currentState;
             state.Actions.ForEach(x => x.PerformAction());
             foreach (var transition in state.Transitions)
