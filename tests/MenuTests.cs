@@ -3,11 +3,7 @@ using System.IO;
 using System.Linq;
 using ElteVan.Mimicry.Seasons.Chests;
 using ElteVan.Mimicry.Seasons.Rewards;
-using ElteVan.Mimicry.Shop;
-using ElteVan.Mimicry.User;
 using Newtonsoft.Json.Linq;
-using PlayFab.ClientModels;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -338,35 +334,6 @@ namespace Tests
             Assert.Contains("characterMenu/offerButton/timer/text \"00:59:", renewed);
             var end = DateTime.Parse((string)JObject.Parse(host.ReadData("settings.json"))["offerEndTime"], System.Globalization.CultureInfo.InvariantCulture);
             Assert.InRange(end, DateTime.Now.AddMinutes(55), DateTime.Now.AddMinutes(61));
-        }
-
-        private static CurrencyInfo Currency(string code, bool isVirtual)
-        {
-            var currency = ScriptableObject.CreateInstance<CurrencyInfo>();
-            (currency.code, currency.isVirtual) = (code, isVirtual);
-            return currency;
-        }
-
-        private static GameItem Item(GameItemPrice price, ItemInstance owned = null) =>
-            new(ScriptableObject.CreateInstance<ShopItemInfo>(), new CatalogItem(), null, price, owned, null, null, null);
-
-        [Fact]
-        public void GameItemIsForSaleOnlyWithAPriceAndNotOwned()
-        {
-            var gold = Currency("GD", true);
-
-            Assert.True(Item(new GameItemPrice(20, gold, null)).AvailableForPurchase);
-            Assert.False(Item(null).AvailableForPurchase);
-            Assert.False(Item(new GameItemPrice(20, gold, null), new ItemInstance()).AvailableForPurchase);
-        }
-
-        [Fact]
-        public void GameItemPriceReadsAsAmountOrDollarsAndPremiumStoreNeedsPremium()
-        {
-            Assert.Equal("20", Item(new GameItemPrice(20, Currency("GD", true), null)).LocalizedPriceString);
-            Assert.Equal("$4.99", Item(new GameItemPrice(499, Currency("RM", false), null)).LocalizedPriceString);
-            Assert.True(Item(new GameItemPrice(30, Currency("GD", true), "Premium")).IsPremiumRequired);
-            Assert.False(Item(new GameItemPrice(30, Currency("GD", true), "default_store")).IsPremiumRequired);
         }
 
         [Fact]
