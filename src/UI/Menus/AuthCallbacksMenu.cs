@@ -59,10 +59,6 @@ namespace ElteVan.Mimicry.UI.Menus
         }
 
         /// <summary>
-        /// On mobile the game page is opened after the alert; on standalone the app quits. Any
-        /// other platform throws inside an async void method.
-        /// </summary>
-        /// <summary>
         /// Runs a sign-in call behind the loading indicator and routes its outcome to the callbacks.
         /// </summary>
         protected async Task Login(Func<Task> login)
@@ -102,6 +98,10 @@ namespace ElteVan.Mimicry.UI.Menus
         {
         }
 
+        /// <summary>
+        /// On mobile the game page is opened after the alert; on standalone the app quits. Any
+        /// other platform throws inside an async void method.
+        /// </summary>
         protected async void OnVersionOutdated(VersionOutdatedException e)
         {
             logger.Error(e);
