@@ -42,6 +42,23 @@ namespace Tests
         }
 
         [Fact]
+        public void G1_FivePlayersPlayThreeRoundsThenSeeTheStatistics()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase, 3, 0, "Ann", "Ben", "Cid", "Dan");
+            for (var round = 1; round <= 3; round++)
+            {
+                UntilPhase(GamePhase.Loot);
+                Until(() => PhotonNetwork.LocalPlayer.IsGameLoaded());
+                Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.RestartTimer("LootPhase", 3));
+                OthersLoad();
+                Assert.Equal(round, GameManager.Instance.CurrentRound);
+                Host.Run(() => PhotonNetwork.PlayerListOthers.Last().Kill(null));
+                UntilFinished(FinishReason.MonstersDead);
+            }
+            UntilShown("StatisticsScreen/timerText");
+        }
+
+        [Fact]
         public void G2_PlayerAndBotsSpawnAtSeparateSpawnPoints()
         {
             StartMatch(GameMode.Default, SceneType.Space);
