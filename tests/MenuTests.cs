@@ -49,6 +49,7 @@ namespace Tests
 
             Assert.Contains("Router: /rules", output);
             Assert.Contains("rulesMenu/sectionText \"Rules/Humans\"", output);
+            Assert.Contains("rulesMenu/pageText \"1/2\"", output);
             Assert.Contains("rulesMenu/sectionText \"Rules/Monster\"", output);
             Assert.Contains("Router: /character", output);
         }
