@@ -71,9 +71,10 @@ namespace Host
             for (var i = 0; i < 3; i++)
             {
                 var token = Child(tokens, "Token" + i);
+                token.transform.position = new Vector3(-20 - 5 * i, 0, -20);
                 token.SetActive(false);
                 token.AddComponent<PhotonView>();
-                token.AddComponent<CapsuleCollider>();
+                Trigger<SphereCollider>(token);
                 token.AddComponent<MonsterTokenInteractable>();
             }
             var camera = managers.transform.Find("CharacterCamera").gameObject;
@@ -122,6 +123,7 @@ namespace Host
         private static void AidStation(GameObject level)
         {
             var station = Child(level, "AidStation");
+            station.transform.position = new Vector3(-20, 0, 0);
             station.AddComponent<PhotonView>();
             station.AddComponent<CapsuleCollider>();
             station.AddComponent<AidKit>();

@@ -34,6 +34,7 @@ namespace Host
             Set(attack, "layerMask", Characters);
             Set(attack.gameObject.AddComponent<AIActionMoveAttack>(), "flamethrower", abilityItems.Flamethrower);
             var enemies = Child(bot, "Enemies").AddComponent<DetectEnemies>();
+            Trigger<SphereCollider>(enemies.gameObject).radius = 10;
             var target = enemies.gameObject.AddComponent<AIDecisionDetectTarget>();
             Set(target, "detectEnemies", enemies);
             Set(target, "maxDistance", 30f);
@@ -42,6 +43,7 @@ namespace Host
             Set(inReach, "attackDistance", 15f);
             Set(inReach, "layerMask", Characters);
             var zone = Child(bot, "Interactables").AddComponent<DetectInteractableZone>();
+            Trigger<SphereCollider>(zone.gameObject).radius = 5;
             Set(zone, "detectLayerMask", (LayerMask)1);
             Set(zone, "weaponsItems", abilityItems.Weapons);
             var take = Child(bot, "TakeItem").AddComponent<AIActionTakeItem>();

@@ -37,8 +37,8 @@ namespace Host
             Set(level, "wireBreaks", wires);
             Set(level, "activeWires", 2);
             Set(level, "repairTime", 1f);
-            ClipEvent.Add(Get<Animator>(level, "animator"), "PlaySuccessAnimation", level.SetFinalAnimationComplited);
-            Array.ForEach(wires, wire => ClipEvent.Add(Get<Animator>(wire, "animator"), "PlayAnimation", wire.FailAnimationComplited));
+            Animated(level, Data.Clips(("PlaySuccessAnimation", null, null, 0.5f, "SetFinalAnimationComplited", null)));
+            Array.ForEach(wires, wire => Animated(wire, Data.Clips(("PlayAnimation", null, null, 0.5f, "FailAnimationComplited", null))));
             Set(game, "repairElectricBoxLevels", new[] { level });
         }
 
@@ -200,29 +200,13 @@ namespace Host
         }
 
         /// <summary>
-        /// Stands in for an animation clip with an event at its end: the clip plays when its
-        /// trigger is set and calls the event on the next frame.
+        /// The component's animator on its own object, as the clips' events reach the object's components.
         /// </summary>
-        private class ClipEvent : MonoBehaviour
+        private static void Animated(Component owner, RuntimeAnimatorController controller)
         {
-            private Animator animator;
-            private string trigger;
-            private Action ended;
-
-            public static void Add(Animator animator, string trigger, Action ended)
-            {
-                var clip = animator.gameObject.AddComponent<ClipEvent>();
-                (clip.animator, clip.trigger, clip.ended) = (animator, trigger, ended);
-            }
-
-            private void Update()
-            {
-                if (animator.GetBool(trigger))
-                {
-                    animator.SetBool(trigger, false);
-                    ended();
-                }
-            }
+            var animator = owner.gameObject.AddComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            Set(owner, "animator", animator);
         }
     }
 }

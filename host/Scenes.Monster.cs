@@ -32,15 +32,17 @@ namespace Host
             character.AddComponent<CharacterFootEffects>();
             character.AddComponent<ElteVan.Mimicry.Character.Inventory>();
             var human = Child(character, "Human");
+            character.AddComponent<Rigidbody>().isKinematic = true;
             var attackZone = Child(character, "MonsterAttackZone");
-            attackZone.AddComponent<CapsuleCollider>();
+            attackZone.transform.localPosition = new Vector3(0, 1, 1);
+            Trigger<CapsuleCollider>(attackZone);
             var zone = attackZone.AddComponent<TriggerZoneStay>();
             var capsule = Child(character, "Capsule");
             capsule.AddComponent<CapsuleCollider>().center = Vector3.up;
             capsule.layer = Opsive.UltimateCharacterController.Game.LayerManager.Character;
             character.AddComponent<ElteVan.Mimicry.Character.Camera.AimAssistOffset>();
             var trigger = Child(capsule, "Trigger");
-            trigger.AddComponent<CapsuleCollider>();
+            Trigger<CapsuleCollider>(trigger).center = Vector3.up;
             var colliders = capsule.AddComponent<CapsuleColliderController>();
             Set(colliders, "triggerZone", trigger.AddComponent<TriggerZoneStay>());
             Set(colliders, "defaultRadius", 0.4f);
@@ -63,8 +65,11 @@ namespace Host
                 }
             }
             Set(character.GetComponent<MimicryHealth>(), "monsterDamageLayers", Characters);
+            character.AddComponent<AnimatorMonitor>();
+            var animations = Data.MonsterAnimations();
             foreach (var monster in character.GetComponentsInChildren<Monster>(true))
             {
+                Set(monster, "animatorController", animations);
                 Set(monster, "health", 300f);
                 Set(monster, "healthDeathmatch", 150f);
                 Set(monster, "speedMultiplier", 1.3f);
@@ -136,9 +141,10 @@ namespace Host
             Set(managers.GetComponentInChildren<SabotageManager>(true), "points", panels);
 
             var door = Child(level, "Door");
+            door.transform.position = new Vector3(30, 0, 30);
             door.AddComponent<PhotonView>();
             var trigger = Child(door, "Trigger");
-            trigger.AddComponent<CapsuleCollider>();
+            Trigger<BoxCollider>(trigger);
             Set(door.AddComponent<DoorLock>(), "trigger", trigger.AddComponent<SwitchTrigger>());
             AidStation(level);
             MonsterTokens(managers, level);

@@ -83,7 +83,7 @@ namespace Host
                 Child(character.gameObject, "Marker").AddComponent<Marker>();
                 character.transform.Find("Capsule").gameObject.tag = character.GetComponent<AIBrain>() ? "Bot" : "Player";
                 var view = Child(character.gameObject, "RenderController");
-                view.AddComponent<CapsuleCollider>();
+                Trigger<CapsuleCollider>(view);
                 view.tag = "RenderController";
             }
             if (map == ElteVan.Mimicry.Game.Levels.SceneType.School)
@@ -133,7 +133,7 @@ namespace Host
             Set(gate, "panels", new[] { gatePanel });
             var safe = Child(gate.gameObject, "SafeZone");
             safe.transform.position = new Vector3(0, 0, 260);
-            safe.AddComponent<CapsuleCollider>();
+            Trigger<BoxCollider>(safe).size = new Vector3(6, 4, 4);
             Set(safe.AddComponent<SafeZone>(), "pointAfterEscape", Child(safe, "AfterEscape").transform);
             WeaponPickups(level);
             var points = level.GetComponentInChildren<AIMovePointManager>(true);
@@ -143,18 +143,22 @@ namespace Host
         }
 
         /// <summary>
-        /// Each weapon holder's pickups hand their weapon over on interaction.
+        /// Each weapon holder's pickups hand their weapon over on interaction; the holders stand in
+        /// a row away from the spawn points.
         /// </summary>
         private static void WeaponPickups(GameObject level)
         {
-            foreach (var holder in level.GetComponentsInChildren<ElteVan.Mimicry.Objects.Weapons.WeaponHolder>(true))
+            var holders = level.GetComponentsInChildren<ElteVan.Mimicry.Objects.Weapons.WeaponHolder>(true);
+            for (var i = 0; i < holders.Length; i++)
             {
+                var holder = holders[i];
+                holder.transform.position = new Vector3(-60 + 10 * i, 0, -100);
                 foreach (var weapon in abilityItems.Weapons)
                 {
                     var pickup = Get<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>(holder, weapon.name);
                     pickup.SetItemDefinitionAmounts(new[] { new Opsive.UltimateCharacterController.Inventory.ItemDefinitionAmount(weapon, 1) });
                     pickup.gameObject.AddComponent<PickupInteractable>();
-                    pickup.gameObject.AddComponent<CapsuleCollider>().isTrigger = true;
+                    Trigger<CapsuleCollider>(pickup.gameObject);
                 }
             }
         }
@@ -169,7 +173,7 @@ namespace Host
             airlock.transform.position = new Vector3(-100, 0, 100);
             airlock.AddComponent<PhotonView>();
             var zone = Child(airlock, "Zone");
-            zone.AddComponent<CapsuleCollider>();
+            Trigger<BoxCollider>(zone).size = new Vector3(6, 4, 6);
             var controller = airlock.AddComponent<SpaceGatewayController>();
             Set(controller, "gatewayZone", zone.AddComponent<SpaceGatewayZone>());
             Set(controller, "doorsBase", new[] { Child(airlock, "DoorBase").AddComponent<Switch>() });
@@ -187,7 +191,8 @@ namespace Host
             for (var floor = 1; floor <= 2; floor++)
             {
                 var zone = Child(level, "Floor" + floor);
-                zone.AddComponent<CapsuleCollider>();
+                zone.transform.position = new Vector3(100 * floor - 150, 0, -50);
+                Trigger<BoxCollider>(zone).size = new Vector3(20, 4, 20);
                 Set(zone.AddComponent<FloorZone>(), "floor", floor);
             }
             Child(level, "Radar").AddComponent<ElteVan.Mimicry.Objects.Interactive.Tasks.Space.SpaceMonitor>();
@@ -200,9 +205,10 @@ namespace Host
         private static void RainAndRoom(GameObject level)
         {
             var yard = Child(level, "RainZone");
+            yard.transform.position = new Vector3(-50, 0, 50);
             yard.AddComponent<RainActivationZone>();
             var trigger = Child(yard, "Trigger");
-            trigger.AddComponent<CapsuleCollider>();
+            Trigger<BoxCollider>(trigger).size = new Vector3(20, 4, 20);
             trigger.AddComponent<TriggerZone>();
             var rain = Child(level, "Rain");
             var follow = rain.AddComponent<RainCameraFollow>();
@@ -211,16 +217,27 @@ namespace Host
             Set(rain.AddComponent<RainController>(), "soundStopDelay", 2f);
 
             var room = Child(level, "Room");
-            room.AddComponent<CapsuleCollider>();
+            room.transform.position = new Vector3(-50, 0, -50);
+            Trigger<BoxCollider>(room);
             var zone = room.AddComponent<RenderersEnabledZone>();
             Set(zone, "renderers", new Renderer[] { Child(room, "Inside").AddComponent<MeshRenderer>() });
             foreach (var name in new[] { "outerTrigger", "innerTrigger" })
             {
                 var part = Child(room, name);
-                part.AddComponent<CapsuleCollider>();
+                Trigger<BoxCollider>(part).size = name == "outerTrigger" ? new Vector3(14, 4, 14) : new Vector3(6, 4, 6);
                 Set(zone, name, part.AddComponent<TriggerZone>());
             }
             Set(zone, "doors", new[] { Child(room, "Door").AddComponent<Switch>() });
+        }
+
+        /// <summary>
+        /// A trigger collider, as the scene's zones have.
+        /// </summary>
+        private static T Trigger<T>(GameObject owner) where T : Collider
+        {
+            var collider = owner.AddComponent<T>();
+            collider.isTrigger = true;
+            return collider;
         }
 
         private static PatrolPoint Point(GameObject parent, Vector3 position)

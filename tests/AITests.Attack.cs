@@ -11,7 +11,6 @@ using Opsive.UltimateCharacterController.Character.Abilities.Items;
 using Photon.Pun;
 using UnityEngine;
 using Xunit;
-using EventHandler = Opsive.Shared.Events.EventHandler;
 
 namespace Tests
 {
@@ -24,7 +23,6 @@ namespace Tests
             var monster = Spawn.GetLocalCharacter();
             Host.Run(() => bot.ItemController.AddItem(Weapon(bot, "pistol")));
             Host.Execute("press MonsterForm");
-            Host.Run(() => EventHandler.ExecuteEvent(monster.GameObject, "OnTransformationIntoMonsterComplete"));
             Until(() => monster.IsMonsterForm());
             Host.Run(() => bot.GameObject.transform.position = monster.Position + new Vector3(0, 0, 5));
             Until(() => bot.CharacterLocomotion.IsAbilityTypeActive<Use>(), 5);
@@ -37,11 +35,7 @@ namespace Tests
             var holder = Object.FindObjectsOfType<WeaponHolder>().First();
             Host.Run(() => holder.ActivatePistol());
             var pickup = holder.GetComponentInChildren<PickupInteractable>();
-            Host.Run(() =>
-            {
-                bot.GameObject.transform.position = pickup.transform.position + new Vector3(0, 0, 4);
-                bot.GameObject.GetComponentInChildren<DetectInteractableZone>().SendMessage("OnTriggerEnter", pickup.GetComponent<Collider>());
-            });
+            Host.Run(() => bot.GameObject.transform.position = pickup.transform.position + new Vector3(0, 0, 4));
             Until(() => bot.ItemController.GetActiveWeapon() != null, 10);
         }
 
@@ -53,18 +47,10 @@ namespace Tests
             var bot = Spawn.GetBots()[0];
             var enemy = Spawn.GetBots()[1];
             var pickup = Object.FindObjectsOfType<WeaponHolder>().SelectMany(x => x.GetComponentsInChildren<PickupInteractable>()).First();
-            Host.Run(() =>
-            {
-                bot.GameObject.transform.position = pickup.transform.position + new Vector3(0, 0, 4);
-                bot.GameObject.GetComponentInChildren<DetectInteractableZone>().SendMessage("OnTriggerEnter", pickup.GetComponent<Collider>());
-            });
+            Host.Run(() => bot.GameObject.transform.position = pickup.transform.position + new Vector3(0, 0, 4));
             Until(() => bot.ItemController.GetActiveWeapon() != null, 10);
 
-            Host.Run(() =>
-            {
-                enemy.GameObject.transform.position = bot.Position + new Vector3(0, 0, 8);
-                bot.GameObject.GetComponentInChildren<DetectEnemies>().SendMessage("OnTriggerEnter", enemy.GameObject.transform.Find("Capsule").GetComponent<Collider>());
-            });
+            Host.Run(() => enemy.GameObject.transform.position = bot.Position + new Vector3(0, 0, 8));
             Until(() => bot.CharacterLocomotion.IsAbilityTypeActive<Use>(), 5);
             Assert.Same(enemy, bot.GameObject.GetComponent<AIBrain>().Target);
         }

@@ -53,10 +53,7 @@ namespace Tests
                 }
             });
             Until(() => Gate.Instance.State == SwitchState.OPENED, 30);
-            var zone = Object.FindObjectOfType<SafeZone>();
-            Until(() => Vector3.Distance(bot.Position, zone.transform.position) < 2, 30);
-            Host.Run(() => zone.SendMessage("OnTriggerEnter", bot.GameObject.transform.Find("Capsule").GetComponent<Collider>()));
-            Assert.True(bot.IsGateEscaped());
+            Until(() => bot.IsGateEscaped(), 30);
         }
 
         [Fact]

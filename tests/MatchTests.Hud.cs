@@ -56,7 +56,6 @@ namespace Tests
             Host.Wait(0.1f);
             Assert.False(monsterFlash.enabled);
             Host.Execute("press MonsterForm");
-            Host.Run(() => Opsive.Shared.Events.EventHandler.ExecuteEvent(monster.GameObject, "OnTransformationIntoMonsterComplete"));
             Until(() => monsterFlash.enabled);
 
             var escape = Object.FindObjectOfType<EscapeMonitor>();

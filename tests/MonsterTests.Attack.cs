@@ -5,7 +5,6 @@ using Opsive.Shared.Inventory;
 using Photon.Pun;
 using UnityEngine;
 using Xunit;
-using EventHandler = Opsive.Shared.Events.EventHandler;
 
 namespace Tests
 {
@@ -19,7 +18,6 @@ namespace Tests
             TakeForm();
             Host.Run(() => Monster.Health.Damage(1000));
             Until(() => Monster.IsStunned());
-            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnStunningFall"));
             Host.Run(() => bot.ItemController.AddItem(Weapon(bot, "pistol")));
             Host.Run(() => Monster.Health.Damage(50, Monster.Position, Vector3.forward, 0, bot.GameObject));
             Host.Wait(1);
@@ -68,7 +66,6 @@ namespace Tests
             });
             Assert.False(bot.IsAlive());
             Host.Execute("press HumanForm");
-            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoHumanComplete"));
             Until(() => !Monster.IsMonsterForm());
 
             Host.Execute("press SkinChange");
@@ -84,10 +81,9 @@ namespace Tests
             Until(() => PhotonNetwork.CurrentRoom.IsGamePhase(ElteVan.Mimicry.Game.Phases.GamePhase.Tasks) && Monster != null, 60);
             var tokens = Object.FindObjectsOfType<ElteVan.Mimicry.Objects.Interactive.MonsterTokenInteractable>(true);
             var token = Assert.Single(tokens, t => t.IsActive);
-            Host.Run(() => ((Opsive.UltimateCharacterController.Traits.IInteractableTarget)token).Interact(Monster.GameObject));
-            Assert.False(token.IsActive);
+            Host.Run(() => Monster.GameObject.transform.position = token.transform.position);
+            Until(() => !token.IsActive, 1);
             Until(() => Monster.CharacterLocomotion.IsAbilityTypeActive<MonsterForm>());
-            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoMonsterComplete"));
             Until(() => Monster.IsMonsterForm());
 
             Host.Wait(21);
@@ -104,7 +100,6 @@ namespace Tests
         private void TakeForm()
         {
             Host.Execute("press MonsterForm");
-            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoMonsterComplete"));
             Until(() => Monster.IsMonsterForm());
         }
     }

@@ -15,7 +15,6 @@ using Photon.Pun;
 using Photon.Realtime;
 using Opsive.UltimateCharacterController.Traits;
 using Xunit;
-using EventHandler = Opsive.Shared.Events.EventHandler;
 
 namespace Tests
 {
@@ -31,7 +30,6 @@ namespace Tests
             StartTasks();
             Assert.Equal(300, Monster.Health.HealthAttribute.MaxValue);
             Host.Execute("press MonsterForm");
-            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoMonsterComplete"));
             Until(() => Monster.IsMonsterForm());
 
             Host.Run(() => Monster.Health.Damage(1000));
@@ -39,6 +37,7 @@ namespace Tests
             Until(() => Monster.CharacterLocomotion.GetAbility<Stunning>().IsActive && Monster.IsStunned());
             Assert.True(Monster.Health.IsAlive());
             Until(() => Monster.Health.HealthAttribute.Value == 300, 30);
+            Until(() => !Monster.CharacterLocomotion.GetAbility<Stunning>().IsActive && !Monster.IsStunned(), 2);
         }
 
         [Fact]
@@ -71,7 +70,6 @@ namespace Tests
 
             Host.Run(() => Monster.GameObject.transform.position = bot.Position + new UnityEngine.Vector3(1, 0, 0));
             Host.Execute("press MonsterForm");
-            Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoMonsterComplete"));
             Until(() => bot.GameObject.GetComponentInChildren<ElteVan.Mimicry.Character.AI.Actions.AIActionFleeFromMonster>().ActionInProgress);
             var distance = UnityEngine.Vector3.Distance(bot.Position, Monster.Position);
             Host.Wait(2);

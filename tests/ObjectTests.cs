@@ -59,12 +59,13 @@ namespace Tests
         }
 
         [Fact]
-        public void G44_AirlockSuitsTheBotInsideOnTheWayOutAndUnsuitsItOnTheWayBack()
+        public void G44_AirlockSuitsTheCharacterInsideOnTheWayOutAndUnsuitsItOnTheWayBack()
         {
-            var bot = StartTasks(SceneType.Space);
+            StartTasks(SceneType.Space);
+            var me = Spawn.GetLocalCharacter();
             var zone = UnityEngine.Object.FindObjectOfType<SpaceGatewayZone>();
-            var spacewalk = bot.CharacterLocomotion.GetAbility<Spacewalk>();
-            Host.Run(() => zone.SendMessage("OnTriggerEnter", bot.GameObject.transform.Find("Capsule").GetComponent<UnityEngine.Collider>()));
+            var spacewalk = me.CharacterLocomotion.GetAbility<Spacewalk>();
+            Host.Run(() => me.GameObject.transform.position = zone.transform.position);
             var doors = UnityEngine.Object.FindObjectsOfType<Switch>().Where(x => x.transform.parent == zone.transform.parent).ToArray();
             Until(() => doors.All(x => x.state == SwitchState.CLOSED), 10);
             Assert.False(spacewalk.IsActive);
@@ -82,13 +83,12 @@ namespace Tests
             var radar = UnityEngine.Object.FindObjectOfType<SpaceMonitor>();
             var floor2 = radar.transform.Find("roomNamesFloor2").gameObject;
             var zone = UnityEngine.Object.FindObjectsOfType<FloorZone>().Single(x => x.name == "Floor2");
-            Host.Run(() => zone.SendMessage("OnTriggerEnter", monster.GameObject.transform.Find("Capsule").GetComponent<UnityEngine.Collider>()));
+            Walk(monster.GameObject.transform, zone.transform.position);
             Assert.Equal(2, SceneSingleton<FloorManager>.Instance.CurrentPlayerFloor);
             Host.Wait(0.2f);
             Assert.False(floor2.activeSelf);
 
             Host.Execute("press MonsterForm");
-            Host.Run(() => Opsive.Shared.Events.EventHandler.ExecuteEvent(monster.GameObject, "OnTransformationIntoMonsterComplete"));
             Until(() => floor2.activeSelf, 5);
         }
 
@@ -96,15 +96,15 @@ namespace Tests
         public void G44_RainFallsWhileACharacterIsInTheYardAndFadesOutAfter()
         {
             StartTasks(SceneType.School);
-            var view = Spawn.GetLocalCharacter().GameObject.transform.Find("RenderController").GetComponent<UnityEngine.Collider>();
-            var yard = UnityEngine.Object.FindObjectOfType<RainActivationZone>().GetComponentInChildren<TriggerZone>();
+            var me = Spawn.GetLocalCharacter().GameObject.transform;
+            var yard = UnityEngine.Object.FindObjectOfType<RainActivationZone>().transform;
             var follow = UnityEngine.Object.FindObjectOfType<RainCameraFollow>();
             Assert.False(follow.RainFallParticleSystem.emission.enabled);
-            Host.Run(() => yard.SendMessage("OnTriggerEnter", view));
+            Walk(me, yard.position);
             Assert.True(follow.RainFallParticleSystem.emission.enabled);
             Assert.True(follow.RainSoundAudioMixer.audioMixer.GetFloat("RainVolume", out var volume) && volume == 0);
 
-            Host.Run(() => yard.SendMessage("OnTriggerExit", view));
+            Walk(me, UnityEngine.Vector3.zero);
             Assert.False(follow.RainFallParticleSystem.emission.enabled);
             Host.Wait(1);
             follow.RainSoundAudioMixer.audioMixer.GetFloat("RainVolume", out volume);
@@ -118,20 +118,20 @@ namespace Tests
         public void G44_RoomShowsItsInsidesThroughTheOpenDoorOrFromInside()
         {
             StartTasks(SceneType.School);
-            var view = Spawn.GetLocalCharacter().GameObject.transform.Find("RenderController").GetComponent<UnityEngine.Collider>();
+            var me = Spawn.GetLocalCharacter().GameObject.transform;
             var room = UnityEngine.Object.FindObjectOfType<RenderersEnabledZone>().transform;
             var inside = room.Find("Inside").GetComponent<UnityEngine.Renderer>();
             var door = room.Find("Door").GetComponent<Switch>();
             Host.Wait(1.1f);
             Assert.False(inside.enabled);
-            Host.Run(() => room.Find("outerTrigger").SendMessage("OnTriggerEnter", view));
+            Walk(me, room.position + new UnityEngine.Vector3(5, 0, 0));
             Assert.False(inside.enabled);
             Host.Run(() => door.Open());
             Assert.True(inside.enabled);
             Host.Run(() => door.Close());
             Until(() => door.state == SwitchState.CLOSED, 5);
             Assert.False(inside.enabled);
-            Host.Run(() => room.Find("innerTrigger").SendMessage("OnTriggerEnter", view));
+            Walk(me, room.position);
             Assert.True(inside.enabled);
         }
 
@@ -151,6 +151,15 @@ namespace Tests
             Until(() => PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.End), 10);
             Assert.True(PhotonNetwork.LocalPlayer.IsHatchEscaped());
             Assert.Equal(FinishReason.HumansHatchEscaped, PhotonNetwork.CurrentRoom.GetFinishReason());
+        }
+
+        /// <summary>
+        /// Moves the character there and runs the frame whose physics step sees it arrive.
+        /// </summary>
+        private void Walk(UnityEngine.Transform character, UnityEngine.Vector3 position)
+        {
+            Host.Run(() => character.position = position);
+            Host.Frame();
         }
 
         private SpawnedCharacter StartTasks(SceneType map)

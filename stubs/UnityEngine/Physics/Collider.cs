@@ -1,12 +1,12 @@
 // Stand-in for the engine's physics components (plain stand-in: they keep their values; nothing
-// collides).
+// collides; a shape's bounds are its axis-aligned box, rotation left out, for Physics' trigger overlaps).
 namespace UnityEngine
 {
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         public Vector3 ClosestPoint(Vector3 position) => transform.position;
@@ -17,6 +17,46 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
+
+        public override Bounds bounds
+        {
+            get
+            {
+                var scale = transform.lossyScale;
+                var width = 2 * radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Abs(scale.z));
+                return new Bounds(transform.TransformPoint(center), new Vector3(width, Mathf.Max(height * Mathf.Abs(scale.y), width), width));
+            }
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+
+        public override Bounds bounds
+        {
+            get
+            {
+                var scale = transform.lossyScale;
+                return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, new Vector3(Mathf.Abs(scale.x), Mathf.Abs(scale.y), Mathf.Abs(scale.z))));
+            }
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+
+        public override Bounds bounds
+        {
+            get
+            {
+                var scale = transform.lossyScale;
+                return new Bounds(transform.TransformPoint(center), 2 * radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Abs(scale.y), Mathf.Abs(scale.z)) * Vector3.one);
+            }
+        }
     }
 
     public enum QueryTriggerInteraction
@@ -28,6 +68,11 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
+        public Rigidbody()
+        {
+            Physics.Hook();
+        }
+
         public Vector3 velocity { get; set; }
         public Vector3 linearVelocity { get; set; }
         public Vector3 angularVelocity { get; set; }

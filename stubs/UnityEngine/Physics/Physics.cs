@@ -1,6 +1,10 @@
 // Stand-in for UnityEngine.Physics (small working replacement, not a physics engine: a ray hits the nearest
 // enabled 3D capsule collider it enters, by plain shape tests; a ray hits a collider on a UI element where it
-// crosses the element's rect; the other queries hit nothing).
+// crosses the element's rect; the other queries hit nothing. At the end of each frame, once a Rigidbody
+// exists, overlapping bounds send OnTriggerEnter/OnTriggerStay/OnTriggerExit as the engine does: a trigger
+// involved, a Rigidbody on at least one side and not the same one on both; a collider disabled, deactivated
+// or destroyed leaves without OnTriggerExit).
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -9,6 +13,58 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = -5;
         public const int AllLayers = -1;
+
+        private static HashSet<(Collider, Collider)> touching = new();
+        private static bool hooked;
+
+        internal static void Hook()
+        {
+            if (!hooked)
+            {
+                hooked = true;
+                FrameLoop.FrameEnded += SendTriggers;
+            }
+        }
+
+        private static void SendTriggers()
+        {
+            var colliders = Object.FindObjectsOfType<Collider>().Where(c => c.enabled).OrderBy(c => c.GetInstanceID())
+                .Select(c => (collider: c, body: c.attachedRigidbody, bounds: c.bounds)).ToArray();
+            var now = new HashSet<(Collider, Collider)>();
+            for (var i = 0; i < colliders.Length; i++)
+            {
+                for (var j = i + 1; j < colliders.Length; j++)
+                {
+                    var (a, b) = (colliders[i], colliders[j]);
+                    if ((a.collider.isTrigger || b.collider.isTrigger) && (a.body != null || b.body != null) && a.body != b.body && a.bounds.Intersects(b.bounds))
+                    {
+                        now.Add((a.collider, b.collider));
+                    }
+                }
+            }
+            foreach (var (a, b) in now.ToArray())
+            {
+                Send(a, b, touching.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter");
+            }
+            foreach (var (a, b) in touching.Where(p => !now.Contains(p) && Present(p.Item1) && Present(p.Item2)).ToArray())
+            {
+                Send(a, b, "OnTriggerExit");
+            }
+            touching = now;
+        }
+
+        private static bool Present(Collider collider) => collider != null && collider.enabled && collider.gameObject.activeInHierarchy;
+
+        private static void Send(Collider a, Collider b, string message)
+        {
+            foreach (var (target, other) in new[] { (a, b), (b, a) })
+            {
+                foreach (var behaviour in target.GetComponents<MonoBehaviour>().Where(m => target && m.isActiveAndEnabled))
+                {
+                    FrameLoop.CallMessage(behaviour, message, other);
+                }
+            }
+        }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
