@@ -65,7 +65,7 @@ namespace Host
             foreach (var (name, category) in new[]
             {
                 ("Premium", "TabGame"), ("MonsterCoupon", "TabGame"), ("Bronze", "TabChest"), ("offer_gold_50_silver_500", "TabOffer"),
-                ("SilverPack", "silver"), ("GoldPack", "gold")
+                ("SilverPack", "silver"), ("GoldPack", "gold"), ("GoldOffer", "TabOffer")
             })
             {
                 Item<ShopItemInfo>(name, category);
@@ -106,6 +106,15 @@ namespace Host
             .Select(type => (type, (string)null)).Concat(new[] { "Free", "Bronze" }.Select(id => (RewardType.Chest, id))).Append((RewardType.Skin, "unknown")).Append((RewardType.Skin, "Tuxedo"))
             .Select(reward => Asset<RewardInfo>(reward.Item1.ToString(), info => (info.type, info.id, info.icon) = (reward.Item1, reward.Item2, new Sprite { name = reward.Item1 + "Icon" })))
             .ToList();
+
+        /// <summary>
+        /// The gold offer: the gold pack for less, as the server's current offer names it.
+        /// </summary>
+        public static GoldOfferConfig[] GoldOffers(ShopData shop)
+        {
+            shop.Item("GoldOffer").storeId = "GoldOffer";
+            return new[] { new GoldOfferConfig { offerItemInfo = shop.Item("GoldOffer"), originalItemInfo = shop.Item("GoldPack") } };
+        }
 
         public static SpecialOfferConfig[] Offers(ShopData shop) => new[] { new SpecialOfferConfig { info = shop.Item("offer_gold_50_silver_500"), profit = 3, rewardOverrides = new SpecialOfferRewardOverride[0] } };
     }

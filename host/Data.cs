@@ -16,8 +16,8 @@ namespace Host
         {
             return new[]
             {
-                Asset<CurrencyInfo>("Gold", c => (c.code, c.isVirtual, c.coinsShopTab) = ("GD", true, CoinsTab.TabGold)),
-                Asset<CurrencyInfo>("Silver", c => (c.code, c.isVirtual, c.coinsShopTab) = ("SL", true, CoinsTab.TabSilver)),
+                Asset<CurrencyInfo>("Gold", c => (c.code, c.isVirtual, c.coinsShopTab, c.notEnoughTitle.mTerm) = ("GD", true, CoinsTab.TabGold, "notEnoughGold")),
+                Asset<CurrencyInfo>("Silver", c => (c.code, c.isVirtual, c.coinsShopTab, c.notEnoughTitle.mTerm) = ("SL", true, CoinsTab.TabSilver, "notEnoughSilver")),
                 Asset<CurrencyInfo>("RealMoney", c => (c.code, c.isVirtual) = ("RM", false))
             };
         }

@@ -9,6 +9,7 @@ using ElteVan.Mimicry.UI.Menus.Seasons.Chests.MainMenu;
 using ElteVan.Mimicry.UI.Menus.Seasons.Rewards;
 using ElteVan.Mimicry.UI.Menus.Seasons.Tasks;
 using ElteVan.Mimicry.UI.Menus.Seasons.Chests.ChestInfo;
+using ElteVan.Mimicry.UI.Menus.Seasons.Chests.OpenedMenu;
 using ElteVan.Mimicry.Seasons.Rewards;
 using ElteVan.Mimicry.Shop;
 using ElteVan.Mimicry.UI.Menus;
@@ -38,6 +39,7 @@ namespace Host
             Set(shopManager, "categories", shop.Categories.Values.Distinct().ToArray());
             Set(shopManager, "infos", shop.Items.Where(item => !skins.Skins.Contains(item)).ToList());
             Set(managers.GetComponentInChildren<SpecialOfferManager>(true), "configs", Data.Offers(shop));
+            Set(managers.GetComponentInChildren<OfferManager>(true), "goldOffers", Data.GoldOffers(shop));
 
             foreach (var type in new[]
             {
@@ -54,6 +56,22 @@ namespace Host
                 popup.AddComponent(type);
                 popup.SetActive(false);
             }
+            var chestOpened = Child(canvas, "ChestOpenedMenu").AddComponent<ChestOpenedMenu>();
+            var rootPanel = Get<GameObject>(chestOpened, "rootPanel");
+            foreach (var part in new[] { "chestView", "itemView", "finalView", "nextButton" })
+            {
+                Get<Component>(chestOpened, part).transform.SetParent(rootPanel.transform, false);
+            }
+            rootPanel.SetActive(false);
+            var finalCell = Prefab(canvas, "chestFinalCell").AddComponent<ChestFinalCell>();
+            Set(Get<ChestFinalView>(chestOpened, "finalView"), "cellPrefab", finalCell);
+            foreach (var named in new Component[] { finalCell, Get<ChestItemView>(chestOpened, "itemView") })
+            {
+                Get<I2.Loc.Localize>(named, "nameText").gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+            }
+            var leaderboard = canvas.GetComponentInChildren<LeaderboardMenu>(true);
+            Set(leaderboard, "cells", Enumerable.Range(1, 10).Select(place =>
+                Child(Get<GameObject>(leaderboard, "cellsContainer"), "cell" + place).AddComponent<LeaderboardCell>()).ToArray());
             var chestInfo = canvas.GetComponentInChildren<ChestInfoNotification>(true);
             Set(chestInfo, "cells", Enumerable.Range(1, 3).Select(index => Child(chestInfo.gameObject, "reward" + index).AddComponent<ChestRewardInfo>()).ToArray());
             var router = canvas.transform.Find("Router");
@@ -131,6 +149,8 @@ namespace Host
                 Set(offers, $"offerCell{count}Prefab", OfferCell(Prefab(canvas, $"offerCell{count}"), count));
                 Set(offerConfirmation, $"offerCell{count}", OfferCell(Child(offerConfirmation.gameObject, $"offerCell{count}"), count));
             }
+            var adOffer = Get<AdRewardOfferCell>(offerConfirmation, "offerCell4");
+            adOffer.rewardCells = new[] { Child(adOffer.gameObject, "reward").AddComponent<SpecialOfferCellReward>() };
             var flags = ElteVan.Mimicry.Game.GameManager.Instance.FlagsManager;
             Set(flags, "flags", new[] { "fr", "de", "jp" }.Select(name => new Sprite { name = name }).ToArray());
             Set(flags, "defaultFlag", new Sprite { name = "defaultFlag" });
@@ -230,7 +250,7 @@ namespace Host
             tab.content = Child(menu.gameObject, name + "Items");
             tab.content.AddComponent<ScrollRect>();
             tab.content.AddComponent<ToggleGroup>();
-            var grid = tab.content.AddComponent<ShopCategoryMenu>();
+            var grid = (ShopCategoryMenu)tab.content.AddComponent(name == "TabOffer" ? typeof(SpecialOfferCategoryMenu) : typeof(ShopCategoryMenu));
             Set(grid, "category", category);
             Set(grid, "itemRowPrefab", rowPrefab);
             return tab;

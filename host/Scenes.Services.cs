@@ -21,7 +21,7 @@ namespace Host
             Set(manager.VibrationManager, "vibrationDatas", Data.VibrationPresets());
             Create<MusicManager>("MusicManager", manager.transform, music =>
             {
-                var source = music.gameObject.AddComponent<AudioSource>();
+                var source = music.GetComponent<AudioSource>();
                 var (defaultTrack, chaseTrack) = (Data.Track("menuTheme", 120f, true), Data.Track("chaseTheme", 20f, false));
                 Set(music, "defaultTrack", defaultTrack);
                 Set(music, "chaseTrack", chaseTrack);

@@ -65,6 +65,7 @@ namespace Tests
             Assert.True(sounds.isPlaying, "a changed toggle plays its sound");
 
             var music = MusicManager.Instance.GetComponent<AudioSource>();
+            Assert.True(music.isPlaying && music.clip.name == "menuTheme", "the menu theme plays on the manager's own source");
             Host.Run(() => EventBus.Dispatch(new ChaseMusicStarted()));
             Host.Frame();
             Assert.True(music.isPlaying && music.clip.name == "chaseTheme");

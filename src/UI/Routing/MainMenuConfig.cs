@@ -44,6 +44,7 @@ namespace ElteVan.Mimicry.UI.Routing
                 new Route("/auth/mimicry/recover", recoverMimicryMenu),
                 new Route("/character", characterMenu),
                 new Route("/character/battle-pass", battlePassMenu),
+                new Route("/character/battle-pass/coins", coinsShopMenu),
                 new Route("/character/battle-pass/premium", premiumMenu),
                 new Route("/character/coins", coinsShopMenu),
                 new Route("/character/edit", characterEditorMenu),
