@@ -56,6 +56,7 @@ namespace Host
             for (var i = 0; i < cells.Length; i++)
             {
                 cells[i] = Child(team.gameObject, "playerCell" + i).AddComponent<PlayerCell>();
+                Get<Button>(cells[i], "soundButton").gameObject.AddComponent<Image>();
             }
             Set(team, "playerCells", cells);
             var chat = Child(team.gameObject, "teamChat");

@@ -74,20 +74,9 @@ namespace Host
                 Child(Get<GameObject>(leaderboard, "cellsContainer"), "cell" + place).AddComponent<LeaderboardCell>()).ToArray());
             var chestInfo = canvas.GetComponentInChildren<ChestInfoNotification>(true);
             Set(chestInfo, "cells", Enumerable.Range(1, 3).Select(index => Child(chestInfo.gameObject, "reward" + index).AddComponent<ChestRewardInfo>()).ToArray());
-            var router = canvas.transform.Find("Router");
-            foreach (var popup in router.GetComponentsInChildren<Alert>(true).Concat<Component>(router.GetComponentsInChildren<SurveyAlert>(true))
-                .Concat(router.GetComponentsInChildren<ReferrerAlert>(true)).Concat(router.GetComponentsInChildren<NewGameHintPanel>(true)))
-            {
-                popup.gameObject.SetActive(false);
-            }
+            RouterMenus(canvas.transform.Find("Router"));
 
             Child(managers, "MainCamera").Also(camera => camera.tag = "MainCamera").AddComponent<Camera>();
-            var settings = canvas.GetComponentInChildren<SettingsMenu>(true);
-            foreach (var volume in new[] { "soundsSlider", "musicSlider", "voiceVolumeSlider" })
-            {
-                Get<Slider>(settings, volume).maxValue = 6400;
-            }
-            Get<Slider>(settings, "ageSlider").maxValue = 18;
             var currencies = Get<CurrencyInfo[]>(shopManager, "currencies");
             var upgrade = canvas.GetComponentInChildren<UpgradeMenu>(true);
             Set(upgrade, "skillsPanels", new[] { (CharacterType.Human, "regeneration"), (CharacterType.Monster, "damage") }.Select(pair =>
@@ -175,9 +164,6 @@ namespace Host
             }
             UnityEngine.SceneManagement.SceneManager.sceneLoaded -= SliderButtons;
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += SliderButtons;
-            var rules = canvas.GetComponentInChildren<RulesMenu>(true);
-            Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
-            Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
 
             var shopMenu = canvas.GetComponentInChildren<ShopMenu>(true);
             Set(shopMenu, "gameCategory", shop.Categories["TabGame"]);
@@ -207,6 +193,29 @@ namespace Host
                 return tab;
             }).ToArray();
             coinsMenu.initialTab = coinsMenu.tabs[0];
+        }
+
+        /// <summary>
+        /// The router's menus as both menu scenes ("UI" and the offline "PreloadingUI") hold them:
+        /// popups closed, the settings' sliders over their ranges, the rules' pages.
+        /// </summary>
+        private static void RouterMenus(Transform router)
+        {
+            foreach (var popup in router.GetComponentsInChildren<Alert>(true).Concat<Component>(router.GetComponentsInChildren<SurveyAlert>(true))
+                .Concat(router.GetComponentsInChildren<ReferrerAlert>(true)).Concat(router.GetComponentsInChildren<NewGameHintPanel>(true))
+                .Concat(router.GetComponentsInChildren<AddMimicryConfirmation>(true)).Concat(router.GetComponentsInChildren<Confirmation>(true)))
+            {
+                popup.gameObject.SetActive(false);
+            }
+            var settings = router.GetComponentInChildren<SettingsMenu>(true);
+            foreach (var volume in new[] { "soundsSlider", "musicSlider", "voiceVolumeSlider" })
+            {
+                Get<Slider>(settings, volume).maxValue = 6400;
+            }
+            Get<Slider>(settings, "ageSlider").maxValue = 18;
+            var rules = router.GetComponentInChildren<RulesMenu>(true);
+            Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
+            Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
         }
 
         /// <summary>

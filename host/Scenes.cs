@@ -93,6 +93,7 @@ namespace Host
                 preloading.GetComponentInChildren<NoInternetAlert>(true).gameObject.SetActive(false);
                 Set(preloading, "downloadMessages", new[] { new I2.Loc.LocalizedString { mTerm = "Loading" } });
                 Set(preloading, "changeMessagePeriod", 3f);
+                Set(preloading, "errorMessage", new I2.Loc.LocalizedString { mTerm = "noInternetConnection" });
             });
         }
 
@@ -104,6 +105,7 @@ namespace Host
             {
                 r.config = r.gameObject.AddComponent<PreloadingMenuConfig>();
                 Rows(r.gameObject);
+                RouterMenus(r.transform);
             });
             Create<PreloadingStartup>("PreloadingStartup", canvas.transform);
         }

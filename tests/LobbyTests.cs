@@ -190,6 +190,23 @@ namespace Tests
             Assert.Equal(4, spawn.BotCount);
         }
 
+        [Fact]
+        public void L4_ARemotePlayersCellShowsTheirVoiceAndItsSoundButtonMutesThem()
+        {
+            SignIn();
+            Await(() => Matchmaking.ConnectToPhoton());
+            Await(() => Matchmaking.CreateRoom(true));
+            JoinOther("Eve");
+            Host.Run(() => UnityEngine.Object.FindObjectOfType<Router>().Clear("/team"));
+            UntilShown("playerCell1/playerNameText \"Eve\"");
+            var cell = UnityEngine.Object.FindObjectsOfType<ElteVan.Mimicry.UI.Menus.Team.PlayerCell>().Single(cell => cell.Player?.NickName == "Eve");
+            Sprite Shown() => global::Host.Scenes.Get<UnityEngine.UI.Button>(cell, "soundButton").GetComponent<UnityEngine.UI.Image>().sprite;
+            Until(() => Shown() == global::Host.Scenes.Get<Sprite>(cell, "unmutedSprite"));
+
+            Host.Execute("click playerCell1/soundButton");
+            Until(() => Shown() == global::Host.Scenes.Get<Sprite>(cell, "mutedSprite"));
+        }
+
         /// <summary>
         /// Starts the game and signs a new guest in without the sign-in screen's preload, with
         /// the remote config and a look in place as the sign-in leaves them.

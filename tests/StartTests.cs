@@ -35,6 +35,7 @@ namespace Tests
             {
                 Host.Start();
                 UntilShown("noInternetAlert/retryButton [button]");
+                Assert.Contains("noInternetAlert/errorText \"noInternetConnection\"", Host.Screen());
 
                 Host.Execute("click noInternetAlert/retryButton");
                 Assert.DoesNotContain("noInternetAlert", Host.Screen());
@@ -74,14 +75,23 @@ namespace Tests
                 "until authMenu/guestButton",
                 "load PreloadingUI",
                 "until preloadingMenu/playButton [button]",
-                "click preloadingMenu/playButton",
                 "screen",
+                "click preloadingMenu/playButton",
+                "click preloadingMenu/rateUsButton",
+                "screen",
+                "click preloadingMenu/rulesButton",
+                "until rulesMenu/contentText \"Rules/Tasks\"",
+                "click rulesMenu/backButton",
                 "click preloadingMenu/settingsButton",
-                "wait 1");
+                "until settingsMenu/soundsSlider [slider 6400]",
+                "screen");
 
-            Assert.Contains("Router: /preloading", output);
-            Assert.Contains("preloadingMenu/playAlert/closeButton [button]", output);
+            var screens = output.Split("> screen");
+            Assert.DoesNotContain("Alert/", screens[1]);
+            Assert.Contains("preloadingMenu/playAlert/closeButton [button]", screens[2]);
+            Assert.Contains("preloadingMenu/rateUsAlert/closeButton [button]", screens[2]);
             Assert.Contains("Router: /preloading/settings", output);
+            Assert.DoesNotContain("Confirmation/", screens[3]);
         }
 
         [Fact]

@@ -104,7 +104,7 @@ namespace Tests
         /// joins, with the skin its team menu sets. The master then spawns its character as a
         /// remote one; what that client sends later, the test sends in its name.
         /// </summary>
-        private void JoinOther(string nickName)
+        protected void JoinOther(string nickName)
         {
             var room = PhotonNetwork.CurrentRoom;
             var player = new Player(room.Players.Keys.Max() + 1, nickName, false);
