@@ -135,6 +135,7 @@ namespace Tests
             var output = Play(host, "click characterMenu/leaderboardButton", "until leaderboardMenu/localCell/nameText", "screen");
 
             Assert.Contains("tabPrefab(Clone)/seasonTitleText \"currentSeason\"", output);
+            Assert.Contains("leaderboardMenu/cellsContainer/cell1/nameText \"Tester\"", output);
             Assert.Contains("leaderboardMenu/localCell/placeText \"1\"", output);
             Assert.Contains("leaderboardMenu/localCell/nameText \"Tester\"", output);
         }
@@ -173,13 +174,23 @@ namespace Tests
             using var host = new HostProcess();
             const string card = "offerCellsContainer/offerCell2(Clone)/";
 
-            var output = Play(host, "click characterMenu/offerButton/button", "until " + card + "buyButton", "screen", "click " + card + "buyButton",
-                "until DefaultAlert/messageText");
+            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabOffer/button", "click shopMenu/TabOffer/button", "until TabOfferItems/cell/timerText",
+                "screen", "click shopMenu/offersShopButton", "until " + card + "buyButton", "screen", "click " + card + "buyButton", "until DefaultAlert/messageText");
+            // The next launch's hub: the special offer first, then on coming back from the lobby the ad offer.
+            var settings = JObject.Parse(host.ReadData("settings.json"));
+            (settings["completedTrainings"], settings["age"]) = (new JArray("promo_seasons"), 14);
+            File.WriteAllText(Path.Combine(host.DataFolder, "settings.json"), settings.ToString());
+            var next = host.Play("until SpecialOfferConfirmation/offerCell2/closeButton", "click SpecialOfferConfirmation/offerCell2/closeButton",
+                "click characterMenu/playButton", "until playerCell0/playerNameText", "click teamMenu/backButton", "until leaveConfirmation/positiveButton",
+                "click leaveConfirmation/positiveButton", "until offerCell4/reward/titleText");
 
+            Assert.Contains("TabOfferItems/cell/offerPriceText \"$1.19\"", output);
+            Assert.Contains("TabOfferItems/cell/discountText \"-40%\"", output);
             Assert.Contains(card + "reward1/titleText \"50 Seasons/Gold\"", output);
             Assert.Contains(card + "reward2/titleText \"500 Seasons/Silver\"", output);
             Assert.Contains(card + "buyButtonText \"$1.99\"", output);
             Assert.Contains("SteamPaymentNotAvailable", output);
+            Assert.Contains("ad_offer_shown", next);
         }
 
         [Fact]
@@ -282,22 +293,29 @@ namespace Tests
             host.Play(SignedIn);
             // A chest won in a match, as the server keeps it.
             var store = JArray.Parse(host.ReadData("playfab-store.json"));
-            store[0]["ScriptData"]["ChestsState"]["game"] = JArray.Parse("[{\"id\":\"g1\",\"type\":\"Bronze\",\"status\":\"Closed\",\"duration\":3600000}]");
+            store[0]["ScriptData"]["ChestsState"]["game"] = JArray.Parse("[{\"id\":\"g1\",\"type\":\"Bronze\",\"status\":\"Closed\",\"duration\":3600000},"
+                + "{\"id\":\"g2\",\"type\":\"Bronze\",\"status\":\"Closed\",\"duration\":36000000}]");
             File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
+            const string next = "click ChestOpenedMenu/rootPanel/nextButton";
 
             var output = host.Play("until characterMenu/playButton", "click characterMenu/trainingSeasonsButton", "until battlePassMenu/TabChestsPanel/button",
                 "click battlePassMenu/TabChestsPanel/button", "until ChestsPanel/chest1/priceText \"6\"", "click ChestsPanel/chest1/buttonOpen",
-                "until ChestInfoNotification/unlockButton", "screen", "click ChestInfoNotification/unlockButton", "wait 1", "click ChestInfoNotification/openButton", "wait 1",
-                "click ChestInfoNotification/closeButton", "wait 1");
+                "until ChestInfoNotification/unlockButton", "screen", "click ChestInfoNotification/unlockButton", "wait 1", "click ChestInfoNotification/openButton",
+                "until ChestOpenedMenu/rootPanel/nextButton", next, "until itemView/nameText", "screen", next, next, "until finalView/content", "screen", next,
+                "until ChestsPanel/chest1/priceText \"60\"", "click ChestsPanel/chest1/buttonOpen", "until ChestInfoNotification/openButton", "click ChestInfoNotification/openButton",
+                "until InsufficientFundsConfirmation/titleText \"notEnoughGold\"", "click InsufficientFundsConfirmation/positiveButton", "until coinsShopMenu/TabGoldItems/GoldPack");
 
             Assert.Contains("ChestInfoNotification/reward1/nameText \"Seasons/Silver: 50-100\"", output);
+            Assert.Contains("ChestOpenedMenu/rootPanel/itemView/nameText \"Seasons/Silver\"", output);
+            Assert.Contains("chestFinalCell(Clone)/countText \"x2\"", output);
+            Assert.Contains("Router: /character/battle-pass/coins#TabGold", output);
             Assert.Contains("ExecuteCloudScript openGameChest", output);
             Assert.Contains("ExecuteCloudScript buyGameChest", output);
             Assert.Contains("ExecuteCloudScript rewardGameChest", output);
             var account = JArray.Parse(host.ReadData("playfab-store.json"))[0];
             Assert.Equal(20 - 6 + 2, (int)account["Currencies"]["GD"]);
             Assert.InRange((int)account["Currencies"]["SL"], 350, 400);
-            Assert.Empty(account["ScriptData"]["ChestsState"]["game"]);
+            Assert.Single(account["ScriptData"]["ChestsState"]["game"]);
         }
 
         [Fact]
