@@ -100,7 +100,7 @@ namespace UnityEngine
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
-                if (type.Assembly != EngineAssembly)
+                if (IsSceneSingleton(type))
                 {
                     var existing = Object.FindObjects(type, true).FirstOrDefault();
                     if (existing != null)
@@ -126,6 +126,19 @@ namespace UnityEngine
                 return value;
             }
             return null;
+        }
+
+        // Only the game's scene singletons (SceneSingleton<T>, Singleton<T>) are one object per scene.
+        private static bool IsSceneSingleton(Type type)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                if (t.IsGenericType && (t.Name == "SceneSingleton`1" || t.Name == "Singleton`1"))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private static Transform Placeholder(GameObject owner, string name)
