@@ -34,9 +34,7 @@ namespace Host
             {
                 SceneManager.RegisterBuilder(map.teamMenuScene.GetPrimarySceneName(), _ => new GameObject(map.teamMenuScene.ToString()));
             }
-            var skins = Object.FindObjectOfType<SkinManager>(true);
-            Data.BotSkins(skins);
-            BuildLobbyManagers(Object.FindObjectOfType<MatchmakingController>(true).transform.parent.gameObject, skins);
+            BuildLobbyManagers(Object.FindObjectOfType<MatchmakingController>(true).transform.parent.gameObject, SkinManager.Instance);
 
             var prefabs = Object.FindObjectOfType<MatchmakingController>(true).transform.parent.Find("Prefabs");
             Get<Component>(Popup<TeamInviteAlert>(canvas, "teamInviteAlert"), "friendCellPrefab").transform.SetParent(prefabs, false);
@@ -51,7 +49,6 @@ namespace Host
                 canvas.AddComponent<Canvas>();
             }
             var team = canvas.GetComponentInChildren<TeamMenu>(true);
-            Get<ShopMenu>(team, "shopMenu").transform.SetParent(team.transform.parent, false);
             var cells = new PlayerCell[9];
             for (var i = 0; i < cells.Length; i++)
             {
@@ -138,10 +135,19 @@ namespace Host
             var voice = Child(character, "Voice");
             voice.AddComponent<AudioSource>();
             voice.AddComponent<Photon.Voice.Unity.Speaker>();
+            SkinSlots(character, skins);
+            return character;
+        }
+
+        /// <summary>
+        /// The character's skin controller with a slot for each category of the wardrobe.
+        /// </summary>
+        private static SkinController SkinSlots(GameObject character, SkinManager skins)
+        {
             var controller = Child(character, "Skin").AddComponent<SkinController>();
             Get<SkinHandler>(controller, "skinHandler").skinConfigs = Data.ClothingCategories(skins).Append(skins.HeadCategory).Append(skins.HairCategory)
                 .Distinct().Select(category => new SkinConfig { category = category, skins = new ElteVan.Mimicry.Character.Skins.Items.SkinBase[0] }).ToArray();
-            return character;
+            return controller;
         }
 
         /// <summary>

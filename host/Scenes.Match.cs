@@ -26,7 +26,6 @@ using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Popups;
 using ElteVan.Mimicry.UI.Routing;
 using ElteVan.Mimicry.User.PlayFab;
-using ElteVan.Mimicry.User.RemoteConfig;
 using ElteVan.Mimicry.Utility.Timer;
 using ElteVan.Mimicry.Character.Camera;
 using ElteVan.Mimicry.Character.Monsters;
@@ -74,7 +73,7 @@ namespace Host
             {
                 typeof(SpawnPointManager), typeof(TimerManager), typeof(TaskManager), typeof(SabotageManager), typeof(MonsterManager),
                 typeof(HatchesManager), typeof(GameModeObjectsManager), typeof(GameModeManager), typeof(WeaponManager),
-                typeof(WeaponManagerDeathmatch), typeof(RewardsManager), typeof(RemoteConfigManager), typeof(SkinManager),
+                typeof(WeaponManagerDeathmatch), typeof(RewardsManager),
                 typeof(EscHandler), typeof(StateUIManager), typeof(QuickCommandSender), typeof(PlayFabGameEventHandler)
             })
             {
@@ -138,10 +137,8 @@ namespace Host
             Child(level, "Gate").AddComponent<Gate>();
 
             var canvas = Root("Canvas");
-            foreach (var type in new[]
-            {
-                typeof(Loading), typeof(MessageManager), typeof(EndRoundScreen), typeof(VictoryScreen), typeof(StatisticsScreen)
-            })
+            var screens = new[] { typeof(Loading), typeof(MessageManager), typeof(EndRoundScreen), typeof(VictoryScreen), typeof(StatisticsScreen) };
+            foreach (var type in screens)
             {
                 var screen = Child(canvas, type.Name);
                 if (type == typeof(VictoryScreen))
@@ -168,6 +165,8 @@ namespace Host
             BuildObjects(managers, level, map);
             BuildMatchHud(managers, level, canvas);
             BuildExecution(Get<GameObject[]>(spawn, "characters")[0], camera, canvas);
+            Share(canvas, screens.Select(type => canvas.transform.Find(type.Name).GetComponent(type)).Append(managers.GetComponentInChildren<QuickCommandSender>(true)).ToArray());
+            Share(managers, camera.GetComponent<CharacterCamera>());
             managers.SetActive(true);
             level.SetActive(true);
             canvas.SetActive(true);
@@ -231,7 +230,7 @@ namespace Host
             Set(character.AddComponent<MimicryHealth>(), "isAI", bot);
             character.AddComponent<ItemController>();
             character.AddComponent<SkillController>();
-            Child(character, "Skin").AddComponent<SkinController>();
+            SkinSlots(character, SkinManager.Instance);
             var speaker = Child(character, "Speaker");
             speaker.AddComponent<AudioSource>();
             speaker.AddComponent<Speaker>();

@@ -31,9 +31,7 @@ namespace Host
         /// </summary>
         private static void BuildMenus(GameObject managers, GameObject canvas)
         {
-            var skins = managers.GetComponentInChildren<SkinManager>(true);
-            var shop = Data.Shop(skins);
-            Data.Wardrobe(skins, shop);
+            var skins = SkinManager.Instance;
             var shopManager = managers.GetComponentInChildren<ShopManager>(true);
             Set(shopManager, "categories", shop.Categories.Values.Distinct().ToArray());
             Set(shopManager, "infos", shop.Items.Where(item => !skins.Skins.Contains(item)).ToList());

@@ -17,7 +17,6 @@ using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.Objects.Interactive.Tasks;
 using ElteVan.Mimicry.Objects.SpaceGateway;
 using ElteVan.Mimicry.UI.Markers;
-using ElteVan.Mimicry.User.RemoteConfig;
 using Opsive.UltimateCharacterController.Character;
 using Opsive.UltimateCharacterController.Character.Abilities.Items;
 using Photon.Pun;
@@ -95,8 +94,6 @@ namespace Host
                 Airlock(level);
                 Floors(managers, level);
             }
-            // The map's remote config starts as the signed-in menu's does (AuthCallbacksMenu), for the bots' switches.
-            managers.GetComponentInChildren<RemoteConfigManager>(true).Init();
             var boxes = managers.GetComponentInChildren<TaskManager>(true).Infos.Select(x => x.itemUsed).ToArray();
             foreach (var items in managers.GetComponentsInChildren<ItemController>(true))
             {

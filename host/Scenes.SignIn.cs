@@ -12,13 +12,12 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>
-        /// The sign-in path's part of the menu scene: the wardrobe, the error texts' terms, the popups
+        /// The sign-in path's part of the menu scene: the error texts' terms, the popups
         /// with the Alert or Confirmation each requires (hidden until shown), the button texts of the
         /// create screen and the confirmation, and the settings' account tab.
         /// </summary>
-        private static void BuildSignIn(GameObject managers, GameObject canvas)
+        private static void BuildSignIn(GameObject canvas)
         {
-            Data.Skins(managers.GetComponentInChildren<SkinManager>(true));
             Data.Terms(GameManager.Instance.LocalizedStrings);
             foreach (var popup in new[] { typeof(DefaultAlert), typeof(BanAlert), typeof(DefaultConfirmation) })
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ElteVan.Mimicry.Character.Skins;
 using ElteVan.Mimicry.Game;
 using ElteVan.Mimicry.Seasons.Rewards;
@@ -8,6 +9,7 @@ using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Components;
 using ElteVan.Mimicry.UI.Menus.Popups;
 using ElteVan.Mimicry.UI.Menus.SpecialOffers;
+using ElteVan.Mimicry.UI.Menus.Team;
 using ElteVan.Mimicry.User.Friends;
 using ElteVan.Mimicry.User.Invitations;
 using ElteVan.Mimicry.User.RemoteConfig;
@@ -26,6 +28,11 @@ namespace Host
     public static partial class Scenes
     {
         public const string First = "Bootstrap";
+
+        /// <summary>
+        /// The shop's data, made once with the first scene's wardrobe.
+        /// </summary>
+        private static Data.ShopData shop;
 
         public static void Register()
         {
@@ -50,7 +57,21 @@ namespace Host
             return component;
         }
 
-        public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+        public static void Set(object target, string field, object value) => Replace(target, Field(target, field), value);
+
+        /// <summary>
+        /// Sets the field; the blank placeholder it held (a child named after the field) goes, so it wakes
+        /// as nothing of its own.
+        /// </summary>
+        private static void Replace(object target, System.Reflection.FieldInfo field, object value)
+        {
+            if (field.GetValue(target) is Component old && target is Component owner && old.name == field.Name && old.transform.parent == owner.transform
+                && value is Component fresh && !fresh.transform.IsChildOf(old.transform))
+            {
+                UnityEngine.Object.DestroyImmediate(old.gameObject);
+            }
+            field.SetValue(target, value);
+        }
 
         public static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);
 
@@ -83,6 +104,13 @@ namespace Host
             Set(manager.LoadingHintManager, "hintsDeathmatch", Data.Texts("hintDeathmatch"));
             Set(manager.LoadingHintManager, "hintsMobile", Data.Texts("hintMobile"));
             AddServices(manager);
+            // The managers that the sign-in initializes stand on the kept GameManager, with their data, for every later scene.
+            Child(gameManager, nameof(RemoteConfigManager)).AddComponent<RemoteConfigManager>();
+            var skins = Child(gameManager, nameof(SkinManager)).AddComponent<SkinManager>();
+            Data.Skins(skins);
+            shop = Data.Shop(skins);
+            Data.Wardrobe(skins, shop);
+            Data.BotSkins(skins);
             var holder = loader.AddComponent<GameManagerLoader>();
             Set(holder, "gameManager", manager);
 
@@ -116,7 +144,7 @@ namespace Host
             var managers = Root("Managers");
             foreach (var type in new[]
             {
-                typeof(SkinManager), typeof(RemoteConfigManager), typeof(ShopManager), typeof(OfferManager),
+                typeof(ShopManager), typeof(OfferManager),
                 typeof(SpecialOfferManager), typeof(RewardsManager), typeof(ExpandedRewardHandler), typeof(FriendsManager),
                 typeof(InvitationManager), typeof(MatchmakingController), typeof(RegionController), typeof(EscHandler)
             })
@@ -136,12 +164,21 @@ namespace Host
             var router = Child(canvas, "Router").AddComponent<Router>();
             router.config = router.gameObject.AddComponent<MainMenuConfig>();
             router.fadeDuration = 0.3f;
+            // One of each screen, the router and the loading view, which the other screens' fields point at.
+            var shared = router.config.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Select(field => field.GetValue(router.config)).OfType<Component>().Append(router).Append(canvas.GetComponentInChildren<Loading>(true)).ToList();
+            Share(canvas, shared.ToArray());
             Rows(canvas);
-            BuildSignIn(managers, canvas);
+            BuildSignIn(canvas);
             BuildMenus(managers, canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             BuildLobby(canvas);
             AddMenuServices(managers, canvas);
+            shared.Add(canvas.GetComponentInChildren<TeamChat>(true));
+            shared.Add(canvas.GetComponentInChildren<ReferrerAlert>(true));
+            Share(canvas, shared.ToArray());
+            Share(managers, managers.GetComponentInChildren<ElteVan.Mimicry.Character.Camera.CharacterCamera>(true));
+            canvas.transform.Find("Loading").gameObject.SetActive(false);
             managers.SetActive(true);
             canvas.SetActive(true);
         }
@@ -158,6 +195,28 @@ namespace Host
                 var row = new GameObject(slider.name + "Row");
                 row.transform.SetParent(slider.transform.parent, false);
                 slider.transform.SetParent(row.transform, false);
+            }
+        }
+
+        /// <summary>
+        /// Points every field under the root that holds a blank placeholder of a shared object's type at
+        /// that object, as a scene wires its one router, screen or manager; the placeholders go.
+        /// </summary>
+        public static void Share(GameObject root, params Component[] shared)
+        {
+            foreach (var component in root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                for (var type = component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+                {
+                    foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    {
+                        var one = System.Array.Find(shared, s => s.GetType() == field.FieldType);
+                        if (one != null && field.GetValue(component) is Component old && old != one && old.name == field.Name && old.transform.parent == component.transform)
+                        {
+                            Replace(component, field, one);
+                        }
+                    }
+                }
             }
         }
 

@@ -73,6 +73,8 @@ namespace Tests
         /// </summary>
         protected void OpenMatch(GameMode mode, SceneType map, int roundCount, int bots, params string[] others)
         {
+            // The remote config as the sign-in starts it (AuthCallbacksMenu), for the bots' switches.
+            Host.Run(() => SceneSingleton<ElteVan.Mimicry.User.RemoteConfig.RemoteConfigManager>.Instance.Init());
             Host.Run(() => PhotonNetwork.ConnectUsingSettings());
             Until(() => PhotonNetwork.NetworkClientState is ClientState.ConnectedToMasterServer or ClientState.JoinedLobby);
             Host.Run(() => PhotonNetwork.CreateRoom("match", new RoomOptions
