@@ -136,6 +136,8 @@ namespace Host
             Set(flagRow, "cells", Enumerable.Range(0, 4).Select(index => Child(flagRow.gameObject, "flag" + index).AddComponent<FlagCell>()).ToArray());
             Set(canvas.GetComponentInChildren<FlagsMenu>(true), "flagRowPrefab", flagRow);
             var hub = canvas.GetComponentInChildren<CharacterMenu>(true);
+            Child(hub.gameObject, "coinsPanel").AddComponent<CoinsPanel>();
+            Child(hub.gameObject, "seasonPanel").AddComponent<SeasonPanel>();
             var regions = Child(canvas, "RegionSelectAlert").AddComponent<RegionSelectionMenu>();
             Set(regions, "regionToggles", new[] { "eu", "us", "asia" }.Select(code =>
             {

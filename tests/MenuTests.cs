@@ -26,11 +26,11 @@ namespace Tests
         };
 
         [Fact]
-        public void M1_HubShowsNameLevelXpOfferAndUpgradePoints()
+        public void M1_HubShowsNameLevelXpOfferUpgradePointsAndCoinsAndOpensTheBattlePass()
         {
             using var host = new HostProcess();
 
-            var output = host.Play(SignedIn);
+            var output = Play(host, "click characterMenu/seasonPanel/seasonButton", "wait 1");
 
             var hub = output.Substring(output.LastIndexOf("> screen", StringComparison.Ordinal));
             Assert.Contains("characterMenu/playerNameText \"Tester\"", hub);
@@ -38,6 +38,9 @@ namespace Tests
             Assert.Contains("characterMenu/playerXpText \"0/100\"", hub);
             Assert.Contains("characterMenu/upgradePointCounter \"3\"", hub);
             Assert.Contains("characterMenu/offerButton/timer/text", hub);
+            Assert.Contains("characterMenu/coinsPanel/silverAmountText \"300\"", hub);
+            Assert.Contains("Router: /character/battle-pass", hub);
+            Assert.DoesNotContain("Canvas/Loading", hub);
         }
 
         [Fact]
