@@ -83,6 +83,8 @@ namespace Host
             manager.Skins.AddRange(clothing);
             Scenes.Set(manager, "defaultSkins", manager.DefaultSkins.Concat(clothing.Take(3)).ToArray());
             Scenes.Set(manager, "clothingCategory", shop.Categories["TabCloth"]);
+            // Head and hair are worn as clothing is (the skin controller passes the clothing's children on).
+            manager.HeadCategory.parentCategory = manager.HairCategory.parentCategory = shop.Categories["TabCloth"];
             foreach (var name in new[] { "Suit", "Hat", "Mask", "Glasses", "Body", "Legs", "Foot", "Monster" })
             {
                 Scenes.Set(manager, char.ToLowerInvariant(name[0]) + name.Substring(1) + "Category", shop.Categories[name == "Monster" ? "TabMonster" : name]);

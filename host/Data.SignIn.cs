@@ -10,7 +10,7 @@ namespace Host
     {
         /// <summary>
         /// The plainest wardrobe SkinManager needs for a default look: head and hair categories, a
-        /// head and a hair for each gender; the man's are the default skins.
+        /// head and a hair for each gender and a second woman's hair; the man's head and both hairs (each gender's default) are the default skins.
         /// </summary>
         public static void Skins(SkinManager manager)
         {
@@ -22,10 +22,11 @@ namespace Host
                 items.Add(Asset<HeadInfo>("Head" + gender, h => (h.category, h.gender) = (head, gender)));
                 items.Add(Asset<HairInfo>("Hair" + gender, h => (h.category, h.gender) = (hair, gender)));
             }
+            items.Add(Asset<HairInfo>("HairWomanLong", h => (h.category, h.gender) = (hair, Gender.Woman)));
             Scenes.Set(manager, "headCategory", head);
             Scenes.Set(manager, "hairCategory", hair);
             Scenes.Set(manager, "skins", items);
-            Scenes.Set(manager, "defaultSkins", items.GetRange(0, 2).ToArray());
+            Scenes.Set(manager, "defaultSkins", new[] { items[0], items[1], items[3] });
         }
 
         /// <summary>

@@ -171,6 +171,7 @@ namespace Host
             Rows(canvas);
             BuildSignIn(canvas);
             BuildMenus(managers, canvas);
+            BuildEditor(canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             BuildLobby(canvas);
             AddMenuServices(managers, canvas);

@@ -89,6 +89,7 @@ namespace Tests
             var store = host.ReadData("playfab-store.json");
             Assert.Contains("\"GD\":0", store);
             Assert.Contains("\"ItemId\":\"Cowboy\"", store);
+            Assert.Contains("SkinController: Skins: Shirt, Jeans, Sneakers, Cowboy", output);
             Assert.DoesNotContain("\"ItemId\":\"Fast\"", store);
             Assert.Contains("Router: /character/shop/coins#TabGold", output);
         }
@@ -200,16 +201,23 @@ namespace Tests
         }
 
         [Fact]
-        public void M2_EditRenamesAndPicksAFlagThatTheServerKeeps()
+        public void M2_CreateWearsThePickedHeadHairAndColourAndEditRenamesAndPicksAFlagThatTheServerKeeps()
         {
             using var host = new HostProcess();
+            const string row = "Items/itemRowsContainer/itemRow(Clone)/cell1/toggle";
+            var look = new[] { "click TabHead" + row, "click characterEditorMenu/TabHair", "click TabHair" + row, "click TabHairItems/colorButtonsContainer/hairColorButton(Clone)" };
 
-            var output = Play(host, "click characterMenu/editCharacterButton", "until characterEditorMenu/flagButton", "click characterEditorMenu/flagButton",
+            var output = host.Play(SignedIn.Take(3).Concat(look).Concat(SignedIn.Skip(3)).Concat(new[]
+            {
+                "click characterMenu/editCharacterButton", "until characterEditorMenu/flagButton", "click characterEditorMenu/flagButton",
                 "until flagRow(Clone)/flag1/flagText \"de\"", "click flagRow(Clone)/flag1/flagToggle", "until characterEditorMenu/saveButton",
-                "type characterEditorMenu/nameInput Renamed", "click characterEditorMenu/saveButton", "until characterMenu/playerNameText \"Renamed\"");
+                "type characterEditorMenu/nameInput Renamed", "click characterEditorMenu/saveButton", "until characterMenu/playerNameText \"Renamed\""
+            }).ToArray());
 
             Assert.Contains("Router: /character/edit/flags", output);
+            Assert.Contains("SkinController: Skins: Shirt, Jeans, Sneakers, HeadWoman, HairWomanLong", output);
             var store = host.ReadData("playfab-store.json");
+            Assert.Contains("\"head\":\"HeadWoman\",\"hair\":\"HairWomanLong\",\"hairColor\":{\"r\":0.2", store);
             Assert.Contains("\"DisplayName\":\"Renamed\"", store);
             Assert.Contains("\"Flag\":\"de\"", store);
         }
