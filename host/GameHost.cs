@@ -228,7 +228,7 @@ namespace Host
                         parts.Add($"[dropdown {dropdown.value}]");
                         break;
                     case Dropdown dropdown:
-                        parts.Add($"[dropdown {dropdown.value}]");
+                        parts.Add(dropdown.value < dropdown.options.Count ? $"[dropdown {dropdown.value} \"{dropdown.options[dropdown.value].text}\"]" : $"[dropdown {dropdown.value}]");
                         break;
                 }
             }

@@ -161,6 +161,7 @@ namespace Host
             canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
             BuildMonsterLevel(managers, level);
             InventoryUI(canvas);
+            SettingsOptions(canvas);
             MiniGames(level, canvas, tasks);
             BuildObjects(managers, level, map);
             BuildMatchHud(managers, level, canvas);

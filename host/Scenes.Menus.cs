@@ -147,7 +147,7 @@ namespace Host
                 return toggle;
             }).ToArray());
             var languages = Child(canvas, "LanguageSelectAlert").AddComponent<PreferedLanguageSelectionMenu>();
-            Get<Dropdown>(languages, "languageDropdown").options.AddRange(new[] { "English", "Russian" }.Select(name => new Dropdown.OptionData(name)));
+            Get<Dropdown>(languages, "languageDropdown").gameObject.AddComponent<ElteVan.Mimicry.Utility.Localization.SetPreferredLanguageDropdown>();
             foreach (var (field, alert) in new[] { ("regionSelectAlert", (Component)regions), ("languageSelectAlert", languages) })
             {
                 Set(hub, field, alert.GetComponent<Alert>());

@@ -36,7 +36,8 @@ namespace Host
             var settings = canvas.GetComponentInChildren<SettingsMenu>(true);
             var account = Create<Button>("accountTab", settings.transform).gameObject.AddComponent<Tab>();
             Set(settings, "accountTab", account);
-            (settings.tabs, settings.initialTab) = (new[] { account }, account);
+            settings.tabs = new[] { account };
+            Set(settings, "initialTab", account);
             settings.transform.Find("addMimicryConfirmation").gameObject.SetActive(false);
             var save = canvas.GetComponentInChildren<CharacterEditorMenu>(true).transform.Find("saveButton");
             Child(save.gameObject, "text").AddComponent<TextMeshProUGUI>();

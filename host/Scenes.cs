@@ -172,6 +172,7 @@ namespace Host
             BuildSignIn(canvas);
             BuildMenus(managers, canvas);
             BuildEditor(canvas);
+            SettingsOptions(canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             BuildLobby(canvas);
             AddMenuServices(managers, canvas);

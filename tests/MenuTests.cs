@@ -64,13 +64,16 @@ namespace Tests
             using var host = new HostProcess();
 
             Play(host, "click characterMenu/settingsButton", "until settingsMenu/musicSlider", "slide settingsMenu/musicSlider 3600", "toggle settingsMenu/vibrationToggle",
-                "slide settingsMenu/ageSlider 18", "wait 120");
+                "slide settingsMenu/ageSlider 18", "select settingsMenu/qualityDropdownSteam 2", "select settingsMenu/fpsDropdown 0", "select settingsMenu/microphoneDropdown 0", "wait 120");
             var next = host.Play("until characterMenu/settingsButton", "click characterMenu/settingsButton", "until settingsMenu/musicSlider", "screen");
 
             Assert.Contains("\"musicLevel\": -20.0", host.ReadData("settings.json"));
             Assert.Contains("settingsMenu/musicSlider [slider 3600]", next);
             Assert.Contains("settingsMenu/vibrationToggle [toggle off]", next);
             Assert.Contains("settingsMenu/ageSlider [slider 18]", next);
+            Assert.Contains("settingsMenu/qualityDropdownSteam [dropdown 2 \"High\"]", next);
+            Assert.Contains("settingsMenu/fpsDropdown [dropdown 0 \"30\"]", next);
+            Assert.Contains("settingsMenu/microphoneDropdown [dropdown 0 \"Unity\"]", next);
         }
 
         [Fact]
@@ -205,7 +208,7 @@ namespace Tests
         {
             using var host = new HostProcess();
             const string row = "Items/itemRowsContainer/itemRow(Clone)/cell1/toggle";
-            var look = new[] { "click TabHead" + row, "click characterEditorMenu/TabHair", "click TabHair" + row, "click TabHairItems/colorButtonsContainer/hairColorButton(Clone)" };
+            var look = new[] { "wait 1", "click TabHead" + row, "click characterEditorMenu/TabHair", "click TabHair" + row, "click TabHairItems/colorButtonsContainer/hairColorButton(Clone)" };
 
             var output = host.Play(SignedIn.Take(3).Concat(look).Concat(SignedIn.Skip(3)).Concat(new[]
             {

@@ -33,8 +33,8 @@ namespace Tests
             Assert.False(PhotonNetwork.LocalPlayer.IsMonster());
 
             Host.Run(() => me.Health.Damage(1000, me.Position, Vector3.forward, 0, killerCharacter.GameObject));
-            UntilShown("ExecuteConfirmationHandler/confirmation/confirmButton [button]", 30);
-            Host.Execute("click ExecuteConfirmationHandler/confirmation/confirmButton");
+            UntilShown("ExecuteConfirmationHandler/confirmationSteam/confirmButton [button]", 30);
+            Host.Execute("click ExecuteConfirmationHandler/confirmationSteam/confirmButton");
 
             Until(() => killer.IsExecuted(out var executioner) && executioner.IsLocal);
             var effect = global::Host.Scenes.Get<ParticleSystem>(killerCharacter.GameObject.GetComponent<ExecutionHandler>(), "executionEffect");
