@@ -1,5 +1,7 @@
 using System.Linq;
+using ElteVan.Mimicry.UI.Mapping;
 using ElteVan.Mimicry.UI.Menus;
+using ElteVan.Mimicry.UI.Menus.Popups;
 using ElteVan.Mimicry.User.Settings;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,6 +27,44 @@ namespace Host
                 {
                     Get<Dropdown>(settings, field).AddOptions(options);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The layout mapper: its controls (each dragged by the pointer) under the mapper's element
+        /// parent, the loader's default preset, and one loader and handler that the settings menu
+        /// shares; the discard confirmation stays hidden until asked.
+        /// </summary>
+        private static void Mapper(GameObject canvas)
+        {
+            var handler = Get<UIMapperHandler>(canvas.GetComponentInChildren<UIMapperMenu>(true), "mapperHandler");
+            Get<Confirmation>(handler, "confirmation").gameObject.SetActive(false);
+            var mapper = Get<UIMapper>(handler, "mapper");
+            var loader = Get<MapLoader>(mapper, "loader");
+            var parent = Get<RectTransform>(mapper, "elementsParent");
+            var controls = new[] { ("joystick", new Vector3(200, 200, 0)), ("useButton", new Vector3(1700, 200, 0)), ("crouchButton", new Vector3(1700, 400, 0)) };
+            Set(loader, "elements", controls.Select(control =>
+            {
+                var go = Child(parent.gameObject, control.Item1);
+                var rect = go.AddComponent<RectTransform>();
+                rect.position = control.Item2;
+                var element = go.AddComponent<MapEditorElement>();
+                element.Id = control.Item1;
+                Set(element, "rectTransform", rect);
+                var dragging = go.AddComponent<ElteVan.Mimicry.MiniGames.UIDragging>();
+                Set(dragging, "Target", rect);
+                Set(element, "dragging", dragging);
+                return (MapElement)element;
+            }).ToArray());
+            Set(loader, "defaultPreset", Data.Asset<MapPreset>("MapPreset", preset => Set(preset, "data", controls.Select(control => new MapElementData
+            {
+                Id = control.Item1, Position = control.Item2, AnchorMin = Vector2.one * 0.5f, AnchorMax = Vector2.one * 0.5f, OffsetMin = control.Item2 - new Vector3(50, 50, 0),
+                OffsetMax = control.Item2 + new Vector3(50, 50, 0), Size = Vector2.one * 100, Scale = Vector2.one, Alpha = 1
+            }).ToArray())));
+            foreach (var settings in canvas.GetComponentsInChildren<SettingsMenu>(true))
+            {
+                Set(settings, "mapperHandler", handler);
+                Set(Get<GameMapLoader>(settings, "mapLoader"), "loader", loader);
             }
         }
     }

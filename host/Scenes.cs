@@ -173,6 +173,7 @@ namespace Host
             BuildMenus(managers, canvas);
             BuildEditor(canvas);
             SettingsOptions(canvas);
+            Mapper(canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             BuildLobby(canvas);
             AddMenuServices(managers, canvas);

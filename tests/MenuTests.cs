@@ -254,17 +254,20 @@ namespace Tests
         }
 
         [Fact]
-        public void M5_ControlsOpenAndTheMapperSavesLayoutB()
+        public void M5_ControlsOpenAndTheMapperSavesAMovedControlInLayoutB()
         {
             using var host = new HostProcess();
 
             var output = Play(host, "click characterMenu/settingsButton", "until settingsMenu/mapperButton", "click settingsMenu/controlsButtonSteam",
                 "until controlsMenu/backButton", "click controlsMenu/backButton", "wait 1", "click settingsMenu/mapperButton", "until mapperHandler/buttonB", "click mapperHandler/buttonB",
-                "click mapperHandler/save", "until Notification/messageText \"savesChanged\"");
+                "wait 1", "drag elementsParent/useButton -300 100 1 2", "click mapperHandler/save", "until Notification/messageText \"savesChanged\"");
 
             Assert.Contains("Router: /character/settings/controls", output);
             Assert.Contains("Router: /character/settings/mapper", output);
-            Assert.Contains("\"mapId\": \"OptionB\"", host.ReadData("settings.json"));
+            var settings = JObject.Parse(host.ReadData("settings.json"));
+            Assert.Equal("OptionB", (string)settings["mapId"]);
+            var moved = settings["serializedData"]["OptionB"].Single(control => (string)control["Id"] == "useButton")["Position"];
+            Assert.Equal((1400, 300), ((int)Math.Round((float)moved["x"]), (int)Math.Round((float)moved["y"])));
         }
 
         [Fact]
