@@ -32,8 +32,6 @@ namespace Host
                     var tab = Child(editor.gameObject, part.Item1).AddComponent<Tab>();
                     Set(tab, "button", tab.GetComponent<Button>());
                     tab.content = Child(editor.gameObject, part.Item1 + "Items");
-                    tab.content.AddComponent<ScrollRect>();
-                    tab.content.AddComponent<ToggleGroup>();
                     var grid = tab.content.AddComponent(part.Item2);
                     Set(grid, "category", part.Item3);
                     Set(grid, "itemRowPrefab", rowPrefab);

@@ -205,7 +205,7 @@ namespace Host
         /// Points every field under the root that holds a blank placeholder of a shared object's type at
         /// that object, as a scene wires its one router, screen or manager; the placeholders go.
         /// </summary>
-        public static void Share(GameObject root, params Component[] shared)
+        private static void Share(GameObject root, params Component[] shared)
         {
             foreach (var component in root.GetComponentsInChildren<MonoBehaviour>(true))
             {

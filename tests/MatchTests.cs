@@ -23,7 +23,7 @@ namespace Tests
         private static SpawnManager Spawn => SceneSingleton<SpawnManager>.Instance;
 
         [Fact]
-        public void G1_GuestPlaysAMatchWithBotsFromTheLobbyToStatisticsAndBackToTheTeam()
+        public void G1_GuestPlaysAMatchWithBotsFromTheLobbyToStatisticsAndBackToTheTeamAndStartsASecondMatch()
         {
             using var host = new HostProcess();
             host.Play("until authMenu/guestButton [button]", "click authMenu/guestButton", "until characterEditorMenu/saveButton [button]",
@@ -31,7 +31,8 @@ namespace Tests
 
             var output = host.Play("until characterMenu/playerNameText \"Bob\"", "click characterMenu/playButton", "until ageSelectAlert/confirmButton",
                 "click characterMenu/ageSelectAlert/confirmButton", "until playerCell0/playerLevelText", "click teamMenu/readyButton",
-                "wait 75", "wait 62", "press Sabotage", "until VictoryScreen/rateMatchText", "until StatisticsScreen", "until teamMenu/roomCodeText");
+                "wait 75", "wait 62", "press Sabotage", "until VictoryScreen/rateMatchText", "until StatisticsScreen", "until teamMenu/roomCodeText",
+                "click teamMenu/readyButton", "wait 75", "until Player (Bob)/PlayerInfo/lvlText");
 
             Assert.Contains("SetPhase Loot", output);
             Assert.Contains("SetPhase Tasks", output);
