@@ -32,9 +32,7 @@ namespace Host
         /// </summary>
         private static void BuildMenus(GameObject managers, GameObject canvas)
         {
-            var skins = managers.GetComponentInChildren<SkinManager>(true);
-            var shop = Data.Shop(skins);
-            Data.Wardrobe(skins, shop);
+            var skins = SkinManager.Instance;
             var shopManager = managers.GetComponentInChildren<ShopManager>(true);
             Set(shopManager, "categories", shop.Categories.Values.Distinct().ToArray());
             Set(shopManager, "infos", shop.Items.Where(item => !skins.Skins.Contains(item)).ToList());
@@ -148,6 +146,8 @@ namespace Host
             Set(flagRow, "cells", Enumerable.Range(0, 4).Select(index => Child(flagRow.gameObject, "flag" + index).AddComponent<FlagCell>()).ToArray());
             Set(canvas.GetComponentInChildren<FlagsMenu>(true), "flagRowPrefab", flagRow);
             var hub = canvas.GetComponentInChildren<CharacterMenu>(true);
+            Child(hub.gameObject, "coinsPanel").AddComponent<CoinsPanel>();
+            Child(hub.gameObject, "seasonPanel").AddComponent<SeasonPanel>();
             var regions = Child(canvas, "RegionSelectAlert").AddComponent<RegionSelectionMenu>();
             Set(regions, "regionToggles", new[] { "eu", "us", "asia" }.Select(code =>
             {
@@ -157,7 +157,7 @@ namespace Host
                 return toggle;
             }).ToArray());
             var languages = Child(canvas, "LanguageSelectAlert").AddComponent<PreferedLanguageSelectionMenu>();
-            Get<Dropdown>(languages, "languageDropdown").options.AddRange(new[] { "English", "Russian" }.Select(name => new Dropdown.OptionData(name)));
+            Get<Dropdown>(languages, "languageDropdown").gameObject.AddComponent<ElteVan.Mimicry.Utility.Localization.SetPreferredLanguageDropdown>();
             foreach (var (field, alert) in new[] { ("regionSelectAlert", (Component)regions), ("languageSelectAlert", languages) })
             {
                 Set(hub, field, alert.GetComponent<Alert>());

@@ -26,11 +26,11 @@ namespace Tests
         };
 
         [Fact]
-        public void M1_HubShowsNameLevelXpOfferAndUpgradePoints()
+        public void M1_HubShowsNameLevelXpOfferUpgradePointsAndCoinsAndOpensTheBattlePass()
         {
             using var host = new HostProcess();
 
-            var output = host.Play(SignedIn);
+            var output = Play(host, "click characterMenu/seasonPanel/seasonButton", "wait 1");
 
             var hub = output.Substring(output.LastIndexOf("> screen", StringComparison.Ordinal));
             Assert.Contains("characterMenu/playerNameText \"Tester\"", hub);
@@ -38,6 +38,9 @@ namespace Tests
             Assert.Contains("characterMenu/playerXpText \"0/100\"", hub);
             Assert.Contains("characterMenu/upgradePointCounter \"3\"", hub);
             Assert.Contains("characterMenu/offerButton/timer/text", hub);
+            Assert.Contains("characterMenu/coinsPanel/silverAmountText \"300\"", hub);
+            Assert.Contains("Router: /character/battle-pass", hub);
+            Assert.DoesNotContain("Canvas/Loading", hub);
         }
 
         [Fact]
@@ -61,13 +64,16 @@ namespace Tests
             using var host = new HostProcess();
 
             Play(host, "click characterMenu/settingsButton", "until settingsMenu/musicSlider", "slide settingsMenu/musicSlider 3600", "toggle settingsMenu/vibrationToggle",
-                "slide settingsMenu/ageSlider 18", "wait 120");
+                "slide settingsMenu/ageSlider 18", "select settingsMenu/qualityDropdownSteam 2", "select settingsMenu/fpsDropdown 0", "select settingsMenu/microphoneDropdown 0", "wait 120");
             var next = host.Play("until characterMenu/settingsButton", "click characterMenu/settingsButton", "until settingsMenu/musicSlider", "screen");
 
             Assert.Contains("\"musicLevel\": -20.0", host.ReadData("settings.json"));
             Assert.Contains("settingsMenu/musicSlider [slider 3600]", next);
             Assert.Contains("settingsMenu/vibrationToggle [toggle off]", next);
             Assert.Contains("settingsMenu/ageSlider [slider 18]", next);
+            Assert.Contains("settingsMenu/qualityDropdownSteam [dropdown 2 \"High\"]", next);
+            Assert.Contains("settingsMenu/fpsDropdown [dropdown 0 \"30\"]", next);
+            Assert.Contains("settingsMenu/microphoneDropdown [dropdown 0 \"Unity\"]", next);
         }
 
         [Fact]
@@ -86,6 +92,7 @@ namespace Tests
             var store = host.ReadData("playfab-store.json");
             Assert.Contains("\"GD\":0", store);
             Assert.Contains("\"ItemId\":\"Cowboy\"", store);
+            Assert.Contains("SkinController: Skins: Shirt, Jeans, Sneakers, Cowboy", output);
             Assert.DoesNotContain("\"ItemId\":\"Fast\"", store);
             Assert.Contains("Router: /character/shop/coins#TabGold", output);
         }
@@ -208,16 +215,23 @@ namespace Tests
         }
 
         [Fact]
-        public void M2_EditRenamesAndPicksAFlagThatTheServerKeeps()
+        public void M2_CreateWearsThePickedHeadHairAndColourAndEditRenamesAndPicksAFlagThatTheServerKeeps()
         {
             using var host = new HostProcess();
+            const string row = "Items/itemRowsContainer/itemRow(Clone)/cell1/toggle";
+            var look = new[] { "wait 1", "click TabHead" + row, "click characterEditorMenu/TabHair", "click TabHair" + row, "click TabHairItems/colorButtonsContainer/hairColorButton(Clone)" };
 
-            var output = Play(host, "click characterMenu/editCharacterButton", "until characterEditorMenu/flagButton", "click characterEditorMenu/flagButton",
+            var output = host.Play(SignedIn.Take(3).Concat(look).Concat(SignedIn.Skip(3)).Concat(new[]
+            {
+                "click characterMenu/editCharacterButton", "until characterEditorMenu/flagButton", "click characterEditorMenu/flagButton",
                 "until flagRow(Clone)/flag1/flagText \"de\"", "click flagRow(Clone)/flag1/flagToggle", "until characterEditorMenu/saveButton",
-                "type characterEditorMenu/nameInput Renamed", "click characterEditorMenu/saveButton", "until characterMenu/playerNameText \"Renamed\"");
+                "type characterEditorMenu/nameInput Renamed", "click characterEditorMenu/saveButton", "until characterMenu/playerNameText \"Renamed\""
+            }).ToArray());
 
             Assert.Contains("Router: /character/edit/flags", output);
+            Assert.Contains("SkinController: Skins: Shirt, Jeans, Sneakers, HeadWoman, HairWomanLong", output);
             var store = host.ReadData("playfab-store.json");
+            Assert.Contains("\"head\":\"HeadWoman\",\"hair\":\"HairWomanLong\",\"hairColor\":{\"r\":0.2", store);
             Assert.Contains("\"DisplayName\":\"Renamed\"", store);
             Assert.Contains("\"Flag\":\"de\"", store);
         }
@@ -251,17 +265,20 @@ namespace Tests
         }
 
         [Fact]
-        public void M5_ControlsOpenAndTheMapperSavesLayoutB()
+        public void M5_ControlsOpenAndTheMapperSavesAMovedControlInLayoutB()
         {
             using var host = new HostProcess();
 
             var output = Play(host, "click characterMenu/settingsButton", "until settingsMenu/mapperButton", "click settingsMenu/controlsButtonSteam",
                 "until controlsMenu/backButton", "click controlsMenu/backButton", "wait 1", "click settingsMenu/mapperButton", "until mapperHandler/buttonB", "click mapperHandler/buttonB",
-                "click mapperHandler/save", "until Notification/messageText \"savesChanged\"");
+                "wait 1", "drag elementsParent/useButton -300 100 1 2", "click mapperHandler/save", "until Notification/messageText \"savesChanged\"");
 
             Assert.Contains("Router: /character/settings/controls", output);
             Assert.Contains("Router: /character/settings/mapper", output);
-            Assert.Contains("\"mapId\": \"OptionB\"", host.ReadData("settings.json"));
+            var settings = JObject.Parse(host.ReadData("settings.json"));
+            Assert.Equal("OptionB", (string)settings["mapId"]);
+            var moved = settings["serializedData"]["OptionB"].Single(control => (string)control["Id"] == "useButton")["Position"];
+            Assert.Equal((1400, 300), ((int)Math.Round((float)moved["x"]), (int)Math.Round((float)moved["y"])));
         }
 
         [Fact]
