@@ -71,7 +71,6 @@ namespace Host
             Set(leaderboard, "cells", Enumerable.Range(1, 10).Select(place =>
                 Child(Get<GameObject>(leaderboard, "cellsContainer"), "cell" + place).AddComponent<LeaderboardCell>()).ToArray());
             var chestInfo = canvas.GetComponentInChildren<ChestInfoNotification>(true);
-            Set(chestInfo, "router", canvas.transform.Find("Router").GetComponent<Router>());
             Set(chestInfo, "cells", Enumerable.Range(1, 3).Select(index => Child(chestInfo.gameObject, "reward" + index).AddComponent<ChestRewardInfo>()).ToArray());
             RouterMenus(canvas.transform.Find("Router"));
 
