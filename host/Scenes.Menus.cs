@@ -9,6 +9,7 @@ using ElteVan.Mimicry.UI.Menus.Seasons.Chests.MainMenu;
 using ElteVan.Mimicry.UI.Menus.Seasons.Rewards;
 using ElteVan.Mimicry.UI.Menus.Seasons.Tasks;
 using ElteVan.Mimicry.UI.Menus.Seasons.Chests.ChestInfo;
+using ElteVan.Mimicry.UI.Menus.Seasons.Chests.OpenedMenu;
 using ElteVan.Mimicry.Seasons.Rewards;
 using ElteVan.Mimicry.Shop;
 using ElteVan.Mimicry.UI.Menus;
@@ -31,13 +32,12 @@ namespace Host
         /// </summary>
         private static void BuildMenus(GameObject managers, GameObject canvas)
         {
-            var skins = managers.GetComponentInChildren<SkinManager>(true);
-            var shop = Data.Shop(skins);
-            Data.Wardrobe(skins, shop);
+            var skins = SkinManager.Instance;
             var shopManager = managers.GetComponentInChildren<ShopManager>(true);
             Set(shopManager, "categories", shop.Categories.Values.Distinct().ToArray());
             Set(shopManager, "infos", shop.Items.Where(item => !skins.Skins.Contains(item)).ToList());
             Set(managers.GetComponentInChildren<SpecialOfferManager>(true), "configs", Data.Offers(shop));
+            Set(managers.GetComponentInChildren<OfferManager>(true), "goldOffers", Data.GoldOffers(shop));
 
             foreach (var type in new[]
             {
@@ -54,22 +54,27 @@ namespace Host
                 popup.AddComponent(type);
                 popup.SetActive(false);
             }
+            var chestOpened = Child(canvas, "ChestOpenedMenu").AddComponent<ChestOpenedMenu>();
+            var rootPanel = Get<GameObject>(chestOpened, "rootPanel");
+            foreach (var part in new[] { "chestView", "itemView", "finalView", "nextButton" })
+            {
+                Get<Component>(chestOpened, part).transform.SetParent(rootPanel.transform, false);
+            }
+            rootPanel.SetActive(false);
+            var finalCell = Prefab(canvas, "chestFinalCell").AddComponent<ChestFinalCell>();
+            Set(Get<ChestFinalView>(chestOpened, "finalView"), "cellPrefab", finalCell);
+            foreach (var named in new Component[] { finalCell, Get<ChestItemView>(chestOpened, "itemView") })
+            {
+                Get<I2.Loc.Localize>(named, "nameText").gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+            }
+            var leaderboard = canvas.GetComponentInChildren<LeaderboardMenu>(true);
+            Set(leaderboard, "cells", Enumerable.Range(1, 10).Select(place =>
+                Child(Get<GameObject>(leaderboard, "cellsContainer"), "cell" + place).AddComponent<LeaderboardCell>()).ToArray());
             var chestInfo = canvas.GetComponentInChildren<ChestInfoNotification>(true);
             Set(chestInfo, "cells", Enumerable.Range(1, 3).Select(index => Child(chestInfo.gameObject, "reward" + index).AddComponent<ChestRewardInfo>()).ToArray());
-            var router = canvas.transform.Find("Router");
-            foreach (var popup in router.GetComponentsInChildren<Alert>(true).Concat<Component>(router.GetComponentsInChildren<SurveyAlert>(true))
-                .Concat(router.GetComponentsInChildren<ReferrerAlert>(true)).Concat(router.GetComponentsInChildren<NewGameHintPanel>(true)))
-            {
-                popup.gameObject.SetActive(false);
-            }
+            RouterMenus(canvas.transform.Find("Router"));
 
             Child(managers, "MainCamera").Also(camera => camera.tag = "MainCamera").AddComponent<Camera>();
-            var settings = canvas.GetComponentInChildren<SettingsMenu>(true);
-            foreach (var volume in new[] { "soundsSlider", "musicSlider", "voiceVolumeSlider" })
-            {
-                Get<Slider>(settings, volume).maxValue = 6400;
-            }
-            Get<Slider>(settings, "ageSlider").maxValue = 18;
             var currencies = Get<CurrencyInfo[]>(shopManager, "currencies");
             var upgrade = canvas.GetComponentInChildren<UpgradeMenu>(true);
             Set(upgrade, "skillsPanels", new[] { (CharacterType.Human, "regeneration"), (CharacterType.Monster, "damage") }.Select(pair =>
@@ -131,6 +136,8 @@ namespace Host
                 Set(offers, $"offerCell{count}Prefab", OfferCell(Prefab(canvas, $"offerCell{count}"), count));
                 Set(offerConfirmation, $"offerCell{count}", OfferCell(Child(offerConfirmation.gameObject, $"offerCell{count}"), count));
             }
+            var adOffer = Get<AdRewardOfferCell>(offerConfirmation, "offerCell4");
+            adOffer.rewardCells = new[] { Child(adOffer.gameObject, "reward").AddComponent<SpecialOfferCellReward>() };
             var flags = ElteVan.Mimicry.Game.GameManager.Instance.FlagsManager;
             Set(flags, "flags", new[] { "fr", "de", "jp" }.Select(name => new Sprite { name = name }).ToArray());
             Set(flags, "defaultFlag", new Sprite { name = "defaultFlag" });
@@ -138,6 +145,8 @@ namespace Host
             Set(flagRow, "cells", Enumerable.Range(0, 4).Select(index => Child(flagRow.gameObject, "flag" + index).AddComponent<FlagCell>()).ToArray());
             Set(canvas.GetComponentInChildren<FlagsMenu>(true), "flagRowPrefab", flagRow);
             var hub = canvas.GetComponentInChildren<CharacterMenu>(true);
+            Child(hub.gameObject, "coinsPanel").AddComponent<CoinsPanel>();
+            Child(hub.gameObject, "seasonPanel").AddComponent<SeasonPanel>();
             var regions = Child(canvas, "RegionSelectAlert").AddComponent<RegionSelectionMenu>();
             Set(regions, "regionToggles", new[] { "eu", "us", "asia" }.Select(code =>
             {
@@ -147,7 +156,7 @@ namespace Host
                 return toggle;
             }).ToArray());
             var languages = Child(canvas, "LanguageSelectAlert").AddComponent<PreferedLanguageSelectionMenu>();
-            Get<Dropdown>(languages, "languageDropdown").options.AddRange(new[] { "English", "Russian" }.Select(name => new Dropdown.OptionData(name)));
+            Get<Dropdown>(languages, "languageDropdown").gameObject.AddComponent<ElteVan.Mimicry.Utility.Localization.SetPreferredLanguageDropdown>();
             foreach (var (field, alert) in new[] { ("regionSelectAlert", (Component)regions), ("languageSelectAlert", languages) })
             {
                 Set(hub, field, alert.GetComponent<Alert>());
@@ -155,9 +164,6 @@ namespace Host
             }
             UnityEngine.SceneManagement.SceneManager.sceneLoaded -= SliderButtons;
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += SliderButtons;
-            var rules = canvas.GetComponentInChildren<RulesMenu>(true);
-            Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
-            Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
 
             var shopMenu = canvas.GetComponentInChildren<ShopMenu>(true);
             Set(shopMenu, "gameCategory", shop.Categories["TabGame"]);
@@ -187,6 +193,29 @@ namespace Host
                 return tab;
             }).ToArray();
             coinsMenu.initialTab = coinsMenu.tabs[0];
+        }
+
+        /// <summary>
+        /// The router's menus as both menu scenes ("UI" and the offline "PreloadingUI") hold them:
+        /// popups closed, the settings' sliders over their ranges, the rules' pages.
+        /// </summary>
+        private static void RouterMenus(Transform router)
+        {
+            foreach (var popup in router.GetComponentsInChildren<Alert>(true).Concat<Component>(router.GetComponentsInChildren<SurveyAlert>(true))
+                .Concat(router.GetComponentsInChildren<ReferrerAlert>(true)).Concat(router.GetComponentsInChildren<NewGameHintPanel>(true))
+                .Concat(router.GetComponentsInChildren<AddMimicryConfirmation>(true)).Concat(router.GetComponentsInChildren<Confirmation>(true)))
+            {
+                popup.gameObject.SetActive(false);
+            }
+            var settings = router.GetComponentInChildren<SettingsMenu>(true);
+            foreach (var volume in new[] { "soundsSlider", "musicSlider", "voiceVolumeSlider" })
+            {
+                Get<Slider>(settings, volume).maxValue = 6400;
+            }
+            Get<Slider>(settings, "ageSlider").maxValue = 18;
+            var rules = router.GetComponentInChildren<RulesMenu>(true);
+            Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
+            Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
         }
 
         /// <summary>
@@ -230,7 +259,7 @@ namespace Host
             tab.content = Child(menu.gameObject, name + "Items");
             tab.content.AddComponent<ScrollRect>();
             tab.content.AddComponent<ToggleGroup>();
-            var grid = tab.content.AddComponent<ShopCategoryMenu>();
+            var grid = (ShopCategoryMenu)tab.content.AddComponent(name == "TabOffer" ? typeof(SpecialOfferCategoryMenu) : typeof(ShopCategoryMenu));
             Set(grid, "category", category);
             Set(grid, "itemRowPrefab", rowPrefab);
             return tab;

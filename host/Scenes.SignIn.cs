@@ -12,13 +12,12 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>
-        /// The sign-in path's part of the menu scene: the wardrobe, the error texts' terms, the popups
+        /// The sign-in path's part of the menu scene: the error texts' terms, the popups
         /// with the Alert or Confirmation each requires (hidden until shown), the button texts of the
         /// create screen and the confirmation, and the settings' account tab.
         /// </summary>
-        private static void BuildSignIn(GameObject managers, GameObject canvas)
+        private static void BuildSignIn(GameObject canvas)
         {
-            Data.Skins(managers.GetComponentInChildren<SkinManager>(true));
             Data.Terms(GameManager.Instance.LocalizedStrings);
             foreach (var popup in new[] { typeof(DefaultAlert), typeof(BanAlert), typeof(DefaultConfirmation) })
             {
@@ -37,7 +36,8 @@ namespace Host
             var settings = canvas.GetComponentInChildren<SettingsMenu>(true);
             var account = Create<Button>("accountTab", settings.transform).gameObject.AddComponent<Tab>();
             Set(settings, "accountTab", account);
-            (settings.tabs, settings.initialTab) = (new[] { account }, account);
+            settings.tabs = new[] { account };
+            Set(settings, "initialTab", account);
             settings.transform.Find("addMimicryConfirmation").gameObject.SetActive(false);
             var save = canvas.GetComponentInChildren<CharacterEditorMenu>(true).transform.Find("saveButton");
             Child(save.gameObject, "text").AddComponent<TextMeshProUGUI>();

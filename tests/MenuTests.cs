@@ -22,11 +22,11 @@ namespace Tests
         };
 
         [Fact]
-        public void M1_HubShowsNameLevelXpOfferAndUpgradePoints()
+        public void M1_HubShowsNameLevelXpOfferUpgradePointsAndCoinsAndOpensTheBattlePass()
         {
             using var host = new HostProcess();
 
-            var output = host.Play(SignedIn);
+            var output = Play(host, "click characterMenu/seasonPanel/seasonButton", "wait 1");
 
             var hub = output.Substring(output.LastIndexOf("> screen", StringComparison.Ordinal));
             Assert.Contains("characterMenu/playerNameText \"Tester\"", hub);
@@ -34,6 +34,9 @@ namespace Tests
             Assert.Contains("characterMenu/playerXpText \"0/100\"", hub);
             Assert.Contains("characterMenu/upgradePointCounter \"3\"", hub);
             Assert.Contains("characterMenu/offerButton/timer/text", hub);
+            Assert.Contains("characterMenu/coinsPanel/silverAmountText \"300\"", hub);
+            Assert.Contains("Router: /character/battle-pass", hub);
+            Assert.DoesNotContain("Canvas/Loading", hub);
         }
 
         [Fact]
@@ -58,13 +61,16 @@ namespace Tests
             using var host = new HostProcess();
 
             Play(host, "click characterMenu/settingsButton", "until settingsMenu/musicSlider", "slide settingsMenu/musicSlider 3600", "toggle settingsMenu/vibrationToggle",
-                "slide settingsMenu/ageSlider 18", "wait 120");
+                "slide settingsMenu/ageSlider 18", "select settingsMenu/qualityDropdownSteam 2", "select settingsMenu/fpsDropdown 0", "select settingsMenu/microphoneDropdown 0", "wait 120");
             var next = host.Play("until characterMenu/settingsButton", "click characterMenu/settingsButton", "until settingsMenu/musicSlider", "screen");
 
             Assert.Contains("\"musicLevel\": -20.0", host.ReadData("settings.json"));
             Assert.Contains("settingsMenu/musicSlider [slider 3600]", next);
             Assert.Contains("settingsMenu/vibrationToggle [toggle off]", next);
             Assert.Contains("settingsMenu/ageSlider [slider 18]", next);
+            Assert.Contains("settingsMenu/qualityDropdownSteam [dropdown 2 \"High\"]", next);
+            Assert.Contains("settingsMenu/fpsDropdown [dropdown 0 \"30\"]", next);
+            Assert.Contains("settingsMenu/microphoneDropdown [dropdown 0 \"Unity\"]", next);
         }
 
         [Fact]
@@ -85,6 +91,7 @@ namespace Tests
             var store = host.ReadData("playfab-store.json");
             Assert.Contains("\"GD\":0", store);
             Assert.Contains("\"ItemId\":\"Cowboy\"", store);
+            Assert.Contains("SkinController: Skins: Shirt, Jeans, Sneakers, Cowboy", output);
             Assert.DoesNotContain("\"ItemId\":\"Fast\"", store);
             Assert.DoesNotContain("\"ItemId\":\"Tuxedo\"", store);
             Assert.Contains("Router: /character/shop/premium", output);
@@ -147,6 +154,7 @@ namespace Tests
             var output = Play(host, "click characterMenu/leaderboardButton", "until leaderboardMenu/localCell/nameText", "screen");
 
             Assert.Contains("tabPrefab(Clone)/seasonTitleText \"currentSeason\"", output);
+            Assert.Contains("leaderboardMenu/cellsContainer/cell1/nameText \"Tester\"", output);
             Assert.Contains("leaderboardMenu/localCell/placeText \"1\"", output);
             Assert.Contains("leaderboardMenu/localCell/nameText \"Tester\"", output);
         }
@@ -185,12 +193,23 @@ namespace Tests
             using var host = new HostProcess();
             const string card = "offerCellsContainer/offerCell2(Clone)/";
 
-            var output = Play(host, "click characterMenu/offerButton/button", "until " + card + "buyButton", "screen", "click " + card + "buyButton", "wait 3");
+            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabOffer/button", "click shopMenu/TabOffer/button", "until TabOfferItems/cell/timerText",
+                "screen", "click shopMenu/offersShopButton", "until " + card + "buyButton", "screen", "click " + card + "buyButton", "wait 3");
+            // The next launch's hub: the special offer first, then on coming back from the lobby the ad offer.
+            var settings = JObject.Parse(host.ReadData("settings.json"));
+            (settings["completedTrainings"], settings["age"]) = (new JArray("promo_seasons"), 14);
+            File.WriteAllText(Path.Combine(host.DataFolder, "settings.json"), settings.ToString());
+            var next = host.Play("until SpecialOfferConfirmation/offerCell2/closeButton", "click SpecialOfferConfirmation/offerCell2/closeButton",
+                "click characterMenu/playButton", "until playerCell0/playerNameText", "click teamMenu/backButton", "until leaveConfirmation/positiveButton",
+                "click leaveConfirmation/positiveButton", "until offerCell4/reward/titleText");
 
+            Assert.Contains("TabOfferItems/cell/offerPriceText \"$1.19\"", output);
+            Assert.Contains("TabOfferItems/cell/discountText \"-40%\"", output);
             Assert.Contains(card + "reward1/titleText \"50 Seasons/Gold\"", output);
             Assert.Contains(card + "reward2/titleText \"500 Seasons/Silver\"", output);
             Assert.Contains(card + "buyButtonText \"$1.99\"", output);
             AssertSteamCancelled(host, output);
+            Assert.Contains("ad_offer_shown", next);
         }
 
         [Fact]
@@ -208,16 +227,23 @@ namespace Tests
         }
 
         [Fact]
-        public void M2_EditRenamesAndPicksAFlagThatTheServerKeeps()
+        public void M2_CreateWearsThePickedHeadHairAndColourAndEditRenamesAndPicksAFlagThatTheServerKeeps()
         {
             using var host = new HostProcess();
+            const string row = "Items/itemRowsContainer/itemRow(Clone)/cell1/toggle";
+            var look = new[] { "wait 1", "click TabHead" + row, "click characterEditorMenu/TabHair", "click TabHair" + row, "click TabHairItems/colorButtonsContainer/hairColorButton(Clone)" };
 
-            var output = Play(host, "click characterMenu/editCharacterButton", "until characterEditorMenu/flagButton", "click characterEditorMenu/flagButton",
+            var output = host.Play(SignedIn.Take(3).Concat(look).Concat(SignedIn.Skip(3)).Concat(new[]
+            {
+                "click characterMenu/editCharacterButton", "until characterEditorMenu/flagButton", "click characterEditorMenu/flagButton",
                 "until flagRow(Clone)/flag1/flagText \"de\"", "click flagRow(Clone)/flag1/flagToggle", "until characterEditorMenu/saveButton",
-                "type characterEditorMenu/nameInput Renamed", "click characterEditorMenu/saveButton", "until characterMenu/playerNameText \"Renamed\"");
+                "type characterEditorMenu/nameInput Renamed", "click characterEditorMenu/saveButton", "until characterMenu/playerNameText \"Renamed\""
+            }).ToArray());
 
             Assert.Contains("Router: /character/edit/flags", output);
+            Assert.Contains("SkinController: Skins: Shirt, Jeans, Sneakers, HeadWoman, HairWomanLong", output);
             var store = host.ReadData("playfab-store.json");
+            Assert.Contains("\"head\":\"HeadWoman\",\"hair\":\"HairWomanLong\",\"hairColor\":{\"r\":0.2", store);
             Assert.Contains("\"DisplayName\":\"Renamed\"", store);
             Assert.Contains("\"Flag\":\"de\"", store);
         }
@@ -262,17 +288,20 @@ namespace Tests
         }
 
         [Fact]
-        public void M5_ControlsOpenAndTheMapperSavesLayoutB()
+        public void M5_ControlsOpenAndTheMapperSavesAMovedControlInLayoutB()
         {
             using var host = new HostProcess();
 
             var output = Play(host, "click characterMenu/settingsButton", "until settingsMenu/mapperButton", "click settingsMenu/controlsButtonSteam",
                 "until controlsMenu/backButton", "click controlsMenu/backButton", "wait 1", "click settingsMenu/mapperButton", "until mapperHandler/buttonB", "click mapperHandler/buttonB",
-                "click mapperHandler/save", "until Notification/messageText \"savesChanged\"");
+                "wait 1", "drag elementsParent/useButton -300 100 1 2", "click mapperHandler/save", "until Notification/messageText \"savesChanged\"");
 
             Assert.Contains("Router: /character/settings/controls", output);
             Assert.Contains("Router: /character/settings/mapper", output);
-            Assert.Contains("\"mapId\": \"OptionB\"", host.ReadData("settings.json"));
+            var settings = JObject.Parse(host.ReadData("settings.json"));
+            Assert.Equal("OptionB", (string)settings["mapId"]);
+            var moved = settings["serializedData"]["OptionB"].Single(control => (string)control["Id"] == "useButton")["Position"];
+            Assert.Equal((1400, 300), ((int)Math.Round((float)moved["x"]), (int)Math.Round((float)moved["y"])));
         }
 
         [Fact]
@@ -304,22 +333,29 @@ namespace Tests
             host.Play(SignedIn);
             // A chest won in a match, as the server keeps it.
             var store = JArray.Parse(host.ReadData("playfab-store.json"));
-            store[0]["ScriptData"]["ChestsState"]["game"] = JArray.Parse("[{\"id\":\"g1\",\"type\":\"Bronze\",\"status\":\"Closed\",\"duration\":3600000}]");
+            store[0]["ScriptData"]["ChestsState"]["game"] = JArray.Parse("[{\"id\":\"g1\",\"type\":\"Bronze\",\"status\":\"Closed\",\"duration\":3600000},"
+                + "{\"id\":\"g2\",\"type\":\"Bronze\",\"status\":\"Closed\",\"duration\":36000000}]");
             File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
+            const string next = "click ChestOpenedMenu/rootPanel/nextButton";
 
             var output = host.Play("until characterMenu/playButton", "click characterMenu/trainingSeasonsButton", "until battlePassMenu/TabChestsPanel/button",
                 "click battlePassMenu/TabChestsPanel/button", "until ChestsPanel/chest1/priceText \"6\"", "click ChestsPanel/chest1/buttonOpen",
-                "until ChestInfoNotification/unlockButton", "screen", "click ChestInfoNotification/unlockButton", "wait 1", "click ChestInfoNotification/openButton", "wait 1",
-                "click ChestInfoNotification/closeButton", "wait 1");
+                "until ChestInfoNotification/unlockButton", "screen", "click ChestInfoNotification/unlockButton", "wait 1", "click ChestInfoNotification/openButton",
+                "until ChestOpenedMenu/rootPanel/nextButton", next, "until itemView/nameText", "screen", next, next, "until finalView/content", "screen", next,
+                "until ChestsPanel/chest1/priceText \"60\"", "click ChestsPanel/chest1/buttonOpen", "until ChestInfoNotification/openButton", "click ChestInfoNotification/openButton",
+                "until InsufficientFundsConfirmation/titleText \"notEnoughGold\"", "click InsufficientFundsConfirmation/positiveButton", "until coinsShopMenu/TabGoldItems/GoldPack");
 
             Assert.Contains("ChestInfoNotification/reward1/nameText \"Seasons/Silver: 50-100\"", output);
+            Assert.Contains("ChestOpenedMenu/rootPanel/itemView/nameText \"Seasons/Silver\"", output);
+            Assert.Contains("chestFinalCell(Clone)/countText \"x2\"", output);
+            Assert.Contains("Router: /character/battle-pass/coins#TabGold", output);
             Assert.Contains("ExecuteCloudScript openGameChest", output);
             Assert.Contains("ExecuteCloudScript buyGameChest", output);
             Assert.Contains("ExecuteCloudScript rewardGameChest", output);
             var account = JArray.Parse(host.ReadData("playfab-store.json"))[0];
             Assert.Equal(20 - 6 + 2, (int)account["Currencies"]["GD"]);
             Assert.InRange((int)account["Currencies"]["SL"], 350, 400);
-            Assert.Empty(account["ScriptData"]["ChestsState"]["game"]);
+            Assert.Single(account["ScriptData"]["ChestsState"]["game"]);
         }
 
         [Fact]

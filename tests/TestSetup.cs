@@ -73,6 +73,8 @@ namespace Tests
         /// </summary>
         protected void OpenMatch(GameMode mode, SceneType map, int roundCount, int bots, params string[] others)
         {
+            // The remote config as the sign-in starts it (AuthCallbacksMenu), for the bots' switches.
+            Host.Run(() => SceneSingleton<ElteVan.Mimicry.User.RemoteConfig.RemoteConfigManager>.Instance.Init());
             Host.Run(() => PhotonNetwork.ConnectUsingSettings());
             Until(() => PhotonNetwork.NetworkClientState is ClientState.ConnectedToMasterServer or ClientState.JoinedLobby);
             Host.Run(() => PhotonNetwork.CreateRoom("match", new RoomOptions
@@ -104,7 +106,7 @@ namespace Tests
         /// joins, with the skin its team menu sets. The master then spawns its character as a
         /// remote one; what that client sends later, the test sends in its name.
         /// </summary>
-        private void JoinOther(string nickName)
+        protected void JoinOther(string nickName)
         {
             var room = PhotonNetwork.CurrentRoom;
             var player = new Player(room.Players.Keys.Max() + 1, nickName, false);
