@@ -118,13 +118,13 @@ namespace Host
                 point.transform.position = new Vector3(i * 2, 0, 0);
                 point.AddComponent<SpawnPoint>();
             }
-            var tasks = Data.Tasks();
+            var tasks = Data.Tasks(map);
             Set(managers.GetComponentInChildren<TaskManager>(true), "taskInfos", tasks);
             foreach (var task in tasks)
             {
                 Location<PickupSubtaskLocation>(level, task).gameObject.SetActive(false);
                 var zone = Child(level, "Zone" + task.name).AddComponent<ActionObjectsZone>();
-                Set(zone, "applyLocation", Location<ApplySubtaskLocation>(level, task));
+                Wire(zone, "applyLocation", Location<ApplySubtaskLocation>(level, task));
                 Location<ActionSubtaskLocation>(zone.gameObject, task);
             }
             var holders = Enumerable.Range(0, 12).Select(i => Holder(level, "WeaponHolder" + i)).ToArray();
@@ -164,7 +164,7 @@ namespace Host
             canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
             BuildMonsterLevel(managers, level);
             InventoryUI(canvas);
-            MiniGames(level, canvas, tasks);
+            MiniGames(canvas, map, tasks);
             BuildObjects(managers, level, map);
             BuildMatchHud(managers, level, canvas);
             BuildExecution(Get<GameObject[]>(spawn, "characters")[0], camera, canvas);

@@ -105,15 +105,18 @@ namespace Host
 
         private const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
 
-        public static MiniGameHost MiniGames(GameObject level, GameObject canvas, TaskInfo[] tasks)
+        /// <summary>
+        /// The map's mini games under their host, each the game of the task at the same place.
+        /// </summary>
+        public static MiniGameHost MiniGames(GameObject canvas, ElteVan.Mimicry.Game.Levels.SceneType map, TaskInfo[] tasks)
         {
             var host = Child(canvas, "MiniGames");
-            var games = MiniGameData.Select(entry => MiniGame(host, entry.Key, entry.Value)).ToArray();
+            var games = Data.MapGames[map].Select(entry => MiniGame(host, entry.Game, MiniGameData[entry.Game])).ToArray();
             var component = host.AddComponent<MiniGameHost>();
             Set(component, "games", games);
             for (var i = 0; i < tasks.Length; i++)
             {
-                tasks[i].gameType = games[i % games.Length].Marker;
+                tasks[i].gameType = games[i].Marker;
                 tasks[i].itemUsed = Data.Asset<Opsive.UltimateCharacterController.Inventory.ItemType>("Item" + tasks[i].name, _ => { });
             }
             foreach (var locomotion in UnityEngine.Object.FindObjectsOfType<UltimateCharacterLocomotion>(true).Where(x => x.GetAbility<Reload>() == null))

@@ -105,7 +105,7 @@ namespace Tests
             Host.Execute("spin View/Joystick 1440 16");
             UntilDone(model);
             var water = Scenes.Get<AudioSource>(Object.FindObjectOfType<CloseWaterSound>(), "waterSource");
-            Host.Run(() => EventBus.Dispatch(new MiniGameAbilityUpdated(model)));
+            Until(() => !model.IsActive);
             Assert.False(water.isPlaying, "the closed game's water sound stops");
         }
 

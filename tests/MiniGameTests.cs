@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using ElteVan.Mimicry.Character.Abilities;
 using ElteVan.Mimicry.Game;
 using ElteVan.Mimicry.Game.Levels;
 using ElteVan.Mimicry.Game.Modes;
@@ -30,17 +31,8 @@ namespace Tests
         [Fact]
         public void G5_PickUpApplyAndPlayTheStationsGameCreditsTheTask()
         {
-            var task = StartTasks(GameTaskState.PickupItem);
-            Host.Wait(0.1f);
-            Host.Run(() => Of<PickupSubtaskLocation>(task).Interact(Local.GameObject));
-            Host.Wait(0.1f);
-            Until(() => task.state == GameTaskState.ApplyItem);
-            var apply = Of<ApplySubtaskLocation>(task);
-            Assert.True(apply.CanInteract(Local.GameObject));
-            Host.Run(() => apply.Interact(Local.GameObject));
-            Until(() => task.state == GameTaskState.DoFirstAction);
-
-            var game = Open(task);
+            var task = Deal<QTEGame>(GameTaskState.PickupItem);
+            var game = Open<QTEGame>(task);
             Until(() =>
             {
                 Host.Execute("press SpeedUpMiniGame");
@@ -54,8 +46,8 @@ namespace Tests
         [Fact]
         public void G6_CancelledGameClosesItsViewWithoutCredit()
         {
-            var task = StartTasks(GameTaskState.DoFirstAction);
-            var game = Open(task);
+            var task = Deal<QTEGame>();
+            var game = Open<QTEGame>(task);
             Host.Wait(0.2f);
             Host.Execute("press CancelMiniGame");
             Until(() => !game.activeInHierarchy && !Local.MiniGameAbility.Playing);
@@ -65,18 +57,28 @@ namespace Tests
         }
 
         /// <summary>
-        /// The player interacts with the task's station, whose task data names the QTE game; the
-        /// host opens that game's view.
+        /// The player takes the task's item to its apply location if the task starts there, then
+        /// uses the task's station, whose task data names the game T; the host opens T's view.
         /// </summary>
-        private GameObject Open(GameTask task)
+        private GameObject Open<T>(GameTask task) where T : BaseMiniGame
         {
+            if (task.state == GameTaskState.PickupItem)
+            {
+                Host.Wait(0.1f);
+                Host.Run(() => Of<PickupSubtaskLocation>(task).Interact(Local.GameObject));
+                Host.Wait(0.1f);
+                Until(() => task.state == GameTaskState.ApplyItem);
+                var apply = Of<ApplySubtaskLocation>(task);
+                Assert.True(apply.CanInteract(Local.GameObject));
+                Host.Run(() => apply.Interact(Local.GameObject));
+                Until(() => task.state == GameTaskState.DoFirstAction);
+            }
             var station = Of<ActionSubtaskLocation>(task);
-            station.TaskInfo.gameType = Marker<QTEGame>();
             Host.Wait(0.1f);
             Until(() => station.IsActive && station.CanInteract(Local.GameObject));
             Host.Run(() => station.Interact(Local.GameObject));
-            var view = UnityEngine.Object.FindObjectOfType<QTEGame>().transform.Find("View").gameObject;
-            Until(() => view != null && view.activeInHierarchy);
+            var view = UnityEngine.Object.FindObjectOfType<T>().transform.Find("View").gameObject;
+            Until(() => view.activeInHierarchy);
             return view;
         }
 
@@ -168,25 +170,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// The map's mini games under their host; the game of T is started as MiniGameAbility
-        /// starts it for the local player.
+        /// The game T opened from its task's station on the map whose task data names it.
         /// </summary>
-        private MiniGameModel Play<T>() where T : BaseMiniGame
+        private MiniGameAbility Play<T>() where T : BaseMiniGame
         {
-            Host.Run(() =>
-            {
-                var canvas = new GameObject("Canvas");
-                canvas.SetActive(false);
-                Scenes.MiniGames(canvas, canvas, new TaskInfo[0]);
-                canvas.SetActive(true);
-            });
-            var model = new MiniGameModel();
-            model.SetGameType(Marker<T>());
-            model.StartGame();
-            Host.Run(() => EventBus.Dispatch(new MiniGameAbilityUpdated(model)));
-            Host.Frame();
-            Assert.True(UnityEngine.Object.FindObjectOfType<T>().transform.Find("View").gameObject.activeInHierarchy);
-            return model;
+            Open<T>(Deal<T>());
+            return Local.MiniGameAbility;
         }
 
         private void Click(params string[] paths)
@@ -197,21 +186,29 @@ namespace Tests
             }
         }
 
-        private void UntilDone(MiniGameModel model) => Until(() => model.Completed && !model.Playing);
+        private void UntilDone(MiniGameAbility model) => Until(() => model.Completed && !model.Playing);
 
-        private static MiniGameMarker Marker<T>() where T : BaseMiniGame
+        /// <summary>
+        /// Starts a match on the map with T's task; as at a round's start, the master deals the
+        /// tasks again until T's task is among them (in the given state).
+        /// </summary>
+        private GameTask Deal<T>(GameTaskState? state = null) where T : BaseMiniGame
         {
-            var host = UnityEngine.Object.FindObjectOfType<MiniGameHost>();
-            var games = (MiniGameInfo[])typeof(MiniGameHost).GetField("games", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(host);
-            return games.First(x => x.Game is T).Marker;
-        }
-
-        private GameTask StartTasks(GameTaskState state)
-        {
-            StartMatch(GameMode.Default, SceneType.School);
+            var map = Data.MapGames.First(x => x.Value.Any(game => game.Game == typeof(T)));
+            var name = map.Value.First(game => game.Game == typeof(T)).Station;
+            StartMatch(GameMode.Default, map.Key);
             Until(() => Room != null && Room.IsGamePhase(GamePhase.Tasks), 60);
-            Until(() => SceneSingleton<TaskManager>.Instance.Tasks.Length > 0);
-            return SceneSingleton<TaskManager>.Instance.Tasks.Where(x => x.state == state).OrderByDescending(x => Of<ActionSubtaskLocation>(x).IsActive).First();
+            var tasks = SceneSingleton<TaskManager>.Instance;
+            GameTask Dealt() => tasks.Tasks.FirstOrDefault(x => x.name == name && (state == null || x.state == state));
+            Until(() =>
+            {
+                if (Dealt() == null)
+                {
+                    Host.Run(tasks.AssignTasks);
+                }
+                return Dealt() != null;
+            });
+            return Dealt();
         }
 
         private static Photon.Realtime.Room Room => PhotonNetwork.CurrentRoom;
