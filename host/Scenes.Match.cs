@@ -50,7 +50,7 @@ namespace Host
     {
         private static void RegisterMatch()
         {
-            SceneManager.RegisterBuilder(SceneType.Loading.GetPrimarySceneName(), _ => Create<Loading>("Loading", Root("Canvas").transform));
+            SceneManager.RegisterBuilder(SceneType.Loading.GetPrimarySceneName(), _ => Create<Loading>("Loading", new GameObject("Canvas").transform));
             foreach (var map in MapExtension.scenes)
             {
                 SceneManager.RegisterBuilder(map.GetPrimarySceneName(), _ => BuildMap(map));
@@ -125,7 +125,10 @@ namespace Host
                 Location<PickupSubtaskLocation>(level, task).gameObject.SetActive(false);
                 var zone = Child(level, "Zone" + task.name).AddComponent<ActionObjectsZone>();
                 Wire(zone, "applyLocation", Location<ApplySubtaskLocation>(level, task));
-                Location<ActionSubtaskLocation>(zone.gameObject, task);
+                for (var i = 0; i < 3; i++)
+                {
+                    Location<ActionSubtaskLocation>(zone.gameObject, task).transform.localPosition = new Vector3(i * 2, 0, 0);
+                }
             }
             var holders = Enumerable.Range(0, 12).Select(i => Holder(level, "WeaponHolder" + i)).ToArray();
             Set(managers.GetComponentInChildren<WeaponManager>(true), "configuration", Data.Weapons());
@@ -162,7 +165,7 @@ namespace Host
                 screen.gameObject.SetActive(false);
             }
             canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
-            BuildMonsterLevel(managers, level);
+            BuildMonsterLevel(managers, level, map);
             InventoryUI(canvas);
             MiniGames(canvas, map, tasks);
             BuildObjects(managers, level, map);

@@ -4,6 +4,9 @@ using ElteVan.Mimicry.Character.Monsters;
 using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.Objects.Weapons;
 using ElteVan.Mimicry.UI.Game.Messages;
+using ElteVan.Mimicry.UI.Game.Tasks;
+using ElteVan.Mimicry.UI.Game.Character;
+using ElteVan.Mimicry.UI.Game.Screens;
 using Opsive.UltimateCharacterController.Inventory;
 using Opsive.UltimateCharacterController.Items;
 using Opsive.UltimateCharacterController.Objects.CharacterAssist;
@@ -87,19 +90,52 @@ namespace Host
             Child(canvas, nameof(DeathmatchMonitor)).AddComponent<DeathmatchMonitor>();
             Set(Child(canvas, nameof(ClassicMonitor)).AddComponent<ClassicMonitor>(), "delay", 3f);
             Child(canvas, nameof(EscapeMonitor)).AddComponent<EscapeMonitor>();
-            Child(canvas, nameof(SabotageMonitor)).AddComponent<SabotageMonitor>();
+            var sabotage = Child(canvas, nameof(SabotageMonitor)).AddComponent<SabotageMonitor>();
+            Get<TMPro.TMP_Text>(sabotage, "timerText").transform.SetParent(Get<GameObject>(sabotage, "panel").transform, false);
             Child(canvas, nameof(MonsterFlashMonitor)).AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<MonsterFlashMonitor>();
             Child(canvas, nameof(BoostFlashMonitor)).AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<BoostFlashMonitor>();
             Child(canvas, nameof(FreezingFlashMonitor)).AddComponent<FreezingFlashMonitor>();
             Child(canvas, nameof(Notification)).AddComponent<Notification>();
             Child(canvas, nameof(DefaultAlert)).AddComponent<DefaultAlert>().gameObject.SetActive(false);
 
+            TaskHud(prefabs, canvas);
             var panel = Child(canvas, nameof(DeathmatchPanel)).AddComponent<DeathmatchPanel>();
             foreach (var message in new[] { "killMessagePrefab", "suicideMessagePrefab" }.Select(field => Get<SpecialMessageInfo>(panel, field)))
             {
                 message.gameObject.SetActive(false);
                 Set(message, "showTime", 4f);
                 Set(message, "hideDuration", 1f);
+            }
+        }
+
+        /// <summary>
+        /// The task list, the team's progress row, the common message line and the reward toast,
+        /// with their rows' prefabs; the victory screen's winner and reason terms.
+        /// </summary>
+        private static void TaskHud(GameObject prefabs, GameObject canvas)
+        {
+            var line = Child(prefabs, "TaskLine");
+            var task = line.AddComponent<ElteVan.Mimicry.UI.Game.Tasks.TaskInfo>();
+            Wire(task, "textMesh", line.AddComponent<TMPro.TextMeshProUGUI>());
+            Wire(task, "localize", line.AddComponent<I2.Loc.Localize>());
+            Set(Child(canvas, nameof(TaskPanel)).AddComponent<TaskPanel>(), "taskInfoPrefab", task);
+            var progress = Child(canvas, nameof(CommonProgressPanel));
+            progress.AddComponent<UnityEngine.UI.Image>();
+            Set(progress.AddComponent<CommonProgressPanel>(), "commonProgressItemPrefab", Child(prefabs, "ProgressItem").AddComponent<UnityEngine.UI.Image>());
+            var message = Child(prefabs, "MessageLine");
+            var info = message.AddComponent<MessageInfo>();
+            Wire(info, "textMesh", message.AddComponent<TMPro.TextMeshProUGUI>());
+            message.AddComponent<I2.Loc.Localize>();
+            Set(info, "showTime", 4f);
+            Set(info, "hideDuration", 1f);
+            Set(Child(canvas, nameof(CommonMessagePanel)).AddComponent<CommonMessagePanel>(), "messageInfoPrefab", info);
+            var reward = Child(canvas, nameof(RewardPanel)).AddComponent<RewardPanel>();
+            Set(reward, "amountText", Child(reward.gameObject, "amountText").AddComponent<TMPro.TextMeshProUGUI>());
+            Set(reward, "delay", 3f);
+            var victory = canvas.GetComponentInChildren<VictoryScreen>(true);
+            foreach (var term in new[] { "winHuman", "winMonster", "humansDeadString", "monstersDeadString", "humansEscapedString", "sabotageCompletedString" })
+            {
+                Set(victory, term, new I2.Loc.LocalizedString { mTerm = "Victory/" + term });
             }
         }
     }

@@ -84,6 +84,9 @@ namespace Host
             Draggable(Prefab<FileBehaviour>(spawner, "prefab"));
             Set(spawner, "parent", Get<DataStorage>(game, "startStorage").transform);
             Set(spawner, "dataSets", new[] { ScriptableObject.CreateInstance<FillingGameData>() });
+            var counter = Get<TMPro.TextMeshProUGUI>(Get<CopyDataGameView>(game, "view"), "text").gameObject;
+            counter.AddComponent<I2.Loc.Localize>().mTerm = "MiniGames/CopyData/Counter";
+            Wire(Get<CopyDataGameView>(game, "view"), "localize", counter.AddComponent<I2.Loc.LocalizationParamsManager>());
             Mine(game);
         }
 

@@ -130,6 +130,7 @@ namespace Host
             Set(folder, "collider", area);
             Set(game, "documentsPlace", folder);
             Set(game, "successCount", 2);
+            Set(game, "counterImages", new[] { Child(view, "Count1").AddComponent<Image>(), Child(view, "Count2").AddComponent<Image>() });
             Set(game, "pushForce", 500f);
         }
 

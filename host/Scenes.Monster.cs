@@ -7,6 +7,7 @@ using ElteVan.Mimicry.Character.AI;
 using ElteVan.Mimicry.Character.AI.Actions;
 using ElteVan.Mimicry.Character.AI.Decisions;
 using ElteVan.Mimicry.Character.Monsters;
+using ElteVan.Mimicry.Game.Levels;
 using ElteVan.Mimicry.Game.Sabotage;
 using ElteVan.Mimicry.Objects;
 using ElteVan.Mimicry.Objects.Doors;
@@ -114,7 +115,7 @@ namespace Host
         /// <summary>
         /// The map's objects: patrol and flee points, the sabotage panels and a locked door.
         /// </summary>
-        private static void BuildMonsterLevel(GameObject managers, GameObject level)
+        private static void BuildMonsterLevel(GameObject managers, GameObject level, SceneType map)
         {
             var patrol = Child(level, "PatrolPoints");
             var flee = Child(level, "FleePoints");
@@ -123,7 +124,7 @@ namespace Host
                 Child(patrol, "Patrol" + i).AddComponent<PatrolPoint>().transform.position = new Vector3(i * 5, 0, 10);
                 Child(flee, "Flee" + i).AddComponent<PatrolPoint>().transform.position = new Vector3(i % 2 == 0 ? -30 : 30, 0, i * 10 - 15);
             }
-            var points = Child(level, "AIMovePointManager").AddComponent<AIMovePointManager>();
+            var points = (AIMovePointManager)Child(level, "AIMovePointManager").AddComponent(map == SceneType.Space ? typeof(AISpaceMovePointManager) : typeof(AIMovePointManager));
             Set(points, "patrolPoints", patrol);
             Set(points, "fleePoints", flee);
 
@@ -139,7 +140,12 @@ namespace Host
             door.AddComponent<PhotonView>();
             var trigger = Child(door, "Trigger");
             trigger.AddComponent<CapsuleCollider>();
-            Set(door.AddComponent<DoorLock>(), "trigger", trigger.AddComponent<SwitchTrigger>());
+            var doorLock = door.AddComponent<DoorLock>();
+            Set(doorLock, "trigger", trigger.AddComponent<SwitchTrigger>());
+            var lockPanel = Child(door, "LockPanel");
+            lockPanel.AddComponent<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Traits.PunInteractableMonitor>();
+            Set(doorLock, "panels", new[] { lockPanel.AddComponent<DoorLockPanel>() });
+            Child(level, "MonsterWall").AddComponent<MonsterWall>();
             AidStation(level);
             MonsterTokens(managers, level);
         }

@@ -58,7 +58,8 @@ namespace Host
                 State(Child(bot, "CarryBox").AddComponent<AIActionCarryBox>(), Go(box, null, "Patrol")),
                 State(subtask.AddComponent<AIActionSubtask>(), Go(near, "Flee"), Go(sabotage, "Sabotage"), Go(hasSubtask, null, "Patrol")),
                 State(Child(bot, "HatchEscape").AddComponent<AIActionHatchEscape>(), Go(near, "Flee")),
-                State(Child(bot, "GateEscape").AddComponent<AIActionGateEscape>(), Go(near, "Flee"))
+                State(Child(bot, "GateEscape").AddComponent<AIActionGateEscape>(), Go(near, "Flee")),
+                State(Child(bot, "SpaceGate").AddComponent<AIActionSpaceGate>(), Go(near, "Flee"))
             });
         }
 
@@ -72,9 +73,9 @@ namespace Host
 
         /// <summary>
         /// Characters get a marker, their tag and a view collider; the task stations with their
-        /// markers, the hatch, the sabotage panels and the gate with its panel and escape zone stand
-        /// far from the spawn points (a minute or two of walk); the school has rain and a room, space
-        /// an airlock, floors and a radar.
+        /// markers, the boxes, the weapon holders, the hatch and the sabotage panels stand within
+        /// their phases' walk of the spawn points, the gate with its panel and escape zone farther;
+        /// the school has rain and a room, space an airlock, floors and a radar.
         /// </summary>
         private static void BuildObjects(GameObject managers, GameObject level, ElteVan.Mimicry.Game.Levels.SceneType map)
         {
@@ -89,11 +90,19 @@ namespace Host
             if (map == ElteVan.Mimicry.Game.Levels.SceneType.School)
             {
                 RainAndRoom(level);
+                Gas(level);
             }
             if (map == ElteVan.Mimicry.Game.Levels.SceneType.Space)
             {
                 Airlock(level);
                 Floors(managers, level);
+            }
+            if (map == ElteVan.Mimicry.Game.Levels.SceneType.PolarBase)
+            {
+                var radio = Child(level, "RadioRoom");
+                radio.transform.position = new Vector3(30, 0, 0);
+                radio.AddComponent<CapsuleCollider>().isTrigger = true;
+                radio.AddComponent<RadioZone>();
             }
             // The map's remote config starts as the signed-in menu's does (AuthCallbacksMenu), for the bots' switches.
             managers.GetComponentInChildren<RemoteConfigManager>(true).Init();
@@ -109,18 +118,23 @@ namespace Host
             var zones = level.GetComponentsInChildren<ActionObjectsZone>(true);
             for (var i = 0; i < zones.Length; i++)
             {
-                var place = new Vector3(200 + i * 10, 0, 200);
+                var place = new Vector3(i * 8 - 40, 0, 40);
                 zones[i].transform.position = place;
                 Get<ApplySubtaskLocation>(zones[i], "applyLocation").transform.position = place + new Vector3(0, 0, -3);
-                var station = zones[i].GetComponentInChildren<ActionSubtaskLocation>(true);
-                Set(Child(station.gameObject, "Marker").AddComponent<ActionSubtaskMarker>(), "actionSubtask", station);
+                foreach (var station in zones[i].GetComponentsInChildren<ActionSubtaskLocation>(true))
+                {
+                    Set(Child(station.gameObject, "Marker").AddComponent<ActionSubtaskMarker>(), "actionSubtask", station);
+                }
             }
-            level.GetComponentInChildren<Hatch>(true).transform.position = new Vector3(-400, 0, 0);
-            var panels = level.GetComponentsInChildren<SabotageDeactivationPoint>(true);
-            for (var i = 0; i < panels.Length; i++)
+            var pickups = level.GetComponentsInChildren<PickupSubtaskLocation>(true);
+            foreach (var box in pickups)
             {
-                panels[i].transform.position = new Vector3(i * 10, 0, -200);
+                box.gameObject.AddComponent<CapsuleCollider>().isTrigger = true;
             }
+            Row(pickups, -40, 8, -20);
+            Row(level.GetComponentsInChildren<ElteVan.Mimicry.Objects.Weapons.WeaponHolder>(true), -33, 6, 20);
+            Row(level.GetComponentsInChildren<Hatch>(true), -60, 0, 0);
+            Row(level.GetComponentsInChildren<SabotageDeactivationPoint>(true), 0, 10, -40);
 
             var gate = level.GetComponentInChildren<Gate>(true);
             gate.transform.position = new Vector3(0, 0, 250);
@@ -176,6 +190,40 @@ namespace Host
             Set(controller, "doorsSpace", new[] { Child(airlock, "DoorSpace").AddComponent<Switch>() });
             Set(controller, "doorOpenDelay", 5);
             Set(controller, "disinfectionDelay", 3);
+            var steam = Child(airlock, "Steam");
+            Set(Get<GatewaySteam>(controller, "steamEffect"), "systems", new[]
+            {
+                new SteamSystem { effect = steam.AddComponent<ParticleSystem>(), audioSource = steam.AddComponent<AudioSource>() }
+            });
+            var platform = Child(level, "Platform");
+            platform.AddComponent<PhotonView>();
+            Child(platform, "Sound").AddComponent<AudioSource>();
+            var stops = new[] { Child(level, "PlatformBase"), Child(level, "PlatformPlanet") };
+            stops[1].transform.position = new Vector3(-100, 0, 140);
+            Set(platform.AddComponent<SpaceMovingPlatform>(), "m_Waypoints", stops.Select(stop => new Opsive.UltimateCharacterController.Objects.MovingPlatform.Waypoint { Transform = stop.transform, Delay = 5f }).ToArray());
+            var points = level.GetComponentInChildren<AISpaceMovePointManager>(true);
+            Set(points, "spaceGatePoints", new[]
+            {
+                new SpaceGatePoints
+                {
+                    beforeSpaceGatePoint = Point(airlock, airlock.transform.position + new Vector3(0, 0, -5)),
+                    spaceGatePoint = Point(zone, airlock.transform.position),
+                    afterSpaceGatePoint = Point(airlock, airlock.transform.position + new Vector3(0, 0, 5))
+                }
+            });
+        }
+
+        /// <summary>
+        /// The school's sabotage fills the hall with gas and its damage zone; a hall whose
+        /// renderers hide while a character's view is inside.
+        /// </summary>
+        private static void Gas(GameObject level)
+        {
+            var hall = Child(level, "Hall");
+            var gas = hall.AddComponent<SchoolSabotage>();
+            Get<GameObject>(gas, "damageZone").SetActive(false);
+            hall.AddComponent<CapsuleCollider>().isTrigger = true;
+            Set(hall.AddComponent<RenderersDisabledZone>(), "renderers", new Renderer[] { Child(hall, "Walls").AddComponent<MeshRenderer>() });
         }
 
         /// <summary>
@@ -221,6 +269,17 @@ namespace Host
                 Set(zone, name, part.AddComponent<TriggerZone>());
             }
             Set(zone, "doors", new[] { Child(room, "Door").AddComponent<Switch>() });
+        }
+
+        /// <summary>
+        /// Stands the objects in a row along x, step apart, at the given z.
+        /// </summary>
+        private static void Row(Component[] objects, float x, float step, float z)
+        {
+            for (var i = 0; i < objects.Length; i++)
+            {
+                objects[i].transform.position = new Vector3(x + i * step, 0, z);
+            }
         }
 
         private static PatrolPoint Point(GameObject parent, Vector3 position)

@@ -23,7 +23,9 @@ namespace Host
         {
             camera.AddComponent<CameraController>();
             camera.AddComponent<CameraRemotePlayer>();
-            Set(player.AddComponent<ExecutionHandler>(), "effectDelay", 2f);
+            var execution = player.AddComponent<ExecutionHandler>();
+            Set(execution, "effectDelay", 2f);
+            Get<ParticleSystem>(execution, "executionEffect").gameObject.SetActive(false);
             var cameraSwitch = player.AddComponent<CameraSwitch>();
             Set(cameraSwitch, "fadeDuration", 1f);
             Set(cameraSwitch, "switchDelay", 1f);
