@@ -122,6 +122,7 @@ namespace Host
         private static void AidStation(GameObject level)
         {
             var station = Child(level, "AidStation");
+            station.transform.position = new Vector3(-20, 0, 20);
             station.AddComponent<PhotonView>();
             station.AddComponent<CapsuleCollider>();
             station.AddComponent<AidKit>();

@@ -134,6 +134,7 @@ namespace Host
             Set(managers.GetComponentInChildren<WeaponManagerDeathmatch>(true), "maxWeaponsCount", 6);
             var hatch = Child(level, "Hatch").AddComponent<Hatch>();
             hatch.enabled = false;
+            hatch.gameObject.AddComponent<Opsive.UltimateCharacterController.Traits.Interactable>();
             Set(managers.GetComponentInChildren<HatchesManager>(true), "hatches", new[] { hatch });
             Child(level, "Gate").AddComponent<Gate>();
 
@@ -225,6 +226,10 @@ namespace Host
                 new SpeedChange(), new MiniGameAbility(), new Freezing(), new StopMovement()
             };
             abilities.Add(bot ? new PunNavMeshAgentMovement() : new Stunning());
+            if (!bot)
+            {
+                abilities.Add(new Opsive.UltimateCharacterController.Character.Abilities.Interact());
+            }
             locomotion.Abilities = abilities.ToArray();
             character.AddComponent<AttributeManager>();
             character.AddComponent<SpeedController>();

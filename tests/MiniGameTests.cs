@@ -32,12 +32,9 @@ namespace Tests
         {
             var task = StartTasks(GameTaskState.PickupItem);
             Host.Wait(0.1f);
-            Host.Run(() => Of<PickupSubtaskLocation>(task).Interact(Local.GameObject));
-            Host.Wait(0.1f);
+            InteractAt(Of<PickupSubtaskLocation>(task));
             Until(() => task.state == GameTaskState.ApplyItem);
-            var apply = Of<ApplySubtaskLocation>(task);
-            Assert.True(apply.CanInteract(Local.GameObject));
-            Host.Run(() => apply.Interact(Local.GameObject));
+            InteractAt(Of<ApplySubtaskLocation>(task));
             Until(() => task.state == GameTaskState.DoFirstAction);
 
             var game = Open(task);
@@ -74,7 +71,7 @@ namespace Tests
             station.TaskInfo.gameType = Marker<QTEGame>();
             Host.Wait(0.1f);
             Until(() => station.IsActive && station.CanInteract(Local.GameObject));
-            Host.Run(() => station.Interact(Local.GameObject));
+            InteractAt(station);
             var view = UnityEngine.Object.FindObjectOfType<QTEGame>().transform.Find("View").gameObject;
             Until(() => view != null && view.activeInHierarchy);
             return view;
@@ -208,9 +205,9 @@ namespace Tests
 
         private GameTask StartTasks(GameTaskState state)
         {
-            StartMatch(GameMode.Default, SceneType.School);
-            Until(() => Room != null && Room.IsGamePhase(GamePhase.Tasks), 60);
-            Until(() => SceneSingleton<TaskManager>.Instance.Tasks.Length > 0);
+            StartMatch(GameMode.Default, SceneType.School, 3, 3, "Monster");
+            OthersLoad();
+            Until(() => SceneSingleton<TaskManager>.Instance.Tasks.Any(x => x.state == state), 5);
             return SceneSingleton<TaskManager>.Instance.Tasks.Where(x => x.state == state).OrderByDescending(x => Of<ActionSubtaskLocation>(x).IsActive).First();
         }
 

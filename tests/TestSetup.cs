@@ -135,6 +135,16 @@ namespace Tests
         }
 
         /// <summary>
+        /// The local player's character steps onto the object and the player presses the interact input.
+        /// </summary>
+        protected void InteractAt(UnityEngine.Component target)
+        {
+            Host.Run(() => SceneSingleton<SpawnManager>.Instance.GetLocalCharacter().CharacterLocomotion.SetPosition(target.transform.position));
+            Host.Execute("press Action");
+            Host.Wait(0.1f);
+        }
+
+        /// <summary>
         /// Starts the game in this process and waits for the sign-in screen.
         /// </summary>
         protected void StartHost()

@@ -88,11 +88,10 @@ namespace ElteVan.Mimicry.Objects.Interactive
             SceneSingleton<StateUIManager>.Instance.SetState(StateUI.AidKitTreatment);
             fillSliderRoutine = StartCoroutine(FillSlider());
 
-            var user = SpawnManager.Instance.GetCharacter(character);
             float timeout = Time.time + healDuration;
-            // Waits until healDuration passes or the interaction stops being busy, or the user
-            // dies or is stunned.
-            yield return new WaitWhile(() => IsBusy && user.IsAlive() && !user.IsStunned() && Time.time < timeout);
+            // Waits until healDuration passes or the interaction stops being busy, or the local
+            // player dies or is stunned.
+            yield return new WaitWhile(() => IsBusy && LocalCharacter.Player.IsAlive() && !LocalCharacter.Player.IsStunned() && Time.time < timeout);
 
             if (fillSliderRoutine != null)
             {
@@ -100,13 +99,13 @@ namespace ElteVan.Mimicry.Objects.Interactive
             }
 
             // A dead player's movement and UI are not restored here.
-            if (user.IsAlive())
+            if (LocalCharacter.Player.IsAlive())
             {
                 // Healing happens only if the wait ran to the timeout; a cancel, stun or death
                 // gives no healing.
                 if (IsBusy)
                 {
-                    if (!user.IsStunned())
+                    if (!LocalCharacter.Player.IsStunned())
                     {
                         health.HealToMaxValue();
                         EventBus.Dispatch(new AidStationUsed(LocalCharacter.Player));

@@ -1,10 +1,11 @@
 // Opsive UCC built-in abilities stand-in — plain stand-in: the ability types the game derives from or looks up, with the members it calls;
-// detection by a forward ray and a use that fires the active weapon.
+// detection by a forward ray, an interact with the interactable in reach and a use that fires the active weapon.
 using System.Linq;
 using Opsive.Shared.Events;
 using Opsive.Shared.Inventory;
 using Opsive.UltimateCharacterController.Items;
 using Opsive.UltimateCharacterController.Items.Actions;
+using Opsive.UltimateCharacterController.Traits;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -44,6 +45,40 @@ namespace Opsive.UltimateCharacterController.Character.Abilities
         }
 
         protected virtual bool ValidateObject(GameObject obj, RaycastHit? raycastHit) => obj != null;
+    }
+
+    /// <summary>
+    /// On the interact input, interacts with the nearest interactable within reach that allows it (reach by
+    /// distance from the character, as no trigger reports it) and stops the next frame.
+    /// </summary>
+    [DefaultStartType(AbilityStartType.ButtonDown)]
+    [DefaultInputName("Action")]
+    public class Interact : Ability
+    {
+        private const float Reach = 2;
+
+        [System.NonSerialized] private Interactable interactable;
+
+        public override bool CanStartAbility()
+        {
+            interactable = UnityEngine.Object.FindObjectsOfType<Interactable>()
+                .Where(x => Vector3.Distance(x.transform.position, m_Transform.position) <= Reach)
+                .OrderBy(x => Vector3.Distance(x.transform.position, m_Transform.position))
+                .FirstOrDefault(x => x.CanInteract(m_GameObject));
+            return interactable != null && base.CanStartAbility();
+        }
+
+        protected override void AbilityStarted()
+        {
+            base.AbilityStarted();
+            interactable.Interact(m_GameObject);
+        }
+
+        public override void Update()
+        {
+            base.Update();
+            StopAbility();
+        }
     }
 }
 
