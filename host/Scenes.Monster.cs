@@ -11,7 +11,11 @@ using ElteVan.Mimicry.Game.Sabotage;
 using ElteVan.Mimicry.Objects;
 using ElteVan.Mimicry.Objects.Doors;
 using Opsive.UltimateCharacterController.Character;
+using Opsive.Shared.Inventory;
 using Opsive.UltimateCharacterController.Character.Abilities;
+using Opsive.UltimateCharacterController.Inventory;
+using Opsive.UltimateCharacterController.Items;
+using Opsive.UltimateCharacterController.Items.Actions;
 using Photon.Pun;
 using UnityEngine;
 
@@ -68,11 +72,25 @@ namespace Host
                 Set(monster, "health", 300f);
                 Set(monster, "healthDeathmatch", 150f);
                 Set(monster, "speedMultiplier", 1.3f);
+                Set(monster, "bodyItem", MonsterBody(character, monster.name));
             }
             if (bot)
             {
                 Brain(character);
             }
+        }
+
+        /// <summary>
+        /// A monster's body: an item of the character with a melee weapon that hits characters in its reach.
+        /// </summary>
+        private static ItemDefinitionBase MonsterBody(GameObject character, string name)
+        {
+            var item = Child(character, name + "Body").AddComponent<Item>();
+            item.ItemDefinition = Data.Asset<ItemType>(name + "Body", _ => { });
+            var melee = item.gameObject.AddComponent<MeleeWeapon>();
+            melee.DamageAmount = 100;
+            melee.ImpactLayers = Characters;
+            return item.ItemDefinition;
         }
 
         /// <summary>

@@ -33,7 +33,8 @@ namespace Tests
             Host.Execute("press Crouch");
             Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<Crouch>());
             Assert.Equal(0.2f, legs.volume);
-            Host.Run(() => Local.CharacterLocomotion.GetAbility<Crouch>().StopAbility());
+            Host.Execute("press Crouch");
+            Until(() => !Local.CharacterLocomotion.IsAbilityTypeActive<Crouch>(), 1);
             Assert.Equal(1f, legs.volume);
         }
 
@@ -77,19 +78,16 @@ namespace Tests
         }
 
         [Fact]
-        public void G41_AidStationHoldsTheBotStillAndHealsItToFullWhileTheMonsterIsStunned()
+        public void G41_AidStationHoldsTheHumanStillAndHealsItToFull()
         {
-            StartTasks();
-            var bot = Spawn.GetBots()[0];
-            var station = Object.FindObjectOfType<AidKit>();
-            Host.Run(() => bot.Health.Damage(60));
-            Host.Run(() => PhotonNetwork.LocalPlayer.Stun(bot));
-            Until(() => Local.IsStunned());
-            Host.Run(() => station.Interact(bot.GameObject));
-            Until(() => bot.CharacterLocomotion.IsAbilityTypeActive<StopMovement>());
+            StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
+            OthersLoad();
+            Host.Run(() => Local.Health.Damage(60));
+            InteractAt(Object.FindObjectOfType<AidKit>());
+            Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<StopMovement>(), 1);
             Host.Wait(3.5f);
-            Assert.Equal(bot.Health.HealthAttribute.MaxValue, bot.Health.HealthAttribute.Value);
-            Assert.False(bot.CharacterLocomotion.IsAbilityTypeActive<StopMovement>());
+            Assert.Equal(Local.Health.HealthAttribute.MaxValue, Local.Health.HealthAttribute.Value);
+            Assert.False(Local.CharacterLocomotion.IsAbilityTypeActive<StopMovement>());
         }
 
         [Fact]
@@ -126,6 +124,7 @@ namespace Tests
             Host.Run(() => Local.ItemController.AddItem(Item("pistol")));
             Host.Execute("press Fire2");
             Until(() => aim.IsActive);
+            Until(() => !aim.IsActive, 1);
 
             var assist = Object.FindObjectOfType<Opsive.UltimateCharacterController.Camera.AimAssist>();
             Assert.Equal(SettingsManager.Instance.AutoAim, assist.AssistAim);

@@ -38,6 +38,7 @@ namespace Tests
             Until(() => task.state == GameTaskState.DoFirstAction);
 
             var game = Open(task);
+            Assert.False(SceneSingleton<SpawnManager>.Instance.GetCharacter(PhotonNetwork.PlayerListOthers[0]).MiniGameAbility.Playing, "each character plays its own game");
             Until(() =>
             {
                 Host.Execute("press SpeedUpMiniGame");

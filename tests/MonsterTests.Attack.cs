@@ -55,18 +55,15 @@ namespace Tests
             StartTasks();
             var bot = Spawn.GetBots()[0];
             TakeForm();
-            Host.Run(() =>
-            {
-                bot.GameObject.transform.position = Monster.Position + new Vector3(0, 0, 6);
-                bot.Health.Damage(1000, bot.Position, Vector3.forward, 0, Monster.GameObject);
-            });
+            var place = new Vector3(50, 0, -50);
+            Host.Run(() => Monster.GameObject.transform.SetPositionAndRotation(place, Quaternion.identity));
+            Host.Run(() => bot.GameObject.transform.position = place + new Vector3(0, 0, 6));
+            Host.Execute("press Fire1");
+            Host.Wait(0.1f);
             Assert.True(bot.IsAlive());
-            Host.Run(() =>
-            {
-                bot.GameObject.transform.position = Monster.Position + new Vector3(0, 0, 2);
-                bot.Health.Damage(1000, bot.Position, Vector3.forward, 0, Monster.GameObject);
-            });
-            Assert.False(bot.IsAlive());
+            Host.Run(() => bot.GameObject.transform.position = place + new Vector3(0, 0, 2));
+            Host.Execute("press Fire1");
+            Until(() => !bot.IsAlive(), 1);
             Host.Execute("press HumanForm");
             Host.Run(() => EventHandler.ExecuteEvent(Monster.GameObject, "OnTransformationIntoHumanComplete"));
             Until(() => !Monster.IsMonsterForm());
@@ -75,6 +72,9 @@ namespace Tests
             var skinChange = Monster.CharacterLocomotion.GetAbility<SkinChange>();
             Until(() => skinChange.CurrentName == bot.NickName);
             Assert.Same(bot.Info.Skin, skinChange.CurrentSkin);
+            Until(() => !skinChange.IsActive, 1);
+            Host.Execute("press SkinChange");
+            Until(() => skinChange.CurrentName == PhotonNetwork.LocalPlayer.NickName, 1);
         }
 
         [Fact]

@@ -147,10 +147,29 @@ namespace Tests
             Host.Run(() => Spawn.GetBots().ForEach(bot => bot.Health.Damage(10000)));
             Until(() => PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.Hatch), 10);
             Until(() => hatch.CanInteract(me.GameObject), 5);
-            Host.Run(() => hatch.Interact(me.GameObject));
+            InteractAt((UnityEngine.Component)hatch);
             Until(() => PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.End), 10);
             Assert.True(PhotonNetwork.LocalPlayer.IsHatchEscaped());
             Assert.Equal(FinishReason.HumansHatchEscaped, PhotonNetwork.CurrentRoom.GetFinishReason());
+        }
+
+        [Fact]
+        public void G44_LocalHumanOpensTheGateAtItsPanelOnceTheTasksAreDone()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
+            OthersLoad();
+            var tasks = SceneSingleton<TaskManager>.Instance;
+            Host.Run(() =>
+            {
+                foreach (var task in tasks.Tasks.Take(tasks.CurrentConfig.victoryTaskCount))
+                {
+                    task.state = GameTaskState.Completed;
+                    SceneSingleton<ProgressManager>.Instance.OnTaskUpdate(Spawn.GetLocalCharacter(), task);
+                }
+            });
+            Until(() => PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.Gate), 10);
+            InteractAt(Gate.Instance.Panels[0]);
+            Until(() => Gate.Instance.State == SwitchState.OPENED, 10);
         }
 
         private SpawnedCharacter StartTasks(SceneType map)

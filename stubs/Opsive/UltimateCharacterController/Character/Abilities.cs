@@ -124,8 +124,8 @@ namespace Opsive.UltimateCharacterController.Character.Abilities.Items
     }
 
     /// <summary>
-    /// A use fires the active item's shootable weapon once along the character's look direction and completes
-    /// after the weapon's use rate.
+    /// A use fires the active item's shootable weapon once, or swings its melee weapon once, along the character's
+    /// look direction and completes after the shootable weapon's use rate.
     /// </summary>
     public class Use : ItemAbility
     {
@@ -134,10 +134,14 @@ namespace Opsive.UltimateCharacterController.Character.Abilities.Items
         protected override void AbilityStarted()
         {
             base.AbilityStarted();
-            var weapon = m_Inventory?.GetActiveItem(0)?.GetComponent<ShootableWeapon>();
+            var item = m_Inventory?.GetActiveItem(0);
+            var weapon = item?.GetComponent<ShootableWeapon>();
             useCompleteTime = Time.time + (weapon != null ? weapon.UseRate : 0);
             var look = m_CharacterLocomotion.LookSource;
-            weapon?.Fire(m_GameObject, look?.LookPosition() ?? m_Transform.position, look?.LookDirection(true) ?? m_Transform.forward);
+            var origin = look?.LookPosition() ?? m_Transform.position;
+            var direction = look?.LookDirection(true) ?? m_Transform.forward;
+            weapon?.Fire(m_GameObject, origin, direction);
+            item?.GetComponent<MeleeWeapon>()?.Swing(m_GameObject, origin, direction);
         }
 
         public override void Update()

@@ -130,9 +130,13 @@ namespace Opsive.UltimateCharacterController.Character.Abilities
 
         internal UltimateCharacterLocomotion Locomotion => m_CharacterLocomotion;
 
+        /// <summary>
+        /// A new ability as the engine gives each instance of a prefab: the serialized fields copied, the others as constructed.
+        /// </summary>
         internal Ability Copy()
         {
-            var copy = (Ability)MemberwiseClone();
+            var copy = (Ability)Activator.CreateInstance(GetType(), true);
+            SerializedFields.Copy(this, copy, new System.Collections.Generic.Dictionary<UnityEngine.Object, UnityEngine.Object>());
             copy.IsActive = false;
             return copy;
         }

@@ -1,4 +1,4 @@
-// Opsive UCC character locomotion stand-in — plain stand-in: holds the abilities, starts/stops them, keeps movement values.
+// Opsive UCC character locomotion stand-in — plain stand-in: holds the abilities, starts/stops them (also by their input and stop type), keeps movement values.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -85,9 +85,19 @@ namespace Opsive.UltimateCharacterController.Character
             }
         }
 
-        // The local player's character (not a bot's room object) starts abilities by their input button, as the player input component does.
-        private bool IsInputButtonDown(string inputName) => Rewired.ReInput.isReady && GetComponent<global::Photon.Pun.PhotonView>() is { IsMine: true, Owner: not null }
-            && Rewired.ReInput.players.GetPlayer(0).GetButtonDown(inputName);
+        // The local player's character (not a bot's room object) starts and stops abilities by their input button, as the player input component does.
+        private bool IsInputButtonDown(string inputName) => IsInputButton(inputName, false);
+
+        private bool IsInputButton(string inputName, bool up) => !string.IsNullOrEmpty(inputName) && Rewired.ReInput.isReady
+            && GetComponent<global::Photon.Pun.PhotonView>() is { IsMine: true, Owner: not null }
+            && (up ? Rewired.ReInput.players.GetPlayer(0).GetButtonUp(inputName) : Rewired.ReInput.players.GetPlayer(0).GetButtonDown(inputName));
+
+        private bool IsStopInput(Ability ability) => ability.StopType switch
+        {
+            Ability.AbilityStopType.ButtonDown or Ability.AbilityStopType.ButtonToggle => IsInputButton(ability.InputName, false),
+            Ability.AbilityStopType.ButtonUp => IsInputButton(ability.InputName, true),
+            _ => false
+        };
 
         /// <summary>
         /// Points an ability's references into another character (the prefab) at the same objects
@@ -148,7 +158,11 @@ namespace Opsive.UltimateCharacterController.Character
             var owned = view == null || view.IsMine;
             foreach (var ability in m_Abilities)
             {
-                if (ability.IsActive)
+                if (ability.IsActive && owned && IsStopInput(ability))
+                {
+                    TryStopAbility(ability);
+                }
+                else if (ability.IsActive)
                 {
                     ability.Update();
                 }
@@ -156,7 +170,7 @@ namespace Opsive.UltimateCharacterController.Character
                 {
                     TryStartAbility(ability);
                 }
-                else if (owned && ability.StartType is Ability.AbilityStartType.ButtonDown or Ability.AbilityStartType.ButtonDownContinuous && !string.IsNullOrEmpty(ability.InputName) && IsInputButtonDown(ability.InputName))
+                else if (owned && ability.StartType is Ability.AbilityStartType.ButtonDown or Ability.AbilityStartType.ButtonDownContinuous && IsInputButtonDown(ability.InputName))
                 {
                     TryStartAbility(ability);
                 }

@@ -1,5 +1,5 @@
-// Opsive UCC items and item actions stand-in — plain stand-in: items keep their definition and settings; weapons keep their values
-// and a shootable weapon fires a hitscan shot from its clip.
+// Opsive UCC items and item actions stand-in — plain stand-in: items keep their definition and settings; weapons keep their values,
+// a shootable weapon fires a hitscan shot from its clip and a melee weapon hits what stands in its reach ahead.
 using System;
 using Opsive.Shared.Inventory;
 using Opsive.UltimateCharacterController.Utility;
@@ -34,6 +34,17 @@ namespace Opsive.UltimateCharacterController.Items.Actions
 {
     public class ItemAction : MonoBehaviour
     {
+        /// <summary>
+        /// The health of what the ray hits first on the layers within the distance takes the amount from the character.
+        /// </summary>
+        internal void Hit(GameObject character, Vector3 origin, Vector3 direction, float distance, LayerMask layers, float amount)
+        {
+            if (Physics.Raycast(origin, direction, out var hit, distance, layers, QueryTriggerInteraction.Ignore)
+                && hit.collider.GetComponentInParent<Traits.Health>() is { } health)
+            {
+                health.OnDamage(amount, hit.point, direction, 0, 1, 0, character, this, hit.collider);
+            }
+        }
     }
 
     [Serializable]
@@ -77,18 +88,24 @@ namespace Opsive.UltimateCharacterController.Items.Actions
                 return;
             }
             m_ClipRemaining--;
-            if (Physics.Raycast(origin, direction, out var hit, 1000f, m_ImpactLayers, QueryTriggerInteraction.Ignore)
-                && hit.collider.GetComponentInParent<Traits.Health>() is { } health)
-            {
-                health.OnDamage(m_DamageAmount, hit.point, direction, 0, 1, 0, character, this, hit.collider);
-            }
+            Hit(character, origin, direction, 1000f, m_ImpactLayers, m_DamageAmount);
         }
     }
 
     public class MeleeWeapon : ItemAction
     {
+        // How far ahead a swing reaches (the stand-in has no hitboxes).
+        private const float Reach = 2.5f;
+
         [SerializeField] protected float m_DamageAmount = 10;
+        [SerializeField] protected LayerMask m_ImpactLayers;
 
         public float DamageAmount { get => m_DamageAmount; set => m_DamageAmount = value; }
+        public LayerMask ImpactLayers { get => m_ImpactLayers; set => m_ImpactLayers = value; }
+
+        /// <summary>
+        /// One swing: the health of what stands first within reach ahead takes the damage amount.
+        /// </summary>
+        internal void Swing(GameObject character, Vector3 origin, Vector3 direction) => Hit(character, origin, direction, Reach, m_ImpactLayers, m_DamageAmount);
     }
 }
