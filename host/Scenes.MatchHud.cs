@@ -114,6 +114,16 @@ namespace Host
         /// </summary>
         private static void TaskHud(GameObject prefabs, GameObject canvas)
         {
+            var tasks = prefabs.transform.parent.GetComponentInChildren<ElteVan.Mimicry.Game.Tasks.TaskManager>(true);
+            var names = new[] { "default", "processing", "completed", "escape", "monster", "sabotage", "fake" };
+            for (var i = 0; i < names.Length; i++)
+            {
+                Set(tasks, names[i] + "TaskColor", new Color(i & 1, i >> 1 & 1, i >> 2 & 1, 1));
+            }
+            foreach (var term in new[] { "monsterTask", "monsterEscapeTask", "lootTask", "sabotageTask", "hatchTask", "gateTask" })
+            {
+                Set(tasks, term, new I2.Loc.LocalizedString { mTerm = "Tasks/" + term });
+            }
             var line = Child(prefabs, "TaskLine");
             var task = line.AddComponent<ElteVan.Mimicry.UI.Game.Tasks.TaskInfo>();
             Wire(task, "textMesh", line.AddComponent<TMPro.TextMeshProUGUI>());

@@ -121,6 +121,7 @@ namespace Host
                 var place = new Vector3(i * 8 - 40, 0, 40);
                 zones[i].transform.position = place;
                 Get<ApplySubtaskLocation>(zones[i], "applyLocation").transform.position = place + new Vector3(0, 0, -3);
+                level.transform.Find("PickupSubtaskLocation" + zones[i].name.Substring(4)).position = place + new Vector3(0, 0, -6);
                 foreach (var station in zones[i].GetComponentsInChildren<ActionSubtaskLocation>(true))
                 {
                     Set(Child(station.gameObject, "Marker").AddComponent<ActionSubtaskMarker>(), "actionSubtask", station);
@@ -131,7 +132,6 @@ namespace Host
             {
                 box.gameObject.AddComponent<CapsuleCollider>().isTrigger = true;
             }
-            Row(pickups, -40, 8, -20);
             Row(level.GetComponentsInChildren<ElteVan.Mimicry.Objects.Weapons.WeaponHolder>(true), -33, 6, 20);
             Row(level.GetComponentsInChildren<Hatch>(true), -60, 0, 0);
             Row(level.GetComponentsInChildren<SabotageDeactivationPoint>(true), 0, 10, -40);

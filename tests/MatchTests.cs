@@ -82,6 +82,7 @@ namespace Tests
             StartTasks();
             Host.Run(() => Spawn.GetBots().Skip(1).ToList().ForEach(bot => bot.Health.Damage(10000)));
             UntilPhase(GamePhase.Hatch);
+            Host.Run(() => Spawn.GetBots()[0].GameObject.transform.position = new UnityEngine.Vector3(400, 0, 0));
             UntilFinished(FinishReason.HumansDead);
         }
 

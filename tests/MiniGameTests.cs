@@ -33,6 +33,7 @@ namespace Tests
         {
             var task = Deal<QTEGame>(GameTaskState.PickupItem);
             var game = Open<QTEGame>(task);
+            Assert.False(SceneSingleton<SpawnManager>.Instance.GetCharacter(PhotonNetwork.PlayerListOthers[0]).MiniGameAbility.Playing, "each character plays its own game");
             Until(() =>
             {
                 Host.Execute("press SpeedUpMiniGame");
@@ -41,6 +42,10 @@ namespace Tests
             Until(() => task.completedActionCount == 1);
             Assert.Equal(GameTaskState.DoOtherActions, task.state);
             Assert.True(Of<ActionSubtaskLocation>(task).Completed);
+            UntilShown("RewardPanel/amountText \"+10\"");
+            Assert.Contains("TaskPanel/TaskLine(Clone) \"Tasks/", Host.Screen());
+            Assert.Contains("CommonMessagePanel/MessageLine(Clone) \"Tasks/FanController/Take\"", Host.Screen());
+            Assert.Equal(SceneSingleton<TaskManager>.Instance.CurrentConfig.victoryTaskCount, GameHost.Find("CommonProgressPanel").transform.childCount);
         }
 
         [Fact]
@@ -65,18 +70,15 @@ namespace Tests
             if (task.state == GameTaskState.PickupItem)
             {
                 Host.Wait(0.1f);
-                Host.Run(() => Of<PickupSubtaskLocation>(task).Interact(Local.GameObject));
-                Host.Wait(0.1f);
+                InteractAt(Of<PickupSubtaskLocation>(task));
                 Until(() => task.state == GameTaskState.ApplyItem);
-                var apply = Of<ApplySubtaskLocation>(task);
-                Assert.True(apply.CanInteract(Local.GameObject));
-                Host.Run(() => apply.Interact(Local.GameObject));
+                InteractAt(Of<ApplySubtaskLocation>(task));
                 Until(() => task.state == GameTaskState.DoFirstAction);
             }
             var station = Of<ActionSubtaskLocation>(task);
             Host.Wait(0.1f);
             Until(() => station.IsActive && station.CanInteract(Local.GameObject));
-            Host.Run(() => station.Interact(Local.GameObject));
+            InteractAt(station);
             var view = UnityEngine.Object.FindObjectOfType<T>().transform.Find("View").gameObject;
             Until(() => view.activeInHierarchy);
             return view;
@@ -196,8 +198,9 @@ namespace Tests
         {
             var map = Data.MapGames.First(x => x.Value.Any(game => game.Game == typeof(T)));
             var name = map.Value.First(game => game.Game == typeof(T)).Station;
-            StartMatch(GameMode.Default, map.Key);
-            Until(() => Room != null && Room.IsGamePhase(GamePhase.Tasks), 60);
+            Host.Run(() => PlayFab.PlayFabClientAPI.LoginWithCustomID(new PlayFab.ClientModels.LoginWithCustomIDRequest { CustomId = "me", CreateAccount = true }, _ => { }, _ => { }));
+            StartMatch(GameMode.Default, map.Key, 3, 3, "Monster");
+            OthersLoad();
             var tasks = SceneSingleton<TaskManager>.Instance;
             GameTask Dealt() => tasks.Tasks.FirstOrDefault(x => x.name == name && (state == null || x.state == state));
             Until(() =>
