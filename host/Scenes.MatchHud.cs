@@ -128,7 +128,9 @@ namespace Host
             var task = line.AddComponent<ElteVan.Mimicry.UI.Game.Tasks.TaskInfo>();
             Wire(task, "textMesh", line.AddComponent<TMPro.TextMeshProUGUI>());
             Wire(task, "localize", line.AddComponent<I2.Loc.Localize>());
-            Set(Child(canvas, nameof(TaskPanel)).AddComponent<TaskPanel>(), "taskInfoPrefab", task);
+            var panel = Child(canvas, nameof(TaskPanel)).AddComponent<TaskPanel>();
+            Set(panel, "taskInfoPrefab", task);
+            Set(panel, "fakeTasksPrefab", Child(prefabs, "FakeTasks"));
             var progress = Child(canvas, nameof(CommonProgressPanel));
             progress.AddComponent<UnityEngine.UI.Image>();
             Set(progress.AddComponent<CommonProgressPanel>(), "commonProgressItemPrefab", Child(prefabs, "ProgressItem").AddComponent<UnityEngine.UI.Image>());
