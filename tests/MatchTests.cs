@@ -26,6 +26,9 @@ namespace Tests
         public void G1_GuestPlaysAMatchWithBotsFromTheLobbyToStatisticsAndBackToTheTeam()
         {
             using var host = new HostProcess();
+            // The title switches the bots' sabotage stop off, so the monster's sabotage ends the round.
+            System.IO.Directory.CreateDirectory(host.DataFolder);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(host.DataFolder, "playfab-title-data.json"), "{\"remote_config\": \"{\\\"maxBotCount\\\":8,\\\"spawnBotTime\\\":3,\\\"botSabotage\\\":false}\"}");
             host.Play("until authMenu/guestButton [button]", "click authMenu/guestButton", "until characterEditorMenu/saveButton [button]",
                 "type characterEditorMenu/nameInput Bob", "click characterEditorMenu/saveButton", "until rulesMenu/nextButton");
 
@@ -111,6 +114,7 @@ namespace Tests
             StartTasks();
             Host.Wait(61);
             Host.Execute("press Sabotage");
+            Host.Run(() => Spawn.GetBots().ToList().ForEach(bot => bot.GameObject.transform.position = new UnityEngine.Vector3(400, 0, 0)));
             UntilFinished(FinishReason.SabotageCompleted);
         }
 
