@@ -141,9 +141,7 @@ namespace Host
             Set(info, "showTime", 4f);
             Set(info, "hideDuration", 1f);
             Set(Child(canvas, nameof(CommonMessagePanel)).AddComponent<CommonMessagePanel>(), "messageInfoPrefab", info);
-            var reward = Child(canvas, nameof(RewardPanel)).AddComponent<RewardPanel>();
-            Set(reward, "amountText", Child(reward.gameObject, "amountText").AddComponent<TMPro.TextMeshProUGUI>());
-            Set(reward, "delay", 3f);
+            Set(Child(canvas, nameof(RewardPanel)).AddComponent<RewardPanel>(), "delay", 3f);
             var victory = canvas.GetComponentInChildren<VictoryScreen>(true);
             foreach (var term in new[] { "winHuman", "winMonster", "humansDeadString", "monstersDeadString", "humansEscapedString", "sabotageCompletedString" })
             {

@@ -91,6 +91,7 @@ namespace Tests
             var wrong = files.First(x => !subset.Contains(x) && x.Memory != target);
             DragTo(wrong, GameHost.Find("View/Target").transform.position, 0.5f);
             Assert.False(model.Completed);
+            Assert.Contains($"/text \"{wrong.Memory}/{target}\"", Host.Screen());
             foreach (var file in subset)
             {
                 DragTo(file, GameHost.Find("View/Target").transform.position, 0.5f);

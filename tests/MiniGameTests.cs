@@ -199,7 +199,7 @@ namespace Tests
             var map = Data.MapGames.First(x => x.Value.Any(game => game.Game == typeof(T)));
             var name = map.Value.First(game => game.Game == typeof(T)).Station;
             Host.Run(() => PlayFab.PlayFabClientAPI.LoginWithCustomID(new PlayFab.ClientModels.LoginWithCustomIDRequest { CustomId = "me", CreateAccount = true }, _ => { }, _ => { }));
-            StartMatch(GameMode.Default, map.Key, 3, 3, "Monster");
+            StartMatch(GameMode.Default, map.Key, 3, 1, "Monster");
             OthersLoad();
             var tasks = SceneSingleton<TaskManager>.Instance;
             GameTask Dealt() => tasks.Tasks.FirstOrDefault(x => x.name == name && (state == null || x.state == state));
