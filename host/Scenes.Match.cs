@@ -50,7 +50,7 @@ namespace Host
     {
         private static void RegisterMatch()
         {
-            SceneManager.RegisterBuilder(SceneType.Loading.GetPrimarySceneName(), _ => Create<Loading>("Loading", new GameObject("Canvas").transform));
+            SceneManager.RegisterBuilder(SceneType.Loading.GetPrimarySceneName(), _ => Create<Loading>("Loading", Root("Canvas").transform));
             foreach (var map in MapExtension.scenes)
             {
                 SceneManager.RegisterBuilder(map.GetPrimarySceneName(), _ => BuildMap(map));
@@ -161,6 +161,7 @@ namespace Host
             router.config = router.gameObject.AddComponent<GameMenuConfig>();
             Child(canvas, "UIController").AddComponent<UIController>();
             Set(canvas.GetComponentInChildren<UIController>(true), "statisticsDeathmatchScreen", statisticsDeathmatch);
+            Set(canvas.GetComponentInChildren<UIController>(true), "loading", canvas.GetComponentInChildren<Loading>(true));
             foreach (var screen in new Component[] { canvas.GetComponentInChildren<EndRoundScreen>(true), canvas.GetComponentInChildren<VictoryScreen>(true), statisticsDeathmatch })
             {
                 screen.gameObject.SetActive(false);
