@@ -117,14 +117,17 @@ namespace Host
                 point.transform.position = new Vector3(i * 2, 0, 0);
                 point.AddComponent<SpawnPoint>();
             }
-            var tasks = Data.Tasks();
+            var tasks = Data.Tasks(map);
             Set(managers.GetComponentInChildren<TaskManager>(true), "taskInfos", tasks);
             foreach (var task in tasks)
             {
                 Location<PickupSubtaskLocation>(level, task).gameObject.SetActive(false);
                 var zone = Child(level, "Zone" + task.name).AddComponent<ActionObjectsZone>();
-                Set(zone, "applyLocation", Location<ApplySubtaskLocation>(level, task));
-                Location<ActionSubtaskLocation>(zone.gameObject, task);
+                Wire(zone, "applyLocation", Location<ApplySubtaskLocation>(level, task));
+                for (var i = 0; i < 3; i++)
+                {
+                    Location<ActionSubtaskLocation>(zone.gameObject, task).transform.localPosition = new Vector3(i * 2, 0, 0);
+                }
             }
             var holders = Enumerable.Range(0, 12).Select(i => Holder(level, "WeaponHolder" + i)).ToArray();
             Set(managers.GetComponentInChildren<WeaponManager>(true), "configuration", Data.Weapons());
@@ -133,6 +136,7 @@ namespace Host
             Set(managers.GetComponentInChildren<WeaponManagerDeathmatch>(true), "maxWeaponsCount", 6);
             var hatch = Child(level, "Hatch").AddComponent<Hatch>();
             hatch.enabled = false;
+            hatch.gameObject.AddComponent<Opsive.UltimateCharacterController.Traits.Interactable>();
             Set(managers.GetComponentInChildren<HatchesManager>(true), "hatches", new[] { hatch });
             Child(level, "Gate").AddComponent<Gate>();
 
@@ -154,15 +158,16 @@ namespace Host
             router.config = router.gameObject.AddComponent<GameMenuConfig>();
             Child(canvas, "UIController").AddComponent<UIController>();
             Set(canvas.GetComponentInChildren<UIController>(true), "statisticsDeathmatchScreen", statisticsDeathmatch);
+            Set(canvas.GetComponentInChildren<UIController>(true), "loading", canvas.GetComponentInChildren<Loading>(true));
             foreach (var screen in new Component[] { canvas.GetComponentInChildren<EndRoundScreen>(true), canvas.GetComponentInChildren<VictoryScreen>(true), statisticsDeathmatch })
             {
                 screen.gameObject.SetActive(false);
             }
             canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
-            BuildMonsterLevel(managers, level);
+            BuildMonsterLevel(managers, level, map);
             InventoryUI(canvas);
             SettingsOptions(canvas);
-            MiniGames(level, canvas, tasks);
+            MiniGames(canvas, map, tasks);
             BuildObjects(managers, level, map);
             BuildMatchHud(managers, level, canvas);
             BuildExecution(Get<GameObject[]>(spawn, "characters")[0], camera, canvas);
@@ -225,6 +230,10 @@ namespace Host
                 new SpeedChange(), new MiniGameAbility(), new Freezing(), new StopMovement()
             };
             abilities.Add(bot ? new PunNavMeshAgentMovement() : new Stunning());
+            if (!bot)
+            {
+                abilities.Add(new Opsive.UltimateCharacterController.Character.Abilities.Interact());
+            }
             locomotion.Abilities = abilities.ToArray();
             character.AddComponent<AttributeManager>();
             character.AddComponent<SpeedController>();

@@ -87,7 +87,7 @@ namespace Host
             Set(track, "dashObject", dash);
             Set(track, "maxFailCount", 2);
             Set(track, "morzeLetters", new[] { new MorzeCoding { Letter = 'A', MorseCode = new[] { MorseSymbols.Dot, MorseSymbols.Dash } } });
-            Set(game, "morseTrack", track);
+            Wire(game, "morseTrack", track);
             var level = ScriptableObject.CreateInstance<SOSGameData>();
             Set(level, "<TrackText>k__BackingField", "A");
             Set(level, "<TrackDuration>k__BackingField", 5f);
@@ -130,6 +130,7 @@ namespace Host
             Set(folder, "collider", area);
             Set(game, "documentsPlace", folder);
             Set(game, "successCount", 2);
+            Set(game, "counterImages", new[] { Child(view, "Count1").AddComponent<Image>(), Child(view, "Count2").AddComponent<Image>() });
             Set(game, "pushForce", 500f);
         }
 

@@ -7,11 +7,16 @@ using ElteVan.Mimicry.Character.AI;
 using ElteVan.Mimicry.Character.AI.Actions;
 using ElteVan.Mimicry.Character.AI.Decisions;
 using ElteVan.Mimicry.Character.Monsters;
+using ElteVan.Mimicry.Game.Levels;
 using ElteVan.Mimicry.Game.Sabotage;
 using ElteVan.Mimicry.Objects;
 using ElteVan.Mimicry.Objects.Doors;
 using Opsive.UltimateCharacterController.Character;
+using Opsive.Shared.Inventory;
 using Opsive.UltimateCharacterController.Character.Abilities;
+using Opsive.UltimateCharacterController.Inventory;
+using Opsive.UltimateCharacterController.Items;
+using Opsive.UltimateCharacterController.Items.Actions;
 using Photon.Pun;
 using UnityEngine;
 
@@ -73,11 +78,25 @@ namespace Host
                 Set(monster, "health", 300f);
                 Set(monster, "healthDeathmatch", 150f);
                 Set(monster, "speedMultiplier", 1.3f);
+                Set(monster, "bodyItem", MonsterBody(character, monster.name));
             }
             if (bot)
             {
                 Brain(character);
             }
+        }
+
+        /// <summary>
+        /// A monster's body: an item of the character with a melee weapon that hits characters in its reach.
+        /// </summary>
+        private static ItemDefinitionBase MonsterBody(GameObject character, string name)
+        {
+            var item = Child(character, name + "Body").AddComponent<Item>();
+            item.ItemDefinition = Data.Asset<ItemType>(name + "Body", _ => { });
+            var melee = item.gameObject.AddComponent<MeleeWeapon>();
+            melee.DamageAmount = 100;
+            melee.ImpactLayers = Characters;
+            return item.ItemDefinition;
         }
 
         /// <summary>
@@ -119,7 +138,7 @@ namespace Host
         /// <summary>
         /// The map's objects: patrol and flee points, the sabotage panels and a locked door.
         /// </summary>
-        private static void BuildMonsterLevel(GameObject managers, GameObject level)
+        private static void BuildMonsterLevel(GameObject managers, GameObject level, SceneType map)
         {
             var patrol = Child(level, "PatrolPoints");
             var flee = Child(level, "FleePoints");
@@ -128,7 +147,7 @@ namespace Host
                 Child(patrol, "Patrol" + i).AddComponent<PatrolPoint>().transform.position = new Vector3(i * 5, 0, 10);
                 Child(flee, "Flee" + i).AddComponent<PatrolPoint>().transform.position = new Vector3(i % 2 == 0 ? -30 : 30, 0, i * 10 - 15);
             }
-            var points = Child(level, "AIMovePointManager").AddComponent<AIMovePointManager>();
+            var points = (AIMovePointManager)Child(level, "AIMovePointManager").AddComponent(map == SceneType.Space ? typeof(AISpaceMovePointManager) : typeof(AIMovePointManager));
             Set(points, "patrolPoints", patrol);
             Set(points, "fleePoints", flee);
 
@@ -145,7 +164,12 @@ namespace Host
             door.AddComponent<PhotonView>();
             var trigger = Child(door, "Trigger");
             Trigger<BoxCollider>(trigger);
-            Set(door.AddComponent<DoorLock>(), "trigger", trigger.AddComponent<SwitchTrigger>());
+            var doorLock = door.AddComponent<DoorLock>();
+            Set(doorLock, "trigger", trigger.AddComponent<SwitchTrigger>());
+            var lockPanel = Child(door, "LockPanel");
+            lockPanel.AddComponent<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Traits.PunInteractableMonitor>();
+            Set(doorLock, "panels", new[] { lockPanel.AddComponent<DoorLockPanel>() });
+            Child(level, "MonsterWall").AddComponent<MonsterWall>();
             AidStation(level);
             MonsterTokens(managers, level);
         }

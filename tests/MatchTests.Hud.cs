@@ -81,6 +81,8 @@ namespace Tests
             Until(() => PhotonNetwork.LocalPlayer.IsMonster());
             Host.Run(() => PhotonNetwork.LocalPlayer.Kill(null));
             UntilShown("VictoryScreen/rateMatchText");
+            Assert.Contains("VictoryScreen/message \"Victory/winHuman\"", Host.Screen());
+            Assert.Contains("VictoryScreen/reasonText \"Victory/monstersDeadString\"", Host.Screen());
             Host.Execute("click VictoryScreen/positiveRateButton");
             Assert.True(PhotonNetwork.LocalPlayer.TryGetGameRating(out var rating) && rating == 1);
 

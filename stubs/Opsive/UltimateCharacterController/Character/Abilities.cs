@@ -1,10 +1,11 @@
 // Opsive UCC built-in abilities stand-in — plain stand-in: the ability types the game derives from or looks up, with the members it calls;
-// detection by a forward ray and a use that fires the active weapon.
+// detection by a forward ray, an interact with the interactable in reach and a use that fires the active weapon.
 using System.Linq;
 using Opsive.Shared.Events;
 using Opsive.Shared.Inventory;
 using Opsive.UltimateCharacterController.Items;
 using Opsive.UltimateCharacterController.Items.Actions;
+using Opsive.UltimateCharacterController.Traits;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -44,6 +45,40 @@ namespace Opsive.UltimateCharacterController.Character.Abilities
         }
 
         protected virtual bool ValidateObject(GameObject obj, RaycastHit? raycastHit) => obj != null;
+    }
+
+    /// <summary>
+    /// On the interact input, interacts with the nearest interactable within reach that allows it (reach by
+    /// distance from the character, as no trigger reports it) and stops the next frame.
+    /// </summary>
+    [DefaultStartType(AbilityStartType.ButtonDown)]
+    [DefaultInputName("Action")]
+    public class Interact : Ability
+    {
+        private const float Reach = 2;
+
+        [System.NonSerialized] private Interactable interactable;
+
+        public override bool CanStartAbility()
+        {
+            interactable = UnityEngine.Object.FindObjectsOfType<Interactable>()
+                .Where(x => Vector3.Distance(x.transform.position, m_Transform.position) <= Reach)
+                .OrderBy(x => Vector3.Distance(x.transform.position, m_Transform.position))
+                .FirstOrDefault(x => x.CanInteract(m_GameObject));
+            return interactable != null && base.CanStartAbility();
+        }
+
+        protected override void AbilityStarted()
+        {
+            base.AbilityStarted();
+            interactable.Interact(m_GameObject);
+        }
+
+        public override void Update()
+        {
+            base.Update();
+            StopAbility();
+        }
     }
 }
 
@@ -89,8 +124,8 @@ namespace Opsive.UltimateCharacterController.Character.Abilities.Items
     }
 
     /// <summary>
-    /// A use fires the active item's shootable weapon once along the character's look direction and completes
-    /// after the weapon's use rate.
+    /// A use fires the active item's shootable weapon once, or swings its melee weapon once, along the character's
+    /// look direction and completes after the shootable weapon's use rate.
     /// </summary>
     public class Use : ItemAbility
     {
@@ -99,10 +134,14 @@ namespace Opsive.UltimateCharacterController.Character.Abilities.Items
         protected override void AbilityStarted()
         {
             base.AbilityStarted();
-            var weapon = m_Inventory?.GetActiveItem(0)?.GetComponent<ShootableWeapon>();
+            var item = m_Inventory?.GetActiveItem(0);
+            var weapon = item?.GetComponent<ShootableWeapon>();
             useCompleteTime = Time.time + (weapon != null ? weapon.UseRate : 0);
             var look = m_CharacterLocomotion.LookSource;
-            weapon?.Fire(m_GameObject, look?.LookPosition() ?? m_Transform.position, look?.LookDirection(true) ?? m_Transform.forward);
+            var origin = look?.LookPosition() ?? m_Transform.position;
+            var direction = look?.LookDirection(true) ?? m_Transform.forward;
+            weapon?.Fire(m_GameObject, origin, direction);
+            item?.GetComponent<MeleeWeapon>()?.Swing(m_GameObject, origin, direction);
         }
 
         public override void Update()
