@@ -42,16 +42,8 @@ namespace Tests
         public void G42_BotOpensTheGateAndWalksIntoTheEscapeZone()
         {
             var bot = StartTasks();
-            var tasks = SceneSingleton<TaskManager>.Instance;
-            Host.Run(() =>
-            {
-                bot.GameObject.transform.position = Gate.Instance.Panels[0].transform.position + new Vector3(0, 0, -8);
-                foreach (var task in tasks.Tasks.Take(tasks.CurrentConfig.victoryTaskCount))
-                {
-                    task.state = GameTaskState.Completed;
-                    SceneSingleton<ProgressManager>.Instance.OnTaskUpdate(Spawn.GetLocalCharacter(), task);
-                }
-            });
+            Host.Run(() => bot.GameObject.transform.position = Gate.Instance.Panels[0].transform.position + new Vector3(0, 0, -8));
+            CompleteVictoryTasks();
             Until(() => Gate.Instance.State == SwitchState.OPENED, 30);
             var zone = Object.FindObjectOfType<SafeZone>();
             Until(() => Vector3.Distance(bot.Position, zone.transform.position) < 2, 30);

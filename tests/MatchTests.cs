@@ -89,15 +89,7 @@ namespace Tests
         public void G3_CompletedTasksOpenTheGateAndTheHumansEscape()
         {
             StartTasks();
-            var tasks = SceneSingleton<TaskManager>.Instance;
-            Host.Run(() =>
-            {
-                foreach (var task in tasks.Tasks.Take(tasks.CurrentConfig.victoryTaskCount))
-                {
-                    task.state = GameTaskState.Completed;
-                    SceneSingleton<ProgressManager>.Instance.OnTaskUpdate(Spawn.GetLocalCharacter(), task);
-                }
-            });
+            CompleteVictoryTasks();
             UntilPhase(GamePhase.Gate);
 
             Host.Run(() => Spawn.GetBots().ForEach(bot => bot.GameObject.GetComponent<PunBot>().SetGateEscaped(bot.Id)));

@@ -158,15 +158,7 @@ namespace Tests
         {
             StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
             OthersLoad();
-            var tasks = SceneSingleton<TaskManager>.Instance;
-            Host.Run(() =>
-            {
-                foreach (var task in tasks.Tasks.Take(tasks.CurrentConfig.victoryTaskCount))
-                {
-                    task.state = GameTaskState.Completed;
-                    SceneSingleton<ProgressManager>.Instance.OnTaskUpdate(Spawn.GetLocalCharacter(), task);
-                }
-            });
+            CompleteVictoryTasks();
             Until(() => PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.Gate), 10);
             InteractAt(Gate.Instance.Panels[0]);
             Until(() => Gate.Instance.State == SwitchState.OPENED, 10);

@@ -135,6 +135,22 @@ namespace Tests
         }
 
         /// <summary>
+        /// Marks as many tasks completed as the match needs for victory, as the players' progress reports them.
+        /// </summary>
+        protected void CompleteVictoryTasks()
+        {
+            var tasks = SceneSingleton<ElteVan.Mimicry.Game.Tasks.TaskManager>.Instance;
+            Host.Run(() =>
+            {
+                foreach (var task in tasks.Tasks.Take(tasks.CurrentConfig.victoryTaskCount))
+                {
+                    task.state = ElteVan.Mimicry.Game.Tasks.GameTaskState.Completed;
+                    SceneSingleton<ProgressManager>.Instance.OnTaskUpdate(SceneSingleton<SpawnManager>.Instance.GetLocalCharacter(), task);
+                }
+            });
+        }
+
+        /// <summary>
         /// The local player's character steps onto the object and the player presses the interact input.
         /// </summary>
         protected void InteractAt(UnityEngine.Component target)
