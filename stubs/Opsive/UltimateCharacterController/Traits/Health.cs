@@ -149,6 +149,8 @@ namespace Opsive.UltimateCharacterController.Traits
     {
         [SerializeField] protected MonoBehaviour[] m_Targets = new MonoBehaviour[0];
 
+        [System.NonSerialized] private bool checking;
+
         public MonoBehaviour[] Targets { get => m_Targets; set => m_Targets = value; }
 
         protected virtual void Awake()
@@ -162,18 +164,25 @@ namespace Opsive.UltimateCharacterController.Traits
 
         public virtual bool CanInteract(GameObject character)
         {
+            // An interactable that is its own target with no check of its own (its CanInteract is this one) can't be
+            // interacted with: the check it would start again answers no.
+            if (checking)
+            {
+                return false;
+            }
             if (m_Targets.Length == 0)
             {
                 Awake();
             }
-            foreach (var target in m_Targets)
+            checking = true;
+            try
             {
-                if (target is IInteractableTarget interactable && !interactable.CanInteract(character))
-                {
-                    return false;
-                }
+                return m_Targets.All(target => target is not IInteractableTarget interactable || interactable.CanInteract(character));
             }
-            return true;
+            finally
+            {
+                checking = false;
+            }
         }
 
         public virtual void Interact(GameObject character)
