@@ -112,7 +112,7 @@ namespace Host
                 var place = new Vector3(200 + i * 10, 0, 200);
                 zones[i].transform.position = place;
                 Get<ApplySubtaskLocation>(zones[i], "applyLocation").transform.position = place + new Vector3(0, 0, -3);
-                level.transform.Find("PickupSubtaskLocation" + zones[i].name.Substring(4)).position = place + new Vector3(0, 0, -6);
+                level.transform.Find("PickupSubtaskLocation" + zones[i].name.Substring(4)).position = new Vector3(i * 3, 0, -4);
                 var station = zones[i].GetComponentInChildren<ActionSubtaskLocation>(true);
                 Set(Child(station.gameObject, "Marker").AddComponent<ActionSubtaskMarker>(), "actionSubtask", station);
             }
