@@ -81,7 +81,8 @@ namespace Tests
             });
             Until(() => task.state == GameTaskState.DoFirstAction, 20);
             Assert.False(bot.ItemController.HasAnyTaskItem());
-            Until(() => bot.MiniGameAbility.Playing, 90);
+            // The stations free for it may be claimed by other bots first: a bot plays one.
+            Until(() => Spawn.GetBots().Any(x => x.MiniGameAbility.Playing), 90);
             Assert.Contains(Object.FindObjectsOfType<ActionSubtaskLocation>(), x => x.State == ActionSubtaskState.InProgress);
         }
 
