@@ -42,16 +42,8 @@ namespace Tests
         public void G42_BotOpensTheGateAndWalksIntoTheEscapeZone()
         {
             var bot = StartTasks();
-            var tasks = SceneSingleton<TaskManager>.Instance;
-            Host.Run(() =>
-            {
-                bot.GameObject.transform.position = Gate.Instance.Panels[0].transform.position + new Vector3(0, 0, -8);
-                foreach (var task in tasks.Tasks.Take(tasks.CurrentConfig.victoryTaskCount))
-                {
-                    task.state = GameTaskState.Completed;
-                    SceneSingleton<ProgressManager>.Instance.OnTaskUpdate(Spawn.GetLocalCharacter(), task);
-                }
-            });
+            Host.Run(() => bot.GameObject.transform.position = Gate.Instance.Panels[0].transform.position + new Vector3(0, 0, -8));
+            CompleteVictoryTasks();
             Until(() => Gate.Instance.State == SwitchState.OPENED, 30);
             Until(() => bot.IsGateEscaped(), 30);
         }
@@ -86,7 +78,8 @@ namespace Tests
             });
             Until(() => task.state == GameTaskState.DoFirstAction, 20);
             Assert.False(bot.ItemController.HasAnyTaskItem());
-            Until(() => bot.MiniGameAbility.Playing, 90);
+            // The stations free for it may be claimed by other bots first: a bot plays one.
+            Until(() => Spawn.GetBots().Any(x => x.MiniGameAbility.Playing), 90);
             Assert.Contains(Object.FindObjectsOfType<ActionSubtaskLocation>(), x => x.State == ActionSubtaskState.InProgress);
         }
 
