@@ -123,7 +123,7 @@ namespace Host
             {
                 Location<PickupSubtaskLocation>(level, task).gameObject.SetActive(false);
                 var zone = Child(level, "Zone" + task.name).AddComponent<ActionObjectsZone>();
-                Wire(zone, "applyLocation", Location<ApplySubtaskLocation>(level, task));
+                Set(zone, "applyLocation", Location<ApplySubtaskLocation>(level, task));
                 for (var i = 0; i < 3; i++)
                 {
                     Location<ActionSubtaskLocation>(zone.gameObject, task).transform.localPosition = new Vector3(i * 2, 0, 0);

@@ -126,8 +126,8 @@ namespace Host
             }
             var line = Child(prefabs, "TaskLine");
             var task = line.AddComponent<ElteVan.Mimicry.UI.Game.Tasks.TaskInfo>();
-            Wire(task, "textMesh", line.AddComponent<TMPro.TextMeshProUGUI>());
-            Wire(task, "localize", line.AddComponent<I2.Loc.Localize>());
+            Set(task, "textMesh", line.AddComponent<TMPro.TextMeshProUGUI>());
+            Set(task, "localize", line.AddComponent<I2.Loc.Localize>());
             var panel = Child(canvas, nameof(TaskPanel)).AddComponent<TaskPanel>();
             Set(panel, "taskInfoPrefab", task);
             Set(panel, "fakeTasksPrefab", Child(prefabs, "FakeTasks"));
@@ -136,7 +136,7 @@ namespace Host
             Set(progress.AddComponent<CommonProgressPanel>(), "commonProgressItemPrefab", Child(prefabs, "ProgressItem").AddComponent<UnityEngine.UI.Image>());
             var message = Child(prefabs, "MessageLine");
             var info = message.AddComponent<MessageInfo>();
-            Wire(info, "textMesh", message.AddComponent<TMPro.TextMeshProUGUI>());
+            Set(info, "textMesh", message.AddComponent<TMPro.TextMeshProUGUI>());
             message.AddComponent<I2.Loc.Localize>();
             Set(info, "showTime", 4f);
             Set(info, "hideDuration", 1f);

@@ -86,7 +86,7 @@ namespace Host
             Set(spawner, "dataSets", new[] { ScriptableObject.CreateInstance<FillingGameData>() });
             var counter = Get<TMPro.TextMeshProUGUI>(Get<CopyDataGameView>(game, "view"), "text").gameObject;
             counter.AddComponent<I2.Loc.Localize>().mTerm = "MiniGames/CopyData/Counter";
-            Wire(Get<CopyDataGameView>(game, "view"), "localize", counter.AddComponent<I2.Loc.LocalizationParamsManager>());
+            Set(Get<CopyDataGameView>(game, "view"), "localize", counter.AddComponent<I2.Loc.LocalizationParamsManager>());
             Mine(game);
         }
 

@@ -87,7 +87,7 @@ namespace Host
             Set(track, "dashObject", dash);
             Set(track, "maxFailCount", 2);
             Set(track, "morzeLetters", new[] { new MorzeCoding { Letter = 'A', MorseCode = new[] { MorseSymbols.Dot, MorseSymbols.Dash } } });
-            Wire(game, "morseTrack", track);
+            Set(game, "morseTrack", track);
             var level = ScriptableObject.CreateInstance<SOSGameData>();
             Set(level, "<TrackText>k__BackingField", "A");
             Set(level, "<TrackDuration>k__BackingField", 5f);

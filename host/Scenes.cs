@@ -73,20 +73,6 @@ namespace Host
             field.SetValue(target, value);
         }
 
-        /// <summary>
-        /// Sets a reference field and removes the blank placeholder that the engine made for it
-        /// under its owner, as a scene holds only the wired object.
-        /// </summary>
-        public static void Wire(Component owner, string field, Component value)
-        {
-            var placeholder = Get<Component>(owner, field);
-            Set(owner, field, value);
-            if (placeholder != null && placeholder != value && placeholder.transform.parent == owner.transform)
-            {
-                UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
-            }
-        }
-
         public static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);
 
         /// <summary>
