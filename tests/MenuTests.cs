@@ -322,6 +322,9 @@ namespace Tests
                 "click cellPrefab(Clone)/joinButton", "until DefaultConfirmation/positiveButton", "click DefaultConfirmation/positiveButton", "wait 1");
 
             Assert.Contains("friendGiftAlert/friendDisplayNameText \"Tester\"", output);
+            // Each slider starts at its own balance cut to a power of ten: 20 gold, 300 silver.
+            Assert.Contains("friendGiftAlert/goldSlider/slider [slider 10]", output);
+            Assert.Contains("friendGiftAlert/silverSlider/slider [slider 100]", output);
             Assert.Contains("ExecuteCloudScript revokeFriendship", output);
             Assert.All(JArray.Parse(host.ReadData("playfab-store.json")), account => Assert.Empty(account["Friends"]));
         }
