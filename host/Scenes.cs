@@ -99,6 +99,8 @@ namespace Host
             gameManager.SetActive(false);
             gameManager.AddComponent<Photon.Pun.PhotonView>();
             var manager = gameManager.AddComponent<GameManager>();
+            // ReportManager sends RPCs to its own methods, so it stands on a view of its own.
+            manager.ReportManager.gameObject.AddComponent<Photon.Pun.PhotonView>();
             Set(manager.LevelManager, "maps", Data.Maps());
             Set(manager.LoadingHintManager, "hints", Data.Texts("hint"));
             Set(manager.LoadingHintManager, "hintsDeathmatch", Data.Texts("hintDeathmatch"));

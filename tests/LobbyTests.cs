@@ -244,23 +244,6 @@ namespace Tests
             return room;
         }
 
-        /// <summary>
-        /// Runs the call on the frame loop and runs frames until its task ends.
-        /// </summary>
-        private T Await<T>(Func<Task<T>> call)
-        {
-            Task<T> task = null;
-            Host.Run(() => task = call());
-            Until(() => task.IsCompleted);
-            return task.GetAwaiter().GetResult();
-        }
-
-        private void Await(Func<Task> call) => Await(async () =>
-        {
-            await call();
-            return true;
-        });
-
         private Exception Failure(Func<Task> call)
         {
             Task task = null;

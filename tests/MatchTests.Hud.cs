@@ -147,8 +147,17 @@ namespace Tests
             StartMatch(GameMode.Default, SceneType.PolarBase, 1);
             UntilPhase(GamePhase.Tasks);
             var reports = GameManager.Instance.ReportManager;
-            var group = Scenes.Get<ElteVan.Mimicry.Utility.Observables.MutableObservable<GroupData>>(reports, "groupDataCache");
-            Host.Run(() => group.SetValue(new GroupData { kicks = new[] { "bot0", PhotonNetwork.LocalPlayer.UserId } }));
+            var local = PhotonNetwork.LocalPlayer.UserId;
+            // Other clients, each signed in, report the bot and the local player, then signal the room as Report does; the third reporter kicks.
+            foreach (var other in new[] { "Ann", "Bob", "Cid" })
+            {
+                Host.Wait(1);
+                Assert.True(PhotonNetwork.InRoom);
+                Await(() => ElteVan.Mimicry.User.PlayFab.PlayFabClientAPIAsync.LoginWithCustomID(other, true));
+                Await(() => ElteVan.Mimicry.User.PlayFab.PlayFabFunctions.ReportUser("bot0", ElteVan.Mimicry.UI.Menus.Components.ReportReason.Cheating, ""));
+                Await(() => ElteVan.Mimicry.User.PlayFab.PlayFabFunctions.ReportUser(local, ElteVan.Mimicry.UI.Menus.Components.ReportReason.Abuse, ""));
+                Host.Run(() => reports.photonView.RPC("UpdateGroupData", RpcTarget.All));
+            }
             Until(() => !PhotonNetwork.InRoom);
             Assert.DoesNotContain(Spawn.GetBots(), bot => bot.Id == "bot0");
             Assert.True(reports.IsKickedRoom("match"));

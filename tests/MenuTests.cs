@@ -13,7 +13,7 @@ namespace Tests
         /// <summary>
         /// A new guest through the real sign-in path: create, the first-run rules, the hub.
         /// </summary>
-        private static readonly string[] SignedIn =
+        internal static readonly string[] SignedIn =
         {
             "until authMenu/guestButton", "click authMenu/guestButton", "until characterEditorMenu/saveButton",
             "type characterEditorMenu/nameInput Tester", "click characterEditorMenu/saveButton", "until rulesMenu/nextButton",
@@ -81,14 +81,18 @@ namespace Tests
 
             var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabHat/button", "click shopMenu/TabHat/button",
                 "until TabHat" + cell + "0/toggle", "click TabHat" + cell + "0/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
-                "click purchaseConfirmation/positiveButton", "until Notification/messageText \"purchaseSucceed\"", "click shopMenu/TabSuit/button",
+                "click purchaseConfirmation/positiveButton", "until Notification/messageText \"purchaseSucceed\"", "screen", "click shopMenu/TabSuit/button",
                 "until TabSuit" + cell + "0/toggle", "click TabSuit" + cell + "0/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
                 "click purchaseConfirmation/positiveButton", "until premiumMenu/activateButton", "press Pause", "wait 1", "click shopMenu/TabMonster/button",
                 "until TabMonster" + cell + "1/toggle", "click TabMonster" + cell + "1/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
                 "click purchaseConfirmation/positiveButton", "until InsufficientFundsConfirmation/positiveButton", "click InsufficientFundsConfirmation/positiveButton",
                 "until coinsShopMenu/TabGoldItems/GoldPack/priceText");
 
+            var bought = output.Substring(0, output.IndexOf("> click shopMenu/TabSuit/button", StringComparison.Ordinal));
+            bought = bought.Substring(bought.LastIndexOf("> screen", StringComparison.Ordinal));
             var store = host.ReadData("playfab-store.json");
+            Assert.Contains("characterMenu/coinsPanel/goldAmountText \"0\"", bought);
+            Assert.DoesNotContain("shopMenu/buyButton", bought);
             Assert.Contains("\"GD\":0", store);
             Assert.Contains("\"ItemId\":\"Cowboy\"", store);
             Assert.Contains("SkinController: Skins: Shirt, Jeans, Sneakers, Cowboy", output);
@@ -112,12 +116,12 @@ namespace Tests
         /// <summary>
         /// Steam's authorization answered unpaid: SteamManager cancelled the purchase, the balances stayed and the order was not confirmed.
         /// </summary>
-        private static void AssertSteamCancelled(HostProcess host, string output)
+        private static void AssertSteamCancelled(HostProcess host, string output, string currencies = "{\"GD\":20,\"SL\":300}")
         {
             Assert.Contains("SteamManager: OnMicroTxnAuthorizationResponded 1804170 ", output);
             Assert.Contains("PurchaseItem Canceled", output);
             var store = host.ReadData("playfab-store.json");
-            Assert.Contains("\"Currencies\":{\"GD\":20,\"SL\":300}", store);
+            Assert.Contains("\"Currencies\":" + currencies, store);
             Assert.Contains("\"Status\":\"Init\"", store);
         }
 
@@ -135,15 +139,26 @@ namespace Tests
         }
 
         [Fact]
-        public void M12_ALockedMonsterOpensTheMonsterShop()
+        public void M12_ALockedMonsterOpensTheMonsterShopWhereBuyingItUnlocksItAtOnce()
         {
             using var host = new HostProcess();
+            const string cell = "TabMonsterItems/itemRowsContainer/itemRow(Clone)/cell";
+            host.Play(SignedIn);
+            var store = JArray.Parse(host.ReadData("playfab-store.json"));
+            store[0]["Currencies"]["GD"] = 60;
+            File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
 
-            var output = Play(host, "click characterMenu/monsterSettingsButton", "until monsterSettingsMenu/Fast/buyButton",
-                "click monsterSettingsMenu/Fast/confirmButton", "until TabMonsterItems/itemRowsContainer/itemRow(Clone)/cell3/priceText \"120\"", "screen");
+            var output = host.Play("until characterMenu/monsterSettingsButton", "click characterMenu/monsterSettingsButton", "until monsterSettingsMenu/Fast/buyButton",
+                "click monsterSettingsMenu/Fast/confirmButton", "until " + cell + "3/priceText \"120\"", "screen", "click " + cell + "1/toggle", "click shopMenu/buyButton",
+                "until purchaseConfirmation/positiveButton", "click purchaseConfirmation/positiveButton", "until Notification/messageText \"purchaseSucceed\"",
+                "click shopMenu/backButton", "until monsterSettingsMenu/backButton", "screen", "click monsterSettingsMenu/backButton", "until characterMenu/playButton", "screen");
 
             Assert.Contains("Router: /character/monster/shop#TabMonster", output);
             Assert.DoesNotContain("monsterSettingsMenu/Strong/buyButton", output);
+            var bought = output.Substring(output.LastIndexOf("Router: /character/monster\n", StringComparison.Ordinal));
+            Assert.Contains("monsterSettingsMenu/Fast/confirmButton", bought);
+            Assert.DoesNotContain("monsterSettingsMenu/Fast/buyButton", bought);
+            Assert.Contains("characterMenu/coinsPanel/goldAmountText \"10\"", bought);
         }
 
         [Fact]
@@ -193,8 +208,15 @@ namespace Tests
             using var host = new HostProcess();
             const string card = "offerCellsContainer/offerCell2(Clone)/";
 
-            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabOffer/button", "click shopMenu/TabOffer/button", "until TabOfferItems/cell/timerText",
-                "screen", "click shopMenu/offersShopButton", "until " + card + "buyButton", "screen", "click " + card + "buyButton", "wait 3");
+            host.Play(SignedIn);
+            // The server's state after a paid offer whose item waits to be taken.
+            var store = JArray.Parse(host.ReadData("playfab-store.json"));
+            store[0]["Inventory"] = JArray.Parse("[{\"ItemId\":\"offer_gold_50_silver_500\",\"ItemInstanceId\":\"o1\",\"ItemClass\":\"CustomItemConsumer\"}]");
+            File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
+
+            var output = host.Play("until characterMenu/shopButton", "click characterMenu/shopButton", "until shopMenu/TabOffer/button", "click shopMenu/TabOffer/button",
+                "until TabOfferItems/cell/timerText", "screen", "click shopMenu/offersShopButton", "until " + card + "buyButtonText \"take\"", "click " + card + "buyButton",
+                "until " + card + "buyButtonText \"$1.99\"", "screen", "click " + card + "buyButton", "wait 3");
             // The next launch's hub: the special offer first, then on coming back from the lobby the ad offer.
             var settings = JObject.Parse(host.ReadData("settings.json"));
             (settings["completedTrainings"], settings["age"]) = (new JArray("promo_seasons"), 14);
@@ -208,22 +230,8 @@ namespace Tests
             Assert.Contains(card + "reward1/titleText \"50 Seasons/Gold\"", output);
             Assert.Contains(card + "reward2/titleText \"500 Seasons/Silver\"", output);
             Assert.Contains(card + "buyButtonText \"$1.99\"", output);
-            AssertSteamCancelled(host, output);
+            AssertSteamCancelled(host, output, "{\"GD\":70,\"SL\":800}");
             Assert.Contains("ad_offer_shown", next);
-        }
-
-        [Fact]
-        public void M9_PremiumFromTheShopOpensThePremiumScreenWhereBuyingAnswersUnpaid()
-        {
-            using var host = new HostProcess();
-            const string cell = "TabGameItems/itemRowsContainer/itemRow(Clone)/cell0/toggle";
-
-            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabGame/button", "click shopMenu/TabGame/button", "until " + cell,
-                "click " + cell, "click shopMenu/buyButton", "until premiumMenu/activateButton", "click premiumMenu/activateButton", "wait 3");
-
-            Assert.Contains("Router: /character/shop/premium", output);
-            AssertSteamCancelled(host, output);
-            Assert.Empty(JArray.Parse(host.ReadData("playfab-store.json"))[0]["Inventory"]);
         }
 
         [Fact]
@@ -233,7 +241,9 @@ namespace Tests
             const string row = "Items/itemRowsContainer/itemRow(Clone)/cell1/toggle";
             var look = new[] { "wait 1", "click TabHead" + row, "click characterEditorMenu/TabHair", "click TabHair" + row, "click TabHairItems/colorButtonsContainer/hairColorButton(Clone)" };
 
-            var output = host.Play(SignedIn.Take(3).Concat(look).Concat(SignedIn.Skip(3)).Concat(new[]
+            var refused = new[] { "click characterEditorMenu/saveButton", "until DefaultAlert/messageText \"invalidParamsDisplayNameRequired\"", "click DefaultAlert/closeButton" };
+
+            var output = host.Play(SignedIn.Take(3).Concat(look).Concat(refused).Concat(SignedIn.Skip(3)).Concat(new[]
             {
                 "click characterMenu/editCharacterButton", "until characterEditorMenu/flagButton", "click characterEditorMenu/flagButton",
                 "until flagRow(Clone)/flag1/flagText \"de\"", "click flagRow(Clone)/flag1/flagToggle", "until characterEditorMenu/saveButton",
@@ -358,7 +368,7 @@ namespace Tests
             var account = JArray.Parse(host.ReadData("playfab-store.json"))[0];
             Assert.Equal(20 - 6 + 2, (int)account["Currencies"]["GD"]);
             Assert.InRange((int)account["Currencies"]["SL"], 350, 400);
-            Assert.Single(account["ScriptData"]["ChestsState"]["game"]);
+            Assert.Equal(new[] { "Rewarded", "Closed" }, account["ScriptData"]["ChestsState"]["game"].Select(chest => (string)chest["status"]));
         }
 
         [Fact]
@@ -416,6 +426,42 @@ namespace Tests
         {
             Assert.Equal("6", new Chest { duration = 3_600_000 }.GetOpenPrice(600_000));
             Assert.Equal("1", new Chest { openTime = DateTime.Now.AddSeconds(-5).ToString("o") }.GetOpenPrice(600_000));
+        }
+    }
+
+    /// <summary>
+    /// Menu jobs that a paid order reaches: only the test's own call authorizes one, in this process.
+    /// </summary>
+    public class PaidMenuTests : EngineTest
+    {
+        [Fact]
+        public void M9_PremiumFromTheShopOpensThePremiumScreenWhereBuyingAnswersUnpaidAndAnAuthorizedOrderMakesThePlayerPremium()
+        {
+            const string cell = "TabGameItems/itemRowsContainer/itemRow(Clone)/cell0/toggle";
+            StartHost();
+            foreach (var line in MenuTests.SignedIn.Concat(new[] { "click characterMenu/shopButton", "until shopMenu/TabGame/button", "click shopMenu/TabGame/button",
+                "until " + cell, "click " + cell, "click shopMenu/buyButton", "until premiumMenu/activateButton", "click premiumMenu/activateButton", "wait 3" }))
+            {
+                Host.Execute(line);
+            }
+            JToken Account() => JArray.Parse(File.ReadAllText(Path.Combine(DataFolder, "playfab-store.json")))[0];
+            Assert.Contains("\"Status\": \"Init\"", Account()["Orders"].ToString());
+            Assert.Empty(Account()["Inventory"]);
+            Assert.False(Await(() => ElteVan.Mimicry.User.UserService.HasPremium.GetValue()));
+
+            Steamworks.SteamUser.AuthorizesMicroTxn = true;
+            try
+            {
+                Host.Execute("click premiumMenu/activateButton");
+                Until(() => !Host.Screen().Contains("premiumMenu/activateButton"));
+            }
+            finally
+            {
+                Steamworks.SteamUser.AuthorizesMicroTxn = false;
+            }
+
+            Assert.True(Await(() => ElteVan.Mimicry.User.UserService.HasPremium.GetValue()));
+            Assert.Equal("Premium", (string)Account()["Inventory"].Single()["ItemId"]);
         }
     }
 }

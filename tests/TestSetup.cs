@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using ElteVan.Mimicry.Game;
 using ElteVan.Mimicry.Game.Levels;
 using ElteVan.Mimicry.Game.Modes;
@@ -57,6 +58,23 @@ namespace Tests
         }
 
         protected void UntilShown(string text, double seconds = 60) => Until(() => Host.Screen().Contains(text), seconds);
+
+        /// <summary>
+        /// Runs the call on the frame loop and runs frames until its task ends.
+        /// </summary>
+        protected T Await<T>(Func<Task<T>> call)
+        {
+            Task<T> task = null;
+            Host.Run(() => task = call());
+            Until(() => task.IsCompleted);
+            return task.GetAwaiter().GetResult();
+        }
+
+        protected void Await(Func<Task> call) => Await(async () =>
+        {
+            await call();
+            return true;
+        });
 
         /// <summary>
         /// Starts the game, connects the Photon stand-in, creates a room as master with the

@@ -1,4 +1,4 @@
-// Stand-in for the title's CloudScript functions of the lobby (plain stand-in): bot ids the player's rooms use, the reports of the player's group.
+// Stand-in for the title's CloudScript functions of the lobby (plain stand-in): bot ids the player's rooms use, the reports and kicks of the player's group.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,6 +6,9 @@ namespace PlayFab
 {
     internal static class CloudScriptLobby
     {
+        private static readonly Dictionary<string, List<Dictionary<string, object>>> groups = new();
+        private static int generation = -1;
+
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register()
         {
@@ -21,27 +24,36 @@ namespace PlayFab
             CloudScript.Add("reportUser", (account, args) =>
             {
                 var report = (IDictionary<string, object>)args;
-                Reports(account).Add(new Dictionary<string, object> { ["playerId"] = report["playerId"], ["reporterId"] = account.PlayFabId, ["reason"] = report["reason"] });
-                return Group(account);
+                Reports().Add(new Dictionary<string, object> { ["playerId"] = report["playerId"], ["reporterId"] = account.PlayFabId, ["reason"] = report["reason"] });
+                return Group();
             });
-            CloudScript.Add("getGroupData", (account, _) => Group(account));
+            CloudScript.Add("getGroupData", (_, _) => Group());
         }
 
         /// <summary>
-        /// The group's reports; a session's group starts empty (stored ones from another session are dropped).
+        /// The reports of the caller's group, the players of its room; groups start empty with the server (data folder).
         /// </summary>
-        private static List<Dictionary<string, object>> Reports(Account account)
+        private static List<Dictionary<string, object>> Reports()
         {
-            if (account.ScriptData.TryGetValue("GroupReports", out var stored) && stored is List<Dictionary<string, object>> reports)
+            if (generation != UnityEngine.Application.DataFolderGeneration)
             {
-                return reports;
+                generation = UnityEngine.Application.DataFolderGeneration;
+                groups.Clear();
             }
-            reports = new List<Dictionary<string, object>>();
-            account.ScriptData["GroupReports"] = reports;
-            return reports;
+            var room = global::Photon.Pun.PhotonNetwork.CurrentRoom?.Name ?? "";
+            return groups.TryGetValue(room, out var reports) ? reports : groups[room] = new List<Dictionary<string, object>>();
         }
 
-        private static object Group(Account account) => new Dictionary<string, object> { ["reports"] = Reports(account), ["kicks"] = new string[0] };
+        /// <summary>
+        /// The group's reports, and as kicks its players with as many distinct reporters as the title's auto_kick_reporter_count.
+        /// </summary>
+        private static object Group()
+        {
+            var reports = Reports();
+            var count = int.TryParse(PlayFabStore.Title.TitleData.GetValueOrDefault("auto_kick_reporter_count"), out var value) ? value : int.MaxValue;
+            var kicks = reports.GroupBy(report => report["playerId"]).Where(reported => reported.Select(report => report["reporterId"]).Distinct().Count() >= count);
+            return new Dictionary<string, object> { ["reports"] = reports, ["kicks"] = kicks.Select(reported => reported.Key).ToArray() };
+        }
 
         private static List<string> Bots(Account account)
         {

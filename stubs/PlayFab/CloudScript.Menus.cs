@@ -13,6 +13,8 @@ namespace PlayFab
     internal static class CloudScriptMenus
     {
         private const int MaxSkillLevel = 15;
+        // As many game chests as the chest panel has cells.
+        private const int ChestSlots = 3;
         private static readonly Random random = new();
 
         [System.Runtime.CompilerServices.ModuleInitializer]
@@ -119,12 +121,19 @@ namespace PlayFab
                 case "XpSeason": AddStatistic(account, "XP_SEASON", amount); break;
                 case "Jeton": AddStatistic(account, "JETON", amount); break;
                 case "Chest":
-                    var state = Chests(account);
+                    var game = Arr(Chests(account), "game");
                     var type = Str(reward, "id");
-                    Arr(state, "game").Add(new JsonObject
+                    var chest = new JsonObject { ["id"] = Guid.NewGuid().ToString("N"), ["type"] = type, ["status"] = "Closed", ["duration"] = Duration(type) };
+                    // A chest takes an empty or rewarded slot, else a new one up to the chest panel's cells; with none free it is lost.
+                    var slot = game.FindIndex(entry => entry is not JsonObject held || Str(held, "status") == "Rewarded");
+                    if (slot >= 0)
                     {
-                        ["id"] = Guid.NewGuid().ToString("N"), ["type"] = type, ["status"] = "Closed", ["duration"] = Duration(type)
-                    });
+                        game[slot] = chest;
+                    }
+                    else if (game.Count < ChestSlots)
+                    {
+                        game.Add(chest);
+                    }
                     break;
                 case "Skin":
                     account.Inventory.Add(new ItemInstance { ItemId = Str(reward, "id"), ItemInstanceId = Guid.NewGuid().ToString("N"), PurchaseDate = DateTime.UtcNow });
@@ -366,14 +375,7 @@ namespace PlayFab
             {
                 Roll(account, config, rewards);
             }
-            if (free)
-            {
-                SetChestStatus(chest, "Opening");
-            }
-            else
-            {
-                Arr(Chests(account), "game").Remove(chest);
-            }
+            SetChestStatus(chest, free ? "Opening" : "Rewarded");
             return rewards;
         }
 

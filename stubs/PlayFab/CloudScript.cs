@@ -12,7 +12,10 @@ namespace PlayFab
         private static readonly Dictionary<string, Func<Account, object, object>> functions = new()
         {
             ["getLockToken"] = (_, _) => Guid.NewGuid().ToString("N"),
-            ["setDisplayName"] = (account, args) => account.DisplayName = args as string,
+            // PlayFab's own refusals of a display name outside 3-25 characters.
+            ["setDisplayName"] = (account, args) => account.DisplayName = args is string { Length: >= 3 and <= 25 } name ? name
+                : throw new PlayFabStoreException(PlayFabErrorCode.InvalidParams, string.IsNullOrEmpty(args as string) ? "The DisplayName field is required."
+                    : "The field DisplayName must be a string with a minimum length of 3 and a maximum length of 25."),
             ["deletePlayer"] = (account, _) =>
             {
                 PlayFabStore.Delete(account);

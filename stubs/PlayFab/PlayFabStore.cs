@@ -586,12 +586,19 @@ namespace PlayFab
                 throw new PlayFabStoreException(PlayFabErrorCode.FailedByPaymentProvider, "The payment provider did not approve this purchase");
             }
             order.Status = TransactionStatus.Succeeded;
-            return new ConfirmPurchaseResult
+            var items = order.Items.SelectMany(line => Grant(Current, CatalogItem(line.ItemId), "RM", 0, line.Annotation)).ToList();
+            foreach (var granted in items)
             {
-                OrderId = request.OrderId,
-                PurchaseDate = DateTime.UtcNow,
-                Items = order.Items.SelectMany(line => Grant(Current, CatalogItem(line.ItemId), "RM", 0, line.Annotation)).ToList()
-            };
+                // An item that stands for a membership (CustomData "membership") makes the player a member, where getXMembership reads it.
+                if (PlayFabSimpleJson.DeserializeObject<object>(CatalogItem(granted.ItemId).CustomData ?? "{}") is JsonObject data && data.GetValueOrDefault("membership") is string membership)
+                {
+                    Current.ScriptData[membership + "Membership"] = new MembershipModel
+                    {
+                        IsActive = true, MembershipId = membership, MembershipExpiration = granted.Expiration ?? DateTime.MaxValue
+                    };
+                }
+            }
+            return new ConfirmPurchaseResult { OrderId = request.OrderId, PurchaseDate = DateTime.UtcNow, Items = items };
         }
 
         public static GetAdPlacementsResult GetAdPlacements() => new()

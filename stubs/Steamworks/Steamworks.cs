@@ -43,7 +43,14 @@ namespace Steamworks
 
         public static void RunCallbacks() => SteamUser.RunCallbacks();
 
-        public static void Shutdown() => IsValid = false;
+        /// <summary>
+        /// The client's callbacks end with it, as with a process that ends; a later Init starts without them.
+        /// </summary>
+        public static void Shutdown()
+        {
+            IsValid = false;
+            SteamUser.Shutdown();
+        }
     }
 
     public static class SteamUser
@@ -84,6 +91,12 @@ namespace Steamworks
                 throw new InvalidOperationException("Steam is not initialized");
             }
             return Task.FromResult(new AuthTicket { Data = BitConverter.GetBytes(identity.Value) });
+        }
+
+        internal static void Shutdown()
+        {
+            OnMicroTxnAuthorizationResponse = null;
+            lock (pendingOrders) pendingOrders.Clear();
         }
 
         internal static void RunCallbacks()

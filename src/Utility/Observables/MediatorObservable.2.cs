@@ -30,11 +30,18 @@ namespace ElteVan.Mimicry.Utility.Observables
             this.sources = sources;
         }
 
-        public Task<T> GetValue()
+        public async Task<T> GetValue()
         {
             logger.Trace("GetValue");
-            return cache.GetValue();
+            await ExpireIfUnobserved();
+            return await cache.GetValue();
         }
+
+        /// <summary>
+        /// An unobserved mediator holds no source subscriptions, so no source change reaches its
+        /// cache: its value is fetched afresh.
+        /// </summary>
+        private Task ExpireIfUnobserved() => observerCount == 0 ? cache.Reset() : Task.CompletedTask;
 
         public ISubscription Subscribe(Action callback, bool invoke = true)
         {
@@ -48,6 +55,7 @@ namespace ElteVan.Mimicry.Utility.Observables
             // Each returned handle bundles the observer-count release with the cache subscription,
             // so one Unsubscribe undoes both.
             var subscriptions = new Subscriptions();
+            _ = ExpireIfUnobserved();
             subscriptions.Add(new Subscription(OnUnsubscribed));
             subscriptions.Add(cache.Subscribe(callback, invoke));
 

@@ -306,7 +306,7 @@ namespace ElteVan.Mimicry.UI.Menus.Seasons.Chests.ChestInfo
 
             // Single throws if the chest is no longer in the state, for example after being
             // removed by the server.
-            currentChest = gameChests.Single(x => x != null && x.id == currentChest.id);
+            currentChest = gameChests.Append(chestsState.free).Single(x => x != null && x.id == currentChest.id);
             
             if (currentChest.status == ChestStatus.Opened)
             {
