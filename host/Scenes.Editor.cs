@@ -30,7 +30,6 @@ namespace Host
                 .Select(part =>
                 {
                     var tab = Child(editor.gameObject, part.Item1).AddComponent<Tab>();
-                    Set(tab, "button", tab.GetComponent<Button>());
                     tab.content = Child(editor.gameObject, part.Item1 + "Items");
                     var grid = tab.content.AddComponent(part.Item2);
                     Set(grid, "category", part.Item3);

@@ -56,10 +56,7 @@ namespace Host
             }
             var chestOpened = Child(canvas, "ChestOpenedMenu").AddComponent<ChestOpenedMenu>();
             var rootPanel = Get<GameObject>(chestOpened, "rootPanel");
-            foreach (var part in new[] { "chestView", "itemView", "finalView", "nextButton" })
-            {
-                Get<Component>(chestOpened, part).transform.SetParent(rootPanel.transform, false);
-            }
+            Under(rootPanel, chestOpened, "chestView", "itemView", "finalView", "nextButton");
             rootPanel.SetActive(false);
             var finalCell = Prefab(canvas, "chestFinalCell").AddComponent<ChestFinalCell>();
             Set(Get<ChestFinalView>(chestOpened, "finalView"), "cellPrefab", finalCell);
@@ -70,7 +67,12 @@ namespace Host
             var leaderboard = canvas.GetComponentInChildren<LeaderboardMenu>(true);
             Set(leaderboard, "cells", Enumerable.Range(1, 10).Select(place =>
                 Child(Get<GameObject>(leaderboard, "cellsContainer"), "cell" + place).AddComponent<LeaderboardCell>()).ToArray());
+            var tabPrefab = Get<LeaderboardTab>(leaderboard, "tabPrefab");
+            tabPrefab.transform.SetParent(finalCell.transform.parent, false);
+            Set(tabPrefab, "toggle", tabPrefab.GetComponent<Toggle>());
             var chestInfo = canvas.GetComponentInChildren<ChestInfoNotification>(true);
+            Set(chestInfo, "chestShopInfos", shop.Items.Where(item => item.category == shop.Categories["TabChest"])
+                .Select(item => new ChestShopInfo { type = System.Enum.Parse<ElteVan.Mimicry.Seasons.Chests.ChestType>(item.name), info = item }).ToArray());
             Set(chestInfo, "cells", Enumerable.Range(1, 3).Select(index => Child(chestInfo.gameObject, "reward" + index).AddComponent<ChestRewardInfo>()).ToArray());
             RouterMenus(canvas.transform.Find("Router"));
 
@@ -114,6 +116,11 @@ namespace Host
                 if (content is ChestsPanel chests)
                 {
                     Set(chests, "cells", Enumerable.Range(1, 3).Select(index => Child(chests.gameObject, "chest" + index).AddComponent<ChestCell>()).ToArray());
+                    foreach (var cell in Get<ChestCell[]>(chests, "cells").Append(Get<ChestCell>(chests, "freeCell")))
+                    {
+                        Under(Get<GameObject>(cell, "content"), cell, "icon", "timer", "buttonOpen", "durationText", "priceText");
+                        Set(cell, "elementsChestStatuses", new[] { new ElementChestStatus { status = ElteVan.Mimicry.Seasons.Chests.ChestStatus.Opening, objects = new[] { cell.Timer.gameObject } } });
+                    }
                 }
                 if (content is SeasonTaskMenu tasks)
                 {
@@ -122,11 +129,11 @@ namespace Host
                     Set(tasks, "premiumTaskPrefab", Prefab(canvas, "premiumTaskItem").AddComponent<SeasonPremiumTaskItem>().Also(item => Set(item, "taskIcons", icons)));
                     tasks.tabs = new[] { "contentTodayTask", "contentYesterdayTask" }.Select(field =>
                         Child(tasks.gameObject, "Tab" + field).AddComponent<Tab>().Also(day => day.content = Get<Transform>(tasks, field).gameObject)).ToArray();
-                    tasks.initialTab = tasks.tabs[0];
+                    Set(tasks, "initialTab", tasks.tabs[0]);
                 }
                 return tab;
             }).ToArray();
-            battlePass.initialTab = battlePass.tabs[0];
+            Set(battlePass, "initialTab", battlePass.tabs[0]);
             Set(canvas.GetComponentInChildren<PremiumMenu>(true), "premiumInfo", shop.Item("Premium"));
             var offers = canvas.GetComponentInChildren<SpecialOffersMenu>(true);
             var offerConfirmation = canvas.GetComponentInChildren<SpecialOfferConfirmation>(true);
@@ -174,7 +181,7 @@ namespace Host
                 .Select(name => (Tab)ShopTab(shopMenu, shop.Categories[name], rowPrefab)).ToArray();
             ((ShopTab)shopMenu.tabs[0]).content = ((ShopTab)shopMenu.tabs[1]).content;
             // The scene keeps the shop hidden: its before-activate hook needs a signed-in player.
-            shopMenu.initialTab = shopMenu.tabs[0];
+            Set(shopMenu, "initialTab", shopMenu.tabs[0]);
             shopMenu.gameObject.SetActive(false);
             Get<Component>(shopMenu, "purchaseConfirmation").gameObject.SetActive(false);
             canvas.GetComponentInChildren<InsufficientFundsConfirmation>(true).gameObject.SetActive(false);
@@ -183,21 +190,23 @@ namespace Host
             coinsMenu.tabs = new[] { (CoinsTab.TabSilver, "SilverPack"), (CoinsTab.TabGold, "GoldPack") }.Select(pair =>
             {
                 var tab = Child(coinsMenu.gameObject, pair.Item1).AddComponent<Tab>();
-                tab.gameObject.AddComponent<Button>();
                 tab.content = Child(coinsMenu.gameObject, pair.Item1 + "Items");
                 var menu = tab.content.AddComponent<CoinsShopCategoryMenu>();
                 var cell = Child(tab.content, pair.Item2).AddComponent<CoinsShopCell>();
                 cell.info = shop.Item(pair.Item2);
                 Set(menu, "category", cell.info.category);
                 Set(menu, "cells", new[] { cell });
+                Get<Component>(menu, "confirmation").gameObject.SetActive(false);
                 return tab;
             }).ToArray();
-            coinsMenu.initialTab = coinsMenu.tabs[0];
+            Set(coinsMenu, "initialTab", coinsMenu.tabs[0]);
         }
 
         /// <summary>
         /// The router's menus as both menu scenes ("UI" and the offline "PreloadingUI") hold them:
-        /// popups closed, the settings' sliders over their ranges, the rules' pages.
+        /// popups closed, the settings' sliders over their ranges, dropdowns and mapper, its general
+        /// tab first and the account tab with the account's widgets, the rules' pages with their
+        /// widgets on the content panel and the completed button on its own panel.
         /// </summary>
         private static void RouterMenus(Transform router)
         {
@@ -213,9 +222,29 @@ namespace Host
                 Get<Slider>(settings, volume).maxValue = 6400;
             }
             Get<Slider>(settings, "ageSlider").maxValue = 18;
+            SettingsOptions(router.gameObject);
+            Mapper(router.gameObject);
+            var account = Get<Tab>(settings, "accountTab");
+            settings.tabs = new[] { Get<Tab>(settings, "initialTab").Also(general => general.name = "generalTab"), account };
+            Set(account, "content", Child(settings.gameObject, "account"));
+            Under(account.content, settings, "restorePurchasesButton", "userIdText", "copyUserIdButton", "addMimicryAccountButton", "linkGoogleButton",
+                "linkAppleButton", "blockFriendshipRequestsToggle", "logoutButton", "deleteAccountButton");
             var rules = router.GetComponentInChildren<RulesMenu>(true);
             Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
             Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
+            Under(Get<GameObject>(rules, "contentPanel"), rules, "sectionText", "contentImage", "contentText", "pageText", "prevButton", "nextButton");
+            Under(Get<GameObject>(rules, "completedPanel"), rules, "completedButton");
+        }
+
+        /// <summary>
+        /// Puts the owner's widgets under the parent, as the scene nests them.
+        /// </summary>
+        private static void Under(GameObject parent, Component owner, params string[] widgets)
+        {
+            foreach (var widget in widgets)
+            {
+                Get<Component>(owner, widget).transform.SetParent(parent.transform, false);
+            }
         }
 
         /// <summary>
@@ -254,7 +283,6 @@ namespace Host
         {
             var name = category.name.StartsWith("Tab") ? category.name : "Tab" + category.name;
             var tab = Child(menu.gameObject, name).AddComponent<ShopTab>();
-            tab.gameObject.AddComponent<Button>();
             tab.category = category;
             tab.content = Child(menu.gameObject, name + "Items");
             tab.content.AddComponent<ScrollRect>();

@@ -1,5 +1,6 @@
 using ElteVan.Mimicry.Character.Skins;
 using ElteVan.Mimicry.Game;
+using ElteVan.Mimicry.UI;
 using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Popups;
 using ElteVan.Mimicry.UI.Routing;
@@ -12,42 +13,37 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>
-        /// The sign-in path's part of the menu scene: the error texts' terms, the popups
-        /// with the Alert or Confirmation each requires (hidden until shown), the button texts of the
-        /// create screen and the confirmation, and the settings' account tab.
+        /// The popups both menu scenes hold: the notification, and the alert and the confirmation
+        /// hidden until shown, with the error texts' terms and the confirmation's button texts,
+        /// which it looks up once and an inactive popup cannot find.
         /// </summary>
-        private static void BuildSignIn(GameObject canvas)
+        private static void Popups(GameObject canvas)
         {
             Data.Terms(GameManager.Instance.LocalizedStrings);
-            foreach (var popup in new[] { typeof(DefaultAlert), typeof(BanAlert), typeof(DefaultConfirmation) })
+            Child(canvas, nameof(Notification)).AddComponent<Notification>();
+            foreach (var popup in new[] { typeof(DefaultAlert), typeof(DefaultConfirmation) })
             {
-                var go = canvas.GetComponentInChildren(popup, true)?.gameObject ?? Child(canvas, popup.Name);
-                var required = popup == typeof(DefaultConfirmation) ? typeof(Confirmation) : typeof(Alert);
-                if (!go.GetComponent(required))
-                {
-                    go.AddComponent(required);
-                }
-                if (!go.GetComponent(popup))
-                {
-                    go.AddComponent(popup);
-                }
-                go.SetActive(false);
+                Child(canvas, popup.Name).Also(go => go.AddComponent(popup)).SetActive(false);
             }
-            var settings = canvas.GetComponentInChildren<SettingsMenu>(true);
-            var account = Create<Button>("accountTab", settings.transform).gameObject.AddComponent<Tab>();
-            Set(settings, "accountTab", account);
-            settings.tabs = new[] { account };
-            Set(settings, "initialTab", account);
-            settings.transform.Find("addMimicryConfirmation").gameObject.SetActive(false);
-            var save = canvas.GetComponentInChildren<CharacterEditorMenu>(true).transform.Find("saveButton");
-            Child(save.gameObject, "text").AddComponent<TextMeshProUGUI>();
-            // The button texts the confirmation looks up once, which an inactive popup cannot find.
             var confirmation = canvas.GetComponentInChildren<Confirmation>(true);
             foreach (var button in new[] { "positiveButton", "negativeButton" })
             {
                 Set(confirmation, button + "Text", Child(confirmation.transform.Find(button).gameObject, "text").AddComponent<TextMeshProUGUI>());
             }
             Set(confirmation, "initialized", true);
+        }
+
+        /// <summary>
+        /// The sign-in path's part of the menu scene: the ban alert (hidden until shown) with its
+        /// expiry, and the button text of the create screen.
+        /// </summary>
+        private static void BuildSignIn(GameObject canvas)
+        {
+            var ban = Child(canvas, nameof(BanAlert)).AddComponent<BanAlert>();
+            Set(ban, "expiresObjects", new[] { Get<Component>(ban, "expiresText").gameObject });
+            ban.gameObject.SetActive(false);
+            var save = canvas.GetComponentInChildren<CharacterEditorMenu>(true).transform.Find("saveButton");
+            Child(save.gameObject, "text").AddComponent<TextMeshProUGUI>();
         }
     }
 }

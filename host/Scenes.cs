@@ -128,7 +128,8 @@ namespace Host
         private static void BuildPreloadingUI()
         {
             Create<EscHandler>("EscHandler");
-            var canvas = new GameObject("Canvas");
+            var canvas = Root("Canvas");
+            Popups(canvas);
             Create<Router>("Router", canvas.transform, r =>
             {
                 r.config = r.gameObject.AddComponent<PreloadingMenuConfig>();
@@ -136,6 +137,8 @@ namespace Host
                 RouterMenus(r.transform);
             });
             Create<PreloadingStartup>("PreloadingStartup", canvas.transform);
+            Tabs(canvas);
+            canvas.SetActive(true);
         }
 
         /// <summary>
@@ -155,11 +158,8 @@ namespace Host
             }
             Set(managers.GetComponentInChildren<ShopManager>(true), "currencies", Data.Currencies());
             var canvas = Root("Canvas");
-            foreach (var type in new[]
-            {
-                typeof(Loading), typeof(LoadingIndicator), typeof(Notification), typeof(DefaultAlert), typeof(DefaultConfirmation),
-                typeof(InsufficientFundsConfirmation), typeof(SidePopupPanel)
-            })
+            Popups(canvas);
+            foreach (var type in new[] { typeof(Loading), typeof(LoadingIndicator), typeof(InsufficientFundsConfirmation), typeof(SidePopupPanel) })
             {
                 Child(canvas, type.Name).AddComponent(type);
             }
@@ -174,8 +174,6 @@ namespace Host
             BuildSignIn(canvas);
             BuildMenus(managers, canvas);
             BuildEditor(canvas);
-            SettingsOptions(canvas);
-            Mapper(canvas);
             Child(canvas, "Startup").AddComponent<Startup>();
             BuildLobby(canvas);
             AddMenuServices(managers, canvas);
@@ -183,6 +181,7 @@ namespace Host
             shared.Add(canvas.GetComponentInChildren<ReferrerAlert>(true));
             Share(canvas, shared.ToArray());
             Share(managers, managers.GetComponentInChildren<ElteVan.Mimicry.Character.Camera.CharacterCamera>(true));
+            Tabs(canvas);
             canvas.transform.Find("Loading").gameObject.SetActive(false);
             managers.SetActive(true);
             canvas.SetActive(true);
@@ -200,6 +199,17 @@ namespace Host
                 var row = new GameObject(slider.name + "Row");
                 row.transform.SetParent(slider.transform.parent, false);
                 slider.transform.SetParent(row.transform, false);
+            }
+        }
+
+        /// <summary>
+        /// Each tab's button is the tab's own, as the tab's edit-mode Awake has set it in the scene.
+        /// </summary>
+        private static void Tabs(GameObject root)
+        {
+            foreach (var tab in root.GetComponentsInChildren<Tab>(true))
+            {
+                Set(tab, "button", tab.GetComponent<UnityEngine.UI.Button>());
             }
         }
 

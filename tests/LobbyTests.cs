@@ -37,8 +37,9 @@ namespace Tests
         private static readonly string[] SignUpToCharacter =
         {
             "until authMenu/guestButton [button]", "click authMenu/guestButton", "until characterEditorMenu/saveButton [button]",
-            "type characterEditorMenu/nameInput Bob", "click characterEditorMenu/saveButton", "until rulesMenu/nextButton",
-            "click rulesMenu/nextButton", "click rulesMenu/nextButton", "click rulesMenu/completedButton", "until characterMenu/playButton [button]"
+            "type characterEditorMenu/nameInput Bob", "click characterEditorMenu/saveButton", "until contentPanel/nextButton",
+            "click contentPanel/nextButton", "click contentPanel/nextButton", "click contentPanel/nextButton",
+            "click completedPanel/completedButton", "until characterMenu/playButton [button]"
         };
 
         private static readonly string[] PlayAtFourteen =

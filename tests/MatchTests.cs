@@ -30,7 +30,7 @@ namespace Tests
             System.IO.Directory.CreateDirectory(host.DataFolder);
             System.IO.File.WriteAllText(System.IO.Path.Combine(host.DataFolder, "playfab-title-data.json"), "{\"remote_config\": \"{\\\"maxBotCount\\\":8,\\\"spawnBotTime\\\":3,\\\"botSabotage\\\":false}\"}");
             host.Play("until authMenu/guestButton [button]", "click authMenu/guestButton", "until characterEditorMenu/saveButton [button]",
-                "type characterEditorMenu/nameInput Bob", "click characterEditorMenu/saveButton", "until rulesMenu/nextButton");
+                "type characterEditorMenu/nameInput Bob", "click characterEditorMenu/saveButton", "until contentPanel/nextButton");
 
             var output = host.Play("until characterMenu/playerNameText \"Bob\"", "click characterMenu/playButton", "until ageSelectAlert/confirmButton",
                 "click characterMenu/ageSelectAlert/confirmButton", "until playerCell0/playerLevelText", "click teamMenu/readyButton",

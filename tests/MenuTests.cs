@@ -16,9 +16,9 @@ namespace Tests
         private static readonly string[] SignedIn =
         {
             "until authMenu/guestButton", "click authMenu/guestButton", "until characterEditorMenu/saveButton",
-            "type characterEditorMenu/nameInput Tester", "click characterEditorMenu/saveButton", "until rulesMenu/nextButton",
-            "screen", "click rulesMenu/nextButton", "click rulesMenu/nextButton", "click rulesMenu/nextButton", "screen",
-            "click rulesMenu/completedButton", "until characterMenu/playButton", "wait 3", "screen"
+            "type characterEditorMenu/nameInput Tester", "click characterEditorMenu/saveButton", "until contentPanel/nextButton",
+            "screen", "click contentPanel/nextButton", "click contentPanel/nextButton", "screen", "click contentPanel/nextButton",
+            "click completedPanel/completedButton", "until characterMenu/playButton", "wait 3", "screen"
         };
 
         [Fact]
@@ -35,6 +35,7 @@ namespace Tests
             Assert.Contains("characterMenu/upgradePointCounter \"3\"", hub);
             Assert.Contains("characterMenu/offerButton/timer/text", hub);
             Assert.Contains("characterMenu/coinsPanel/silverAmountText \"300\"", hub);
+            Assert.Contains("characterMenu/seasonPanel/titleText \"Season 1\"", hub);
             Assert.Contains("Router: /character/battle-pass", hub);
             Assert.DoesNotContain("Canvas/Loading", hub);
         }
@@ -47,9 +48,10 @@ namespace Tests
             var output = host.Play(SignedIn);
 
             Assert.Contains("Router: /rules", output);
-            Assert.Contains("rulesMenu/sectionText \"Rules/Humans\"", output);
-            Assert.Contains("rulesMenu/pageText \"1/2\"", output);
-            Assert.Contains("rulesMenu/sectionText \"Rules/Monster\"", output);
+            Assert.Contains("contentPanel/sectionText \"Rules/Humans\"", output);
+            Assert.Contains("contentPanel/pageText \"1/2\"", output);
+            Assert.DoesNotContain("completedButton", output.Split("> screen")[1]);
+            Assert.Contains("contentPanel/sectionText \"Rules/Monster\"", output);
             Assert.Contains("Router: /character", output);
         }
 
@@ -79,11 +81,13 @@ namespace Tests
             using var host = new HostProcess();
             const string cell = "Items/itemRowsContainer/itemRow(Clone)/cell";
 
-            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabHat/button", "click shopMenu/TabHat/button",
+            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabChest", "click shopMenu/TabChest", "until TabChest" + cell + "0/toggle",
+                "click TabChest" + cell + "0/toggle", "click shopMenu/buyButton", "until ChestInfoNotification/priceText \"20\"", "click ChestInfoNotification/closeButton",
+                "click shopMenu/TabHat",
                 "until TabHat" + cell + "0/toggle", "click TabHat" + cell + "0/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
-                "click purchaseConfirmation/positiveButton", "until Notification/messageText \"purchaseSucceed\"", "click shopMenu/TabSuit/button",
+                "click purchaseConfirmation/positiveButton", "until Notification/messageText \"purchaseSucceed\"", "click shopMenu/TabSuit",
                 "until TabSuit" + cell + "0/toggle", "click TabSuit" + cell + "0/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
-                "click purchaseConfirmation/positiveButton", "until premiumMenu/activateButton", "press Pause", "wait 1", "click shopMenu/TabMonster/button",
+                "click purchaseConfirmation/positiveButton", "until premiumMenu/activateButton", "press Pause", "wait 1", "click shopMenu/TabMonster",
                 "until TabMonster" + cell + "1/toggle", "click TabMonster" + cell + "1/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
                 "click purchaseConfirmation/positiveButton", "until InsufficientFundsConfirmation/positiveButton", "click InsufficientFundsConfirmation/positiveButton",
                 "until coinsShopMenu/TabGoldItems/GoldPack/priceText");
@@ -104,9 +108,10 @@ namespace Tests
             using var host = new HostProcess();
 
             var output = Play(host, "click characterMenu/shopButton", "until shopMenu/coinShopButton", "click shopMenu/coinShopButton",
-                "until SilverPack/buyButton", "click coinsShopMenu/TabSilverItems/SilverPack/buyButton", "wait 3");
+                "until SilverPack/buyButton", "screen", "click coinsShopMenu/TabSilverItems/SilverPack/buyButton", "wait 3");
 
             AssertSteamCancelled(host, output);
+            Assert.DoesNotContain("TabSilverItems/confirmation", output);
         }
 
         /// <summary>
@@ -154,6 +159,7 @@ namespace Tests
             var output = Play(host, "click characterMenu/leaderboardButton", "until leaderboardMenu/localCell/nameText", "screen");
 
             Assert.Contains("tabPrefab(Clone)/seasonTitleText \"currentSeason\"", output);
+            Assert.DoesNotContain("leaderboardMenu/tabPrefab", output);
             Assert.Contains("leaderboardMenu/cellsContainer/cell1/nameText \"Tester\"", output);
             Assert.Contains("leaderboardMenu/localCell/placeText \"1\"", output);
             Assert.Contains("leaderboardMenu/localCell/nameText \"Tester\"", output);
@@ -177,9 +183,9 @@ namespace Tests
             using var host = new HostProcess();
 
             var output = Play(host, "click characterMenu/trainingSeasonsButton", "until seasonRow(Clone)/levelText \"3\"",
-                "click seasonRow(Clone)/FreeCell/buttonReward", "until RewardNotification/rewardText \"100\"", "click battlePassMenu/TabSeasonTaskMenu/button",
-                "until taskItem(Clone)/taskCountText \"0/3\"", "click battlePassMenu/TabChestsPanel/button", "until ChestsPanel/freeCell/buttonOpen",
-                "click ChestsPanel/freeCell/buttonOpen", "wait 1");
+                "click seasonRow(Clone)/FreeCell/buttonReward", "until RewardNotification/rewardText \"100\"", "click battlePassMenu/TabSeasonTaskMenu",
+                "until taskItem(Clone)/taskCountText \"0/3\"", "click battlePassMenu/TabChestsPanel", "until freeCell/content/buttonOpen",
+                "click freeCell/content/buttonOpen", "wait 1");
 
             Assert.Contains("ExecuteCloudScript rewardSeason", output);
             Assert.Contains("ExecuteCloudScript rewardFreeChest", output);
@@ -193,7 +199,7 @@ namespace Tests
             using var host = new HostProcess();
             const string card = "offerCellsContainer/offerCell2(Clone)/";
 
-            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabOffer/button", "click shopMenu/TabOffer/button", "until TabOfferItems/cell/timerText",
+            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabOffer", "click shopMenu/TabOffer", "until TabOfferItems/cell/timerText",
                 "screen", "click shopMenu/offersShopButton", "until " + card + "buyButton", "screen", "click " + card + "buyButton", "wait 3");
             // The next launch's hub: the special offer first, then on coming back from the lobby the ad offer.
             var settings = JObject.Parse(host.ReadData("settings.json"));
@@ -218,7 +224,7 @@ namespace Tests
             using var host = new HostProcess();
             const string cell = "TabGameItems/itemRowsContainer/itemRow(Clone)/cell0/toggle";
 
-            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabGame/button", "click shopMenu/TabGame/button", "until " + cell,
+            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabGame", "click shopMenu/TabGame", "until " + cell,
                 "click " + cell, "click shopMenu/buyButton", "until premiumMenu/activateButton", "click premiumMenu/activateButton", "wait 3");
 
             Assert.Contains("Router: /character/shop/premium", output);
@@ -341,11 +347,11 @@ namespace Tests
             File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
             const string next = "click ChestOpenedMenu/rootPanel/nextButton";
 
-            var output = host.Play("until characterMenu/playButton", "click characterMenu/trainingSeasonsButton", "until battlePassMenu/TabChestsPanel/button",
-                "click battlePassMenu/TabChestsPanel/button", "until ChestsPanel/chest1/priceText \"6\"", "click ChestsPanel/chest1/buttonOpen",
+            var output = host.Play("until characterMenu/playButton", "click characterMenu/trainingSeasonsButton", "until battlePassMenu/TabChestsPanel",
+                "click battlePassMenu/TabChestsPanel", "until chest1/content/priceText \"6\"", "click chest1/content/buttonOpen",
                 "until ChestInfoNotification/unlockButton", "screen", "click ChestInfoNotification/unlockButton", "wait 1", "click ChestInfoNotification/openButton",
                 "until ChestOpenedMenu/rootPanel/nextButton", next, "until itemView/nameText", "screen", next, next, "until finalView/content", "screen", next,
-                "until ChestsPanel/chest1/priceText \"60\"", "click ChestsPanel/chest1/buttonOpen", "until ChestInfoNotification/openButton", "click ChestInfoNotification/openButton",
+                "until chest1/content/priceText \"60\"", "screen", "click chest1/content/buttonOpen", "until ChestInfoNotification/openButton", "click ChestInfoNotification/openButton",
                 "until InsufficientFundsConfirmation/titleText \"notEnoughGold\"", "click InsufficientFundsConfirmation/positiveButton", "until coinsShopMenu/TabGoldItems/GoldPack");
 
             Assert.Contains("ChestInfoNotification/reward1/nameText \"Seasons/Silver: 50-100\"", output);
@@ -355,6 +361,10 @@ namespace Tests
             Assert.Contains("ExecuteCloudScript openGameChest", output);
             Assert.Contains("ExecuteCloudScript buyGameChest", output);
             Assert.Contains("ExecuteCloudScript rewardGameChest", output);
+            // The second chest moved to the first slot: the emptied slot shows nothing, the closed chest no timer.
+            var slots = output.Split("> screen")[4];
+            Assert.DoesNotContain("chest2/content", slots);
+            Assert.DoesNotContain("chest1/content/timer", slots);
             var account = JArray.Parse(host.ReadData("playfab-store.json"))[0];
             Assert.Equal(20 - 6 + 2, (int)account["Currencies"]["GD"]);
             Assert.InRange((int)account["Currencies"]["SL"], 350, 400);

@@ -29,7 +29,7 @@ namespace Tests
 
             var first = host.Play(GuestToCreate.Concat(new[]
             {
-                "type characterEditorMenu/nameInput Bob", "click characterEditorMenu/saveButton", "until rulesMenu/nextButton"
+                "type characterEditorMenu/nameInput Bob", "click characterEditorMenu/saveButton", "until contentPanel/nextButton"
             }).ToArray());
             var next = host.Play("until characterMenu/playerNameText \"Bob\"");
 
@@ -78,17 +78,19 @@ namespace Tests
             UntilShown("characterEditorMenu/saveButton [button]");
             // The character screen's settings button pushes this route with the account tab.
             Host.Run(() => Object.FindObjectOfType<Router>().Clear("/character/settings", SettingsMenu.CreateArguments(true)));
-            UntilShown("settingsMenu/logoutButton [button]");
+            UntilShown("settingsMenu/accountTab [button]");
+            Host.Execute("click settingsMenu/accountTab");
+            UntilShown("account/logoutButton [button]");
             Assert.DoesNotContain("linkGoogleButton", Host.Screen());
 
-            Host.Execute("click settingsMenu/addMimicryAccountButton");
+            Host.Execute("click account/addMimicryAccountButton");
             Host.Execute("type addMimicryConfirmation/emailField bo@mail.test");
             Host.Execute("type addMimicryConfirmation/passwordField secret1");
             Host.Execute("click addMimicryConfirmation/addButton");
             Until(() => UserService.AuthMethod == AuthMethod.Mimicry && !Host.Screen().Contains("addMimicryConfirmation/addButton"));
             Assert.Equal("", UserService.GuestId);
 
-            Host.Execute("click settingsMenu/logoutButton");
+            Host.Execute("click account/logoutButton");
             Host.Execute("click DefaultConfirmation/positiveButton");
             UntilShown("authMenu/guestButton [button]");
             Assert.Equal(AuthMethod.None, UserService.AuthMethod);
@@ -101,8 +103,9 @@ namespace Tests
             Host.Execute("click authMimicryMenu/loginButton");
             UntilShown("characterEditorMenu/saveButton [button]");
             Host.Run(() => Object.FindObjectOfType<Router>().Clear("/character/settings", SettingsMenu.CreateArguments(true)));
-            UntilShown("settingsMenu/deleteAccountButton [button]");
-            Host.Execute("click settingsMenu/deleteAccountButton");
+            UntilShown("settingsMenu/accountTab [button]");
+            Host.Execute("click settingsMenu/accountTab");
+            Host.Execute("click account/deleteAccountButton");
             Host.Execute("click DefaultConfirmation/positiveButton");
             UntilShown("authMenu/guestButton [button]");
             Assert.DoesNotContain("bo@mail.test", File.ReadAllText(Path.Combine(DataFolder, "playfab-store.json")));
@@ -118,10 +121,15 @@ namespace Tests
             File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
 
             var banned = host.Play("until BanAlert/userIdText", "screen", "click BanAlert/infoButton", "until DefaultAlert/messageText \"banInfo\"");
+            var until = DateTime.UtcNow.AddDays(3);
+            store[0]["BannedUntil"] = until;
+            File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
+            var dated = host.Play("until BanAlert/expiresText", "screen");
 
-            // A ban with no end reads as DateTime.MinValue, for which BanAlert hides the expiry.
-            Assert.Matches("BanAlert/expiresText \"[^\"]*0001", banned);
+            // A ban with no end reads as DateTime.MinValue, for which BanAlert hides the expiry; a dated ban shows it.
+            Assert.DoesNotContain("BanAlert/expiresText", banned);
             Assert.Contains("BanAlert/userIdText \"UID: " + store[0]["PlayFabId"], banned);
+            Assert.Matches("BanAlert/expiresText \"[^\"]*" + until.Year, dated);
 
             using var outdated = new HostProcess();
             Directory.CreateDirectory(outdated.DataFolder);

@@ -80,11 +80,15 @@ namespace Tests
                 "click preloadingMenu/rateUsButton",
                 "screen",
                 "click preloadingMenu/rulesButton",
-                "until rulesMenu/contentText \"Rules/Tasks\"",
+                "until contentPanel/contentText \"Rules/Tasks\"",
                 "click rulesMenu/backButton",
                 "click preloadingMenu/settingsButton",
                 "until settingsMenu/soundsSlider [slider 6400]",
-                "screen");
+                "select settingsMenu/qualityDropdown 2",
+                "screen",
+                "click settingsMenu/mapperButton",
+                "click mapperHandler/save",
+                "until Notification/messageText \"savesChanged\"");
 
             var screens = output.Split("> screen");
             Assert.DoesNotContain("Alert/", screens[1]);
@@ -92,6 +96,8 @@ namespace Tests
             Assert.Contains("preloadingMenu/rateUsAlert/closeButton [button]", screens[2]);
             Assert.Contains("Router: /preloading/settings", output);
             Assert.DoesNotContain("Confirmation/", screens[3]);
+            Assert.Contains("settingsMenu/qualityDropdown [dropdown 2 \"High\"]", screens[3]);
+            Assert.DoesNotContain("accountTab", screens[3]);
         }
 
         [Fact]
