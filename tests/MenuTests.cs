@@ -80,9 +80,15 @@ namespace Tests
         {
             using var host = new HostProcess();
             const string cell = "Items/itemRowsContainer/itemRow(Clone)/cell";
+            host.Play(SignedIn);
+            var account = JArray.Parse(host.ReadData("playfab-store.json"));
+            account[0]["Currencies"]["GD"] = 40;
+            File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), account.ToString());
+            const string next = "click ChestOpenedMenu/rootPanel/nextButton";
 
-            var output = Play(host, "click characterMenu/shopButton", "until shopMenu/TabChest", "click shopMenu/TabChest", "until TabChest" + cell + "0/toggle",
-                "click TabChest" + cell + "0/toggle", "click shopMenu/buyButton", "until ChestInfoNotification/priceText \"20\"", "click ChestInfoNotification/closeButton",
+            var output = host.Play("until characterMenu/shopButton", "click characterMenu/shopButton", "until shopMenu/TabChest", "click shopMenu/TabChest",
+                "until TabChest" + cell + "0/toggle", "click TabChest" + cell + "0/toggle", "click shopMenu/buyButton", "until ChestInfoNotification/priceText \"20\"",
+                "click ChestInfoNotification/openButton", "until ChestOpenedMenu/rootPanel/nextButton", next, "wait 1", next, "wait 1", next, "wait 1", next, "wait 1",
                 "click shopMenu/TabHat",
                 "until TabHat" + cell + "0/toggle", "click TabHat" + cell + "0/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
                 "click purchaseConfirmation/positiveButton", "until Notification/messageText \"purchaseSucceed\"", "screen", "click shopMenu/TabSuit",
@@ -95,9 +101,11 @@ namespace Tests
             var bought = output.Substring(0, output.IndexOf("> click shopMenu/TabSuit", StringComparison.Ordinal));
             bought = bought.Substring(bought.LastIndexOf("> screen", StringComparison.Ordinal));
             var store = host.ReadData("playfab-store.json");
-            Assert.Contains("characterMenu/coinsPanel/goldAmountText \"0\"", bought);
+            // The shop's chest opens at once (40 - 20 + its 2 gold), then the hat takes 20.
+            Assert.InRange((int)JArray.Parse(store)[0]["Currencies"]["SL"], 300 + 50, 300 + 100);
+            Assert.Contains("characterMenu/coinsPanel/goldAmountText \"2\"", bought);
             Assert.DoesNotContain("shopMenu/buyButton", bought);
-            Assert.Contains("\"GD\":0", store);
+            Assert.Contains("\"GD\":2", store);
             Assert.Contains("\"ItemId\":\"Cowboy\"", store);
             Assert.Contains("SkinController: Skins: Shirt, Jeans, Sneakers, Cowboy", output);
             Assert.DoesNotContain("\"ItemId\":\"Fast\"", store);

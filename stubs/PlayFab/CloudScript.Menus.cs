@@ -269,7 +269,11 @@ namespace PlayFab
             var currency = Str(Obj(request.GetValueOrDefault("price")), "currency") ?? "";
             var price = Obj(premiumPrices ?? item.GetValueOrDefault("VirtualCurrencyPrices")).GetValueOrDefault(currency) ?? throw Error("Invalid input parameters: price");
             Pay(account, currency, Int(price));
-            return new JsonObject { ["rewards"] = new JsonArray { Grant(account, Reward("Skin", 1, itemId)) }, ["token"] = Token() };
+            // A chest sold in the shop opens at once: the answer carries its rolled rewards.
+            var reward = ChestConfig(itemId).ContainsKey("type")
+                ? new JsonObject { ["type"] = "Chest", ["id"] = itemId, ["amount"] = 1, ["rewards"] = RollChest(account, itemId) }
+                : Grant(account, Reward("Skin", 1, itemId));
+            return new JsonObject { ["rewards"] = new JsonArray { reward }, ["token"] = Token() };
         }
 
         private static object RewardSeason(Account account, object args)
@@ -370,12 +374,18 @@ namespace PlayFab
             {
                 throw Error("Chest is not opened");
             }
+            var rewards = RollChest(account, Str(chest, "type"));
+            SetChestStatus(chest, free ? "Opening" : "Rewarded");
+            return rewards;
+        }
+
+        private static JsonArray RollChest(Account account, string type)
+        {
             var rewards = new JsonArray();
-            foreach (var config in (ChestConfig(Str(chest, "type")).GetValueOrDefault("rewards") as JsonArray ?? new JsonArray()).Cast<JsonObject>())
+            foreach (var config in (ChestConfig(type).GetValueOrDefault("rewards") as JsonArray ?? new JsonArray()).Cast<JsonObject>())
             {
                 Roll(account, config, rewards);
             }
-            SetChestStatus(chest, free ? "Opening" : "Rewarded");
             return rewards;
         }
 
