@@ -126,8 +126,8 @@ namespace Host
             }
             var line = Child(prefabs, "TaskLine");
             var task = line.AddComponent<ElteVan.Mimicry.UI.Game.Tasks.TaskInfo>();
-            Set(task, "textMesh", line.AddComponent<TMPro.TextMeshProUGUI>());
-            Set(task, "localize", line.AddComponent<I2.Loc.Localize>());
+            Set(task, "textMesh", line.GetComponent<TMPro.TextMeshProUGUI>());
+            Set(task, "localize", line.GetComponent<I2.Loc.Localize>());
             var panel = Child(canvas, nameof(TaskPanel)).AddComponent<TaskPanel>();
             Set(panel, "taskInfoPrefab", task);
             Set(panel, "fakeTasksPrefab", Child(prefabs, "FakeTasks"));

@@ -161,6 +161,7 @@ namespace Host
             else
             {
                 Set(Get<SearchingGameView>(game, "view"), "collectedImages", cells.Select(x => Own<DetectedCellView>(view, "Slot" + x.name)).ToArray());
+                Set(Get<Component>(game, "animations"), "view", Get<SearchingGameView>(game, "view"));
             }
             Mine(game);
         }
