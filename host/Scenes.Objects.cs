@@ -78,6 +78,7 @@ namespace Host
         /// </summary>
         private static void BuildObjects(GameObject managers, GameObject level, ElteVan.Mimicry.Game.Levels.SceneType map)
         {
+            Child(managers, nameof(MaterialManager)).AddComponent<MaterialManager>();
             foreach (var character in managers.GetComponentsInChildren<UltimateCharacterLocomotion>(true))
             {
                 Child(character.gameObject, "Marker").AddComponent<Marker>();

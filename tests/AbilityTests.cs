@@ -78,7 +78,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G41_AidStationHoldsTheHumanStillAndHealsItToFull()
+        public void G41_AidStationHoldsTheHumanStillAndHealsItToFullAndTheRadioRoomStartsItsRadio()
         {
             StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
             OthersLoad();
@@ -88,6 +88,9 @@ namespace Tests
             Host.Wait(3.5f);
             Assert.Equal(Local.Health.HealthAttribute.MaxValue, Local.Health.HealthAttribute.Value);
             Assert.False(Local.CharacterLocomotion.IsAbilityTypeActive<StopMovement>());
+
+            Host.Run(() => Local.CharacterLocomotion.SetPosition(GameObject.Find("RadioRoom").transform.position));
+            Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<RadioVoice>(), 1);
         }
 
         [Fact]
