@@ -233,6 +233,7 @@ namespace Host
             if (!bot)
             {
                 abilities.Add(new Opsive.UltimateCharacterController.Character.Abilities.Interact());
+                character.AddComponent<UltimateCharacterLocomotionHandler>();
             }
             locomotion.Abilities = abilities.ToArray();
             character.AddComponent<AttributeManager>();
