@@ -169,6 +169,7 @@ namespace Host
             var lockPanel = Child(door, "LockPanel");
             lockPanel.AddComponent<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Traits.PunInteractableMonitor>();
             Set(doorLock, "panels", new[] { lockPanel.AddComponent<DoorLockPanel>() });
+            lockPanel.GetComponent<DoorLockPanel>().Targets = new MonoBehaviour[] { doorLock };
             Child(level, "MonsterWall").AddComponent<MonsterWall>();
             AidStation(level);
             MonsterTokens(managers, level);

@@ -274,7 +274,10 @@ namespace Host
                 Trigger<BoxCollider>(part).size = name == "outerTrigger" ? new Vector3(14, 4, 14) : new Vector3(6, 4, 6);
                 Set(zone, name, part.AddComponent<TriggerZone>());
             }
-            Set(zone, "doors", new[] { Child(room, "Door").AddComponent<Switch>() });
+            var door = Child(room, "Door").AddComponent<Switch>();
+            door.transform.localPosition = new Vector3(0, 0, 5);
+            Set(zone, "doors", new[] { door });
+            Set(Trigger<BoxCollider>(Child(door.gameObject, "Trigger")).gameObject.AddComponent<SwitchTrigger>(), "switch", door);
         }
 
         /// <summary>

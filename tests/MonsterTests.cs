@@ -110,10 +110,11 @@ namespace Tests
         [Fact]
         public void G44_HumanLocksTheDoorForItsSevenSeconds()
         {
-            StartTasks();
+            StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
+            OthersLoad();
             var door = UnityEngine.Object.FindObjectOfType<ElteVan.Mimicry.Objects.Doors.DoorLock>();
             var trigger = door.GetComponentInChildren<ElteVan.Mimicry.Objects.Doors.SwitchTrigger>();
-            Host.Run(() => ((IInteractableTarget)door).Interact(Spawn.GetBots()[0].GameObject));
+            InteractAt(door.GetComponentInChildren<ElteVan.Mimicry.Objects.Doors.DoorLockPanel>());
             Until(() => !trigger.enabled);
             Host.Wait(6);
             Assert.False(trigger.enabled);

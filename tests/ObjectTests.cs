@@ -115,7 +115,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G44_RoomShowsItsInsidesThroughTheOpenDoorOrFromInside()
+        public void G44_RoomShowsItsInsidesThroughTheDoorItsVisitorOpensOrFromInside()
         {
             StartTasks(SceneType.School);
             var me = Spawn.GetLocalCharacter().GameObject.transform;
@@ -126,9 +126,9 @@ namespace Tests
             Assert.False(inside.enabled);
             Walk(me, room.position + new UnityEngine.Vector3(5, 0, 0));
             Assert.False(inside.enabled);
-            Host.Run(() => door.Open());
-            Assert.True(inside.enabled);
-            Host.Run(() => door.Close());
+            Walk(me, door.transform.position);
+            Until(() => inside.enabled, 1);
+            Walk(me, room.position + new UnityEngine.Vector3(5, 0, 0));
             Until(() => door.state == SwitchState.CLOSED, 5);
             Assert.False(inside.enabled);
             Walk(me, room.position);
