@@ -147,6 +147,16 @@ namespace Host
             {
                 Set(victory, term, new I2.Loc.LocalizedString { mTerm = "Victory/" + term });
             }
+            var end = canvas.GetComponentInChildren<EndRoundScreen>(true);
+            Set(end, "showTime", 3);
+            foreach (var term in new[] { "deathTextHuman", "deathTextMonster", "deathTextSuicide", "deathTextExecute", "escaped" })
+            {
+                Set(end, term, new I2.Loc.LocalizedString { mTerm = "EndRound/" + term });
+            }
+            foreach (var statistics in canvas.GetComponentsInChildren<StatisticsScreen>(true))
+            {
+                Get<NewGameChest>(statistics, "newChest").fullPanel.SetActive(false);
+            }
         }
     }
 }

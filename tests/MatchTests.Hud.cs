@@ -91,7 +91,9 @@ namespace Tests
             Host.FixedStep = false;
             UntilShown("StatisticsScreen/cell4/playerName \"Bot3\"");
             // The last match's reward holds the chest bar, whose top is the Gold chest's XP plus 400.
-            Until(() => Scenes.Get<NewGameChest>(Object.FindObjectOfType<StatisticsScreen>(), "newChest").slider.maxValue == 1400);
+            var chest = Scenes.Get<NewGameChest>(Object.FindObjectOfType<StatisticsScreen>(), "newChest");
+            Until(() => chest.slider.maxValue == 1400);
+            Assert.False(chest.fullPanel.activeSelf);
             Host.FixedStep = true;
             UntilShown("teamMenu/");
         }

@@ -39,6 +39,7 @@ namespace Tests
             Until(() => killer.IsExecuted(out var executioner) && executioner.IsLocal);
             var effect = global::Host.Scenes.Get<ParticleSystem>(killerCharacter.GameObject.GetComponent<ExecutionHandler>(), "executionEffect");
             Assert.True(effect.gameObject.activeSelf);
+            UntilShown("EndRoundScreen/message \"EndRound/deathTextHuman\"", 5);
         }
 
         [Fact]
