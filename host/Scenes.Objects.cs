@@ -129,6 +129,7 @@ namespace Host
             foreach (var box in pickups)
             {
                 Trigger<CapsuleCollider>(box.gameObject);
+                Point(level.transform.Find("PatrolPoints").gameObject, box.transform.position + new Vector3(0, 0, -2));
             }
             Row(level.GetComponentsInChildren<ElteVan.Mimicry.Objects.Weapons.WeaponHolder>(true), -33, 6, 20);
             Row(level.GetComponentsInChildren<Hatch>(true), -60, 0, 0);

@@ -78,8 +78,7 @@ namespace Tests
             });
             Until(() => task.state == GameTaskState.DoFirstAction, 20);
             Assert.False(bot.ItemController.HasAnyTaskItem());
-            // The stations free for it may be claimed by other bots first: a bot plays one.
-            Until(() => Spawn.GetBots().Any(x => x.MiniGameAbility.Playing), 90);
+            Until(() => bot.MiniGameAbility.Playing, 90);
             Assert.Contains(Object.FindObjectsOfType<ActionSubtaskLocation>(), x => x.State == ActionSubtaskState.InProgress);
         }
 
