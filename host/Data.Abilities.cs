@@ -10,8 +10,8 @@ namespace Host
         /// </summary>
         public class AbilityItems
         {
-            public ItemDefinitionBase AidKit = Asset<ItemDefinitionBase>("AidKit", _ => { });
-            public ItemDefinitionBase EnergyDrink = Asset<ItemDefinitionBase>("EnergyDrink", _ => { });
+            public ItemDefinitionBase AidKit = Asset<Opsive.UltimateCharacterController.Inventory.ItemType>("AidKit", _ => { });
+            public ItemDefinitionBase EnergyDrink = Asset<Opsive.UltimateCharacterController.Inventory.ItemType>("EnergyDrink", _ => { });
             public Opsive.UltimateCharacterController.Inventory.ItemType[] Weapons = WeaponItems();
             public ItemDefinitionBase Flamethrower => Weapons[2];
             public ItemDefinitionBase Pistol => Weapons[0];

@@ -118,7 +118,7 @@ namespace Host
         }
 
         /// <summary>
-        /// An aid station on the map.
+        /// An aid station on the map, and an aid kit and an energy drink to pick up beside it.
         /// </summary>
         private static void AidStation(GameObject level)
         {
@@ -127,6 +127,16 @@ namespace Host
             station.AddComponent<PhotonView>();
             station.AddComponent<CapsuleCollider>();
             station.AddComponent<AidKit>();
+            foreach (var (item, z) in new[] { (abilityItems.AidKit, 5), (abilityItems.EnergyDrink, -5) })
+            {
+                var pickup = Child(level, item.name + "Pickup");
+                pickup.transform.position = new Vector3(-25, 0, z);
+                pickup.AddComponent<PhotonView>();
+                pickup.AddComponent<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>()
+                    .SetItemDefinitionAmounts(new[] { new Opsive.UltimateCharacterController.Inventory.ItemDefinitionAmount(item, 1) });
+                Set(pickup.AddComponent<PickupInteractable>(), "showCount", true);
+                Trigger<CapsuleCollider>(pickup);
+            }
         }
     }
 }

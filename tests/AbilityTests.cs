@@ -67,14 +67,19 @@ namespace Tests
         }
 
         [Fact]
-        public void G41_InventoryShowsThePickedUpAidKitAndItsKeyUsesIt()
+        public void G41_InventoryShowsThePickedUpAidKitAndDrinkAndTheirKeysUseThem()
         {
-            StartTasks();
+            StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
+            OthersLoad();
             Host.Run(() => Local.Health.Damage(100));
-            Host.Run(() => Local.ItemController.AddItem(Item("AidKit")));
+            InteractAt(GameObject.Find("AidKitPickup").transform);
+            InteractAt(GameObject.Find("EnergyDrinkPickup").transform);
             Assert.Contains("Inventory/Cell0/countText \"1/3\"", Host.Screen());
+            Assert.Contains("Inventory/Cell1/countText \"1/3\"", Host.Screen());
             Host.Execute("press UseItem1");
             Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<UseAidKit>());
+            Host.Execute("press UseItem2");
+            Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<UseEnergyDrink>());
         }
 
         [Fact]
