@@ -150,8 +150,8 @@ namespace Tests
             var name = global::Host.Scenes.Get<TMPro.TMP_Text>(other.GameObject.GetComponentInChildren<ElteVan.Mimicry.UI.Game.Character.PlayerInfo>(), "nameText");
             Host.Run(() =>
             {
-                Local.GameObject.transform.SetPositionAndRotation(Vector3.zero, Quaternion.identity);
-                other.GameObject.transform.position = new Vector3(0, 0, 3);
+                Local.GameObject.transform.SetPositionAndRotation(new Vector3(40, 0, -40), Quaternion.identity);
+                other.GameObject.transform.position = new Vector3(40, 0, -37);
             });
             Until(() => lookAt.IsActive, 2);
             Assert.Equal(other.PhotonView, lookAt.RemoteCharacter);

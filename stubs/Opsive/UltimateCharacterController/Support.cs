@@ -1,5 +1,7 @@
-// Opsive UCC camera, layers, math, UI monitor and networking hooks stand-in — plain stand-in: values kept, no rendering or networking of its own.
+// Opsive UCC camera, layers, math, UI monitor and networking hooks stand-in — plain stand-in: values kept, no rendering or
+// networking of its own; the camera follows its character's look source.
 using System;
+using System.Linq;
 using Opsive.Shared.Game;
 using UnityEngine;
 
@@ -7,6 +9,22 @@ namespace Opsive.UltimateCharacterController.Camera
 {
     public class CameraController : MonoBehaviour
     {
+        public GameObject Character { get; set; }
+
+        // Looks from the followed character's look source; with none given, the local player's character.
+        private void LateUpdate()
+        {
+            if (Character == null)
+            {
+                Character = FindObjectsOfType<Opsive.UltimateCharacterController.Character.UltimateCharacterLocomotion>()
+                    .FirstOrDefault(x => x.LookSource != null && x.GetComponent<Photon.Pun.PhotonView>() is { IsMine: true })?.gameObject;
+            }
+            var look = Character != null ? Character.GetComponent<Opsive.UltimateCharacterController.Character.UltimateCharacterLocomotion>().LookSource : null;
+            if (look != null)
+            {
+                transform.SetPositionAndRotation(look.LookPosition(), Quaternion.LookRotation(look.LookDirection(false)));
+            }
+        }
     }
 
     public class AimAssist : MonoBehaviour
