@@ -50,6 +50,7 @@ namespace Host
         private static void RegisterMatch()
         {
             SceneManager.RegisterBuilder(SceneType.Loading.GetPrimarySceneName(), _ => Create<Loading>("Loading", Root("Canvas").transform));
+            Respawner.SpawnPointPlacement = (ref Vector3 position, ref Quaternion rotation) => SpawnPointManager.GetPlacement(SpawnPointManager.GetRandomGrouping(), true, ref position, ref rotation);
             foreach (var map in MapExtension.scenes)
             {
                 SceneManager.RegisterBuilder(map.GetPrimarySceneName(), _ => BuildMap(map));
@@ -241,6 +242,10 @@ namespace Host
             Set(character.AddComponent<MimicryHealth>(), "isAI", bot);
             character.AddComponent<ItemController>();
             character.AddComponent<SkillController>();
+            var respawner = character.AddComponent<Respawner>();
+            Set(respawner, "m_PositioningMode", Respawner.SpawnPositioningMode.SpawnPoint);
+            Set(respawner, "m_ScheduleRespawnOnDeath", name == "BotDeathmatch");
+            character.AddComponent<PunRespawnerMonitor>();
             SkinSlots(character, SkinManager.Instance);
             var speaker = Child(character, "Speaker");
             speaker.AddComponent<AudioSource>();

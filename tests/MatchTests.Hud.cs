@@ -1,6 +1,7 @@
 using System.Linq;
 using ElteVan.Mimicry.Game;
 using ElteVan.Mimicry.Game.Reports;
+using ElteVan.Mimicry.Game.Spawn;
 using Host;
 using ElteVan.Mimicry.Game.Levels;
 using ElteVan.Mimicry.Game.Modes;
@@ -37,17 +38,45 @@ namespace Tests
             Assert.Single(Object.FindObjectsOfType<MonsterTokenInteractable>());
             UntilShown("DeathmatchMonitor/timerEndText \"4:5");
 
-            var pickup = holders[0].GetComponentInChildren<ItemPickupBase>();
-            Host.Run(() => pickup.DoItemPickup(local.GameObject, local.GameObject.GetComponent<InventoryBase>(), 0, true, true));
-            var bot = Spawn.GetBots()[0];
-            Host.Run(() => bot.Health.Damage(10000, bot.Position, Vector3.zero, 0, local.GameObject));
+            var bot = Shoot(holders[0].GetComponentInChildren<ItemPickupBase>());
             UntilShown("DeathmatchPanel/killMessagePrefab(Clone)/victimText \"Bot0\"");
+            var points = Object.FindObjectsOfType<ElteVan.Mimicry.Game.Spawn.SpawnPoint>().Select(point => point.transform.position).ToArray();
+            Until(() => bot.IsAlive(), 5);
+            Assert.Contains(points, point => Vector3.Distance(point, bot.Position) < 1);
+            Host.Run(() => local.Health.Damage(10000));
+            UntilShown("EndRoundScreen/message \"EndRound/deathTextSuicide\"", 5);
+            Until(() => local.IsAlive(), 5);
+            Assert.Contains(points, point => Vector3.Distance(point, local.Position) < 1);
 
             Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.RestartTimer("DeathmatchPhase", 2));
             UntilFinished(FinishReason.HumansDead);
             UntilShown("StatisticsDeathmatchScreen/timerText");
         }
     
+        /// <summary>
+        /// The local player takes the weapon at its pickup by Action, then fires at the first bot,
+        /// placed ahead of it away from the spawn points, until it dies.
+        /// </summary>
+        private SpawnedCharacter Shoot(Component pickup)
+        {
+            var local = Spawn.GetLocalCharacter();
+            InteractAt(pickup);
+            Until(() => local.ItemController.GetActiveWeapon() != null, 2);
+            var bot = Spawn.GetBots()[0];
+            Host.Run(() =>
+            {
+                local.GameObject.transform.position = new Vector3(40, 0, -40);
+                bot.GameObject.transform.position = new Vector3(40, 0, -37);
+            });
+            Until(() =>
+            {
+                Host.Run(() => local.GameObject.transform.rotation = Quaternion.LookRotation(bot.Position - local.Position));
+                Host.Execute("press Fire1");
+                return !bot.IsAlive();
+            }, 5);
+            return bot;
+        }
+
         [Fact]
         public void G46_MonitorsFlashTheMonsterFormAndTheFreezingAndCountDownTheEscape()
         {

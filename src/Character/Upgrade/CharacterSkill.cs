@@ -60,7 +60,7 @@ namespace ElteVan.Mimicry.Character.Upgrade
 		{
 			// Read from the owner once. If none is found, the next call tries again.
 			if (skills == null)
-				skills = photonView.Owner.GetSkills();
+				skills = photonView.Owner?.GetSkills();
 
 			var character = type == CharacterType.Human ? skills?.human : skills?.monster;
 			

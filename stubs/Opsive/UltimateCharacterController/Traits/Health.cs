@@ -1,4 +1,5 @@
-// Opsive UCC health, respawner and interactable stand-in — plain stand-in: health arithmetic over the attribute, with damage/heal/death/respawn events.
+// Opsive UCC health, respawner and interactable stand-in — plain stand-in: health arithmetic over the attribute, with
+// damage/heal/death/respawn events; a respawn places the character at a spawn point.
 using System.Linq;
 using Opsive.Shared.Events;
 using Opsive.UltimateCharacterController.Audio;
@@ -100,6 +101,14 @@ namespace Opsive.UltimateCharacterController.Traits
 
     public class Respawner : MonoBehaviour
     {
+        public enum SpawnPositioningMode { None, SpawnPoint }
+
+        public delegate bool Placement(ref Vector3 position, ref Quaternion rotation);
+
+        // The spawn points' placement: the game keeps its own spawn point manager, which the host names here.
+        public static Placement SpawnPointPlacement;
+
+        [SerializeField] protected SpawnPositioningMode m_PositioningMode;
         [SerializeField] protected bool m_ScheduleRespawnOnDeath;
         [SerializeField] protected float m_MinRespawnTime = 2;
         [SerializeField] protected float m_MaxRespawnTime = 2;
@@ -122,7 +131,17 @@ namespace Opsive.UltimateCharacterController.Traits
             }
         }
 
-        public void Respawn() => Respawn(transform.position, transform.rotation, false);
+        /// <summary>
+        /// The owner's respawn: at a spawn point in that mode, told to the other clients through the network monitor.
+        /// </summary>
+        public void Respawn()
+        {
+            var position = transform.position;
+            var rotation = transform.rotation;
+            var change = m_PositioningMode == SpawnPositioningMode.SpawnPoint && SpawnPointPlacement != null && SpawnPointPlacement(ref position, ref rotation);
+            Respawn(position, rotation, change);
+            GetComponent<Opsive.UltimateCharacterController.Networking.Traits.INetworkRespawnerMonitor>()?.Respawn(position, rotation, change);
+        }
 
         public virtual void Respawn(Vector3 position, Quaternion rotation, bool transformChange)
         {
