@@ -7,7 +7,6 @@ using ElteVan.Mimicry.Objects.Weapons;
 using ElteVan.Mimicry.User.PlayFab.Events;
 using ElteVan.Mimicry.Utility;
 using ElteVan.Mimicry.Utility.Events;
-using Opsive.UltimateCharacterController.Inventory;
 using Opsive.UltimateCharacterController.Objects.CharacterAssist;
 using UnityEngine;
 using Xunit;
@@ -26,11 +25,8 @@ namespace Tests
             UntilPhase(GamePhase.Tasks);
             var toasts = 0;
             var subscription = EventBus.Subscribe<PlayerRewarded>(_ => toasts++);
-            var local = Spawn.GetLocalCharacter();
-            var pickup = Object.FindObjectsOfType<WeaponHolder>().First(holder => holder.IsActiveWeapon).GetComponentInChildren<ItemPickupBase>();
-            Host.Run(() => pickup.DoItemPickup(local.GameObject, local.GameObject.GetComponent<InventoryBase>(), 0, true, true));
+            Shoot(Object.FindObjectsOfType<WeaponHolder>().First(holder => holder.IsActiveWeapon).GetComponentInChildren<ItemPickupBase>());
             var bots = Spawn.GetBots();
-            Host.Run(() => bots[0].Health.Damage(10000, bots[0].Position, Vector3.zero, 0, local.GameObject));
             Host.Run(() => bots[1].Health.Damage(10000));
 
             Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.RestartTimer("DeathmatchPhase", 2));
