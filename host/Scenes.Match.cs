@@ -167,7 +167,11 @@ namespace Host
             canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
             BuildMonsterLevel(managers, level, map);
             InventoryUI(canvas);
+            Rows(canvas);
             SettingsOptions(canvas);
+            RouterMenus(router.transform);
+            Mapper(canvas);
+            GameControls(canvas);
             MiniGames(canvas, map, tasks);
             BuildObjects(managers, level, map);
             BuildMatchHud(managers, level, canvas);

@@ -196,7 +196,7 @@ namespace Host
         }
 
         /// <summary>
-        /// The router's menus as both menu scenes ("UI" and the offline "PreloadingUI") hold them:
+        /// The router's menus as the menu scenes ("UI" and the offline "PreloadingUI") and the match hold them:
         /// popups closed, the settings' sliders over their ranges, the rules' pages.
         /// </summary>
         private static void RouterMenus(Transform router)
@@ -213,9 +213,12 @@ namespace Host
                 Get<Slider>(settings, volume).maxValue = 6400;
             }
             Get<Slider>(settings, "ageSlider").maxValue = 18;
-            var rules = router.GetComponentInChildren<RulesMenu>(true);
-            Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
-            Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
+            // The match's router (pause menu, settings) holds no rules.
+            if (router.GetComponentInChildren<RulesMenu>(true) is { } rules)
+            {
+                Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
+                Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
+            }
         }
 
         /// <summary>

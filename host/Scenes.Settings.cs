@@ -30,6 +30,43 @@ namespace Host
             }
         }
 
+        private static readonly (string, Vector3)[] MapControls =
+        {
+            ("joystick", new Vector3(200, 200, 0)), ("useButton", new Vector3(1700, 200, 0)), ("crouchButton", new Vector3(1700, 400, 0))
+        };
+
+        /// <summary>
+        /// A layout control of type T at its place, by its id.
+        /// </summary>
+        private static T MapControl<T>(GameObject parent, (string, Vector3) control) where T : MapElement
+        {
+            var rect = Child(parent, control.Item1).AddComponent<RectTransform>();
+            rect.position = control.Item2;
+            var element = rect.gameObject.AddComponent<T>();
+            element.Id = control.Item1;
+            Set(element, "rectTransform", rect);
+            return element;
+        }
+
+        /// <summary>
+        /// The match's controls that a saved layout moves: the match's GameMapLoader loads them from the
+        /// mapper's default preset and the saved layouts, and the settings reload it.
+        /// </summary>
+        private static void GameControls(GameObject canvas)
+        {
+            var mapper = Get<UIMapper>(Get<UIMapperHandler>(canvas.GetComponentInChildren<UIMapperMenu>(true), "mapperHandler"), "mapper");
+            var controls = Child(canvas, "Controls");
+            var game = controls.AddComponent<GameMapLoader>();
+            var loader = Get<MapLoader>(game, "loader");
+            Set(loader, "defaultPreset", Get<MapPreset>(Get<MapLoader>(mapper, "loader"), "defaultPreset"));
+            Set(loader, "elements", MapControls.Select(control => (MapElement)MapControl<MapGameElement>(controls, control)).ToArray());
+            Set(game, "joystick", controls.transform.Find("joystick").GetComponent<RectTransform>());
+            foreach (var settings in canvas.GetComponentsInChildren<SettingsMenu>(true))
+            {
+                Set(settings, "mapLoader", game);
+            }
+        }
+
         /// <summary>
         /// The layout mapper: its controls (each dragged by the pointer) under the mapper's element
         /// parent, the loader's default preset, and one loader and handler that the settings menu
@@ -42,17 +79,12 @@ namespace Host
             var mapper = Get<UIMapper>(handler, "mapper");
             var loader = Get<MapLoader>(mapper, "loader");
             var parent = Get<RectTransform>(mapper, "elementsParent");
-            var controls = new[] { ("joystick", new Vector3(200, 200, 0)), ("useButton", new Vector3(1700, 200, 0)), ("crouchButton", new Vector3(1700, 400, 0)) };
+            var controls = MapControls;
             Set(loader, "elements", controls.Select(control =>
             {
-                var go = Child(parent.gameObject, control.Item1);
-                var rect = go.AddComponent<RectTransform>();
-                rect.position = control.Item2;
-                var element = go.AddComponent<MapEditorElement>();
-                element.Id = control.Item1;
-                Set(element, "rectTransform", rect);
-                var dragging = go.AddComponent<ElteVan.Mimicry.MiniGames.UIDragging>();
-                Set(dragging, "Target", rect);
+                var element = MapControl<MapEditorElement>(parent.gameObject, control);
+                var dragging = element.gameObject.AddComponent<ElteVan.Mimicry.MiniGames.UIDragging>();
+                Set(dragging, "Target", element.GetComponent<RectTransform>());
                 Set(element, "dragging", dragging);
                 return (MapElement)element;
             }).ToArray());

@@ -149,6 +149,19 @@ namespace Tests
             UntilShown("Notification/messageText \"userReported\"");
             UntilShown("pauseMenu/playerCell1/reportText \"1/3\"");
             Assert.DoesNotContain("playerCell1/addFriendButton", Host.Screen());
+            Host.Execute("click pauseMenu/settingsButton");
+            UntilShown("settingsMenu/mapperButton [button]");
+            Host.Execute("click settingsMenu/mapperButton");
+            UntilShown("mapperHandler/buttonB [button]");
+            Host.Execute("click mapperHandler/buttonB");
+            Host.Wait(1);
+            Host.Execute("drag elementsParent/useButton -300 100 1 2");
+            Host.Execute("click mapperHandler/save");
+            var use = GameHost.Find("Controls/useButton").transform;
+            Until(() => Vector3.Distance(use.position, new Vector3(1400, 300, 0)) < 1, 5);
+            Host.Execute("click settingsMenu/mapperBackButton");
+            Host.Execute("click settingsMenu/backButton");
+            Until(() => !Host.Screen().Contains("settingsMenu/"), 2);
 
             Host.Execute("click pauseMenu/resumeButton");
             Host.Wait(0.2f);
