@@ -31,7 +31,8 @@ namespace Tests
         public void G44_LootPlacesTheWeaponsForFiveCharactersAndABotPicksOneUp()
         {
             var bot = StartTasks(SceneType.PolarBase);
-            var pickups = UnityEngine.Object.FindObjectsOfType<PickupInteractable>().Where(x => x.gameObject.activeInHierarchy).Select(x => x.GetComponent<PunItemPickup>()).ToArray();
+            var pickups = UnityEngine.Object.FindObjectsOfType<PickupInteractable>().Where(x => x.gameObject.activeInHierarchy && x.GetComponentInParent<WeaponHolder>())
+                .Select(x => x.GetComponent<PunItemPickup>()).ToArray();
             Assert.Equal(new[] { "flamethrower", "pistol", "pistol", "pistol", "rifle", "shotgun" }, pickups.Select(x => x.name).OrderBy(x => x));
             Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<WeaponHolder>().Count(x => x.IsActiveWeapon));
 
