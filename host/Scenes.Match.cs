@@ -50,6 +50,7 @@ namespace Host
         private static void RegisterMatch()
         {
             SceneManager.RegisterBuilder(SceneType.Loading.GetPrimarySceneName(), _ => Create<Loading>("Loading", Root("Canvas").transform));
+            Respawner.SpawnPointPlacement = (ref Vector3 position, ref Quaternion rotation) => SpawnPointManager.GetPlacement(SpawnPointManager.GetRandomGrouping(), true, ref position, ref rotation);
             foreach (var map in MapExtension.scenes)
             {
                 SceneManager.RegisterBuilder(map.GetPrimarySceneName(), _ => BuildMap(map));
@@ -166,7 +167,10 @@ namespace Host
             canvas.GetComponentInChildren<StatisticsScreen>(true).gameObject.SetActive(false);
             BuildMonsterLevel(managers, level, map);
             InventoryUI(canvas);
-            SettingsOptions(canvas);
+            Rows(canvas);
+            RouterMenus(router.transform);
+            GameControls(canvas);
+            Tabs(canvas);
             MiniGames(canvas, map, tasks);
             BuildObjects(managers, level, map);
             BuildMatchHud(managers, level, canvas);
@@ -233,6 +237,7 @@ namespace Host
             if (!bot)
             {
                 abilities.Add(new Opsive.UltimateCharacterController.Character.Abilities.Interact());
+                character.AddComponent<UltimateCharacterLocomotionHandler>();
             }
             locomotion.Abilities = abilities.ToArray();
             character.AddComponent<AttributeManager>();
@@ -240,6 +245,10 @@ namespace Host
             Set(character.AddComponent<MimicryHealth>(), "isAI", bot);
             character.AddComponent<ItemController>();
             character.AddComponent<SkillController>();
+            var respawner = character.AddComponent<Respawner>();
+            Set(respawner, "m_PositioningMode", Respawner.SpawnPositioningMode.SpawnPoint);
+            Set(respawner, "m_ScheduleRespawnOnDeath", name == "BotDeathmatch");
+            character.AddComponent<PunRespawnerMonitor>();
             SkinSlots(character, SkinManager.Instance);
             var speaker = Child(character, "Speaker");
             speaker.AddComponent<AudioSource>();

@@ -126,8 +126,8 @@ namespace Host
             }
             var line = Child(prefabs, "TaskLine");
             var task = line.AddComponent<ElteVan.Mimicry.UI.Game.Tasks.TaskInfo>();
-            Set(task, "textMesh", line.AddComponent<TMPro.TextMeshProUGUI>());
-            Set(task, "localize", line.AddComponent<I2.Loc.Localize>());
+            Set(task, "textMesh", line.GetComponent<TMPro.TextMeshProUGUI>());
+            Set(task, "localize", line.GetComponent<I2.Loc.Localize>());
             var panel = Child(canvas, nameof(TaskPanel)).AddComponent<TaskPanel>();
             Set(panel, "taskInfoPrefab", task);
             Set(panel, "fakeTasksPrefab", Child(prefabs, "FakeTasks"));
@@ -146,6 +146,16 @@ namespace Host
             foreach (var term in new[] { "winHuman", "winMonster", "humansDeadString", "monstersDeadString", "humansEscapedString", "sabotageCompletedString" })
             {
                 Set(victory, term, new I2.Loc.LocalizedString { mTerm = "Victory/" + term });
+            }
+            var end = canvas.GetComponentInChildren<EndRoundScreen>(true);
+            Set(end, "showTime", 3);
+            foreach (var term in new[] { "deathTextHuman", "deathTextMonster", "deathTextSuicide", "deathTextExecute", "escaped" })
+            {
+                Set(end, term, new I2.Loc.LocalizedString { mTerm = "EndRound/" + term });
+            }
+            foreach (var statistics in canvas.GetComponentsInChildren<StatisticsScreen>(true))
+            {
+                Get<NewGameChest>(statistics, "newChest").fullPanel.SetActive(false);
             }
         }
     }

@@ -203,7 +203,7 @@ namespace Host
         }
 
         /// <summary>
-        /// The router's menus as both menu scenes ("UI" and the offline "PreloadingUI") hold them:
+        /// The router's menus as the menu scenes ("UI" and the offline "PreloadingUI") and the match hold them:
         /// popups closed, the settings' sliders over their ranges, dropdowns and mapper, its general
         /// tab first and the account tab with the account's widgets, the rules' pages with their
         /// widgets on the content panel and the completed button on its own panel.
@@ -229,11 +229,14 @@ namespace Host
             Set(account, "content", Child(settings.gameObject, "account"));
             Under(account.content, settings, "restorePurchasesButton", "userIdText", "copyUserIdButton", "addMimicryAccountButton", "linkGoogleButton",
                 "linkAppleButton", "blockFriendshipRequestsToggle", "logoutButton", "deleteAccountButton");
-            var rules = router.GetComponentInChildren<RulesMenu>(true);
-            Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
-            Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
-            Under(Get<GameObject>(rules, "contentPanel"), rules, "sectionText", "contentImage", "contentText", "pageText", "prevButton", "nextButton");
-            Under(Get<GameObject>(rules, "completedPanel"), rules, "completedButton");
+            // The match's router (pause menu, settings) holds no rules.
+            if (router.GetComponentInChildren<RulesMenu>(true) is { } rules)
+            {
+                Set(rules, "rules", Data.Rules(("Rules/Humans", "Rules/Tasks"), ("Rules/Humans", "Rules/Escape"), ("Rules/Monster", "Rules/Hunt")));
+                Set(rules, "rulesDeathmatch", Data.Rules(("Rules/Deathmatch", "Rules/LastOneStanding")));
+                Under(Get<GameObject>(rules, "contentPanel"), rules, "sectionText", "contentImage", "contentText", "pageText", "prevButton", "nextButton");
+                Under(Get<GameObject>(rules, "completedPanel"), rules, "completedButton");
+            }
         }
 
         /// <summary>

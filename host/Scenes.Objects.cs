@@ -78,6 +78,7 @@ namespace Host
         /// </summary>
         private static void BuildObjects(GameObject managers, GameObject level, ElteVan.Mimicry.Game.Levels.SceneType map)
         {
+            Child(managers, nameof(MaterialManager)).AddComponent<MaterialManager>();
             foreach (var character in managers.GetComponentsInChildren<UltimateCharacterLocomotion>(true))
             {
                 Child(character.gameObject, "Marker").AddComponent<Marker>();
@@ -128,6 +129,7 @@ namespace Host
             foreach (var box in pickups)
             {
                 Trigger<CapsuleCollider>(box.gameObject);
+                Point(level.transform.Find("PatrolPoints").gameObject, box.transform.position + new Vector3(0, 0, -2));
             }
             Row(level.GetComponentsInChildren<ElteVan.Mimicry.Objects.Weapons.WeaponHolder>(true), -33, 6, 20);
             Row(level.GetComponentsInChildren<Hatch>(true), -60, 0, 0);
@@ -273,7 +275,10 @@ namespace Host
                 Trigger<BoxCollider>(part).size = name == "outerTrigger" ? new Vector3(14, 4, 14) : new Vector3(6, 4, 6);
                 Set(zone, name, part.AddComponent<TriggerZone>());
             }
-            Set(zone, "doors", new[] { Child(room, "Door").AddComponent<Switch>() });
+            var door = Child(room, "Door").AddComponent<Switch>();
+            door.transform.localPosition = new Vector3(0, 0, 5);
+            Set(zone, "doors", new[] { door });
+            Set(Trigger<BoxCollider>(Child(door.gameObject, "Trigger")).gameObject.AddComponent<SwitchTrigger>(), "switch", door);
         }
 
         /// <summary>

@@ -67,18 +67,23 @@ namespace Tests
         }
 
         [Fact]
-        public void G41_InventoryShowsThePickedUpAidKitAndItsKeyUsesIt()
+        public void G41_InventoryShowsThePickedUpAidKitAndDrinkAndTheirKeysUseThem()
         {
-            StartTasks();
+            StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
+            OthersLoad();
             Host.Run(() => Local.Health.Damage(100));
-            Host.Run(() => Local.ItemController.AddItem(Item("AidKit")));
+            InteractAt(GameObject.Find("AidKitPickup").transform);
+            InteractAt(GameObject.Find("EnergyDrinkPickup").transform);
             Assert.Contains("Inventory/Cell0/countText \"1/3\"", Host.Screen());
+            Assert.Contains("Inventory/Cell1/countText \"1/3\"", Host.Screen());
             Host.Execute("press UseItem1");
             Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<UseAidKit>());
+            Host.Execute("press UseItem2");
+            Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<UseEnergyDrink>());
         }
 
         [Fact]
-        public void G41_AidStationHoldsTheHumanStillAndHealsItToFull()
+        public void G41_AidStationHoldsTheHumanStillAndHealsItToFullAndTheRadioRoomStartsItsRadio()
         {
             StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
             OthersLoad();
@@ -88,6 +93,9 @@ namespace Tests
             Host.Wait(3.5f);
             Assert.Equal(Local.Health.HealthAttribute.MaxValue, Local.Health.HealthAttribute.Value);
             Assert.False(Local.CharacterLocomotion.IsAbilityTypeActive<StopMovement>());
+
+            Host.Run(() => Local.CharacterLocomotion.SetPosition(GameObject.Find("RadioRoom").transform.position));
+            Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<RadioVoice>(), 1);
         }
 
         [Fact]
@@ -142,8 +150,8 @@ namespace Tests
             var name = global::Host.Scenes.Get<TMPro.TMP_Text>(other.GameObject.GetComponentInChildren<ElteVan.Mimicry.UI.Game.Character.PlayerInfo>(), "nameText");
             Host.Run(() =>
             {
-                Local.GameObject.transform.SetPositionAndRotation(Vector3.zero, Quaternion.identity);
-                other.GameObject.transform.position = new Vector3(0, 0, 3);
+                Local.GameObject.transform.SetPositionAndRotation(new Vector3(40, 0, -40), Quaternion.identity);
+                other.GameObject.transform.position = new Vector3(40, 0, -37);
             });
             Until(() => lookAt.IsActive, 2);
             Assert.Equal(other.PhotonView, lookAt.RemoteCharacter);

@@ -31,7 +31,8 @@ namespace Tests
         public void G44_LootPlacesTheWeaponsForFiveCharactersAndABotPicksOneUp()
         {
             var bot = StartTasks(SceneType.PolarBase);
-            var pickups = UnityEngine.Object.FindObjectsOfType<PickupInteractable>().Where(x => x.gameObject.activeInHierarchy).Select(x => x.GetComponent<PunItemPickup>()).ToArray();
+            var pickups = UnityEngine.Object.FindObjectsOfType<PickupInteractable>().Where(x => x.gameObject.activeInHierarchy && x.GetComponentInParent<WeaponHolder>())
+                .Select(x => x.GetComponent<PunItemPickup>()).ToArray();
             Assert.Equal(new[] { "flamethrower", "pistol", "pistol", "pistol", "rifle", "shotgun" }, pickups.Select(x => x.name).OrderBy(x => x));
             Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<WeaponHolder>().Count(x => x.IsActiveWeapon));
 
@@ -115,7 +116,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G44_RoomShowsItsInsidesThroughTheOpenDoorOrFromInside()
+        public void G44_RoomShowsItsInsidesThroughTheDoorItsVisitorOpensOrFromInside()
         {
             StartTasks(SceneType.School);
             var me = Spawn.GetLocalCharacter().GameObject.transform;
@@ -126,9 +127,9 @@ namespace Tests
             Assert.False(inside.enabled);
             Walk(me, room.position + new UnityEngine.Vector3(5, 0, 0));
             Assert.False(inside.enabled);
-            Host.Run(() => door.Open());
-            Assert.True(inside.enabled);
-            Host.Run(() => door.Close());
+            Walk(me, door.transform.position);
+            Until(() => inside.enabled, 1);
+            Walk(me, room.position + new UnityEngine.Vector3(5, 0, 0));
             Until(() => door.state == SwitchState.CLOSED, 5);
             Assert.False(inside.enabled);
             Walk(me, room.position);
