@@ -17,7 +17,7 @@ namespace Opsive.UltimateCharacterController.Camera
             if (Character == null)
             {
                 Character = FindObjectsOfType<Opsive.UltimateCharacterController.Character.UltimateCharacterLocomotion>()
-                    .FirstOrDefault(x => x.LookSource != null && x.GetComponent<Photon.Pun.PhotonView>() is { IsMine: true })?.gameObject;
+                    .FirstOrDefault(x => x.LookSource != null && x.GetComponent<Photon.Pun.PhotonView>() is { Owner.IsLocal: true })?.gameObject;
             }
             var look = Character != null ? Character.GetComponent<Opsive.UltimateCharacterController.Character.UltimateCharacterLocomotion>().LookSource : null;
             if (look != null)
