@@ -79,8 +79,7 @@ namespace Host
             var mapper = Get<UIMapper>(handler, "mapper");
             var loader = Get<MapLoader>(mapper, "loader");
             var parent = Get<RectTransform>(mapper, "elementsParent");
-            var controls = MapControls;
-            Set(loader, "elements", controls.Select(control =>
+            Set(loader, "elements", MapControls.Select(control =>
             {
                 var element = MapControl<MapEditorElement>(parent.gameObject, control);
                 var dragging = element.gameObject.AddComponent<ElteVan.Mimicry.MiniGames.UIDragging>();
@@ -88,7 +87,7 @@ namespace Host
                 Set(element, "dragging", dragging);
                 return (MapElement)element;
             }).ToArray());
-            Set(loader, "defaultPreset", Data.Asset<MapPreset>("MapPreset", preset => Set(preset, "data", controls.Select(control => new MapElementData
+            Set(loader, "defaultPreset", Data.Asset<MapPreset>("MapPreset", preset => Set(preset, "data", MapControls.Select(control => new MapElementData
             {
                 Id = control.Item1, Position = control.Item2, AnchorMin = Vector2.one * 0.5f, AnchorMax = Vector2.one * 0.5f, OffsetMin = control.Item2 - new Vector3(50, 50, 0),
                 OffsetMax = control.Item2 + new Vector3(50, 50, 0), Size = Vector2.one * 100, Scale = Vector2.one, Alpha = 1
