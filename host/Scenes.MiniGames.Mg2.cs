@@ -162,6 +162,7 @@ namespace Host
             {
                 Set(Get<SearchingGameView>(game, "view"), "collectedImages", cells.Select(x => Own<DetectedCellView>(view, "Slot" + x.name)).ToArray());
                 Set(Get<Component>(game, "animations"), "view", Get<SearchingGameView>(game, "view"));
+                Set(game, "sound", Own<CollectTissuesSound>(view, "Sound"));
             }
             Mine(game);
         }

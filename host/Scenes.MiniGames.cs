@@ -22,11 +22,14 @@ namespace Host
         {
             [typeof(QTEGame)] = (view, game) =>
             {
-                var qte = Own<QTEGameView>(view, "QTEGameView");
+                // On Standalone the game shows a key to press (its keyboard view), not a touch button.
+                var qte = Own<QTEGameViewSteam>(view, "QTEGameViewSteam");
+                Set(qte, "keyCodes", new[] { KeyCode.Q, KeyCode.E, KeyCode.R, KeyCode.F });
                 Set(game, "view", qte);
-                var button = Get<Rewired.ComponentControls.TouchButton>(qte, "speedButton");
-                Set(button, "_image", button.gameObject.AddComponent<UnityEngine.UI.Image>());
                 Set(game, "bonusTime", 2f);
+                Set(game, "buttonDelayMin", 0.5f);
+                Set(game, "buttonDelayMax", 1f);
+                Set(game, "buttonShowTime", 1.5f);
             },
             [typeof(ActivateComputer)] = ActivateComputerData,
             [typeof(ActivateDefence)] = ActivateDefenceData,

@@ -15,6 +15,8 @@ using ElteVan.Mimicry.Objects.Floor;
 using ElteVan.Mimicry.Objects.Rain;
 using ElteVan.Mimicry.Objects.Interactive;
 using ElteVan.Mimicry.Objects.Interactive.Tasks;
+using ElteVan.Mimicry.Objects.Interactive.Tasks.School;
+using ElteVan.Mimicry.Objects.Interactive.Tasks.Space;
 using ElteVan.Mimicry.Objects.SpaceGateway;
 using ElteVan.Mimicry.UI.Markers;
 using Opsive.UltimateCharacterController.Character;
@@ -75,6 +77,10 @@ namespace Host
         /// markers, the boxes, the weapon holders, the hatch and the sabotage panels stand within
         /// their phases' walk of the spawn points, the gate with its panel and escape zone farther;
         /// the school has rain and a room, space an airlock, floors and a radar.
+        /// Stations sound as they are used; the school's radar screen shows once its task is done;
+        /// the fusion reactor's and the gate generator's sounds follow their tasks; the polar radio
+        /// and the school's radar dish break when a bullet enters them; a speaker announces the
+        /// special messages; an energy drink is taken by walking into it.
         /// </summary>
         private static void BuildObjects(GameObject managers, GameObject level, ElteVan.Mimicry.Game.Levels.SceneType map)
         {
@@ -91,11 +97,14 @@ namespace Host
             {
                 RainAndRoom(level);
                 Gas(level);
+                Set(Floors(managers, level, typeof(SchoolMonitor)), "taskInfo", Info(managers, "Radar"));
+                Breakable<ElteVan.Mimicry.RadarBreakable>(level, "RadarDish", new Vector3(40, 0, -20));
             }
             if (map == ElteVan.Mimicry.Game.Levels.SceneType.Space)
             {
                 Airlock(level);
-                Floors(managers, level);
+                Floors(managers, level, typeof(SpaceMonitor));
+                TaskSound<FusionReactorSound>(managers, level, "FusionReactor");
             }
             if (map == ElteVan.Mimicry.Game.Levels.SceneType.PolarBase)
             {
@@ -103,7 +112,15 @@ namespace Host
                 radio.transform.position = new Vector3(30, 0, 0);
                 Trigger<BoxCollider>(radio).size = new Vector3(6, 4, 6);
                 radio.AddComponent<RadioZone>();
+                var set = Breakable<ElteVan.Mimicry.RadioBreakable>(radio, "Radio", new Vector3(32, 0, 2));
+                set.radio = set.gameObject.AddComponent<AudioSource>();
+                set.radio.clip = new AudioClip { name = "Radio" };
+                set.radio.loop = true;
+                set.radio.Play();
+                TaskSound<GateGeneratorSound>(managers, level, "GateGenerator");
             }
+            Child(level, nameof(MessageSpeaker)).AddComponent<MessageSpeaker>();
+            WalkInPickup(level);
             var boxes = managers.GetComponentInChildren<TaskManager>(true).Infos.Select(x => x.itemUsed).ToArray();
             foreach (var items in managers.GetComponentsInChildren<ItemController>(true))
             {
@@ -123,6 +140,7 @@ namespace Host
                 foreach (var station in zones[i].GetComponentsInChildren<ActionSubtaskLocation>(true))
                 {
                     Set(Child(station.gameObject, "Marker").AddComponent<ActionSubtaskMarker>(), "actionSubtask", station);
+                    station.gameObject.AddComponent<ElteVan.Mimicry.Audio.SoundOnInteract>();
                 }
             }
             var pickups = level.GetComponentsInChildren<PickupSubtaskLocation>(true);
@@ -231,9 +249,10 @@ namespace Host
         }
 
         /// <summary>
-        /// Two floors with a zone each, and a radar screen that shows the monster's floor.
+        /// Two floors with a zone each, and a radar screen (the map's monitor) that shows the monster's
+        /// floor.
         /// </summary>
-        private static void Floors(GameObject managers, GameObject level)
+        private static Component Floors(GameObject managers, GameObject level, System.Type monitor)
         {
             Set(Child(managers, "FloorManager").AddComponent<FloorManager>(), "floorMarkers", new[] { new FloorMarkers(1), new FloorMarkers(2) });
             for (var floor = 1; floor <= 2; floor++)
@@ -243,7 +262,42 @@ namespace Host
                 Trigger<BoxCollider>(zone).size = new Vector3(20, 4, 20);
                 Set(zone.AddComponent<FloorZone>(), "floor", floor);
             }
-            Child(level, "Radar").AddComponent<ElteVan.Mimicry.Objects.Interactive.Tasks.Space.SpaceMonitor>();
+            return Child(level, "Radar").AddComponent(monitor);
+        }
+
+        private static TaskInfo Info(GameObject managers, string task) => managers.GetComponentInChildren<TaskManager>(true).Infos.Single(x => x.name == task);
+
+        /// <summary>
+        /// The sound of a task's machine, beside its stations, that follows the task's state.
+        /// </summary>
+        private static void TaskSound<T>(GameObject managers, GameObject level, string task) where T : Component
+        {
+            Set(Child(level.transform.Find("Zone" + task).gameObject, typeof(T).Name).AddComponent<T>(), "taskInfo", Info(managers, task));
+        }
+
+        /// <summary>
+        /// A set that a bullet breaks: it stands in a trigger of its own.
+        /// </summary>
+        private static T Breakable<T>(GameObject parent, string name, Vector3 position) where T : Component
+        {
+            var set = Child(parent, name);
+            set.transform.position = position;
+            Trigger<BoxCollider>(set);
+            return set.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// An energy drink that a player takes by walking into it.
+        /// </summary>
+        private static void WalkInPickup(GameObject level)
+        {
+            var pickup = Child(level, "WalkInEnergyDrink");
+            pickup.transform.position = new Vector3(30, 0, -20);
+            pickup.AddComponent<PhotonView>();
+            pickup.AddComponent<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>()
+                .SetItemDefinitionAmounts(new[] { new Opsive.UltimateCharacterController.Inventory.ItemDefinitionAmount(abilityItems.EnergyDrink, 1) });
+            pickup.AddComponent<TriggerPickupInteractable>();
+            Trigger<CapsuleCollider>(pickup);
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace Host
         }
 
         /// <summary>
-        /// The layout mapper: its controls (each dragged by the pointer) under the mapper's element
+        /// The layout mapper: its controls (each dragged by the pointer through its body's velocity) under the mapper's element
         /// parent, the loader's default preset, and one loader and handler that the settings menu
         /// shares; the discard confirmation stays hidden until asked.
         /// </summary>
@@ -82,8 +82,9 @@ namespace Host
             Set(loader, "elements", MapControls.Select(control =>
             {
                 var element = MapControl<MapEditorElement>(parent.gameObject, control);
-                var dragging = element.gameObject.AddComponent<ElteVan.Mimicry.MiniGames.UIDragging>();
+                var dragging = element.gameObject.AddComponent<ElteVan.Mimicry.Assets.Scripts.UI.UIMapper.MapEditor.ElementDrag>();
                 Set(dragging, "Target", element.GetComponent<RectTransform>());
+                Set(dragging, "Body", element.GetComponent<Rigidbody2D>());
                 Set(element, "dragging", dragging);
                 return (MapElement)element;
             }).ToArray());

@@ -36,12 +36,13 @@ namespace Tests
             Assert.False(SceneSingleton<SpawnManager>.Instance.GetCharacter(PhotonNetwork.PlayerListOthers[0]).MiniGameAbility.Playing, "each character plays its own game");
             Until(() =>
             {
-                Host.Execute("press SpeedUpMiniGame");
+                PressTheShownKey();
                 return !game.activeInHierarchy;
             }, 30);
             Until(() => task.completedActionCount == 1);
             Assert.Equal(GameTaskState.DoOtherActions, task.state);
             Assert.True(Of<ActionSubtaskLocation>(task).Completed);
+            Assert.Equal("finishClip", Of<ActionSubtaskLocation>(task).GetComponent<AudioSource>().clip.name);
             UntilShown("RewardPanel/amountText \"+10\"");
             Assert.Contains("TaskPanel/TaskLine(Clone) \"Tasks/", Host.Screen());
             Assert.Contains("CommonMessagePanel/MessageLine(Clone) \"Tasks/FanController/Take\"", Host.Screen());
@@ -90,12 +91,27 @@ namespace Tests
             var model = Play<QTEGame>();
             Host.Wait(5);
             Assert.True(model.Playing, "the bars fill over 30 s");
+            Until(() => ShownKey.enabled, 2);
+            Host.Wait(0.4f);
             for (var i = 0; i < 12; i++)
             {
-                Host.Execute("press SpeedUpMiniGame");
+                PressTheShownKey();
             }
-            Host.Wait(1);
+            Host.Wait(2);
             Assert.True(model.Completed && !model.Playing);
+        }
+
+        private static UnityEngine.UI.Text ShownKey => Scenes.Get<UnityEngine.UI.Text>(UnityEngine.Object.FindObjectOfType<QTEGameViewSteam>(true), "speedButtonText");
+
+        /// <summary>
+        /// Presses the key the QTE game's keyboard view shows, while it shows one.
+        /// </summary>
+        private void PressTheShownKey()
+        {
+            if (ShownKey.enabled)
+            {
+                Host.Execute("press " + ShownKey.text);
+            }
         }
 
         [Fact]

@@ -50,6 +50,7 @@ namespace Tests
             Host.Wait(61);
             Host.Execute("press Sabotage");
             Until(() => sabotage.State == SabotageState.Active);
+            Assert.Equal("sabotageStartEn", UnityEngine.Object.FindObjectOfType<MessageSpeaker>().GetComponent<UnityEngine.AudioSource>().clip.name);
             Host.Run(() => ((IInteractableTarget)sabotage.Points[0]).Interact(bot.GameObject));
             Assert.All(sabotage.Points, point => Assert.Equal(SabotageDeactivationPointState.Pending, point.State));
             Host.Wait(12);
