@@ -48,6 +48,7 @@ namespace Host
                     gun.ConsumableItemDefinition = Data.Asset<ItemType>(weapon.name + "Ammo", _ => { });
                     Set(gun, "m_ClipRemaining", 12);
                     gun.ImpactLayers = Characters | 1 << Opsive.UltimateCharacterController.Game.LayerManager.RemoteCharacter;
+                    gun.Projectile = weapon.name == "rifle" ? Bullet(prefabs) : null;
                     item.Icon = new Sprite { name = weapon.name };
                 }
             }

@@ -282,8 +282,25 @@ namespace Host
         {
             var set = Child(parent, name);
             set.transform.position = position;
-            Trigger<BoxCollider>(set);
+            Trigger<BoxCollider>(set).size = new Vector3(1, 4, 1);
             return set.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// The rifle's bullet, which flies from its shot (the other weapons hit at once).
+        /// </summary>
+        private static GameObject Bullet(GameObject prefabs)
+        {
+            var bullet = prefabs.transform.Find("Bullet")?.gameObject;
+            if (bullet == null)
+            {
+                bullet = Child(prefabs, "Bullet");
+                bullet.tag = "Bullet";
+                bullet.AddComponent<Rigidbody>().isKinematic = true;
+                Trigger<SphereCollider>(bullet);
+                bullet.AddComponent<Opsive.UltimateCharacterController.Objects.Projectile>();
+            }
+            return bullet;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 // Opsive UCC items and item actions stand-in — plain stand-in: items keep their definition and settings; weapons keep their values,
-// a shootable weapon fires a hitscan shot from its clip and a melee weapon hits what stands in its reach ahead.
+// a shootable weapon fires a hitscan shot from its clip, or its projectile when it has one, and a melee weapon hits what stands
+// in its reach ahead.
 using System;
 using Opsive.Shared.Inventory;
 using Opsive.UltimateCharacterController.Utility;
@@ -66,6 +67,8 @@ namespace Opsive.UltimateCharacterController.Items.Actions
         [SerializeField] protected LayerMask m_ImpactLayers;
         [SerializeField] protected ItemDefinitionBase m_ConsumableItemDefinition;
         [SerializeField] protected int m_ClipRemaining;
+        [SerializeField] protected GameObject m_Projectile;
+        [SerializeField] protected float m_ProjectileFireVelocityMagnitude = 10;
 
         public float DamageAmount { get => m_DamageAmount; set => m_DamageAmount = value; }
         public float Spread { get => m_Spread; set => m_Spread = value; }
@@ -75,11 +78,13 @@ namespace Opsive.UltimateCharacterController.Items.Actions
         public AnimationEventTrigger UseCompleteEvent { get => m_UseCompleteEvent; set => m_UseCompleteEvent = value; }
         public LayerMask ImpactLayers { get => m_ImpactLayers; set => m_ImpactLayers = value; }
         public ItemDefinitionBase ConsumableItemDefinition { get => m_ConsumableItemDefinition; set => m_ConsumableItemDefinition = value; }
+        public GameObject Projectile { get => m_Projectile; set => m_Projectile = value; }
 
         public int GetConsumableItemIdentifierAmount() => m_ClipRemaining;
 
         /// <summary>
-        /// One hitscan shot from the clip: the health of what the ray hits first on the impact layers takes the damage amount.
+        /// One hitscan shot from the clip: the health of what the ray hits first on the impact layers takes the damage amount;
+        /// with a projectile, a copy of it flies off along the direction instead.
         /// </summary>
         internal void Fire(GameObject character, Vector3 origin, Vector3 direction)
         {
@@ -88,6 +93,12 @@ namespace Opsive.UltimateCharacterController.Items.Actions
                 return;
             }
             m_ClipRemaining--;
+            if (m_Projectile != null)
+            {
+                UnityEngine.Object.Instantiate(m_Projectile, origin, Quaternion.LookRotation(direction)).GetComponent<Objects.Projectile>()
+                    .Initialize(direction * m_ProjectileFireVelocityMagnitude, m_DamageAmount, m_ImpactLayers, character);
+                return;
+            }
             Hit(character, origin, direction, 1000f, m_ImpactLayers, m_DamageAmount);
         }
     }
