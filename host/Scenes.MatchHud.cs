@@ -49,6 +49,7 @@ namespace Host
                     Set(gun, "m_ClipRemaining", 12);
                     gun.ImpactLayers = Characters | 1 << Opsive.UltimateCharacterController.Game.LayerManager.RemoteCharacter;
                     item.Icon = new Sprite { name = weapon.name };
+                    WeaponParts(item, ElteVan.Mimicry.Character.Weapons.WeaponType.Shootable, gun.DamageAmount, gun.ImpactLayers);
                 }
             }
             Child(managers, nameof(FriendsManager)).AddComponent<FriendsManager>();

@@ -84,6 +84,7 @@ namespace Host
             {
                 Brain(character);
             }
+            CharacterParts(character, bot);
         }
 
         /// <summary>

@@ -80,6 +80,12 @@ namespace Tests
             Assert.False(bot.ItemController.HasAnyTaskItem());
             Until(() => bot.MiniGameAbility.Playing, 90);
             Assert.Contains(Object.FindObjectsOfType<ActionSubtaskLocation>(), x => x.State == ActionSubtaskState.InProgress);
+
+            Host.Execute("press MonsterForm");
+            Until(() => Spawn.GetLocalCharacter().IsMonsterForm());
+            Host.Run(() => Spawn.GetLocalCharacter().GameObject.transform.position = bot.Position + new Vector3(0, 0, 3));
+            Host.Wait(1);
+            Assert.False(bot.GameObject.GetComponentInChildren<ElteVan.Mimicry.Character.AI.Actions.AIActionFleeFromMonster>().ActionInProgress);
         }
 
         private SpawnedCharacter StartTasks()

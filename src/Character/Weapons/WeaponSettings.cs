@@ -73,7 +73,7 @@ namespace ElteVan.Mimicry.Character.Weapons
 			// scaled to 60%, e.g. 50 becomes 30. Each such update multiplies again.
 			if (changedProps.IsMonster() && GameModeObjectsManager.IsClassic && weaponType == WeaponType.Shootable)
 			{
-				if (GetComponentInParent<PhotonView>().Owner.IsMonster())
+				if (GetComponentInParent<PhotonView>().Owner?.IsMonster() == true)
 				{
 					var weapon = shootableWeapon;
 					weapon.DamageAmount *= 0.6f;

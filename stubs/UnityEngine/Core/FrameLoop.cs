@@ -1,6 +1,7 @@
 // Part of the engine stand-in: the frame loop that the host drives. It sends the engine's messages
-// (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), runs coroutines, Invoke and
-// deferred destroys, and drains the single-threaded SynchronizationContext that `await` resumes on.
+// (Awake, OnEnable, Start, FixedUpdate once a frame, Update, LateUpdate, OnDisable, OnDestroy), runs
+// coroutines, Invoke and deferred destroys, and drains the single-threaded SynchronizationContext that
+// `await` resumes on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -67,11 +68,14 @@ namespace UnityEngine
             Time.Advance(deltaTime);
             RunPendingStarts();
             context?.Drain();
-            foreach (var component in Components.ToArray())
+            foreach (var message in new[] { "FixedUpdate", "Update" })
             {
-                if (Started.Contains(component) && component is Behaviour { isActiveAndEnabled: true })
+                foreach (var component in Components.ToArray())
                 {
-                    CallMessage(component, "Update", null);
+                    if (Started.Contains(component) && component is Behaviour { isActiveAndEnabled: true })
+                    {
+                        CallMessage(component, message, null);
+                    }
                 }
             }
             context?.Drain();
