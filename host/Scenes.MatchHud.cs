@@ -50,6 +50,7 @@ namespace Host
                     gun.ImpactLayers = Characters | 1 << Opsive.UltimateCharacterController.Game.LayerManager.RemoteCharacter;
                     gun.Projectile = weapon.name == "rifle" ? Bullet(prefabs) : null;
                     item.Icon = new Sprite { name = weapon.name };
+                    WeaponParts(item, ElteVan.Mimicry.Character.Weapons.WeaponType.Shootable, gun.DamageAmount, gun.ImpactLayers);
                 }
             }
             Child(managers, nameof(FriendsManager)).AddComponent<FriendsManager>();
