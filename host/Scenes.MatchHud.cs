@@ -106,6 +106,7 @@ namespace Host
                 Set(message, "showTime", 4f);
                 Set(message, "hideDuration", 1f);
             }
+            HudIndicators(managers, level, canvas);
         }
 
         /// <summary>

@@ -1,5 +1,5 @@
 // Opsive UCC camera, layers, math, UI monitor and networking hooks stand-in — plain stand-in: values kept, no rendering or
-// networking of its own; the camera follows its character's look source.
+// networking of its own; the camera follows its character's look source, and the UI monitors attach to the character it follows.
 using System;
 using System.Linq;
 using Opsive.Shared.Game;
@@ -9,7 +9,22 @@ namespace Opsive.UltimateCharacterController.Camera
 {
     public class CameraController : MonoBehaviour
     {
-        public GameObject Character { get; set; }
+        private GameObject character;
+
+        // As the library's camera, a new character is announced to the monitors through "OnCameraAttachCharacter".
+        public GameObject Character
+        {
+            get => character;
+            set
+            {
+                if (character == value)
+                {
+                    return;
+                }
+                character = value;
+                Opsive.Shared.Events.EventHandler.ExecuteEvent(gameObject, "OnCameraAttachCharacter", value);
+            }
+        }
 
         // Looks from the followed character's look source; with none given, the local player's character.
         private void LateUpdate()
@@ -102,11 +117,21 @@ namespace Opsive.UltimateCharacterController.UI
     {
         [NonSerialized] protected GameObject m_Character;
 
+        private Opsive.UltimateCharacterController.Camera.CameraController cameraController;
+
+        // As the library's monitor: it follows the character that the main camera's controller attaches.
         protected virtual void Awake()
         {
-            if (m_Character != null)
+            var character = m_Character;
+            cameraController = UnityEngine.Camera.main != null ? UnityEngine.Camera.main.GetComponent<Opsive.UltimateCharacterController.Camera.CameraController>() : null;
+            if (cameraController != null)
             {
-                OnAttachCharacter(m_Character);
+                Opsive.Shared.Events.EventHandler.RegisterEvent<GameObject>(cameraController.gameObject, "OnCameraAttachCharacter", OnAttachCharacter);
+                character = character != null ? character : cameraController.Character;
+            }
+            if (character != null)
+            {
+                OnAttachCharacter(character);
             }
         }
 
@@ -120,6 +145,10 @@ namespace Opsive.UltimateCharacterController.UI
 
         protected virtual void OnDestroy()
         {
+            if (cameraController != null)
+            {
+                Opsive.Shared.Events.EventHandler.UnregisterEvent<GameObject>(cameraController.gameObject, "OnCameraAttachCharacter", OnAttachCharacter);
+            }
         }
     }
 }

@@ -30,7 +30,7 @@ namespace ElteVan.Mimicry.UI.Game.Character
 
         private void OnHealthChanged(CharacterHealthChanged args)
         {
-            if (!gameObject.activeInHierarchy || !args.player.IsLocal)
+            if (!gameObject.activeInHierarchy || args.player is not { IsLocal: true })
             {
                 return;
             }
