@@ -33,6 +33,7 @@ namespace Tests
             Host.Execute("press Crouch");
             Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<Crouch>());
             Assert.Equal(0.2f, legs.volume);
+            Until(() => Object.FindObjectOfType<ElteVan.Mimicry.UI.Input.Buttons.CrouchButton>().GetComponent<UnityEngine.UI.Image>().sprite.name == "standSprite", 1);
             Host.Execute("press Crouch");
             Until(() => !Local.CharacterLocomotion.IsAbilityTypeActive<Crouch>(), 1);
             Assert.Equal(1f, legs.volume);
@@ -48,6 +49,8 @@ namespace Tests
             Assert.False(Local.CharacterLocomotion.IsAbilityTypeActive<UseAidKit>());
 
             Host.Run(() => Local.Health.Damage(100));
+            Assert.Equal(Color.red, global::Host.GameHost.Find("HealthBar/Fill").GetComponent<UnityEngine.UI.Image>().color);
+            Assert.Contains("HealthBar [slider 0.666", Host.Screen());
             Host.Run(() => Local.ItemController.AddItem(Item("EnergyDrink")));
             Host.Execute("press UseAidKit");
             Host.Execute("press UseEnergyDrink");
@@ -76,8 +79,10 @@ namespace Tests
             InteractAt(GameObject.Find("EnergyDrinkPickup").transform);
             Assert.Contains("Inventory/Cell0/countText \"1/3\"", Host.Screen());
             Assert.Contains("Inventory/Cell1/countText \"1/3\"", Host.Screen());
+            Assert.Contains("Controls/useAidKitButton/countText \"1\"", Host.Screen());
             Host.Execute("press UseItem1");
             Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<UseAidKit>());
+            Until(() => global::Host.GameHost.Find("Cell0/UsableBackground").GetComponent<UnityEngine.UI.Image>().fillAmount > 0, 1);
             Host.Execute("press UseItem2");
             Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<UseEnergyDrink>());
         }
@@ -96,6 +101,7 @@ namespace Tests
 
             Host.Run(() => Local.CharacterLocomotion.SetPosition(GameObject.Find("RadioRoom").transform.position));
             Until(() => Local.CharacterLocomotion.IsAbilityTypeActive<RadioVoice>(), 1);
+            Assert.True(global::Host.Scenes.Get<UnityEngine.UI.Image>(Object.FindObjectOfType<ElteVan.Mimicry.UI.Game.Character.RadioPanel>(), "icon").enabled);
         }
 
         [Fact]

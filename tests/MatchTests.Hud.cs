@@ -165,6 +165,8 @@ namespace Tests
 
             Host.Execute("click pauseMenu/resumeButton");
             Host.Wait(0.2f);
+            Host.Execute("press TaskPanel");
+            Until(() => GameHost.Find("TaskPanelMove").GetComponent<RectTransform>().anchoredPosition.x == -300, 2);
             Host.Execute("press Map");
             UntilShown("mapMenu/backButton");
             var minimap = Object.FindObjectOfType<ElteVan.Mimicry.Game.Map.MinimapController>();

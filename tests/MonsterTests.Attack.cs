@@ -43,6 +43,7 @@ namespace Tests
             }
             Host.Wait(27.5f);
             Assert.True(Monster.Health.HealthAttribute.Value < 300);
+            Assert.Contains("RegenerationProgress/generalSlider [slider", Host.Screen());
             Host.Wait(1);
             Assert.Equal(300, Monster.Health.HealthAttribute.Value);
         }

@@ -93,8 +93,10 @@ namespace Tests
             Assert.Equal(SabotageState.Charging, sabotage.State);
             Host.Wait(61);
             Assert.Equal(SabotageState.Ready, sabotage.State);
+            Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<ElteVan.Mimicry.UI.Input.Buttons.SabotageIndicator>().GetComponent<UnityEngine.UI.Image>().fillAmount);
             Host.Execute("press Sabotage");
             Until(() => sabotage.State == SabotageState.Active);
+            Assert.Contains("SpecialMessageController/SabotageStartMonster/textMesh", Host.Screen());
             Assert.All(sabotage.Points, point => Assert.Equal(SabotageDeactivationPointState.Disabled, point.State));
             var monitor = UnityEngine.Object.FindObjectOfType<ElteVan.Mimicry.UI.Game.Monitors.SabotageMonitor>();
             Until(() => global::Host.Scenes.Get<UnityEngine.GameObject>(monitor, "panel").activeSelf && int.TryParse(global::Host.Scenes.Get<TMPro.TMP_Text>(monitor, "timerText").text, out _), 2);

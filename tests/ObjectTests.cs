@@ -88,9 +88,11 @@ namespace Tests
             Assert.Equal(2, SceneSingleton<FloorManager>.Instance.CurrentPlayerFloor);
             Host.Wait(0.2f);
             Assert.False(floor2.activeSelf);
+            Assert.True(UnityEngine.Object.FindObjectOfType<ElteVan.Mimicry.Game.Map.MinimapController>().transform.Find("Floor2Map").gameObject.activeSelf);
 
             Host.Execute("press MonsterForm");
             Until(() => floor2.activeSelf, 5);
+            Assert.True(monster.GameObject.transform.Find("MinimapIcon/monsterIcon").gameObject.activeSelf);
         }
 
         [Fact]
