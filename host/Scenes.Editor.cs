@@ -64,6 +64,8 @@ namespace Host
                 Set(piece, "clothingItems", new[] { item });
                 Set(piece, "compatibleHairs", SkinManager.Instance.Skins.OfType<HairInfo>().ToArray());
             }
+            // The player turns it with the horizontal axis.
+            character.AddComponent<ElteVan.Mimicry.Character.MenuCharacterRotation>();
             character.SetActive(true);
         }
     }

@@ -25,8 +25,8 @@ namespace Host
 
         /// <summary>
         /// The lobby's part of the menu scene: the map list, its spawn manager, the team screen's player cells, chat,
-        /// report menu and popups, the play-with-friends alert and the map/mode cells; and the
-        /// team-menu scene each map adds (its 3D room: nothing the code reads).
+        /// report menu and popups, leave delay, region labels, map info and background, the play-with-friends
+        /// alert and the map/mode cells; and the team-menu scene each map adds (its 3D room: nothing the code reads).
         /// </summary>
         private static void BuildLobby(GameObject canvas)
         {
@@ -72,6 +72,20 @@ namespace Host
             var leave = Child(team.gameObject, "leaveConfirmation");
             leave.SetActive(false);
             Set(team, "leaveConfirmation", leave.AddComponent<Confirmation>());
+            // The leave button waits out the remote config's delay in a fuller room.
+            var confirmLeave = Get<Button>(leave.GetComponent<Confirmation>(), "positiveButton");
+            var leaveText = Child(confirmLeave.gameObject, "text");
+            var leaveDelay = leave.AddComponent<LeaveConfirmDelay>();
+            Set(leaveDelay, "confirmButton", confirmLeave);
+            Set(leaveDelay, "buttonText", leaveText.AddComponent<TMPro.TextMeshProUGUI>());
+            Set(leaveDelay, "buttonTerm", leaveText.AddComponent<I2.Loc.Localize>().Also(term => term.mTerm = "leave"));
+            MenuBar(team);
+            var mapInfo = Child(team.gameObject, "mapInfoButton").AddComponent<MapInfoButton>();
+            Set(mapInfo, "mapInfoAlert", Popup<Alert>(team.gameObject, "mapInfoAlert"));
+            Get<I2.Loc.Localize>(mapInfo, "mapNameText").gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+            Get<I2.Loc.Localize>(mapInfo, "modeNameText").gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+            Set(Get<GameObject>(team, "backgroundTeamMenu").AddComponent<MapBackgroundController>(), "images",
+                MapExtension.scenes.Select(map => new MapBackgroundImage { map = map, image = new Sprite { name = map.ToString() } }).ToArray());
             Get<StartMatchTimer>(team, "startMatchTimer").gameObject.SetActive(false);
             var training = Get<GameObject>(team, "firstOpenTraining");
             Get<Button>(team, "firstOpenReadyButton").transform.SetParent(training.transform, false);

@@ -75,6 +75,11 @@ namespace Host
                 Set(sender, field, commands);
             }
             Child(level, nameof(MinimapController)).AddComponent<MinimapController>();
+            // The minimap's cameras draw the level from above without its fog.
+            foreach (var camera in new[] { "mapCamera", "mapCameraForMonitor" })
+            {
+                Get<Camera>(level.GetComponentInChildren<MinimapController>(true), camera).gameObject.AddComponent<NoFog>();
+            }
             var inventory = Child(canvas, "Inventory");
             inventory.AddComponent<AudioSource>();
             var items = Child(prefabs, "InventoryItems");

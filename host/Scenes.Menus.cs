@@ -76,7 +76,12 @@ namespace Host
             Set(chestInfo, "cells", Enumerable.Range(1, 3).Select(index => Child(chestInfo.gameObject, "reward" + index).AddComponent<ChestRewardInfo>()).ToArray());
             RouterMenus(canvas.transform.Find("Router"));
 
-            Child(managers, "MainCamera").Also(camera => camera.tag = "MainCamera").AddComponent<Camera>();
+            var mainCamera = Child(managers, "MainCamera").Also(camera => camera.tag = "MainCamera");
+            mainCamera.AddComponent<Camera>();
+            // Its post-processing follows the quality setting.
+            mainCamera.AddComponent<UnityEngine.Rendering.PostProcessing.PostProcessLayer>();
+            mainCamera.AddComponent<UnityEngine.Rendering.PostProcessing.PostProcessVolume>();
+            mainCamera.AddComponent<ElteVan.Mimicry.User.Settings.CameraPostProcessing>();
             var currencies = Get<CurrencyInfo[]>(shopManager, "currencies");
             var upgrade = canvas.GetComponentInChildren<UpgradeMenu>(true);
             Set(upgrade, "skillsPanels", new[] { (CharacterType.Human, "regeneration"), (CharacterType.Monster, "damage") }.Select(pair =>
@@ -154,6 +159,10 @@ namespace Host
             var hub = canvas.GetComponentInChildren<CharacterMenu>(true);
             Child(hub.gameObject, "coinsPanel").AddComponent<CoinsPanel>();
             Child(hub.gameObject, "seasonPanel").AddComponent<SeasonPanel>();
+            MenuBar(hub);
+            OurGames(Get<Alert>(hub, "ourGamesAlert"));
+            Set(Get<Button>(hub, "steamExitButton").gameObject.AddComponent<PlatformActivator>(), "platforms", ElteVan.Mimicry.Utility.PlatformMask.Standalone);
+            Set(hub.gameObject.AddComponent<CharacterScale>(), "character", Get<GameObject>(hub, "menuCharacter3d"));
             var regions = Child(canvas, "RegionSelectAlert").AddComponent<RegionSelectionMenu>();
             Set(regions, "regionToggles", new[] { "eu", "us", "asia" }.Select(code =>
             {
@@ -237,6 +246,32 @@ namespace Host
                 Under(Get<GameObject>(rules, "contentPanel"), rules, "sectionText", "contentImage", "contentText", "pageText", "prevButton", "nextButton");
                 Under(Get<GameObject>(rules, "completedPanel"), rules, "completedButton");
             }
+        }
+
+        /// <summary>
+        /// The hub's and the team menu's region and language labels and the shop button's badge for new items.
+        /// </summary>
+        private static void MenuBar(Component menu)
+        {
+            Child(menu.gameObject, "regionPanel").AddComponent<RegionPanel>();
+            Get<Button>(menu, "shopButton").gameObject.AddComponent<ShopButton>();
+        }
+
+        /// <summary>
+        /// The rate-us popup (the offline menu's): five stars and its buttons.
+        /// </summary>
+        private static void RateUs(Alert alert)
+        {
+            Set(alert.gameObject.AddComponent<RateUsMenu>(), "stars", Enumerable.Range(1, 5).Select(index => Child(alert.gameObject, "star" + index).AddComponent<Button>()).ToArray());
+        }
+
+        /// <summary>
+        /// The our-games popup: a link for each of the games' pages that OpenGamePage knows.
+        /// </summary>
+        private static void OurGames(Alert alert)
+        {
+            Set(alert.gameObject.AddComponent<OurGamesPanel>(), "promoLinkButtons", new[] { "dp1", "dp2", "a88", "rr", "ht1", "ht2", "ht3", "cannibal", "prey", "mist" }
+                .Select(promo => Child(alert.gameObject, promo).AddComponent<PromoLinkButton>().Also(link => link.promo = promo)).ToArray());
         }
 
         /// <summary>

@@ -1,7 +1,9 @@
+using System.Linq;
 using ElteVan.Mimicry.Character.Skins;
 using ElteVan.Mimicry.Game;
 using ElteVan.Mimicry.UI;
 using ElteVan.Mimicry.UI.Menus;
+using ElteVan.Mimicry.UI.Menus.Components;
 using ElteVan.Mimicry.UI.Menus.Popups;
 using ElteVan.Mimicry.UI.Routing;
 using TMPro;
@@ -35,7 +37,8 @@ namespace Host
 
         /// <summary>
         /// The sign-in path's part of the menu scene: the ban alert (hidden until shown) with its
-        /// expiry, and the button text of the create screen.
+        /// expiry, the button text of the create screen, and the auth screen's background (the one
+        /// the preloading screen picked).
         /// </summary>
         private static void BuildSignIn(GameObject canvas)
         {
@@ -44,6 +47,21 @@ namespace Host
             ban.gameObject.SetActive(false);
             var save = canvas.GetComponentInChildren<CharacterEditorMenu>(true).transform.Find("saveButton");
             Child(save.gameObject, "text").AddComponent<TextMeshProUGUI>();
+            AuthBackground(canvas.GetComponentInChildren<AuthMenu>(true).gameObject, true);
+        }
+
+        /// <summary>
+        /// A sign-in screen's background: one of two blank images, picked at random or as the
+        /// preloading screen picked it.
+        /// </summary>
+        private static void AuthBackground(GameObject screen, bool usePreloadingImage)
+        {
+            Create<AuthBackgroundController>("background", screen.transform, background =>
+            {
+                Set(background, "usePreloadingImage", usePreloadingImage);
+                Set(background, "images", new[] { "authBackground1", "authBackground2" }
+                    .Select(name => new AuthBackgroundImage { image = new Sprite { name = name }, objects = new GameObject[0] }).ToArray());
+            });
         }
     }
 }

@@ -117,10 +117,12 @@ namespace Host
             Set(holder, "gameManager", manager);
 
             Create<SceneManagerAsync>("SceneManagerAsync");
+            Create<DefaultNamespace.TargetFPS>("TargetFPS");
             loader.SetActive(true);
             Create<Preloading>("Preloading", null, preloading =>
             {
                 preloading.GetComponentInChildren<NoInternetAlert>(true).gameObject.SetActive(false);
+                AuthBackground(preloading.gameObject, false);
                 Set(preloading, "downloadMessages", new[] { new I2.Loc.LocalizedString { mTerm = "Loading" } });
                 Set(preloading, "changeMessagePeriod", 3f);
                 Set(preloading, "errorMessage", new I2.Loc.LocalizedString { mTerm = "noInternetConnection" });
@@ -137,6 +139,7 @@ namespace Host
                 r.config = r.gameObject.AddComponent<PreloadingMenuConfig>();
                 Rows(r.gameObject);
                 RouterMenus(r.transform);
+                RateUs(Get<Alert>(r.GetComponentInChildren<PreloadingMenu>(true), "rateUsAlert"));
             });
             Create<PreloadingStartup>("PreloadingStartup", canvas.transform);
             Tabs(canvas);

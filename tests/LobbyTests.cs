@@ -145,7 +145,7 @@ namespace Tests
                 "click characterMenu/selectModeButton/button", "until selectMapMenu/DefaultSchoolCell/toggle", "toggle selectMapMenu/DefaultSchoolCell/toggle",
                 "click DefaultSchoolCell/infoButton", "until mapInfoAlert", "screen", "click mapInfoAlert/closeButton", "click selectMapMenu/backButton",
                 "until characterMenu/playButton [button]"
-            }.Concat(PlayAtFourteen).ToArray());
+            }.Concat(PlayAtFourteen).Append("until teamMenu/mapInfoButton/mapNameText \"School\"").ToArray());
 
             Assert.Contains("Router: /character/select-map", output);
             Assert.Contains("mapInfoAlert/messageText \"SchoolDescription\"", output);
