@@ -13,6 +13,7 @@ namespace Host
             public ItemDefinitionBase AidKit = Asset<Opsive.UltimateCharacterController.Inventory.ItemType>("AidKit", _ => { });
             public ItemDefinitionBase EnergyDrink = Asset<Opsive.UltimateCharacterController.Inventory.ItemType>("EnergyDrink", _ => { });
             public Opsive.UltimateCharacterController.Inventory.ItemType[] Weapons = WeaponItems();
+            public Opsive.UltimateCharacterController.Inventory.ItemType[] Rounds = WeaponItems("Ammo");
             public ItemDefinitionBase Flamethrower => Weapons[2];
             public ItemDefinitionBase Pistol => Weapons[0];
             public ShopItemInfo Suit = Asset<ShopItemInfo>("SpaceSuit", _ => { });

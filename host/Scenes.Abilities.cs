@@ -129,14 +129,22 @@ namespace Host
             station.AddComponent<AidKit>();
             foreach (var (item, z) in new[] { (abilityItems.AidKit, 5), (abilityItems.EnergyDrink, -5) })
             {
-                var pickup = Child(level, item.name + "Pickup");
-                pickup.transform.position = new Vector3(-25, 0, z);
-                pickup.AddComponent<PhotonView>();
-                pickup.AddComponent<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>()
-                    .SetItemDefinitionAmounts(new[] { new Opsive.UltimateCharacterController.Inventory.ItemDefinitionAmount(item, 1) });
-                Set(pickup.AddComponent<PickupInteractable>(), "showCount", true);
-                Trigger<CapsuleCollider>(pickup);
+                Pickup(level, item.name + "Pickup", item, 1).transform.position = new Vector3(-25, 0, z);
             }
+        }
+
+        /// <summary>
+        /// A pickup that hands the amount of the item over on interaction and tells its count.
+        /// </summary>
+        private static GameObject Pickup(GameObject parent, string name, Opsive.Shared.Inventory.ItemDefinitionBase item, int amount)
+        {
+            var pickup = Child(parent, name);
+            pickup.AddComponent<PhotonView>();
+            pickup.AddComponent<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>()
+                .SetItemDefinitionAmounts(new[] { new Opsive.UltimateCharacterController.Inventory.ItemDefinitionAmount(item, amount) });
+            Set(pickup.AddComponent<PickupInteractable>(), "showCount", true);
+            Trigger<CapsuleCollider>(pickup);
+            return pickup;
         }
     }
 }

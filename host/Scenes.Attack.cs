@@ -46,6 +46,7 @@ namespace Host
             Trigger<SphereCollider>(zone.gameObject).radius = 5;
             Set(zone, "detectLayerMask", (LayerMask)1);
             Set(zone, "weaponsItems", abilityItems.Weapons);
+            Set(zone, "ammoItems", abilityItems.Rounds);
             Set(zone, "bandageItem", abilityItems.AidKit);
             Set(zone, "energyItem", abilityItems.EnergyDrink);
             var take = Child(bot, "TakeItem").AddComponent<AIActionTakeItem>();

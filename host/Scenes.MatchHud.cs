@@ -37,15 +37,21 @@ namespace Host
         {
             var prefabs = managers.transform.Find("Prefabs").gameObject;
             var weapons = abilityItems.Weapons;
+            // The rounds drop as one stack, the aid kits and drinks one pickup each.
+            var ammo = abilityItems.Rounds.Select(round => ((Opsive.Shared.Inventory.ItemDefinitionBase)round, false)).Append((abilityItems.AidKit, true)).Append((abilityItems.EnergyDrink, true))
+                .Select(entry => new AmmoItem { itemDefinition = entry.Item1, dropPrefab = Pickup(prefabs, entry.Item1.name, entry.Item1, 1), usable = entry.Item2 }).ToArray();
             foreach (var controller in managers.GetComponentsInChildren<ItemController>(true))
             {
                 Set(controller, "weaponsImpact", weapons.Select(weapon => new ItemDefinitionImpact { ItemDefinition = weapon }).ToArray());
-                foreach (var weapon in weapons)
+                Set(controller, "ammo", ammo);
+                for (var i = 0; i < weapons.Length; i++)
                 {
+                    var weapon = weapons[i];
                     var item = Child(controller.gameObject, weapon.name).AddComponent<Item>();
                     item.ItemDefinition = weapon;
                     var gun = item.gameObject.AddComponent<Opsive.UltimateCharacterController.Items.Actions.ShootableWeapon>();
-                    gun.ConsumableItemDefinition = Data.Asset<ItemType>(weapon.name + "Ammo", _ => { });
+                    gun.ConsumableItemDefinition = abilityItems.Rounds[i];
+                    gun.ClipSize = 12;
                     Set(gun, "m_ClipRemaining", 12);
                     gun.ImpactLayers = Characters | 1 << Opsive.UltimateCharacterController.Game.LayerManager.RemoteCharacter;
                     item.Icon = new Sprite { name = weapon.name };

@@ -46,22 +46,25 @@ namespace Host
             capsule.AddComponent<CapsuleCollider>().center = Vector3.up;
             capsule.layer = Opsive.UltimateCharacterController.Game.LayerManager.Character;
             character.AddComponent<ElteVan.Mimicry.Character.Camera.AimAssistOffset>();
-            var trigger = Child(capsule, "Trigger");
-            Trigger<CapsuleCollider>(trigger).center = Vector3.up;
-            var colliders = capsule.AddComponent<CapsuleColliderController>();
-            Set(colliders, "triggerZone", trigger.AddComponent<TriggerZoneStay>());
-            Set(colliders, "defaultRadius", 0.4f);
-            // A bot's view is a room object: the Photon stand-in gives it no owner to read the monster form from.
-            colliders.enabled = !bot;
 
             HumanAbilities(character);
-            var form = new MonsterForm();
-            Set(form, "humanObject", human);
-            Set(form, "colliderController", colliders);
-            Set(form, "speaker", character.GetComponentInChildren<AudioSource>(true));
-            Set(form, "monsterAttackZone", zone);
             var locomotion = character.GetComponent<UltimateCharacterLocomotion>();
-            locomotion.Abilities = new Ability[] { form }.Concat(locomotion.Abilities).ToArray();
+            // The monster is always a player: a bot, a room object with no owner, takes no monster form, so it carries
+            // neither the form nor the collider controller that reads its owner's form each frame from its respawn on.
+            if (!bot)
+            {
+                var trigger = Child(capsule, "Trigger");
+                Trigger<CapsuleCollider>(trigger).center = Vector3.up;
+                var colliders = capsule.AddComponent<CapsuleColliderController>();
+                Set(colliders, "triggerZone", trigger.AddComponent<TriggerZoneStay>());
+                Set(colliders, "defaultRadius", 0.4f);
+                var form = new MonsterForm();
+                Set(form, "humanObject", human);
+                Set(form, "colliderController", colliders);
+                Set(form, "speaker", character.GetComponentInChildren<AudioSource>(true));
+                Set(form, "monsterAttackZone", zone);
+                locomotion.Abilities = new Ability[] { form }.Concat(locomotion.Abilities).ToArray();
+            }
             foreach (var ability in locomotion.Abilities)
             {
                 foreach (var (field, value) in Data.AbilityValues(ability))

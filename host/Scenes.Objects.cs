@@ -156,8 +156,9 @@ namespace Host
         }
 
         /// <summary>
-        /// Each weapon holder's pickups hand their weapon over on interaction; the holders stand in
-        /// a row away from the spawn points.
+        /// Each weapon holder's pickups hand their weapon over on interaction with a clip of its
+        /// rounds; the holders stand in a row away from the spawn points, each with a patrol point,
+        /// and the ammunition manager's pickups of each weapon's rounds beside them.
         /// </summary>
         private static void WeaponPickups(GameObject level)
         {
@@ -166,14 +167,27 @@ namespace Host
             {
                 var holder = holders[i];
                 holder.transform.position = new Vector3(-60 + 10 * i, 0, -100);
-                foreach (var weapon in abilityItems.Weapons)
+                Point(level.transform.Find("PatrolPoints").gameObject, holder.transform.position + new Vector3(0, 0, -2));
+                for (var w = 0; w < abilityItems.Weapons.Length; w++)
                 {
-                    var pickup = Get<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>(holder, weapon.name);
-                    pickup.SetItemDefinitionAmounts(new[] { new Opsive.UltimateCharacterController.Inventory.ItemDefinitionAmount(weapon, 1) });
+                    var pickup = Get<Opsive.UltimateCharacterController.AddOns.Multiplayer.PhotonPun.Objects.PunItemPickup>(holder, abilityItems.Weapons[w].name);
+                    pickup.SetItemDefinitionAmounts(new[]
+                    {
+                        new Opsive.UltimateCharacterController.Inventory.ItemDefinitionAmount(abilityItems.Weapons[w], 1),
+                        new Opsive.UltimateCharacterController.Inventory.ItemDefinitionAmount(abilityItems.Rounds[w], 12)
+                    });
                     pickup.gameObject.AddComponent<PickupInteractable>();
                     Trigger<CapsuleCollider>(pickup.gameObject);
                 }
             }
+            var ammo = Child(level, nameof(ElteVan.Mimicry.Objects.Weapons.AmmoManager));
+            ammo.AddComponent<PhotonView>();
+            Set(ammo.AddComponent<ElteVan.Mimicry.Objects.Weapons.AmmoManager>(), "weapons", abilityItems.Rounds.Select((round, i) =>
+            {
+                var pickup = Pickup(ammo, round.name, round, 24);
+                pickup.transform.position = new Vector3(-60 + 10 * i, 0, -104);
+                return pickup;
+            }).ToArray());
         }
 
         /// <summary>

@@ -38,15 +38,33 @@ namespace Tests
             Assert.Single(Object.FindObjectsOfType<MonsterTokenInteractable>());
             UntilShown("DeathmatchMonitor/timerEndText \"4:5");
 
-            var bot = Shoot(holders[0].GetComponentInChildren<ItemPickupBase>());
+            // The player takes a weapon whose rounds the ammunition manager put out.
+            var rounds = Object.FindObjectOfType<AmmoManager>().GetComponentsInChildren<ItemPickupBase>();
+            var pickup = holders.Select(holder => holder.GetComponentInChildren<ItemPickupBase>())
+                .First(weapon => rounds.Any(round => round.name == weapon.name + "Ammo"));
+            var bot = Shoot(pickup);
             UntilShown("DeathmatchPanel/killMessagePrefab(Clone)/victimText \"Bot0\"");
             var points = Object.FindObjectsOfType<ElteVan.Mimicry.Game.Spawn.SpawnPoint>().Select(point => point.transform.position).ToArray();
             Until(() => bot.IsAlive(), 5);
             Assert.Contains(points, point => Vector3.Distance(point, bot.Position) < 1);
+            // Its clip and the pickup's rounds, reloaded when the clip emptied, run out; the rounds picked up load it again.
+            var gun = local.ItemController.GetActiveWeapon().GetComponent<Opsive.UltimateCharacterController.Items.Actions.ShootableWeapon>();
+            Until(() =>
+            {
+                Host.Execute("press Fire1");
+                return local.ItemController.GetWeaponBullets() == 0;
+            }, 10);
+            InteractAt(rounds.Single(round => round.name == pickup.name + "Ammo"));
+            Until(() => gun.GetConsumableItemIdentifierAmount() == 12, 2);
+            Host.Execute("press Fire1");
+            Until(() => gun.GetConsumableItemIdentifierAmount() == 11, 2);
+            var fell = local.Position;
             Host.Run(() => local.Health.Damage(10000));
             UntilShown("EndRoundScreen/message \"EndRound/deathTextSuicide\"", 5);
+            Assert.Contains(Object.FindObjectsOfType<ItemPickupBase>(), drop => drop.GetItemDefinitionAmounts()[0].Amount == 12 && Vector3.Distance(drop.transform.position, fell) < 2);
             Until(() => local.IsAlive(), 5);
             Assert.Contains(points, point => Vector3.Distance(point, local.Position) < 1);
+            Until(() => Spawn.GetBots().Any(other => other.ItemController.GetActiveWeapon() != null), 90);
 
             Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.RestartTimer("DeathmatchPhase", 2));
             UntilFinished(FinishReason.HumansDead);

@@ -1,5 +1,6 @@
 // Opsive UCC built-in abilities stand-in — plain stand-in: the ability types the game derives from or looks up, with the members it calls;
-// detection by a forward ray, an interact with the interactable in reach and a use that fires the active weapon.
+// detection by a forward ray, an interact with the interactable in reach, a use that fires the active weapon and a reload that
+// loads its empty clip from the rounds held.
 using System.Linq;
 using Opsive.Shared.Events;
 using Opsive.Shared.Inventory;
@@ -152,10 +153,50 @@ namespace Opsive.UltimateCharacterController.Character.Abilities.Items
                 StopAbility();
             }
         }
+
+        protected override void AbilityStopped(bool force)
+        {
+            base.AbilityStopped(force);
+            m_CharacterLocomotion.GetAbility<Reload>()?.StartAbility();
+        }
     }
 
+    /// <summary>
+    /// The library's automatic reload: when the active shootable weapon's clip is empty, after a use or when rounds
+    /// come into the inventory, the clip loads from the rounds of its consumable item held; the reload ends the next frame.
+    /// </summary>
     public class Reload : ItemAbility
     {
+        private ShootableWeapon Weapon => m_Inventory?.GetActiveItem(0)?.GetComponent<ShootableWeapon>();
+
+        public override void Awake()
+        {
+            base.Awake();
+            EventHandler.RegisterEvent<IItemIdentifier, int>(m_GameObject, "OnInventoryAdjustItemIdentifierAmount", OnAdjustAmount);
+        }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            EventHandler.UnregisterEvent<IItemIdentifier, int>(m_GameObject, "OnInventoryAdjustItemIdentifierAmount", OnAdjustAmount);
+        }
+
+        private void OnAdjustAmount(IItemIdentifier itemIdentifier, int amount) => StartAbility();
+
+        public override bool CanStartAbility() => Weapon is { } weapon && weapon.GetConsumableItemIdentifierAmount() == 0
+            && m_Inventory.GetItemIdentifierAmount(weapon.ConsumableItemDefinition) > 0 && base.CanStartAbility();
+
+        protected override void AbilityStarted()
+        {
+            base.AbilityStarted();
+            Weapon.ReloadClip(m_Inventory);
+        }
+
+        public override void Update()
+        {
+            base.Update();
+            StopAbility();
+        }
     }
 
     public class Drop : ItemAbility

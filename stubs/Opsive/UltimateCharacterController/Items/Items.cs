@@ -1,5 +1,6 @@
 // Opsive UCC items and item actions stand-in — plain stand-in: items keep their definition and settings; weapons keep their values,
-// a shootable weapon fires a hitscan shot from its clip and a melee weapon hits what stands in its reach ahead.
+// a shootable weapon fires a hitscan shot from its clip, reloads the clip from the character's rounds, and a melee weapon hits what
+// stands in its reach ahead.
 using System;
 using Opsive.Shared.Inventory;
 using Opsive.UltimateCharacterController.Utility;
@@ -65,6 +66,7 @@ namespace Opsive.UltimateCharacterController.Items.Actions
         [SerializeField] protected AnimationEventTrigger m_UseCompleteEvent = new AnimationEventTrigger();
         [SerializeField] protected LayerMask m_ImpactLayers;
         [SerializeField] protected ItemDefinitionBase m_ConsumableItemDefinition;
+        [SerializeField] protected int m_ClipSize = 50;
         [SerializeField] protected int m_ClipRemaining;
 
         public float DamageAmount { get => m_DamageAmount; set => m_DamageAmount = value; }
@@ -76,7 +78,19 @@ namespace Opsive.UltimateCharacterController.Items.Actions
         public LayerMask ImpactLayers { get => m_ImpactLayers; set => m_ImpactLayers = value; }
         public ItemDefinitionBase ConsumableItemDefinition { get => m_ConsumableItemDefinition; set => m_ConsumableItemDefinition = value; }
 
+        public int ClipSize { get => m_ClipSize; set => m_ClipSize = value; }
+
         public int GetConsumableItemIdentifierAmount() => m_ClipRemaining;
+
+        /// <summary>
+        /// Moves as many of the character's rounds of the consumable item into the clip as it has room for.
+        /// </summary>
+        internal void ReloadClip(Inventory.InventoryBase inventory)
+        {
+            var amount = Math.Min(m_ClipSize - m_ClipRemaining, inventory.GetItemIdentifierAmount(m_ConsumableItemDefinition));
+            m_ClipRemaining += amount;
+            inventory.AdjustItemIdentifierAmount(m_ConsumableItemDefinition, -amount);
+        }
 
         /// <summary>
         /// One hitscan shot from the clip: the health of what the ray hits first on the impact layers takes the damage amount.
