@@ -38,6 +38,7 @@ namespace Host
 
             var prefabs = Object.FindObjectOfType<MatchmakingController>(true).transform.parent.Find("Prefabs");
             Get<Component>(Popup<TeamInviteAlert>(canvas, "teamInviteAlert"), "friendCellPrefab").transform.SetParent(prefabs, false);
+            Get<Component>(canvas.GetComponentInChildren<FriendListMenu>(true), "cellPrefab").transform.SetParent(prefabs, false);
             Popup<FriendGiftAlert>(canvas, "friendGiftAlert");
             if (!canvas.GetComponentInChildren<AdRewardsAlert>(true))
             {

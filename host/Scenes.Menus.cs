@@ -74,6 +74,7 @@ namespace Host
             Set(chestInfo, "chestShopInfos", shop.Items.Where(item => item.category == shop.Categories["TabChest"])
                 .Select(item => new ChestShopInfo { type = System.Enum.Parse<ElteVan.Mimicry.Seasons.Chests.ChestType>(item.name), info = item }).ToArray());
             Set(chestInfo, "cells", Enumerable.Range(1, 3).Select(index => Child(chestInfo.gameObject, "reward" + index).AddComponent<ChestRewardInfo>()).ToArray());
+            Under(Get<GameObject>(chestInfo, "premiumPanel"), chestInfo, "premiumButton");
             RouterMenus(canvas.transform.Find("Router"));
 
             Child(managers, "MainCamera").Also(camera => camera.tag = "MainCamera").AddComponent<Camera>();
@@ -205,7 +206,7 @@ namespace Host
         /// <summary>
         /// The router's menus as the menu scenes ("UI" and the offline "PreloadingUI") and the match hold them:
         /// popups closed, the settings' sliders over their ranges, dropdowns and mapper, its general
-        /// tab first and the account tab with the account's widgets, the rules' pages with their
+        /// tab first with the general widgets and the account tab with the account's widgets, the rules' pages with their
         /// widgets on the content panel and the completed button on its own panel.
         /// </summary>
         private static void RouterMenus(Transform router)
@@ -225,7 +226,15 @@ namespace Host
             SettingsOptions(router.gameObject);
             Mapper(router.gameObject);
             var account = Get<Tab>(settings, "accountTab");
-            settings.tabs = new[] { Get<Tab>(settings, "initialTab").Also(general => general.name = "generalTab"), account };
+            var general = Get<Tab>(settings, "initialTab").Also(tab => tab.name = "generalTab");
+            settings.tabs = new[] { general, account };
+            Set(general, "content", Child(settings.gameObject, "general"));
+            // The microphone sensitivity goes with its row (Rows).
+            Get<Component>(settings, "microphoneSensitivity").transform.parent.SetParent(general.content.transform, false);
+            Under(general.content, settings, "soundsSlider", "musicSlider", "vibrationToggle", "microphoneDropdown", "microphoneInfoButton",
+                "voiceVolumeSlider", "qualityDropdown", "fpsDropdown", "disableEffectsToggle", "uiTransparencySlider",
+                "resolutionDropdown", "fullScreenToggle", "qualityDropdownSteam", "sensitivitySlider", "sensitivitySliderSteam", "autoAimToggle",
+                "autoAimToggleSteam", "shootingButtonDeathmatchToggle", "controlsButtonSteam", "mapperButton");
             Set(account, "content", Child(settings.gameObject, "account"));
             Under(account.content, settings, "restorePurchasesButton", "userIdText", "copyUserIdButton", "addMimicryAccountButton", "linkGoogleButton",
                 "linkAppleButton", "blockFriendshipRequestsToggle", "logoutButton", "deleteAccountButton");

@@ -168,8 +168,8 @@ namespace Tests
             UntilShown("pauseMenu/playerCell1/reportText \"1/3\"");
             Assert.DoesNotContain("playerCell1/addFriendButton", Host.Screen());
             Host.Execute("click pauseMenu/settingsButton");
-            UntilShown("settingsMenu/mapperButton [button]");
-            Host.Execute("click settingsMenu/mapperButton");
+            UntilShown("settingsMenu/general/mapperButton [button]");
+            Host.Execute("click settingsMenu/general/mapperButton");
             UntilShown("mapperHandler/buttonB [button]");
             Host.Execute("click mapperHandler/buttonB");
             Host.Wait(1);

@@ -62,17 +62,17 @@ namespace Tests
         {
             using var host = new HostProcess();
 
-            Play(host, "click characterMenu/settingsButton", "until settingsMenu/musicSlider", "slide settingsMenu/musicSlider 3600", "toggle settingsMenu/vibrationToggle",
-                "slide settingsMenu/ageSlider 18", "select settingsMenu/qualityDropdownSteam 2", "select settingsMenu/fpsDropdown 0", "select settingsMenu/microphoneDropdown 0", "wait 120");
-            var next = host.Play("until characterMenu/settingsButton", "click characterMenu/settingsButton", "until settingsMenu/musicSlider", "screen");
+            Play(host, "click characterMenu/settingsButton", "until settingsMenu/general/musicSlider", "slide settingsMenu/general/musicSlider 3600", "toggle settingsMenu/general/vibrationToggle",
+                "slide settingsMenu/ageSlider 18", "select settingsMenu/general/qualityDropdownSteam 2", "select settingsMenu/general/fpsDropdown 0", "select settingsMenu/general/microphoneDropdown 0", "wait 120");
+            var next = host.Play("until characterMenu/settingsButton", "click characterMenu/settingsButton", "until settingsMenu/general/musicSlider", "screen");
 
             Assert.Contains("\"musicLevel\": -20.0", host.ReadData("settings.json"));
-            Assert.Contains("settingsMenu/musicSlider [slider 3600]", next);
-            Assert.Contains("settingsMenu/vibrationToggle [toggle off]", next);
+            Assert.Contains("settingsMenu/general/musicSlider [slider 3600]", next);
+            Assert.Contains("settingsMenu/general/vibrationToggle [toggle off]", next);
             Assert.Contains("settingsMenu/ageSlider [slider 18]", next);
-            Assert.Contains("settingsMenu/qualityDropdownSteam [dropdown 2 \"High\"]", next);
-            Assert.Contains("settingsMenu/fpsDropdown [dropdown 0 \"30\"]", next);
-            Assert.Contains("settingsMenu/microphoneDropdown [dropdown 0 \"Unity\"]", next);
+            Assert.Contains("settingsMenu/general/qualityDropdownSteam [dropdown 2 \"High\"]", next);
+            Assert.Contains("settingsMenu/general/fpsDropdown [dropdown 0 \"30\"]", next);
+            Assert.Contains("settingsMenu/general/microphoneDropdown [dropdown 0 \"Unity\"]", next);
         }
 
         [Fact]
@@ -316,8 +316,8 @@ namespace Tests
         {
             using var host = new HostProcess();
 
-            var output = Play(host, "click characterMenu/settingsButton", "until settingsMenu/mapperButton", "click settingsMenu/controlsButtonSteam",
-                "until controlsMenu/backButton", "click controlsMenu/backButton", "wait 1", "click settingsMenu/mapperButton", "until mapperHandler/buttonB", "click mapperHandler/buttonB",
+            var output = Play(host, "click characterMenu/settingsButton", "until settingsMenu/general/mapperButton", "click settingsMenu/general/controlsButtonSteam",
+                "until controlsMenu/backButton", "click controlsMenu/backButton", "wait 1", "click settingsMenu/general/mapperButton", "until mapperHandler/buttonB", "click mapperHandler/buttonB",
                 "wait 1", "drag elementsParent/useButton -300 100 1 2", "click mapperHandler/save", "until Notification/messageText \"savesChanged\"");
 
             Assert.Contains("Router: /character/settings/controls", output);
@@ -346,6 +346,7 @@ namespace Tests
                 "click cellPrefab(Clone)/joinButton", "until DefaultConfirmation/positiveButton", "click DefaultConfirmation/positiveButton", "wait 1");
 
             Assert.Contains("friendGiftAlert/friendDisplayNameText \"Tester\"", output);
+            Assert.DoesNotContain("friendListMenu/cellPrefab/", output);
             // Each slider starts at its own balance cut to a power of ten: 20 gold, 300 silver.
             Assert.Contains("friendGiftAlert/goldSlider/slider [slider 10]", output);
             Assert.Contains("friendGiftAlert/silverSlider/slider [slider 100]", output);
@@ -373,6 +374,7 @@ namespace Tests
                 "until InsufficientFundsConfirmation/titleText \"notEnoughGold\"", "click InsufficientFundsConfirmation/positiveButton", "until coinsShopMenu/TabGoldItems/GoldPack");
 
             Assert.Contains("ChestInfoNotification/reward1/nameText \"Seasons/Silver: 50-100\"", output);
+            Assert.DoesNotContain("ChestInfoNotification/premium", output.Split("> screen")[1]);
             Assert.Contains("ChestOpenedMenu/rootPanel/itemView/nameText \"Seasons/Silver\"", output);
             Assert.Contains("chestFinalCell(Clone)/countText \"x2\"", output);
             Assert.Contains("Router: /character/battle-pass/coins#TabGold", output);

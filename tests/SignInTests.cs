@@ -82,6 +82,7 @@ namespace Tests
             Host.Execute("click settingsMenu/accountTab");
             UntilShown("account/logoutButton [button]");
             Assert.DoesNotContain("linkGoogleButton", Host.Screen());
+            Assert.DoesNotContain("general/musicSlider", Host.Screen());
 
             Host.Execute("click account/addMimicryAccountButton");
             Host.Execute("type addMimicryConfirmation/emailField bo@mail.test");

@@ -83,10 +83,10 @@ namespace Tests
                 "until contentPanel/contentText \"Rules/Tasks\"",
                 "click rulesMenu/backButton",
                 "click preloadingMenu/settingsButton",
-                "until settingsMenu/soundsSlider [slider 6400]",
-                "select settingsMenu/qualityDropdown 2",
+                "until settingsMenu/general/soundsSlider [slider 6400]",
+                "select settingsMenu/general/qualityDropdown 2",
                 "screen",
-                "click settingsMenu/mapperButton",
+                "click settingsMenu/general/mapperButton",
                 "click mapperHandler/save",
                 "until Notification/messageText \"savesChanged\"");
 
@@ -96,7 +96,7 @@ namespace Tests
             Assert.Contains("preloadingMenu/rateUsAlert/closeButton [button]", screens[2]);
             Assert.Contains("Router: /preloading/settings", output);
             Assert.DoesNotContain("Confirmation/", screens[3]);
-            Assert.Contains("settingsMenu/qualityDropdown [dropdown 2 \"High\"]", screens[3]);
+            Assert.Contains("settingsMenu/general/qualityDropdown [dropdown 2 \"High\"]", screens[3]);
             Assert.DoesNotContain("accountTab", screens[3]);
         }
 
