@@ -18,7 +18,6 @@ using ElteVan.Mimicry.UI.Game.Inventory;
 using ElteVan.Mimicry.UI.Game.Monitors;
 using ElteVan.Mimicry.UI.Game.QuickCommands;
 using ElteVan.Mimicry.UI.Menus;
-using ElteVan.Mimicry.UI.Menus.Components;
 using ElteVan.Mimicry.UI.Menus.Popups;
 using ElteVan.Mimicry.UI.Routing;
 using ElteVan.Mimicry.User.Friends;
@@ -55,6 +54,8 @@ namespace Host
                     Set(gun, "m_ClipRemaining", 12);
                     gun.ImpactLayers = Characters | 1 << Opsive.UltimateCharacterController.Game.LayerManager.RemoteCharacter;
                     gun.Projectile = weapon.name == "rifle" ? Bullet(prefabs) : null;
+                    // A rifle's speed: 1.7 m a frame, less than the bullet's trigger and a breakable's width together.
+                    Set(gun, "m_ProjectileFireVelocityMagnitude", 100f);
                     item.Icon = new Sprite { name = weapon.name };
                     WeaponParts(item, ElteVan.Mimicry.Character.Weapons.WeaponType.Shootable, gun.DamageAmount, gun.ImpactLayers);
                 }
