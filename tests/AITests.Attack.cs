@@ -50,8 +50,12 @@ namespace Tests
             Host.Run(() => bot.GameObject.transform.position = pickup.transform.position + new Vector3(0, 0, 4));
             Until(() => bot.ItemController.GetActiveWeapon() != null, 10);
 
-            Host.Run(() => enemy.GameObject.transform.position = bot.Position + new Vector3(0, 0, 8));
-            Until(() => bot.CharacterLocomotion.IsAbilityTypeActive<Use>(), 5);
+            // The enemy stays 8 m ahead while the bot takes the rounds it sees beside the weapon, then is seen.
+            Until(() =>
+            {
+                Host.Run(() => enemy.GameObject.transform.position = bot.Position + new Vector3(0, 0, 8));
+                return bot.CharacterLocomotion.IsAbilityTypeActive<Use>();
+            }, 10);
             Assert.Same(enemy, bot.GameObject.GetComponent<AIBrain>().Target);
         }
 
