@@ -47,6 +47,8 @@ namespace Tests
         {
             var bot = StartTasks(SceneType.PolarBase);
             var sabotage = SceneSingleton<SabotageManager>.Instance;
+            // Nobody follows up: the bots, which switch the panels of an active sabotage, stand still.
+            Host.Run(() => Spawn.GetBots().ForEach(other => other.GameObject.GetComponent<ElteVan.Mimicry.Character.AI.AIBrain>().enabled = false));
             Host.Wait(61);
             Host.Execute("press Sabotage");
             Until(() => sabotage.State == SabotageState.Active);
