@@ -184,7 +184,7 @@ namespace Host
             for (var i = 0; i < holders.Length; i++)
             {
                 var holder = holders[i];
-                holder.transform.position = new Vector3(-60 + 10 * i, 0, -100);
+                holder.transform.position = new Vector3(-60 + 10 * i, 0, -50);
                 Point(level.transform.Find("PatrolPoints").gameObject, holder.transform.position + new Vector3(0, 0, -2));
                 for (var w = 0; w < abilityItems.Weapons.Length; w++)
                 {
@@ -203,7 +203,7 @@ namespace Host
             Set(ammo.AddComponent<ElteVan.Mimicry.Objects.Weapons.AmmoManager>(), "weapons", abilityItems.Rounds.Select((round, i) =>
             {
                 var pickup = Pickup(ammo, round.name, round, 24);
-                pickup.transform.position = new Vector3(-60 + 10 * i, 0, -104);
+                pickup.transform.position = new Vector3(-60 + 10 * i, 0, -54);
                 return pickup;
             }).ToArray());
         }

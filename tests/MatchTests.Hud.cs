@@ -64,7 +64,7 @@ namespace Tests
             Assert.Contains(Object.FindObjectsOfType<ItemPickupBase>(), drop => drop.GetItemDefinitionAmounts()[0].Amount == 12 && Vector3.Distance(drop.transform.position, fell) < 2);
             Until(() => local.IsAlive(), 5);
             Assert.Contains(points, point => Vector3.Distance(point, local.Position) < 1);
-            Until(() => Spawn.GetBots().Any(other => other.ItemController.GetActiveWeapon() != null), 90);
+            Until(() => Spawn.GetBots().Any(other => other.ItemController?.GetActiveWeapon() != null), 90);
 
             Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.RestartTimer("DeathmatchPhase", 2));
             UntilFinished(FinishReason.HumansDead);

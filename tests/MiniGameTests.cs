@@ -91,6 +91,8 @@ namespace Tests
             var model = Play<QTEGame>();
             Host.Wait(5);
             Assert.True(model.Playing, "the bars fill over 30 s");
+            // A key shown from its start: one near its end hides before the presses.
+            Until(() => !ShownKey.enabled, 2);
             Until(() => ShownKey.enabled, 2);
             Host.Wait(0.4f);
             for (var i = 0; i < 12; i++)

@@ -86,6 +86,8 @@ namespace Tests
             Until(() => !token.IsActive, 1);
             Until(() => Monster.CharacterLocomotion.IsAbilityTypeActive<MonsterForm>());
             Until(() => Monster.IsMonsterForm());
+            // Away from the bots, whose weapons would take the monster out of its form.
+            Host.Run(() => Monster.GameObject.transform.position = new Vector3(100, 0, 150));
 
             Host.Wait(21);
             Assert.Single(tokens, t => t.IsActive);
