@@ -85,13 +85,14 @@ namespace Host
             mainCamera.AddComponent<ElteVan.Mimicry.User.Settings.CameraPostProcessing>();
             var currencies = Get<CurrencyInfo[]>(shopManager, "currencies");
             var upgrade = canvas.GetComponentInChildren<UpgradeMenu>(true);
-            Set(upgrade, "skillsPanels", new[] { (CharacterType.Human, "regeneration"), (CharacterType.Monster, "damage") }.Select(pair =>
+            // The skills src reads, a cell each.
+            Set(upgrade, "skillsPanels", new[] { (CharacterType.Human, new[] { "hp", "speed", "spread", "medic", "damage" }), (CharacterType.Monster, new[] { "hp", "damage", "speed", "regeneration" }) }.Select(pair =>
             {
                 var panel = Child(upgrade.gameObject, pair.Item1 + "Skills").AddComponent<UpgradeSkillsPanel>();
                 Set(panel, "type", pair.Item1);
                 Set(panel, "silverCoin", currencies.Single(c => c.code == "SL"));
                 Set(panel, "goldCoin", currencies.Single(c => c.code == "GD"));
-                Set(panel, "cells", new[] { Child(panel.gameObject, pair.Item2).AddComponent<UpgradeSkillCell>().Also(cell => Set(cell, "skillId", pair.Item2)) });
+                Set(panel, "cells", pair.Item2.Select(id => Child(panel.gameObject, id).AddComponent<UpgradeSkillCell>().Also(cell => Set(cell, "skillId", id))).ToArray());
                 return panel;
             }).ToArray());
             Get<Button>(upgrade, "humanButton").gameObject.AddComponent<Image>();

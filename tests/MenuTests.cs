@@ -143,10 +143,10 @@ namespace Tests
         {
             using var host = new HostProcess();
 
-            var output = Play(host, "click characterMenu/upgradeButton", "until regeneration/price \"50\"", "click regeneration/buyButton",
-                "until UpgradeConfirmation/positiveButton", "click UpgradeConfirmation/positiveButton", "until regeneration/price \"100\"", "screen");
+            var output = Play(host, "click characterMenu/upgradeButton", "until HumanSkills/hp/price \"50\"", "click HumanSkills/hp/buyButton",
+                "until UpgradeConfirmation/positiveButton", "click UpgradeConfirmation/positiveButton", "until HumanSkills/hp/price \"100\"", "screen");
 
-            Assert.Contains("regeneration/currentLevel \"+5 %\"", output);
+            Assert.Contains("HumanSkills/hp/currentLevel \"+5 %\"", output);
             Assert.Contains("upgradeMenu/pointCounter \"2\"", output);
             Assert.Contains("\"SL\":250", host.ReadData("playfab-store.json"));
         }
@@ -398,15 +398,15 @@ namespace Tests
             host.Play(SignedIn);
             var store = JArray.Parse(host.ReadData("playfab-store.json"));
             store[0]["Statistics"] = new JObject { ["JETON"] = 350 };
-            store[0]["ReadOnlyData"]["player_skills"] = "{\"human\":[{\"name\":\"regeneration\",\"level\":10}],\"monster\":[]}";
+            store[0]["ReadOnlyData"]["player_skills"] = "{\"human\":[{\"name\":\"hp\",\"level\":10}],\"monster\":[]}";
             File.WriteAllText(Path.Combine(host.DataFolder, "playfab-store.json"), store.ToString());
 
-            var output = host.Play("until characterMenu/playerLevelText \"3\"", "screen", "click characterMenu/upgradeButton", "until regeneration/price", "screen");
+            var output = host.Play("until characterMenu/playerLevelText \"3\"", "screen", "click characterMenu/upgradeButton", "until HumanSkills/hp/price", "screen");
 
             Assert.Contains("characterMenu/playerXpText \"50/300\"", output);
             Assert.Contains("characterMenu/upgradePointCounter \"-1\"", output);
             Assert.Contains("upgradeMenu/nextPointsLevelText \"4\"", output);
-            Assert.Contains("regeneration/price \"55\"", output);
+            Assert.Contains("HumanSkills/hp/price \"55\"", output);
         }
 
         [Fact]

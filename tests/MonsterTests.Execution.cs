@@ -1,3 +1,4 @@
+using System.Linq;
 using ElteVan.Mimicry.Character;
 using ElteVan.Mimicry.Game.Levels;
 using ElteVan.Mimicry.Game.Modes;
@@ -46,13 +47,19 @@ namespace Tests
         public void G40_ExecutedKillerLosesHalfItsHealthThenDies()
         {
             StartHost();
-            Host.Execute("click authMenu/guestButton");
-            UntilShown("characterEditorMenu/saveButton [button]");
+            // Two levels of the human's hp bought in the upgrade menu: its health of 100 gets 5 % a level.
+            foreach (var line in MenuTests.SignedIn.Concat(new[] { "click characterMenu/upgradeButton", "until HumanSkills/hp/price \"50\"", "click HumanSkills/hp/buyButton",
+                "until UpgradeConfirmation/positiveButton", "click UpgradeConfirmation/positiveButton", "until HumanSkills/hp/price \"100\"", "click HumanSkills/hp/buyButton",
+                "until UpgradeConfirmation/positiveButton", "click UpgradeConfirmation/positiveButton", "until HumanSkills/hp/price \"150\"" }))
+            {
+                Host.Execute(line);
+            }
             OpenMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Victim", "Monster");
             OthersLoad();
             var victim = PhotonNetwork.CurrentRoom.GetPlayer(2);
             var me = Spawn.GetLocalCharacter();
             var health = me.Health.HealthAttribute;
+            Assert.Equal(100 + 10, health.MaxValue);
 
             Host.Run(() => victim.Kill(me));
             Until(() => victim.GetKiller() == me);
