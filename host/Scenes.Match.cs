@@ -127,7 +127,9 @@ namespace Host
                 Set(zone, "applyLocation", Location<ApplySubtaskLocation>(level, task));
                 for (var i = 0; i < 3; i++)
                 {
-                    Location<ActionSubtaskLocation>(zone.gameObject, task).transform.localPosition = new Vector3(i * 2, 0, 0);
+                    var station = Location<ActionSubtaskLocation>(zone.gameObject, task);
+                    station.transform.localPosition = new Vector3(i * 2, 0, 0);
+                    Station(station.gameObject, task.name);
                 }
             }
             var holders = Enumerable.Range(0, 12).Select(i => Holder(level, "WeaponHolder" + i)).ToArray();
@@ -217,6 +219,32 @@ namespace Host
             var component = location.AddComponent<T>();
             Set(component, "taskInfo", task);
             return component;
+        }
+
+        /// <summary>
+        /// The station class named after the task (src's BaseActionSubtask classes): its lamps, doors,
+        /// fan, gas and props follow the station's state. A server's blinking lamps get their three
+        /// slots, the film camera its looped sound, a hibernator its gas and the defence a panel.
+        /// </summary>
+        private static void Station(GameObject location, string task)
+        {
+            switch (location.AddComponent(typeof(BaseActionSubtask).Assembly.GetTypes().Single(x => x.IsSubclassOf(typeof(BaseActionSubtask)) && x.Name == task)))
+            {
+                case Server server:
+                    Get<Renderer>(Get<ServerLampsBlinking>(server, "lampsBlinking"), "lampsRenderer").sharedMaterials = new Material[3];
+                    break;
+                case ElteVan.Mimicry.Objects.Interactive.Tasks.School.TakeFilm film:
+                    var camera = Get<AudioSource>(film, "camaraSource");
+                    camera.clip = new AudioClip { name = "Camera" };
+                    camera.loop = true;
+                    break;
+                case ElteVan.Mimicry.Objects.Interactive.Tasks.Space.Hibernator hibernator:
+                    Set(hibernator, "gasSystems", new[] { Child(location, "Gas").AddComponent<ParticleSystem>() });
+                    break;
+                case ElteVan.Mimicry.Objects.Interactive.Tasks.Space.Defence defence:
+                    Set(defence, "panels", new[] { Child(location, "Panel").AddComponent<ElteVan.Mimicry.Objects.Doors.Switch>() });
+                    break;
+            }
         }
 
         /// <summary>

@@ -32,6 +32,8 @@ namespace Tests
         public void G5_PickUpApplyAndPlayTheStationsGameCreditsTheTask()
         {
             var task = Deal<QTEGame>(GameTaskState.PickupItem);
+            var fan = Scenes.Get<ElteVan.Mimicry.Objects.Rotation>(Of<ActionSubtaskLocation>(task).GetComponent<FanController>(), "fanBlade");
+            Assert.False(fan.enabled, "the station's fan stops while its task is to do");
             var game = Open<QTEGame>(task);
             Assert.False(SceneSingleton<SpawnManager>.Instance.GetCharacter(PhotonNetwork.PlayerListOthers[0]).MiniGameAbility.Playing, "each character plays its own game");
             Until(() =>
@@ -41,7 +43,7 @@ namespace Tests
             }, 30);
             Until(() => task.completedActionCount == 1);
             Assert.Equal(GameTaskState.DoOtherActions, task.state);
-            Assert.True(Of<ActionSubtaskLocation>(task).Completed);
+            Assert.True(Of<ActionSubtaskLocation>(task).Completed && fan.enabled);
             Assert.Equal("finishClip", Of<ActionSubtaskLocation>(task).GetComponent<AudioSource>().clip.name);
             UntilShown("RewardPanel/amountText \"+10\"");
             Assert.Contains("TaskPanel/TaskLine(Clone) \"Tasks/", Host.Screen());
