@@ -66,6 +66,13 @@ namespace Host
             }
             // The player turns it with the horizontal axis.
             character.AddComponent<ElteVan.Mimicry.Character.MenuCharacterRotation>();
+            if (name == nameof(SceneType.CharacterMenu))
+            {
+                // The hub's character takes its size from the hub's rect where it stands.
+                var scale = character.AddComponent<CharacterScale>();
+                Set(scale, "character", character);
+                Set(scale, "anchor", Object.FindFirstObjectByType<CharacterMenu>().transform.Find("characterAnchor"));
+            }
             character.SetActive(true);
         }
     }

@@ -163,7 +163,9 @@ namespace Host
             MenuBar(hub);
             OurGames(Get<Alert>(hub, "ourGamesAlert"));
             Set(Get<Button>(hub, "steamExitButton").gameObject.AddComponent<PlatformActivator>(), "platforms", ElteVan.Mimicry.Utility.PlatformMask.Standalone);
-            Set(hub.gameObject.AddComponent<CharacterScale>(), "character", Get<GameObject>(hub, "menuCharacter3d"));
+            // The rect where the hub's character stands, as tall as the screen (the character's scene sizes it by this).
+            Child(hub.gameObject, "characterAnchor").AddComponent<RectTransform>().sizeDelta = new Vector2(Screen.height / 2f, Screen.height);
+            Child(hub.gameObject, nameof(Version)).Also(label => label.AddComponent<TMPro.TextMeshProUGUI>()).AddComponent<Version>();
             var regions = Child(canvas, "RegionSelectAlert").AddComponent<RegionSelectionMenu>();
             Set(regions, "regionToggles", new[] { "eu", "us", "asia" }.Select(code =>
             {

@@ -84,7 +84,12 @@ namespace Host
         /// </summary>
         private static void BuildObjects(GameObject managers, GameObject level, ElteVan.Mimicry.Game.Levels.SceneType map)
         {
-            Child(managers, nameof(MaterialManager)).AddComponent<MaterialManager>();
+            var shared = Child(managers, nameof(MaterialManager)).AddComponent<MaterialManager>();
+            // The map's shared materials take the chosen quality's shader, a mobile and a Steam one each quality.
+            var quality = Child(managers, "QualityMaterials").AddComponent<ElteVan.Mimicry.User.Settings.MaterialManager>();
+            Set(quality, "materials", typeof(MaterialManager).GetFields().Where(field => field.FieldType == typeof(Material)).Select(field => (Material)field.GetValue(shared)).ToList());
+            Set(quality, "qualityShaders", ElteVan.Mimicry.User.Settings.QualityHelper.AllValues.Select(value => new ElteVan.Mimicry.User.Settings.QualityShader
+                { quality = value, mobileShader = new Shader { name = "Mobile " + value }, steamShader = new Shader { name = "Steam " + value } }).ToArray());
             foreach (var character in managers.GetComponentsInChildren<UltimateCharacterLocomotion>(true))
             {
                 Child(character.gameObject, "Marker").AddComponent<Marker>();

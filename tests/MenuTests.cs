@@ -36,6 +36,7 @@ namespace Tests
             Assert.Contains("characterMenu/offerButton/timer/text", hub);
             Assert.Contains("characterMenu/coinsPanel/silverAmountText \"300\"", hub);
             Assert.Contains("characterMenu/seasonPanel/titleText \"Season 1\"", hub);
+            Assert.Contains("characterMenu/Version \"1.14.0\"", hub);
             Assert.Contains("Router: /character/battle-pass", hub);
             Assert.DoesNotContain("Canvas/Loading", hub);
         }
