@@ -89,5 +89,28 @@ namespace Host
                 Child(item.gameObject, "MuzzleFlash").AddComponent<MuzzleFlashLight>();
             }
         }
+
+        /// <summary>
+        /// The flamethrower's flame, lit while it fires; the character's fire, which a flamethrower's hit lights and
+        /// which burns once after half its delay, then goes out.
+        /// </summary>
+        private static void FireParts(ItemController controller, Item flamethrower)
+        {
+            var flame = flamethrower.gameObject.AddComponent<Flamethrower>();
+            Get<ParticleSystem>(flame, "flame").gameObject.AddComponent<Light>().enabled = false;
+            Set(flame, "flameDelay", 0.3f);
+            var fire = controller.gameObject.AddComponent<FireEffect>();
+            var burning = Child(controller.gameObject, "Fire").AddComponent<ParticleSystem>();
+            var emission = burning.emission;
+            emission.enabled = false;
+            burning.gameObject.AddComponent<Light>();
+            Set(fire, "particleSystems", new[] { burning });
+            Set(fire, "fireAudio", new[] { burning.gameObject.AddComponent<AudioSource>() });
+            Set(fire, "flamethrower", flamethrower.ItemDefinition);
+            foreach (var (field, value) in new[] { ("fireDelay", 4f), ("fireDamage", 5f), ("fireDamageDeathmatch", 10f) })
+            {
+                Set(fire, field, value);
+            }
+        }
     }
 }

@@ -21,6 +21,7 @@ using ElteVan.Mimicry.UI.Menus;
 using ElteVan.Mimicry.UI.Menus.Popups;
 using ElteVan.Mimicry.UI.Routing;
 using ElteVan.Mimicry.User.Friends;
+using ElteVan.Mimicry.Vibration;
 using Photon.Pun;
 using UnityEngine;
 
@@ -39,9 +40,11 @@ namespace Host
             // The rounds drop as one stack, the aid kits and drinks one pickup each.
             var ammo = abilityItems.Rounds.Select(round => ((Opsive.Shared.Inventory.ItemDefinitionBase)round, false)).Append((abilityItems.AidKit, true)).Append((abilityItems.EnergyDrink, true))
                 .Select(entry => new AmmoItem { itemDefinition = entry.Item1, dropPrefab = Pickup(prefabs, entry.Item1.name, entry.Item1, 1), usable = entry.Item2 }).ToArray();
+            // A shot vibrates as its weapon hits: the pistol lightly, the rifle medium, the shotgun and the flamethrower heavily.
+            var impacts = new[] { VibrationImpact.Light, VibrationImpact.Heavy, VibrationImpact.Heavy, VibrationImpact.Medium };
             foreach (var controller in managers.GetComponentsInChildren<ItemController>(true))
             {
-                Set(controller, "weaponsImpact", weapons.Select(weapon => new ItemDefinitionImpact { ItemDefinition = weapon }).ToArray());
+                Set(controller, "weaponsImpact", weapons.Select((weapon, i) => new ItemDefinitionImpact { ItemDefinition = weapon, VibrationImpact = impacts[i] }).ToArray());
                 Set(controller, "ammo", ammo);
                 for (var i = 0; i < weapons.Length; i++)
                 {
@@ -58,6 +61,10 @@ namespace Host
                     Set(gun, "m_ProjectileFireVelocityMagnitude", 100f);
                     item.Icon = new Sprite { name = weapon.name };
                     WeaponParts(item, ElteVan.Mimicry.Character.Weapons.WeaponType.Shootable, gun.DamageAmount, gun.ImpactLayers);
+                    if (weapon == abilityItems.Flamethrower)
+                    {
+                        FireParts(controller, item);
+                    }
                 }
             }
             Child(managers, nameof(FriendsManager)).AddComponent<FriendsManager>();

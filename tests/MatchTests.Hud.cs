@@ -11,6 +11,7 @@ using ElteVan.Mimicry.Objects.Weapons;
 using ElteVan.Mimicry.Photon;
 using ElteVan.Mimicry.UI.Game.Monitors;
 using ElteVan.Mimicry.UI.Game.Screens;
+using Lofelt.NiceVibrations;
 using Photon.Pun;
 using ElteVan.Mimicry.Utility;
 using Opsive.UltimateCharacterController.Inventory;
@@ -38,10 +39,33 @@ namespace Tests
             Assert.Single(Object.FindObjectsOfType<MonsterTokenInteractable>());
             UntilShown("DeathmatchMonitor/timerEndText \"4:5");
 
+            // The flamethrower's shots vibrate heavily, as it hits, and set the bot they hit burning; the burn lands
+            // half its delay after the last hit, and the death by it is the player's kill.
+            InteractAt(holders.Select(holder => holder.GetComponentInChildren<ItemPickupBase>()).First(weapon => weapon.name == "flamethrower"));
+            var burning = Spawn.GetBots()[1];
+            Host.Run(() =>
+            {
+                HapticPatterns.PlayPreset(HapticPatterns.PresetType.None);
+                local.GameObject.transform.position = new Vector3(30, 0, -40);
+                burning.GameObject.transform.position = new Vector3(30, 0, -37);
+            });
+            Until(() =>
+            {
+                Host.Run(() => local.GameObject.transform.rotation = Quaternion.LookRotation(burning.Position - local.Position));
+                Host.Execute("press Fire1");
+                return burning.Health.Value <= 10;
+            }, 5);
+            Assert.Equal(local.GameObject, burning.GameObject.GetComponent<ElteVan.Mimicry.Character.FireEffect>().Attacker);
+            Assert.Equal(HapticPatterns.PresetType.HeavyImpact, HapticPatterns.LastPreset);
+            Host.Wait(1.8f);
+            Assert.True(burning.IsAlive());
+            Until(() => !burning.IsAlive(), 0.5f);
+            Assert.Same(local, burning.Killer);
+
             // The player takes a weapon whose rounds the ammunition manager put out.
             var rounds = Object.FindObjectOfType<AmmoManager>().GetComponentsInChildren<ItemPickupBase>();
             var pickup = holders.Select(holder => holder.GetComponentInChildren<ItemPickupBase>())
-                .First(weapon => rounds.Any(round => round.name == weapon.name + "Ammo"));
+                .First(weapon => weapon != null && rounds.Any(round => round.name == weapon.name + "Ammo"));
             var bot = Shoot(pickup);
             UntilShown("DeathmatchPanel/killMessagePrefab(Clone)/victimText \"Bot0\"");
             var points = Object.FindObjectsOfType<ElteVan.Mimicry.Game.Spawn.SpawnPoint>().Select(point => point.transform.position).ToArray();

@@ -1,6 +1,6 @@
 // Opsive UCC items and item actions stand-in — plain stand-in: items keep their definition and settings; weapons keep their values,
 // a shootable weapon fires a hitscan shot from its clip, or its projectile when it has one, reloads the clip from the character's
-// rounds, and a melee weapon hits what stands in its reach ahead.
+// rounds, and tells the character each change of its clip; a melee weapon hits what stands in its reach ahead.
 using System;
 using Opsive.Shared.Inventory;
 using Opsive.UltimateCharacterController.Utility;
@@ -93,6 +93,16 @@ namespace Opsive.UltimateCharacterController.Items.Actions
             var amount = Math.Min(m_ClipSize - m_ClipRemaining, inventory.GetItemIdentifierAmount(m_ConsumableItemDefinition));
             m_ClipRemaining += amount;
             inventory.AdjustItemIdentifierAmount(m_ConsumableItemDefinition, -amount);
+            ClipChanged(inventory.gameObject);
+        }
+
+        /// <summary>
+        /// The character's listeners hear the item, its consumable item and the clip's new count.
+        /// </summary>
+        private void ClipChanged(GameObject character)
+        {
+            Opsive.Shared.Events.EventHandler.ExecuteEvent<Item, IItemIdentifier, int>(character, "OnItemUseConsumableItemIdentifier",
+                GetComponent<Item>(), m_ConsumableItemDefinition, m_ClipRemaining);
         }
 
         /// <summary>
@@ -106,6 +116,7 @@ namespace Opsive.UltimateCharacterController.Items.Actions
                 return;
             }
             m_ClipRemaining--;
+            ClipChanged(character);
             if (m_Projectile != null)
             {
                 UnityEngine.Object.Instantiate(m_Projectile, origin, Quaternion.LookRotation(direction)).GetComponent<Objects.Projectile>()
