@@ -53,7 +53,7 @@ namespace Host
             }
             foreach (var category in ClothingCategories(manager))
             {
-                manager.Skins.Add(Asset<ShopItemInfo>("Bot" + category.name, i => i.category = category));
+                manager.Skins.Add(Asset<ClothingItemInfo>("Bot" + category.name, i => i.category = category));
             }
         }
 

@@ -230,6 +230,9 @@ namespace Host
                     case Dropdown dropdown:
                         parts.Add(dropdown.value < dropdown.options.Count ? $"[dropdown {dropdown.value} \"{dropdown.options[dropdown.value].text}\"]" : $"[dropdown {dropdown.value}]");
                         break;
+                    case ElteVan.Mimicry.Character.Skins.Items.SkinBase:
+                        parts.Add("[worn]");
+                        break;
                 }
             }
             return parts.Count == 0 ? "" : " " + string.Join(" ", parts);

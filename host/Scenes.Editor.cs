@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using ElteVan.Mimicry.Character.Skins;
 using ElteVan.Mimicry.Character.Skins.Items;
@@ -44,7 +45,7 @@ namespace Host
 
         /// <summary>
         /// A menu scene's character: its skin controller takes the current look when it wakes and,
-        /// where the menu picks, wears each picked item (monsters and hats too).
+        /// where the menu picks, wears each picked item (monsters too).
         /// </summary>
         private static void Preview(string name, bool picks)
         {
@@ -54,19 +55,53 @@ namespace Host
             Set(controller, "processingSkins", picks);
             Set(controller, "monsters", shop.Items.Where(item => item.category == SkinManager.Instance.MonsterCategory)
                 .Select(item => new MonsterObject { info = item, monster = Child(character, item.name) }).ToArray());
-            // A hat is worn as a piece that shows over any hair.
-            foreach (var item in shop.Items.OfType<ClothingItemInfo>().Where(item => item.category == SkinManager.Instance.HatCategory))
-            {
-                var hat = Child(controller.gameObject, item.name);
-                hat.AddComponent<MeshRenderer>();
-                var piece = hat.AddComponent<Hat>();
-                Set(piece, "category", item.category);
-                Set(piece, "clothingItems", new[] { item });
-                Set(piece, "compatibleHairs", SkinManager.Instance.Skins.OfType<HairInfo>().ToArray());
-            }
             // The player turns it with the horizontal axis.
             character.AddComponent<ElteVan.Mimicry.Character.MenuCharacterRotation>();
             character.SetActive(true);
+        }
+
+        /// <summary>
+        /// A piece under the skin controller for each item of the worn categories, shown while its item
+        /// is worn: a suit's piece a gender (under that gender's object, with its default hair), a hat's
+        /// over any hair; the clothing's meshes have the item's material slot and the body's after it.
+        /// </summary>
+        private static void Pieces(SkinController controller, SkinManager skins)
+        {
+            var genders = new[] { Gender.Man, Gender.Woman }
+                .Select(gender => new GenderObject { gender = gender, objects = new[] { Child(controller.gameObject, gender.ToString()) } }).ToArray();
+            Set(controller, "genderObjects", genders);
+            var kinds = new Dictionary<ShopCategoryInfo, System.Type>
+            {
+                [skins.SuitCategory] = typeof(Suit), [skins.BodyCategory] = typeof(Body), [skins.LegsCategory] = typeof(Legs),
+                [skins.FootCategory] = typeof(Feet), [skins.MaskCategory] = typeof(Mask), [skins.GlassesCategory] = typeof(Glasses),
+                [skins.HatCategory] = typeof(Hat), [skins.HeadCategory] = typeof(Head), [skins.HairCategory] = typeof(Hair)
+            };
+            foreach (var item in skins.Skins.Where(item => kinds.ContainsKey(item.category)))
+            {
+                var type = kinds[item.category];
+                foreach (var gender in type == typeof(Suit) ? genders : new GenderObject[] { null })
+                {
+                    var go = Child(gender?.objects[0] ?? controller.gameObject, item.name);
+                    var mesh = type == typeof(Suit) || type == typeof(Body) || type == typeof(Legs) || type == typeof(Feet)
+                        ? go.AddComponent<SkinnedMeshRenderer>() : (Renderer)go.AddComponent<MeshRenderer>();
+                    mesh.sharedMaterials = new[] { new Material { name = item.name }, new Material { name = "Body" } };
+                    var piece = (SkinBase)go.AddComponent(type);
+                    Set(piece, "category", item.category);
+                    Set(piece, item is ClothingItemInfo ? "clothingItems" : "info", item is ClothingItemInfo clothing ? new[] { clothing } : (object)item);
+                    if (piece is Suit or Body or Legs)
+                    {
+                        Set(piece, "bodyMaterialIndex", 1);
+                    }
+                    if (piece is Suit)
+                    {
+                        Set(piece, "defaultHair", skins.DefaultSkins.OfType<HairInfo>().Single(hair => hair.gender == gender.gender));
+                    }
+                    if (piece is Hat)
+                    {
+                        Set(piece, "compatibleHairs", skins.Skins.OfType<HairInfo>().ToArray());
+                    }
+                }
+            }
         }
     }
 }

@@ -156,13 +156,19 @@ namespace Host
         }
 
         /// <summary>
-        /// The character's skin controller with a slot for each category of the wardrobe.
+        /// The character's skin controller with a slot for each category of the wardrobe (its default item the
+        /// wardrobe's default of that category) and a piece for each item.
         /// </summary>
         private static SkinController SkinSlots(GameObject character, SkinManager skins)
         {
             var controller = Child(character, "Skin").AddComponent<SkinController>();
             Get<SkinHandler>(controller, "skinHandler").skinConfigs = Data.ClothingCategories(skins).Append(skins.HeadCategory).Append(skins.HairCategory)
-                .Distinct().Select(category => new SkinConfig { category = category, skins = new ElteVan.Mimicry.Character.Skins.Items.SkinBase[0] }).ToArray();
+                .Distinct().Select(category => new SkinConfig
+                {
+                    category = category, defaultItem = skins.DefaultSkins.FirstOrDefault(item => item.category == category),
+                    skins = new ElteVan.Mimicry.Character.Skins.Items.SkinBase[0]
+                }).ToArray();
+            Pieces(controller, skins);
             return controller;
         }
 

@@ -253,7 +253,7 @@ namespace Tests
         {
             using var host = new HostProcess();
             const string row = "Items/itemRowsContainer/itemRow(Clone)/cell1/toggle";
-            var look = new[] { "wait 1", "click TabHead" + row, "click characterEditorMenu/TabHair", "click TabHair" + row, "click TabHairItems/colorButtonsContainer/hairColorButton(Clone)" };
+            var look = new[] { "wait 1", "click TabHead" + row, "click characterEditorMenu/TabHair", "click TabHair" + row, "click TabHairItems/colorButtonsContainer/hairColorButton(Clone)", "screen" };
 
             var refused = new[] { "click characterEditorMenu/saveButton", "until DefaultAlert/messageText \"invalidParamsDisplayNameRequired\"", "click DefaultAlert/closeButton" };
 
@@ -266,6 +266,7 @@ namespace Tests
 
             Assert.Contains("Router: /character/edit/flags", output);
             Assert.Contains("SkinController: Skins: Shirt, Jeans, Sneakers, HeadWoman, HairWomanLong", output);
+            Assert.Contains("CreateEditMenu/Skin/HeadWoman [worn]\nCreateEditMenu/Skin/HairWomanLong [worn]\nCreateEditMenu/Skin/Shirt [worn]", output);
             var store = host.ReadData("playfab-store.json");
             Assert.Contains("\"head\":\"HeadWoman\",\"hair\":\"HairWomanLong\",\"hairColor\":{\"r\":0.2", store);
             Assert.Contains("\"DisplayName\":\"Renamed\"", store);
