@@ -18,11 +18,12 @@ namespace Host
         /// <summary>
         /// The character's own parts: its speed monitor, the capsule's push-out, the ragdoll's colliders
         /// kept off while alive, the player's escape event, the monster models' foot effects, the strong
-        /// monster's roving eye and the monsters' bodies' tuning; a bot's brain.
+        /// monster's roving eye and the monsters' bodies' tuning; a bot's brain; the game's switch of its gameplay input.
         /// </summary>
         private static void CharacterParts(GameObject character, bool bot)
         {
             character.AddComponent<PunSpeedMonitor>();
+            character.AddComponent<CharacterEventHandler>();
             Set(character.transform.Find("Capsule").gameObject.AddComponent<CapsulePenetration>(), "layers", Characters);
             var ragdoll = Child(character.transform.Find("Human").gameObject, "Ragdoll");
             ragdoll.AddComponent<BoxCollider>();

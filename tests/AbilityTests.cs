@@ -74,7 +74,7 @@ namespace Tests
         {
             StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
             OthersLoad();
-            Host.Run(() => Local.Health.Damage(100));
+            Host.Run(() => Local.Health.Damage(50));
             InteractAt(GameObject.Find("AidKitPickup").transform);
             InteractAt(GameObject.Find("EnergyDrinkPickup").transform);
             Assert.Contains("Inventory/Cell0/countText \"1/3\"", Host.Screen());

@@ -158,6 +158,9 @@ namespace Tests
 
             Host.Execute("press Pause");
             UntilShown("pauseMenu/playerCell1/playerNameText \"Bot0\"");
+            // The pause turns the gameplay input off: the monster form's key does nothing.
+            Host.Execute("press MonsterForm");
+            Assert.False(local.CharacterLocomotion.GetAbility<ElteVan.Mimicry.Character.Abilities.MonsterForm>().IsActive);
             Host.Execute("click pauseMenu/playerCell1/muteButton");
             Assert.True(GameManager.Instance.VoiceManager.IsMuted(Spawn.GetBots()[0]));
             Host.Execute("click pauseMenu/playerCell1/addFriendButton");

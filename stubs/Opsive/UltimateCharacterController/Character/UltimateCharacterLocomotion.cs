@@ -1,4 +1,4 @@
-// Opsive UCC character locomotion stand-in — plain stand-in: holds the abilities, starts/stops them (also by their input and stop type), keeps movement values.
+// Opsive UCC character locomotion stand-in — plain stand-in: holds the abilities, starts/stops them (also by their input and stop type, while gameplay input is on), keeps movement values.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +25,7 @@ namespace Opsive.UltimateCharacterController.Character
 
         [NonSerialized] private List<MovementType> movementTypes = new List<MovementType>();
         [NonSerialized] private bool initialized;
+        [NonSerialized] private bool gameplayInput = true;
 
         public Ability[] Abilities
         {
@@ -65,6 +66,7 @@ namespace Opsive.UltimateCharacterController.Character
             initialized = true;
             InitializeAbilities();
             EventHandler.RegisterEvent<Vector3, Vector3, GameObject>(gameObject, "OnDeath", OnDeath);
+            EventHandler.RegisterEvent<bool>(gameObject, "OnEnableGameplayInput", OnEnableGameplayInput);
         }
 
         private void InitializeAbilities()
@@ -85,10 +87,13 @@ namespace Opsive.UltimateCharacterController.Character
             }
         }
 
-        // The local player's character (not a bot's room object) starts and stops abilities by their input button, as the player input component does.
+        // The local player's character (not a bot's room object) starts and stops abilities by their input button, as the player input component does,
+        // and reads no input while the game has turned its gameplay input off.
         private bool IsInputButtonDown(string inputName) => IsInputButton(inputName, false);
 
-        private bool IsInputButton(string inputName, bool up) => !string.IsNullOrEmpty(inputName) && Rewired.ReInput.isReady
+        private void OnEnableGameplayInput(bool enable) => gameplayInput = enable;
+
+        private bool IsInputButton(string inputName, bool up) => gameplayInput && !string.IsNullOrEmpty(inputName) && Rewired.ReInput.isReady
             && GetComponent<global::Photon.Pun.PhotonView>() is { IsMine: true, Owner: not null }
             && (up ? Rewired.ReInput.players.GetPlayer(0).GetButtonUp(inputName) : Rewired.ReInput.players.GetPlayer(0).GetButtonDown(inputName));
 
@@ -180,6 +185,7 @@ namespace Opsive.UltimateCharacterController.Character
         protected virtual void OnDestroy()
         {
             EventHandler.UnregisterEvent<Vector3, Vector3, GameObject>(gameObject, "OnDeath", OnDeath);
+            EventHandler.UnregisterEvent<bool>(gameObject, "OnEnableGameplayInput", OnEnableGameplayInput);
             foreach (var ability in m_Abilities)
             {
                 ability.OnDestroy();
