@@ -44,10 +44,12 @@ namespace Host
             Set(abilities[2], "itemDefinition", items.AidKit);
             Set(abilities[2], "delay", 2f);
             Set(abilities[2], "healthAmount", 50f);
+            Set(abilities[2], "indicatorColor", Color.red);
             Set(abilities[3], "itemDefinition", items.EnergyDrink);
             Set(abilities[3], "delay", 1f);
             Set(abilities[3], "boostMultiplier", 1.5f);
             Set(abilities[3], "boostDuration", 5f);
+            Set(abilities[3], "indicatorColor", new Color(1f, 0.8f, 0f, 1f));
             Set(abilities[4], "boostMultiplier", 1.2f);
             Set(abilities[5], "defaultSuit", items.Suit);
             Set(abilities[5], "premiumSuit", items.PremiumSuit);

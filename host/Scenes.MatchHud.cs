@@ -43,6 +43,7 @@ namespace Host
             {
                 Set(controller, "weaponsImpact", weapons.Select(weapon => new ItemDefinitionImpact { ItemDefinition = weapon }).ToArray());
                 Set(controller, "ammo", ammo);
+                Set(controller, "messageFullInventory", new I2.Loc.LocalizedString { mTerm = "Messages/fullInventory" });
                 for (var i = 0; i < weapons.Length; i++)
                 {
                     var weapon = weapons[i];
@@ -73,7 +74,18 @@ namespace Host
                 option.reason = reason;
                 return option;
             }).ToArray());
-            Child(canvas, "QuickCommands").AddComponent<QuickCommandsController>();
+            var list = Get<QuickCommandsList>(Child(canvas, "QuickCommands").AddComponent<QuickCommandsController>(), "quickCommandsList");
+            // The preset buttons, keys 1 to 4 while the list shows.
+            var presets = new[] { "help", "followMe", "monsterHere", "thanks" };
+            for (var i = 0; i < presets.Length; i++)
+            {
+                var preset = Child(list.gameObject, presets[i]);
+                preset.AddComponent<UnityEngine.UI.Button>();
+                preset.AddComponent<TMPro.TextMeshProUGUI>();
+                preset.AddComponent<I2.Loc.Localize>().Term = "QuickCommands/" + presets[i];
+                Set(preset.AddComponent<QuickCommand>(), "keyCodeSend", KeyCode.Alpha1 + i);
+            }
+            Child(canvas, nameof(PlayerName)).AddComponent<TMPro.TextMeshProUGUI>().gameObject.AddComponent<PlayerName>();
             var sender = managers.GetComponentInChildren<QuickCommandSender>(true);
             Set(sender, "sendingRadius", 10f);
             foreach (var field in new[] { "quickCommandsPanelMobile", "quickCommandsPanelSteam" })

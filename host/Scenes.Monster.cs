@@ -104,7 +104,8 @@ namespace Host
         }
 
         /// <summary>
-        /// A bot's brain: waits for the tasks phase, patrols the map and flees when the monster in monster form comes near.
+        /// A bot's brain: waits for the tasks phase, patrols the map and flees when the monster in monster form comes near;
+        /// it waits again once the round ends.
         /// </summary>
         private static void Brain(GameObject character)
         {
@@ -137,6 +138,10 @@ namespace Host
             });
             BrainTasks(character, Get<List<AIState>>(brain, "states"));
             BrainAttack(character, Get<List<AIState>>(brain, "states"));
+            // Out of the phases a round is played in (Tasks, and the classic Hatch and Gate), each state that moves or attacks waits again.
+            var playing = Child(brain.gameObject, "PlayingPhase").AddComponent<AIDecisionActiveGamePhase>();
+            Set(playing, "gamePhases", new[] { ElteVan.Mimicry.Game.Phases.GamePhase.Tasks, ElteVan.Mimicry.Game.Phases.GamePhase.Hatch, ElteVan.Mimicry.Game.Phases.GamePhase.Gate });
+            Get<List<AIState>>(brain, "states").Skip(1).ToList().ForEach(state => state.Transitions.Add(Go(playing, null, "Wait")));
         }
 
         /// <summary>

@@ -68,6 +68,7 @@ namespace Tests
 
             Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.RestartTimer("DeathmatchPhase", 2));
             UntilFinished(FinishReason.HumansDead);
+            Until(() => Spawn.GetBots().All(other => Scenes.Get<ElteVan.Mimicry.Character.AI.AIState>(other.GameObject.GetComponent<ElteVan.Mimicry.Character.AI.AIBrain>(), "_currentState")?.StateName is null or "Wait"), 2);
             UntilShown("StatisticsDeathmatchScreen/timerText");
         }
     
@@ -149,8 +150,11 @@ namespace Tests
         public void G46_HudCountsTheInventoryPausesMutesReportsOpensTheMapChatsAndLeaves()
         {
             Host.Run(() => PlayFab.PlayFabClientAPI.LoginWithCustomID(new PlayFab.ClientModels.LoginWithCustomIDRequest { CustomId = "me", CreateAccount = true }, _ => { }, _ => { }));
-            StartMatch(GameMode.Default, SceneType.PolarBase, 1);
+            StartHost();
+            Await(() => ElteVan.Mimicry.User.UserService.SetDisplayName("Eve"));
+            OpenMatch(GameMode.Default, SceneType.PolarBase, 1, 4);
             UntilPhase(GamePhase.Tasks);
+            UntilShown("PlayerName \"Eve\"");
             var local = Spawn.GetLocalCharacter();
             var pickup = Object.FindObjectsOfType<WeaponHolder>().First(holder => holder.IsActiveWeapon).GetComponentInChildren<ItemPickupBase>();
             Host.Run(() => pickup.DoItemPickup(local.GameObject, local.GameObject.GetComponent<InventoryBase>(), 0, true, true));
@@ -196,7 +200,11 @@ namespace Tests
             Host.Wait(0.1f);
             Host.Execute("type quickCommandsList/inputField hello all");
             Host.Execute("click quickCommandsList/sendButton");
-            UntilShown("quickCommandsPanelSteam/messagePanel \": hello all\"");
+            UntilShown("quickCommandsPanelSteam/messagePanel \"Eve: hello all\"");
+            Host.Execute("press QuickCommands");
+            Host.Wait(0.1f);
+            Host.Execute("press Alpha2");
+            UntilShown("Eve: Follow me\"");
 
             Host.Execute("press Pause");
             UntilShown("pauseMenu/leaveButton");
