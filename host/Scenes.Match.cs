@@ -125,11 +125,12 @@ namespace Host
                 Location<PickupSubtaskLocation>(level, task).gameObject.SetActive(false);
                 var zone = Child(level, "Zone" + task.name).AddComponent<ActionObjectsZone>();
                 Set(zone, "applyLocation", Location<ApplySubtaskLocation>(level, task));
+                var kind = typeof(BaseActionSubtask).Assembly.GetTypes().Single(x => x.IsSubclassOf(typeof(BaseActionSubtask)) && x.Name == task.name);
                 for (var i = 0; i < 3; i++)
                 {
                     var station = Location<ActionSubtaskLocation>(zone.gameObject, task);
                     station.transform.localPosition = new Vector3(i * 2, 0, 0);
-                    Station(station.gameObject, task.name);
+                    Station(station.gameObject, kind);
                 }
             }
             var holders = Enumerable.Range(0, 12).Select(i => Holder(level, "WeaponHolder" + i)).ToArray();
@@ -226,9 +227,9 @@ namespace Host
         /// fan, gas and props follow the station's state. A server's blinking lamps get their three
         /// slots, the film camera its looped sound, a hibernator its gas and the defence a panel.
         /// </summary>
-        private static void Station(GameObject location, string task)
+        private static void Station(GameObject location, System.Type kind)
         {
-            switch (location.AddComponent(typeof(BaseActionSubtask).Assembly.GetTypes().Single(x => x.IsSubclassOf(typeof(BaseActionSubtask)) && x.Name == task)))
+            switch (location.AddComponent(kind))
             {
                 case Server server:
                     Get<Renderer>(Get<ServerLampsBlinking>(server, "lampsBlinking"), "lampsRenderer").sharedMaterials = new Material[3];
