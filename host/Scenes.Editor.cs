@@ -59,10 +59,14 @@ namespace Host
             character.AddComponent<ElteVan.Mimicry.Character.MenuCharacterRotation>();
             if (name == nameof(SceneType.CharacterMenu))
             {
-                // The hub's character takes its size from the hub's rect where it stands.
+                // The hub's character takes its size from the hub's rect where it stands; the hub and the editor
+                // hide it while they cover it, and it takes the current look when shown again.
+                var hub = Object.FindFirstObjectByType<CharacterMenu>();
                 var scale = character.AddComponent<CharacterScale>();
                 Set(scale, "character", character);
-                Set(scale, "anchor", Object.FindFirstObjectByType<CharacterMenu>().transform.Find("characterAnchor"));
+                Set(scale, "anchor", hub.transform.Find("characterAnchor"));
+                Set(hub, "menuCharacter3d", character);
+                Set(Object.FindObjectOfType<CharacterEditorMenu>(true), "menuCharacter3d", character);
             }
             character.SetActive(true);
         }
@@ -95,6 +99,11 @@ namespace Host
                     var piece = (SkinBase)go.AddComponent(type);
                     Set(piece, "category", item.category);
                     Set(piece, item is ClothingItemInfo ? "clothingItems" : "info", item is ClothingItemInfo clothing ? new[] { clothing } : (object)item);
+                    if (piece is Suit or Body or Legs or Feet)
+                    {
+                        // A suit is worn in place of body, legs and feet.
+                        Set(piece, "incompatibleCategories", piece is Suit ? new[] { skins.BodyCategory, skins.LegsCategory, skins.FootCategory } : new[] { skins.SuitCategory });
+                    }
                     if (piece is Suit or Body or Legs)
                     {
                         Set(piece, "bodyMaterialIndex", 1);

@@ -92,7 +92,14 @@ namespace Host
                 Set(panel, "type", pair.Item1);
                 Set(panel, "silverCoin", currencies.Single(c => c.code == "SL"));
                 Set(panel, "goldCoin", currencies.Single(c => c.code == "GD"));
-                Set(panel, "cells", pair.Item2.Select(id => Child(panel.gameObject, id).AddComponent<UpgradeSkillCell>().Also(cell => Set(cell, "skillId", id))).ToArray());
+                Set(panel, "cells", pair.Item2.Select(id => Child(panel.gameObject, id).AddComponent<UpgradeSkillCell>().Also(cell =>
+                {
+                    // Its name and info by the skill's terms, its bar over the panel's 15 levels.
+                    Set(cell, "skillId", id);
+                    Get<TMPro.TMP_Text>(cell, "skillName").gameObject.AddComponent<I2.Loc.Localize>().Term = "Skills/" + id;
+                    Set(cell, "infoTerm", (I2.Loc.LocalizedString)("Skills/" + id + "Info"));
+                    Get<Slider>(cell, "progressSlider").maxValue = 15;
+                })).ToArray());
                 return panel;
             }).ToArray());
             Get<Button>(upgrade, "humanButton").gameObject.AddComponent<Image>();

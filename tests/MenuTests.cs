@@ -109,6 +109,8 @@ namespace Tests
             Assert.Contains("\"GD\":2", store);
             Assert.Contains("\"ItemId\":\"Cowboy\"", store);
             Assert.Contains("SkinController: Skins: Shirt, Jeans, Sneakers, Cowboy", output);
+            // The tuxedo's preview takes the shirt, jeans and sneakers off.
+            Assert.Contains("SkinController: Skins: Tuxedo, Cowboy, HeadMan, HairMan", output);
             Assert.DoesNotContain("\"ItemId\":\"Fast\"", store);
             Assert.DoesNotContain("\"ItemId\":\"Tuxedo\"", store);
             Assert.Contains("Router: /character/shop/premium", output);
@@ -144,12 +146,16 @@ namespace Tests
         {
             using var host = new HostProcess();
 
-            var output = Play(host, "click characterMenu/upgradeButton", "until HumanSkills/hp/price \"50\"", "click HumanSkills/hp/buyButton",
-                "until UpgradeConfirmation/positiveButton", "click UpgradeConfirmation/positiveButton", "until HumanSkills/hp/price \"100\"", "screen");
+            var output = Play(host, "click characterMenu/upgradeButton", "until HumanSkills/hp/price \"50\"", "click HumanSkills/hp/infoButton",
+                "until DefaultAlert/messageText \"More health at each level\"", "click DefaultAlert/closeButton", "click HumanSkills/hp/buyButton",
+                "until UpgradeConfirmation/skillName \"Health\"", "click UpgradeConfirmation/positiveButton", "until HumanSkills/hp/price \"100\"", "screen",
+                "click HumanSkills/hp/buyButton", "until UpgradeConfirmation/positiveButton", "click UpgradeConfirmation/positiveButton", "until HumanSkills/hp/price \"150\"", "screen");
 
             Assert.Contains("HumanSkills/hp/currentLevel \"+5 %\"", output);
             Assert.Contains("upgradeMenu/pointCounter \"2\"", output);
-            Assert.Contains("\"SL\":250", host.ReadData("playfab-store.json"));
+            Assert.Contains("\"SL\":150", host.ReadData("playfab-store.json"));
+            // The bar stands at the bought levels out of 15.
+            Assert.Contains("HumanSkills/hp/progressSlider [slider 2]", output);
         }
 
         [Fact]
@@ -261,15 +267,18 @@ namespace Tests
             var output = host.Play(SignedIn.Take(3).Concat(look).Concat(refused).Concat(SignedIn.Skip(3)).Concat(new[]
             {
                 "click characterMenu/editCharacterButton", "until characterEditorMenu/flagButton", "click characterEditorMenu/flagButton",
-                "until flagRow(Clone)/flag1/flagText \"de\"", "click flagRow(Clone)/flag1/flagToggle", "until characterEditorMenu/saveButton",
-                "type characterEditorMenu/nameInput Renamed", "click characterEditorMenu/saveButton", "until characterMenu/playerNameText \"Renamed\""
+                "until flagRow(Clone)/flag1/flagText \"de\"", "click flagRow(Clone)/flag1/flagToggle", "until characterEditorMenu/saveButton", "click TabHead" + row.Replace("cell1", "cell0"),
+                "type characterEditorMenu/nameInput Renamed", "click characterEditorMenu/saveButton", "until characterMenu/playerNameText \"Renamed\"",
+                "until CharacterMenu/Skin/HeadMan [worn]", "screen"
             }).ToArray());
 
             Assert.Contains("Router: /character/edit/flags", output);
             Assert.Contains("SkinController: Skins: Shirt, Jeans, Sneakers, HeadWoman, HairWomanLong", output);
             Assert.Contains("CreateEditMenu/Skin/HeadWoman [worn]\nCreateEditMenu/Skin/HairWomanLong [worn]\nCreateEditMenu/Skin/Shirt [worn]", output);
             var store = host.ReadData("playfab-store.json");
-            Assert.Contains("\"head\":\"HeadWoman\",\"hair\":\"HairWomanLong\",\"hairColor\":{\"r\":0.2", store);
+            Assert.Contains("\"head\":\"HeadMan\",\"hair\":\"HairMan\",\"hairColor\":{\"r\":0.2", store);
+            // The hub's character wears the edited look once the editor closes.
+            Assert.Contains("CharacterMenu/Skin/HeadMan [worn]\nCharacterMenu/Skin/HairMan [worn]", output.Substring(output.LastIndexOf("> screen", StringComparison.Ordinal)));
             Assert.Contains("\"DisplayName\":\"Renamed\"", store);
             Assert.Contains("\"Flag\":\"de\"", store);
         }
