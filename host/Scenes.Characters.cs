@@ -82,7 +82,7 @@ namespace Host
             Set(settings, "weaponType", type);
             Set(settings, "configs", new[] { GameMode.Default, GameMode.Deathmatch }.Select(mode => new WeaponGameModeConfig
             {
-                gameMode = mode, dropConsumableItems = true, damageAmount = damage, useRate = 0.1f, impactLayers = impactLayers
+                gameMode = mode, dropConsumableItems = true, damageAmount = damage, spread = 1, useRate = 0.1f, impactLayers = impactLayers
             }).ToArray());
             Set(item.gameObject.AddComponent<WeaponUpgrade>(), "type", type == WeaponType.Melee ? CharacterType.Monster : CharacterType.Human);
             if (type == WeaponType.Shootable)
@@ -92,12 +92,14 @@ namespace Host
         }
 
         /// <summary>
-        /// The flamethrower's flame, lit while it fires; the character's fire, which a flamethrower's hit lights and
-        /// which burns once after half its delay, then goes out.
+        /// The flamethrower's flame on its visible object, shown while it is out, lit while it fires; the character's
+        /// fire, which a flamethrower's hit lights and which burns once after half its delay, then goes out.
         /// </summary>
         private static void FireParts(ItemController controller, Item flamethrower)
         {
-            var flame = flamethrower.gameObject.AddComponent<Flamethrower>();
+            flamethrower.VisibleObject = Child(flamethrower.gameObject, "VisibleObject");
+            flamethrower.VisibleObject.SetActive(false);
+            var flame = flamethrower.VisibleObject.AddComponent<Flamethrower>();
             Get<ParticleSystem>(flame, "flame").gameObject.AddComponent<Light>().enabled = false;
             Set(flame, "flameDelay", 0.3f);
             var fire = controller.gameObject.AddComponent<FireEffect>();

@@ -173,7 +173,14 @@ namespace Tests
         [Fact]
         public void G41_ShotFromTheActiveWeaponTakesItsDamageFromTheCharacterAhead()
         {
-            StartMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
+            StartHost();
+            // A level of the human's spread bought in the upgrade menu: its guns' spread of 1 gets 5 % less.
+            foreach (var line in MenuTests.SignedIn.Concat(new[] { "click characterMenu/upgradeButton", "until HumanSkills/spread/price \"50\"", "click HumanSkills/spread/buyButton",
+                "until UpgradeConfirmation/positiveButton", "click UpgradeConfirmation/positiveButton", "until HumanSkills/spread/price \"100\"" }))
+            {
+                Host.Execute(line);
+            }
+            OpenMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
             OthersLoad();
             var bot = Spawn.GetBots()[0];
             Host.Run(() =>
@@ -183,7 +190,9 @@ namespace Tests
                 bot.GameObject.transform.position = new Vector3(0, 0, 3);
             });
             var bullets = Local.ItemController.GetWeaponBullets();
-            var damage = Local.ItemController.GetActiveWeapon().GetComponent<Opsive.UltimateCharacterController.Items.Actions.ShootableWeapon>().DamageAmount;
+            var gun = Local.ItemController.GetActiveWeapon().GetComponent<Opsive.UltimateCharacterController.Items.Actions.ShootableWeapon>();
+            Assert.Equal(0.95f, gun.Spread);
+            var damage = gun.DamageAmount;
             var health = bot.Health.HealthAttribute;
             var before = health.Value;
 

@@ -28,6 +28,15 @@ namespace Tests
         {
             StartMatch(GameMode.Deathmatch, SceneType.PolarBase, 1);
             Until(() => SceneSingleton<ElteVan.Mimicry.Game.Spawn.SpawnManager>.HasInstance && Spawn.GetLocalCharacter() != null);
+            // As its timer starts, the deathmatch draws its six weapons' kinds from the engine's generator: seeded then, it draws
+            // two flamethrowers, three shotguns and a rifle.
+            Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.OnTick("DeathmatchPhase", time =>
+            {
+                if (time == ElteVan.Mimicry.Configuration.deathmatchDuration)
+                {
+                    Random.InitState(2);
+                }
+            }));
             Host.Wait(0.1f);
             Assert.True(Spawn.GetLocalCharacter().Health.Invincible);
             UntilPhase(GamePhase.Tasks);
@@ -39,7 +48,7 @@ namespace Tests
             Assert.Single(Object.FindObjectsOfType<MonsterTokenInteractable>());
             UntilShown("DeathmatchMonitor/timerEndText \"4:5");
 
-            // The flamethrower's shots vibrate heavily, as it hits, and set the bot they hit burning; the burn lands
+            // The flamethrower's shots light its flame, vibrate heavily, as it hits, and set the bot they hit burning; the burn lands
             // half its delay after the last hit, and the death by it is the player's kill.
             InteractAt(holders.Select(holder => holder.GetComponentInChildren<ItemPickupBase>()).First(weapon => weapon.name == "flamethrower"));
             var burning = Spawn.GetBots()[1];
@@ -55,6 +64,8 @@ namespace Tests
                 Host.Execute("press Fire1");
                 return burning.Health.Value <= 10;
             }, 5);
+            var flame = Scenes.Get<ParticleSystem>(local.GameObject.GetComponentInChildren<Flamethrower>(true), "flame").GetComponent<Light>();
+            Assert.True(flame.isActiveAndEnabled);
             Assert.Equal(local.GameObject, burning.GameObject.GetComponent<ElteVan.Mimicry.Character.FireEffect>().Attacker);
             Assert.Equal(HapticPatterns.PresetType.HeavyImpact, HapticPatterns.LastPreset);
             Host.Wait(1.8f);
@@ -62,10 +73,10 @@ namespace Tests
             Until(() => !burning.IsAlive(), 0.5f);
             Assert.Same(local, burning.Killer);
 
-            // The player takes a weapon whose rounds the ammunition manager put out.
+            // The player takes another weapon whose rounds the ammunition manager put out.
             var rounds = Object.FindObjectOfType<AmmoManager>().GetComponentsInChildren<ItemPickupBase>();
             var pickup = holders.Select(holder => holder.GetComponentInChildren<ItemPickupBase>())
-                .First(weapon => weapon != null && rounds.Any(round => round.name == weapon.name + "Ammo"));
+                .First(weapon => weapon != null && weapon.name != "flamethrower" && rounds.Any(round => round.name == weapon.name + "Ammo"));
             var bot = Shoot(pickup);
             UntilShown("DeathmatchPanel/killMessagePrefab(Clone)/victimText \"Bot0\"");
             var points = Object.FindObjectsOfType<ElteVan.Mimicry.Game.Spawn.SpawnPoint>().Select(point => point.transform.position).ToArray();
@@ -78,12 +89,17 @@ namespace Tests
                 Host.Execute("press Fire1");
                 return local.ItemController.GetWeaponBullets() == 0;
             }, 10);
+            // Only the flamethrower's shots light its flame.
+            Assert.False(flame.isActiveAndEnabled);
             InteractAt(rounds.Single(round => round.name == pickup.name + "Ammo"));
             Until(() => gun.GetConsumableItemIdentifierAmount() == 12, 2);
             Host.Execute("press Fire1");
             Until(() => gun.GetConsumableItemIdentifierAmount() == 11, 2);
             var fell = local.Position;
             Host.Run(() => local.Health.Damage(10000));
+            // The dead player's input fires nothing.
+            Host.Execute("press Fire1");
+            Assert.Equal(11, gun.GetConsumableItemIdentifierAmount());
             UntilShown("EndRoundScreen/message \"EndRound/deathTextSuicide\"", 5);
             Assert.Contains(Object.FindObjectsOfType<ItemPickupBase>(), drop => drop.GetItemDefinitionAmounts()[0].Amount == 12 && Vector3.Distance(drop.transform.position, fell) < 2);
             Until(() => local.IsAlive(), 5);

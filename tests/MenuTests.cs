@@ -280,7 +280,7 @@ namespace Tests
             using var host = new HostProcess();
 
             Play(host, "click characterMenu/regionSelectButton", "until RegionSelectAlert/us/pingText", "click RegionSelectAlert/us",
-                "click RegionSelectAlert/confirmButton", "until characterMenu/regionPanel/region \"NA\"", "click characterMenu/languageSelectButton",
+                "click RegionSelectAlert/confirmButton", "until authMenu/guestButton", "until characterMenu/regionPanel/region \"NA\"", "click characterMenu/languageSelectButton",
                 "until LanguageSelectAlert/languageDropdown", "select LanguageSelectAlert/languageDropdown 1", "click LanguageSelectAlert/confirmButton", "wait 1");
 
             var settings = host.ReadData("settings.json");

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Random (working replacement: xorshift128 generator, randomly seeded).
+// Stand-in for UnityEngine's Random (working replacement: xorshift128 generator, randomly seeded; InitState seeds it).
 using System;
 
 namespace UnityEngine
@@ -10,10 +10,10 @@ namespace UnityEngine
 
         static Random()
         {
-            Seed(Environment.TickCount ^ Guid.NewGuid().GetHashCode());
+            InitState(Environment.TickCount ^ Guid.NewGuid().GetHashCode());
         }
 
-        private static void Seed(int seed)
+        public static void InitState(int seed)
         {
             s0 = (uint)seed;
             s1 = s0 * 1812433253u + 1u;

@@ -1,4 +1,4 @@
-// Opsive UCC character locomotion stand-in — plain stand-in: holds the abilities, starts/stops them (also by their input and stop type, while gameplay input is on), keeps movement values.
+// Opsive UCC character locomotion stand-in — plain stand-in: holds the abilities, starts/stops them (also by their input and stop type, while gameplay input is on and the character lives), keeps movement values.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +26,7 @@ namespace Opsive.UltimateCharacterController.Character
         [NonSerialized] private List<MovementType> movementTypes = new List<MovementType>();
         [NonSerialized] private bool initialized;
         [NonSerialized] private bool gameplayInput = true;
+        [NonSerialized] private bool dead;
 
         public Ability[] Abilities
         {
@@ -67,6 +68,7 @@ namespace Opsive.UltimateCharacterController.Character
             InitializeAbilities();
             EventHandler.RegisterEvent<Vector3, Vector3, GameObject>(gameObject, "OnDeath", OnDeath);
             EventHandler.RegisterEvent<bool>(gameObject, "OnEnableGameplayInput", OnEnableGameplayInput);
+            EventHandler.RegisterEvent(gameObject, "OnRespawn", OnRespawn);
         }
 
         private void InitializeAbilities()
@@ -88,12 +90,14 @@ namespace Opsive.UltimateCharacterController.Character
         }
 
         // The local player's character (not a bot's room object) starts and stops abilities by their input button, as the player input component does,
-        // and reads no input while the game has turned its gameplay input off.
+        // and reads no input while the game has turned its gameplay input off, nor from the character's death to its respawn.
         private bool IsInputButtonDown(string inputName) => IsInputButton(inputName, false);
 
         private void OnEnableGameplayInput(bool enable) => gameplayInput = enable;
 
-        private bool IsInputButton(string inputName, bool up) => gameplayInput && !string.IsNullOrEmpty(inputName) && Rewired.ReInput.isReady
+        private void OnRespawn() => dead = false;
+
+        private bool IsInputButton(string inputName, bool up) => gameplayInput && !dead && !string.IsNullOrEmpty(inputName) && Rewired.ReInput.isReady
             && GetComponent<global::Photon.Pun.PhotonView>() is { IsMine: true, Owner: not null }
             && (up ? Rewired.ReInput.players.GetPlayer(0).GetButtonUp(inputName) : Rewired.ReInput.players.GetPlayer(0).GetButtonDown(inputName));
 
@@ -186,6 +190,7 @@ namespace Opsive.UltimateCharacterController.Character
         {
             EventHandler.UnregisterEvent<Vector3, Vector3, GameObject>(gameObject, "OnDeath", OnDeath);
             EventHandler.UnregisterEvent<bool>(gameObject, "OnEnableGameplayInput", OnEnableGameplayInput);
+            EventHandler.UnregisterEvent(gameObject, "OnRespawn", OnRespawn);
             foreach (var ability in m_Abilities)
             {
                 ability.OnDestroy();
@@ -194,6 +199,7 @@ namespace Opsive.UltimateCharacterController.Character
 
         private void OnDeath(Vector3 position, Vector3 force, GameObject attacker)
         {
+            dead = true;
             foreach (var ability in m_Abilities)
             {
                 if (ability.IsActive && !ability.CanStayActivatedOnDeath)

@@ -1,4 +1,5 @@
-// Opsive UCC items and item actions stand-in — plain stand-in: items keep their definition and settings; weapons keep their values,
+// Opsive UCC items and item actions stand-in — plain stand-in: items keep their definition and settings and show or hide their
+// visible object; weapons keep their values,
 // a shootable weapon fires a hitscan shot from its clip, or its projectile when it has one, reloads the clip from the character's
 // rounds, and tells the character each change of its clip; a melee weapon hits what stands in its reach ahead.
 using System;
@@ -15,6 +16,7 @@ namespace Opsive.UltimateCharacterController.Items
         [SerializeField] protected Sprite m_Icon;
         [SerializeField] protected GameObject m_DropPrefab;
         [SerializeField] protected bool m_DropConsumableItems = true;
+        [SerializeField] protected GameObject m_VisibleObject;
 
         public ItemDefinitionBase ItemDefinition { get => m_ItemDefinition; set => m_ItemDefinition = value; }
         public IItemIdentifier ItemIdentifier => m_ItemDefinition;
@@ -22,11 +24,16 @@ namespace Opsive.UltimateCharacterController.Items
         public Sprite Icon { get => m_Icon; set => m_Icon = value; }
         public GameObject DropPrefab { get => m_DropPrefab; set => m_DropPrefab = value; }
         public bool DropConsumableItems { get => m_DropConsumableItems; set => m_DropConsumableItems = value; }
+        public GameObject VisibleObject { get => m_VisibleObject; set => m_VisibleObject = value; }
         public bool VisibleObjectActive { get; private set; }
 
         public void SetVisibleObjectActive(bool active, bool hasItem)
         {
             VisibleObjectActive = active && hasItem;
+            if (m_VisibleObject != null)
+            {
+                m_VisibleObject.SetActive(VisibleObjectActive);
+            }
         }
     }
 }
