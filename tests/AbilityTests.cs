@@ -173,13 +173,8 @@ namespace Tests
         [Fact]
         public void G41_ShotFromTheActiveWeaponTakesItsDamageFromTheCharacterAhead()
         {
-            StartHost();
             // A level of the human's spread bought in the upgrade menu: its guns' spread of 1 gets 5 % less.
-            foreach (var line in MenuTests.SignedIn.Concat(new[] { "click characterMenu/upgradeButton", "until HumanSkills/spread/price \"50\"", "click HumanSkills/spread/buyButton",
-                "until UpgradeConfirmation/positiveButton", "click UpgradeConfirmation/positiveButton", "until HumanSkills/spread/price \"100\"" }))
-            {
-                Host.Execute(line);
-            }
+            StartHostWithSkill("spread", 1);
             OpenMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Monster");
             OthersLoad();
             var bot = Spawn.GetBots()[0];

@@ -46,14 +46,8 @@ namespace Tests
         [Fact]
         public void G40_ExecutedKillerLosesHalfItsHealthThenDies()
         {
-            StartHost();
             // Two levels of the human's hp bought in the upgrade menu: its health of 100 gets 5 % a level.
-            foreach (var line in MenuTests.SignedIn.Concat(new[] { "click characterMenu/upgradeButton", "until HumanSkills/hp/price \"50\"", "click HumanSkills/hp/buyButton",
-                "until UpgradeConfirmation/positiveButton", "click UpgradeConfirmation/positiveButton", "until HumanSkills/hp/price \"100\"", "click HumanSkills/hp/buyButton",
-                "until UpgradeConfirmation/positiveButton", "click UpgradeConfirmation/positiveButton", "until HumanSkills/hp/price \"150\"" }))
-            {
-                Host.Execute(line);
-            }
+            StartHostWithSkill("hp", 2);
             OpenMatch(GameMode.Default, SceneType.PolarBase, 3, 2, "Victim", "Monster");
             OthersLoad();
             var victim = PhotonNetwork.CurrentRoom.GetPlayer(2);

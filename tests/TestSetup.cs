@@ -191,6 +191,22 @@ namespace Tests
         }
 
         /// <summary>
+        /// Starts the game, signs in and buys levels of a human skill in the upgrade menu, by the console's input.
+        /// </summary>
+        protected void StartHostWithSkill(string skill, int levels)
+        {
+            StartHost();
+            foreach (var line in MenuTests.SignedIn.Append("click characterMenu/upgradeButton").Concat(Enumerable.Range(1, levels).SelectMany(level => new[]
+            {
+                $"until HumanSkills/{skill}/price \"{level * 50}\"", $"click HumanSkills/{skill}/buyButton", "until UpgradeConfirmation/positiveButton",
+                "click UpgradeConfirmation/positiveButton"
+            })).Append($"until HumanSkills/{skill}/price \"{(levels + 1) * 50}\""))
+            {
+                Host.Execute(line);
+            }
+        }
+
+        /// <summary>
         /// The scene registry is static game state that a new process starts without; tests that
         /// start the host in this process clear it first.
         /// </summary>
