@@ -157,7 +157,7 @@ namespace Host
 
         /// <summary>
         /// The character's skin controller with a slot for each category of the wardrobe (its default item the
-        /// wardrobe's default of that category) and a piece for each item.
+        /// wardrobe's default of that category; the head and what a suit replaces required) and a piece for each item.
         /// </summary>
         private static SkinController SkinSlots(GameObject character, SkinManager skins)
         {
@@ -166,6 +166,7 @@ namespace Host
                 .Distinct().Select(category => new SkinConfig
                 {
                     category = category, defaultItem = skins.DefaultSkins.FirstOrDefault(item => item.category == category),
+                    isRequired = new[] { skins.HeadCategory, skins.BodyCategory, skins.LegsCategory, skins.FootCategory }.Contains(category),
                     skins = new ElteVan.Mimicry.Character.Skins.Items.SkinBase[0]
                 }).ToArray();
             Pieces(controller, skins);

@@ -94,7 +94,8 @@ namespace Tests
                 "until TabHat" + cell + "0/toggle", "click TabHat" + cell + "0/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
                 "click purchaseConfirmation/positiveButton", "until Notification/messageText \"purchaseSucceed\"", "screen", "click shopMenu/TabSuit",
                 "until TabSuit" + cell + "0/toggle", "click TabSuit" + cell + "0/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
-                "click purchaseConfirmation/positiveButton", "until premiumMenu/activateButton", "press Pause", "wait 1", "click shopMenu/TabMonster",
+                "click purchaseConfirmation/positiveButton", "until premiumMenu/activateButton", "press Pause", "wait 1",
+                "click shopMenu/TabBody", "until TabBody" + cell + "0/toggle", "click TabBody" + cell + "0/toggle", "click shopMenu/TabMonster",
                 "until TabMonster" + cell + "1/toggle", "click TabMonster" + cell + "1/toggle", "click shopMenu/buyButton", "until purchaseConfirmation/positiveButton",
                 "click purchaseConfirmation/positiveButton", "until InsufficientFundsConfirmation/positiveButton", "click InsufficientFundsConfirmation/positiveButton",
                 "until coinsShopMenu/TabGoldItems/GoldPack/priceText");
@@ -111,6 +112,10 @@ namespace Tests
             Assert.Contains("SkinController: Skins: Shirt, Jeans, Sneakers, Cowboy", output);
             // The tuxedo's preview takes the shirt, jeans and sneakers off.
             Assert.Contains("SkinController: Skins: Tuxedo, Cowboy, HeadMan, HairMan", output);
+            // A body item after it puts the jeans and sneakers back.
+            var afterSuit = output.Substring(output.IndexOf("> click TabBody", StringComparison.Ordinal));
+            afterSuit = afterSuit.Substring(afterSuit.IndexOf("SkinController: Skins:", StringComparison.Ordinal));
+            Assert.Contains("Jeans, Sneakers", afterSuit.Substring(0, afterSuit.IndexOf('\n')));
             Assert.DoesNotContain("\"ItemId\":\"Fast\"", store);
             Assert.DoesNotContain("\"ItemId\":\"Tuxedo\"", store);
             Assert.Contains("Router: /character/shop/premium", output);

@@ -102,7 +102,8 @@ namespace Tests
                 CustomRoomProperties = new Hashtable().SetVersion(SemVer.currentVersion).SetMode(mode).SetGamePhase(GamePhase.None).SetMap(map).SetRoundCount(roundCount)
             }));
             Until(() => PhotonNetwork.InRoom);
-            Host.Run(() => PhotonNetwork.LocalPlayer.SetHumanSkin(new ElteVan.Mimicry.Character.Skins.SkinData()));
+            // The local look always holds a head, as the editor's save and the default look do.
+            Host.Run(() => PhotonNetwork.LocalPlayer.SetHumanSkin(new ElteVan.Mimicry.Character.Skins.SkinData { head = "HeadMan", skins = new[] { "HeadMan" } }));
             Host.Run(() => PhotonNetwork.LocalPlayer.SetMonsterSkin(ElteVan.Mimicry.Character.Monsters.MonsterType.Strong));
             Until(() => PhotonNetwork.LocalPlayer.GetHumanSkin() != null);
             foreach (var nickName in others)
