@@ -82,12 +82,16 @@ namespace ElteVan.Mimicry.Character.AI.Actions
             _currentPoint.IsBusy = true;
             
             _destinationPoint = _currentPoint.GetPointInsideCircle();
-            // If no nav mesh point lies within 1 unit, the destination is not sent but _canMove is
-            // still set, so arrival is checked against the raw point.
+            // If no nav mesh point lies within 1 unit, the destination is not sent and the current
+            // position is used instead, so another point is picked after the next pause.
             if (_navMeshAgent.TryGetNavMeshPoint(_destinationPoint, out var navMeshPoint, 1f))
             {
                 _destinationPoint = navMeshPoint;
                 _navMeshAgent.SetDestination(_destinationPoint);
+            }
+            else
+            {
+                _destinationPoint = _character.transform.position;
             }
             _canMove = true;
         }
