@@ -81,6 +81,8 @@ namespace ElteVan.Mimicry.Character.AI.Actions
             base.OnEnterState();
             // Re-picks the nearest gate set on each entry, since the bot's position has changed.
             _spaceGatePoints = GetSpaceGatePoints();
+            _targetPosition = Vector3.zero;
+            _targetPoint = null;
         }
 
         private SpaceGatePoints GetSpaceGatePoints()
