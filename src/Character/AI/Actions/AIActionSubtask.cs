@@ -98,6 +98,8 @@ namespace ElteVan.Mimicry.Character.AI.Actions
         public override void OnEnterState()
         {
             base.OnEnterState();
+            // A routine left running from an earlier entry would claim over this entry's location.
+            StopAllCoroutines();
             ResetFields();
             _currentLocation = null;
         }
