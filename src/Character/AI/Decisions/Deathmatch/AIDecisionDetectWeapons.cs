@@ -91,11 +91,11 @@ namespace ElteVan.Mimicry.Character.AI.Decisions.Deathmatch
                         var priority = GetWeaponPriority(_itemController.GetActiveWeapon().ItemDefinition);
                         var priority2 = GetWeaponPriority(def);
 
-                        // A lower-ranked weapon rejects the whole list. An equal or higher rank
+                        // A lower-ranked weapon is skipped. An equal or higher rank
                         // falls through to the other checks.
                         if (priority > priority2)
                         {
-                            return false;
+                            continue;
                         }
                     }
 
