@@ -40,7 +40,7 @@ namespace ElteVan.Mimicry.Character.AI
             
             if (Enemies.Contains(args.character))
             {
-                Enemies.Remove(args.character);
+                Enemies.RemoveAll(enemy => enemy == args.character);
             }
         }
         
