@@ -95,15 +95,18 @@ namespace ElteVan.Mimicry.Character.AI
 
             if (TryGetNavMeshPoint(targetPosition, out var point))
             {
-                NavMesh.CalculatePath(m_Transform.position, point, _areaMask, _path);
-                length = 0.0f;
-                canReach = true;
-                
-                // Length sums the corner-to-corner segments. Corners (0,0,0), (3,0,4) and (3,0,10)
-                // give 5 + 6 = 11. With fewer than two corners the length is 0.
-                for (int i = 0; i < _path.corners.Length - 1; i++)
+                if (NavMesh.CalculatePath(m_Transform.position, point, _areaMask, _path) &&
+                    _path.status == NavMeshPathStatus.PathComplete)
                 {
-                    length += Vector3.Distance(_path.corners[i], _path.corners[i + 1]);
+                    length = 0.0f;
+                    canReach = true;
+                    
+                    // Length sums the corner-to-corner segments. Corners (0,0,0), (3,0,4) and (3,0,10)
+                    // give 5 + 6 = 11. With fewer than two corners the length is 0.
+                    for (int i = 0; i < _path.corners.Length - 1; i++)
+                    {
+                        length += Vector3.Distance(_path.corners[i], _path.corners[i + 1]);
+                    }
                 }
             }
             
