@@ -120,9 +120,10 @@ namespace Tests
             Assert.Equal(normal, speed.SpeedChangeMultiplier, 3);
 
             var speaker = bot.GameObject.GetComponentInChildren<AudioSource>();
-            Host.Run(() => bot.CharacterLocomotion.GetAbility<Spacewalk>().StartAbility());
+            // The host's wardrobe has no suit piece, so the suit the bot is given shows in the log.
+            var log = Log(() => bot.CharacterLocomotion.GetAbility<Spacewalk>().StartAbility());
             Host.Run(() => bot.CharacterLocomotion.GetAbility<RadioVoice>().StartAbility());
-            Assert.Equal(new[] { "SpaceSuit" }, bot.GetHumanSkin().skins);
+            Assert.Contains("SkinController: Skins: SpaceSuit", log);
             Assert.Equal(0f, speaker.spatialBlend);
             Host.Run(() => bot.CharacterLocomotion.GetAbility<RadioVoice>().StopAbility());
             Assert.Equal(1f, speaker.spatialBlend);

@@ -263,21 +263,5 @@ namespace Tests
         }
 
         private static Sample Read(FileManager files) => files.TryRead<Sample>("settings", out var read) ? read : null;
-
-        private string Log(Action action)
-        {
-            var previous = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try
-            {
-                Host.Run(action);
-            }
-            finally
-            {
-                Console.SetOut(previous);
-            }
-            return log.ToString();
-        }
     }
 }

@@ -59,6 +59,22 @@ namespace Tests
 
         protected void UntilShown(string text, double seconds = 60) => Until(() => Host.Screen().Contains(text), seconds);
 
+        protected string Log(Action action)
+        {
+            var previous = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                Host.Run(action);
+            }
+            finally
+            {
+                Console.SetOut(previous);
+            }
+            return log.ToString();
+        }
+
         /// <summary>
         /// Runs the call on the frame loop and runs frames until its task ends.
         /// </summary>

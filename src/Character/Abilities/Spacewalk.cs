@@ -1,3 +1,4 @@
+using ElteVan.Mimicry.Character.Skins;
 using ElteVan.Mimicry.Shop;
 using Opsive.UltimateCharacterController.Character.Abilities;
 using System.Linq;
@@ -49,7 +50,8 @@ namespace ElteVan.Mimicry.Character.Abilities
                 return;
             }
 
-            // Replaces every skin part with just the default suit.
+            // Replaces every skin part with just the default suit, on a copy so the shared skin is kept.
+            humanSkin = JsonUtility.FromJson<SkinData>(JsonUtility.ToJson(humanSkin));
             humanSkin.skins = new[] { defaultSuit.name };
             Character.SkinController.SetSkins(humanSkin, false);
         }
