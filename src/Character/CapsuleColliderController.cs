@@ -103,7 +103,7 @@ namespace ElteVan.Mimicry.Character
                         centerWithOffset = new Vector3(centerWithOffset.x, centerWithOffset.y, -insectumOffset);
                 }
                 // Starting a new center tween only on change keeps every frame from restarting it.
-                if (currentCenter != centerWithOffset)
+                if (!isStunning && currentCenter != centerWithOffset)
                 {
                     currentCenter = centerWithOffset;
                     SetCenter(centerWithOffset);
