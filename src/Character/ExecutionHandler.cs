@@ -38,7 +38,7 @@ namespace ElteVan.Mimicry.Character
             if (targetPlayer.ActorNumber == photonView.OwnerActorNr)
                 StartCoroutine(EffectRoutine());
 
-            if (targetPlayer.IsLocal)
+            if (targetPlayer.IsLocal && photonView.IsMine)
             {
                 // The remote config and kill count are awaited, so the kill may start a frame or
                 // more after the property change.
