@@ -41,6 +41,9 @@ namespace ElteVan.Mimicry.Character.Skins
         // The skin handler script object, which handles all skins for this skin controller.
         [SerializeField] private SkinHandler skinHandler;
 
+        // Whether this local controller mirrors the shared current skin.
+        private bool mirrorsCurrentSkin;
+
         // List of skinnable objects, which are controllable by this controller.
         private readonly List<SkinBase> skins = new List<SkinBase>();
 
@@ -61,6 +64,13 @@ namespace ElteVan.Mimicry.Character.Skins
             // subscriptions made in Init are added again on each enable.
             if(autoInit)
                 Init(SkinManager.CurrentSkin, true);
+            else if (mirrorsCurrentSkin)
+                SubscribeToCurrentSkin();
+        }
+
+        private void SubscribeToCurrentSkin()
+        {
+            subscriptions.Add(EventBus.Subscribe<CurrentSkinChanged>(args => { SetSkins(CurrentSkin); }));
         }
 
         private void OnDisable()
@@ -99,7 +109,8 @@ namespace ElteVan.Mimicry.Character.Skins
                 {
                     // Other local controllers only mirror the shared current skin, so they redraw
                     // whenever it is replaced.
-                    subscriptions.Add(EventBus.Subscribe<CurrentSkinChanged>(args => { SetSkins(CurrentSkin); }));
+                    mirrorsCurrentSkin = true;
+                    SubscribeToCurrentSkin();
                 }
             }
 
