@@ -24,6 +24,7 @@ namespace ElteVan.Mimicry.Character.Weapons
 		private ShootableWeapon shootableWeapon;
 
 		private WeaponGameModeConfig currentConfig;
+		private bool monsterDamageSet;
         
 		private void Awake()
 		{
@@ -70,11 +71,12 @@ namespace ElteVan.Mimicry.Character.Weapons
 		public override void OnPlayerPropertiesUpdate(Player targetPlayer, Hashtable changedProps)
 		{
 			// In classic mode, a shootable weapon whose owner is a monster has its current damage
-			// scaled to 60%, e.g. 50 becomes 30. Each such update multiplies again.
+			// scaled to 60% once, e.g. 50 becomes 30; later updates leave it.
 			if (changedProps.IsMonster() && GameModeObjectsManager.IsClassic && weaponType == WeaponType.Shootable)
 			{
-				if (GetComponentInParent<PhotonView>().Owner?.IsMonster() == true)
+				if (!monsterDamageSet && GetComponentInParent<PhotonView>().Owner?.IsMonster() == true)
 				{
+					monsterDamageSet = true;
 					var weapon = shootableWeapon;
 					weapon.DamageAmount *= 0.6f;
 				}
