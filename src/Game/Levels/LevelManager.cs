@@ -128,40 +128,49 @@ namespace ElteVan.Mimicry.Game.Levels
             // being torn down or not yet loaded.
             PhotonNetwork.IsMessageQueueRunning = false;
 
-            // Load loading scene.
-            await SceneManagerAsync.LoadScene(SceneType.Loading.GetPrimarySceneName());
-            
-            // Show ad on main menu.
-            if (scene == SceneType.Menu)
+            try
             {
-                // Waiting on both tasks keeps the loading screen up at least five seconds, and
-                // longer if the ad runs longer.
-                var adTask = AdsManager.ShowAd(0.1f, "LoadingMenu");
-                var delayTask = Task.Delay(TimeSpan.FromSeconds(5));
+                // Load loading scene.
+                await SceneManagerAsync.LoadScene(SceneType.Loading.GetPrimarySceneName());
+            
+                // Show ad on main menu.
+                if (scene == SceneType.Menu)
+                {
+                    // Waiting on both tasks keeps the loading screen up at least five seconds, and
+                    // longer if the ad runs longer.
+                    var adTask = AdsManager.ShowAd(0.1f, "LoadingMenu");
+                    var delayTask = Task.Delay(TimeSpan.FromSeconds(5));
 
-                await Task.WhenAll(adTask, delayTask);
+                    await Task.WhenAll(adTask, delayTask);
+                }
+
+                // Add new main scene.
+                var primarySceneInstance = await SceneManagerAsync.AddScene(scene.GetPrimarySceneName());
+
+                // Add new secondary scenes.
+                foreach (var secondarySceneName in scene.GetSecondarySceneNames())
+                    await SceneManagerAsync.AddScene(secondarySceneName);
+            
+                // Activate main scene.
+                primarySceneInstance.ActivateAsync();
+
+                // Remove loading scene.
+                await SceneManagerAsync.RemoveScene(SceneType.Loading.GetPrimarySceneName());
+
+                // Resume message queue.
+                PhotonNetwork.IsMessageQueueRunning = true;
+
+                // Short grace period after the queue resumes before other code sees Completed.
+                await Task.Delay(CompletedDelay);
+            
+                LoadingState = LoadingSceneState.Completed;
             }
-
-            // Add new main scene.
-            var primarySceneInstance = await SceneManagerAsync.AddScene(scene.GetPrimarySceneName());
-
-            // Add new secondary scenes.
-            foreach (var secondarySceneName in scene.GetSecondarySceneNames())
-                await SceneManagerAsync.AddScene(secondarySceneName);
-            
-            // Activate main scene.
-            primarySceneInstance.ActivateAsync();
-
-            // Remove loading scene.
-            await SceneManagerAsync.RemoveScene(SceneType.Loading.GetPrimarySceneName());
-
-            // Resume message queue.
-            PhotonNetwork.IsMessageQueueRunning = true;
-
-            // Short grace period after the queue resumes before other code sees Completed.
-            await Task.Delay(CompletedDelay);
-            
-            LoadingState = LoadingSceneState.Completed;
+            catch
+            {
+                PhotonNetwork.IsMessageQueueRunning = true;
+                LoadingState = LoadingSceneState.Completed;
+                throw;
+            }
         }
     }
 }
