@@ -44,6 +44,12 @@ namespace ElteVan.Mimicry.Game.Levels
                 true);
             yield return sceneHandle;
 
+            if (sceneHandle.Status != AsyncOperationStatus.Succeeded)
+            {
+                promise.Reject(sceneHandle.OperationException);
+                yield break;
+            }
+
             // Dictionary.Add throws if the same name was added by a second coroutine started
             // before the first finished.
             loadedScenes.Add(sceneName, sceneHandle.Result);
