@@ -126,19 +126,20 @@ namespace ElteVan.Mimicry.Game.Reports
 
 		public async void ReportSpeedHackDetected()
 		{
-			var comment = $"Changed speed with time scale {Time.timeScale}";
+			var timeScale = Time.timeScale;
+			var comment = $"Changed speed with time scale {timeScale}";
 			var encrypted = CryptoHelper.EncryptRPCString(comment, password);
+
+			// Reset once the altered scale has been captured for the comment and event.
+			Time.timeScale = 1f;
 
 			photonView.RPC(nameof(ReportTamperingRPC), RpcTarget.Others, encrypted);
 			await ReportTampering(PhotonNetwork.LocalPlayer, comment);
 
 			// A deviation over 0.05 from normal speed, e.g. 1.1, is logged as "not_ok"; 1.02
 			// counts as "ok".
-			var value = Math.Abs(Time.timeScale - 1f) > 0.05f ? "not_ok" : "ok";
+			var value = Math.Abs(timeScale - 1f) > 0.05f ? "not_ok" : "ok";
 			EventBus.Dispatch(new UserEvent("cheater", $"speedhack_{value}"));
-
-			// Reset only after the comment and event have captured the altered scale.
-			Time.timeScale = 1f;
 		}
 
 		public async void ReportDirectCallDetected(string message)
