@@ -436,6 +436,7 @@ namespace ElteVan.Mimicry.Game.Spawn
       if (sendBotInstantiation)
       {
         // Event 160, which receivers handle only once their menu is loaded.
+        m_RaiseEventOptions.TargetActors = null;
         PhotonNetwork.RaiseEvent(160, dataBot, m_RaiseEventOptions, m_ReliableSendOption);
       }
     }
@@ -624,8 +625,8 @@ namespace ElteVan.Mimicry.Game.Spawn
           data[i * 4 + 3] = m_Players[i].Owner.ActorNumber;
         }
 
-        // TargetActors is written on the shared options object, so it carries over to later raises
-        // that use m_RaiseEventOptions, including the per-bot event 160.
+        // TargetActors is written on the shared options object; the per-bot event 160 clears it
+        // before raising.
         m_RaiseEventOptions.TargetActors = targets;
         PhotonNetwork.RaiseEvent((byte) (isMenu ? 155 : 162), data, m_RaiseEventOptions, m_ReliableSendOption);
       }
