@@ -76,7 +76,7 @@ namespace ElteVan.Mimicry.Game.Spawn
         /// </summary>
         private bool GetPlacementInternal(int grouping, bool isRespawn, ref Vector3 position, ref Quaternion rotation)
         {
-            if (!spawnPointGroupings.TryGetValue(grouping, out var spawnPoints))
+            if (!spawnPointGroupings.TryGetValue(grouping, out var spawnPoints) || spawnPoints.Count == 0)
             {
                 Debug.LogError($"Error: Unable to find a spawn point with the grouping index {grouping}.");
                 return false;
@@ -101,8 +101,8 @@ namespace ElteVan.Mimicry.Game.Spawn
                 busyPoints.Clear();
             }
 
-            // An empty list for the grouping (all its points removed) reaches Random here with
-            // nothing to pick.
+            // The list for the grouping holds at least one point here, so Random always has
+            // something to pick.
             var spawnPoint = spawnPoints
                 .Shuffle()
                 .ToArray()
