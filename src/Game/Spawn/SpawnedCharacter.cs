@@ -150,9 +150,8 @@ namespace ElteVan.Mimicry.Game.Spawn
                 }
                 else
                 {
-                    // The deathmatch branch reads weapon.Icon without the null check that the
-                    // classic branch has.
-                    SceneSingleton<MessageManager>.Instance.ShowKillMessageDeathmatch(Killer, this, weapon.Icon);
+                    // With no weapon found the deathmatch message still shows, without an icon.
+                    SceneSingleton<MessageManager>.Instance.ShowKillMessageDeathmatch(Killer, this, weapon?.Icon);
                 }
             }
             else
@@ -192,7 +191,10 @@ namespace ElteVan.Mimicry.Game.Spawn
             EventBus.Dispatch(new CharacterDead(this, Killer));
 
             // Voice is turned off for a dead player; OnRespawn does not turn it back on.
-            Speaker.enabled = false;
+            if (Speaker != null)
+            {
+                Speaker.enabled = false;
+            }
         }
 
         /// <summary>
@@ -226,7 +228,7 @@ namespace ElteVan.Mimicry.Game.Spawn
                 }
                 else
                 {
-                    SceneSingleton<MessageManager>.Instance.ShowKillMessageDeathmatch(Killer, this, weapon.Icon);
+                    SceneSingleton<MessageManager>.Instance.ShowKillMessageDeathmatch(Killer, this, weapon?.Icon);
                 }
             }
             else
