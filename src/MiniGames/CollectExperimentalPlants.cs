@@ -90,7 +90,7 @@ namespace ElteVan.Mimicry.MiniGames
 
         private void SelectPlant(Plant plant)
         {
-            plant.transform.SetSiblingIndex(-1);
+            plant.transform.SetAsLastSibling();
         }
 
         private void TrySetPlant(Plant plant)
@@ -145,7 +145,7 @@ namespace ElteVan.Mimicry.MiniGames
         {
             // The count goes up on drop, before the grab animation, so the counter lights up at
             // once.
-            currentCount++;
+            var placedCount = ++currentCount;
             UpdateCounter();
 
             plant.SetUpdating(false);
@@ -157,7 +157,7 @@ namespace ElteVan.Mimicry.MiniGames
 
             // Each valid drop runs its own coroutine, but only the one that reaches the threshold
             // completes the game.
-            if (currentCount >= successCount)
+            if (placedCount == successCount)
             {
                 miniGame.CompleteGame();
                 audioSource.PlayOneShot(folderClip);
