@@ -26,9 +26,8 @@ namespace ElteVan.Mimicry.MiniGames
         public void ShowView()
         {
             StopTimerAnimations();
-            // The show coroutine is not stored in showRoutine, so StopTimerAnimations cannot
-            // cancel it; only StopAll can.
-            StartCoroutine(view.Show());
+            // The show coroutine is stored in showRoutine, so StopTimerAnimations can cancel it.
+            showRoutine = StartCoroutine(view.Show());
         }
 
         public void StopAll()
