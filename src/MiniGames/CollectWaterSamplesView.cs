@@ -64,7 +64,7 @@ namespace ElteVan.Mimicry.MiniGames
         public void ToDefault()
         {
             StopAllCoroutines();
-            isDripping = false;
+            StopWaterDripping();
             popUp.Hide();
             popUp.ClearProgress();
             particleCamera.SetActive(false);
