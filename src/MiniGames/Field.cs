@@ -158,7 +158,7 @@ namespace ElteVan.Mimicry.MiniGames
         /// <summary>
         /// Walks from the Start cell, always stepping to a connected neighbour other than the one
         /// just left. A branch takes the first match in direction order, and a loop that never
-        /// reaches Finish keeps walking.
+        /// reaches Finish stops once every (previous, current) pair could have been visited.
         /// </summary>
         private bool IsFieldConnected()
         {
@@ -180,7 +180,9 @@ namespace ElteVan.Mimicry.MiniGames
             FieldCell previous = startCell;
             current = firstNextCell;
 
-            while (true)
+            // Each cell has at most four neighbours, so there are at most four steps per cell
+            // before a (previous, current) pair repeats and the walk is cycling.
+            for (int step = 0; step < fieldCells.Length * 4; step++)
             {
                 if (TryGetNextCell(previous, current, out FieldCell fieldCell) == false)
                     break;
