@@ -136,13 +136,11 @@ namespace ElteVan.Mimicry.MiniGames
             float modY = rectTransform.anchoredPosition.y % cellSize;
             
             float posX = Mathf.Clamp(rectTransform.anchoredPosition.x - modX 
-                                                                      + (Mathf.Abs(modX) > cellSize / 2 ? cellSize : 0)
                                                                       + cellSize / 2,
                                       cellSize / 2, 
                                       maxFieldPosX);
             
             float posY = Mathf.Clamp(rectTransform.anchoredPosition.y - modY 
-                                                                      - (Mathf.Abs(modY) > cellSize / 2 ? cellSize : 0)
                                                                       - cellSize / 2,
                                       -maxFieldPosY, 
                                       -cellSize / 2);
