@@ -92,9 +92,8 @@ namespace ElteVan.Mimicry.MiniGames
 
         private void StartDrag(LockerKey key)
         {
-            // A sibling index of -1 moves the key to the last sibling, so it is drawn above the
-            // others while dragged.
-            key.transform.SetSiblingIndex(-1);
+            // Moving the key to the last sibling draws it above the others while dragged.
+            key.transform.SetAsLastSibling();
             sound.PlayGrabKey();
         }
 
