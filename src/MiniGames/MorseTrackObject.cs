@@ -81,12 +81,12 @@ namespace ElteVan.Mimicry.MiniGames
         }
         
         /// <summary>
-        /// Starts the fill only when the pointer is close enough to the pivot, measured in world
-        /// units here rather than local ones, and only once at a time.
+        /// Starts the fill only when the pointer is close enough to the pivot, measured
+        /// horizontally in local units, and only once at a time.
         /// </summary>
         public bool TryStartDashing(Vector3 pointerPos)
         {
-            var pointerDistance = (pointerPos - RectTransform.position).magnitude;
+            var pointerDistance = GetPointerDistance(pointerPos);
             if (IsChecked || isDashing || pointerDistance > RectTransform.sizeDelta.x * (minCheckedZone / 100f))
             {
                 return false;
