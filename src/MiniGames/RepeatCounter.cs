@@ -55,9 +55,9 @@ namespace ElteVan.Mimicry.MiniGames
             }
             else
             {
-                // For value types, default is never null, so this branch always runs and resets
-                // the repeats.
-                if(Equals(invalidData, null) == false)
+                // An excluded item is put back (default only when it is in the data), and the
+                // repeats restart for the new item.
+                if(allData.Contains(invalidData))
                 {
                     if (!validData.Contains(invalidData))
                     {
@@ -65,8 +65,9 @@ namespace ElteVan.Mimicry.MiniGames
                     }
 
                     invalidData = default;
-                    repeats = 0;
                 }
+
+                repeats = 0;
             }
 
             lastData = newData;
