@@ -25,8 +25,8 @@ namespace ElteVan.Mimicry.MiniGames
         public void ShowView()
         {
             StopTimerAnimations();
-            // Show is not stored in showRoutine, so StopTimerAnimations cannot cancel it.
-            StartCoroutine(view.Show());
+            // Show is stored in showRoutine, so StopTimerAnimations can cancel it.
+            showRoutine = StartCoroutine(view.Show());
         }
 
         public void StartGrab(InfectedCell cell, int index)
