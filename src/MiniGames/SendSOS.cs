@@ -66,6 +66,7 @@ namespace ElteVan.Mimicry.MiniGames
         
         public override void StopGame()
         {
+            StopAllCoroutines();
             Reset();
         }
         
