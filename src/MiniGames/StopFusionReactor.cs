@@ -110,7 +110,7 @@ namespace ElteVan.Mimicry.MiniGames
         /// </summary>
         private void CheckTank()
         {
-            if (currentTank)
+            if (currentTank && !gameSuccess && !gameFail)
             {
                 if (currentTank.IsSuccess)
                 {
