@@ -81,9 +81,8 @@ namespace ElteVan.Mimicry.MiniGames
 
         private void SelectDocument(Document document)
         {
-            // An index of -1 puts the item last among its siblings, so it draws above the others
-            // while dragged.
-            document.transform.SetSiblingIndex(-1);
+            // Moving the item to the last sibling draws it above the others while dragged.
+            document.transform.SetAsLastSibling();
         }
 
         private void TrySetDocument(Document document)
@@ -138,14 +137,14 @@ namespace ElteVan.Mimicry.MiniGames
         private IEnumerator SettingDocument(DocumentsPlace place, Document document)
         {
             // Counted before the grab animation, so quick drops of several papers all count.
-            currentCount++;
+            var placedCount = ++currentCount;
             UpdateCounter();
             // Stops dragging so the item cannot be pulled out while it is being grabbed.
             document.SetUpdating(false);
             audioSource.PlayOneShot(setDocument);
             yield return place.GrabElement(document);
             document.gameObject.SetActive(false);
-            if (currentCount >= successCount)
+            if (placedCount == successCount)
             {
                 miniGame.CompleteGame();
                 audioSource.PlayOneShot(folderClip);
