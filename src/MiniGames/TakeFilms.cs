@@ -20,6 +20,8 @@ namespace ElteVan.Mimicry.MiniGames
 
         public override void Reset()
         {
+            update = false;
+            tape.StopInput();
             StopAllCoroutines();
             view.ToDefault();
             sound.StopSound();
