@@ -98,7 +98,7 @@ namespace ElteVan.Mimicry.MiniGames
             sound.PlayButton(progress);
 
             // The signal is checked only on a button press.
-            if (progress >= minSuccessSignalValue)
+            if (updating && progress >= minSuccessSignalValue)
                 StartCoroutine(Complete());
         }
         
