@@ -47,7 +47,7 @@ namespace ElteVan.Mimicry.Objects.Interactive.Tasks
             // Only acts if a FloorManager instance exists.
             if (SceneSingleton<FloorManager>.HasInstance)
             {
-                var marker = gameObject.GetComponentInChildren<Marker>();
+                var marker = gameObject.GetComponentInChildren<Marker>(true);
                 SceneSingleton<FloorManager>.Instance.RemoveMarker(marker);
             }
         }
