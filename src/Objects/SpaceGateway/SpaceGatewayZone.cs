@@ -77,9 +77,9 @@ namespace ElteVan.Mimicry.Objects.SpaceGateway
                     {
                         if (spacewalk.IsActive)
                         {
-                            // This returns from the whole method, so characters later in the
-                            // dictionary are skipped once one already in a suit is found.
-                            return;
+                            // Characters already in a suit are skipped; later characters in the
+                            // dictionary are still handled.
+                            continue;
                         }
                         spacewalk.StartAbility();
                         if (spawnedCharacter.IsLocalPlayer)
