@@ -114,8 +114,8 @@ namespace ElteVan.Mimicry.UI.Game.Character
         }
 
         /// <summary>
-        /// A zero delay hides at once without fading: alpha stays as is, and Update simply stops
-        /// showing the main info.
+        /// A zero delay hides at once without fading: alpha stays as is, and the main info is
+        /// deactivated.
         /// </summary>
         public void Hide(float delay = 0.0f)
         {
@@ -128,6 +128,7 @@ namespace ElteVan.Mimicry.UI.Game.Character
             if (delay == 0)
             {
                 visible = false;
+                mainInfo.SetActive(false);
                 return;
             }
 
@@ -192,8 +193,8 @@ namespace ElteVan.Mimicry.UI.Game.Character
             {
                 if (visible)
                 {
-                    // mainInfo is never deactivated when visible turns false in range; the fade to
-                    // alpha 0 is what hides it.
+                    // mainInfo is not deactivated here when visible turns false in range; a
+                    // zero-delay Hide deactivates it, otherwise the fade to alpha 0 hides it.
                     mainInfo.SetActive(true);
                     nameText.text = currentName;
                 }
