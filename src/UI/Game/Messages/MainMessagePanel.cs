@@ -19,6 +19,11 @@ namespace ElteVan.Mimicry.UI.Game.Messages
         /// </summary>
         private float[] imagesAlphaChannel;
 
+        /// <summary>
+        /// Messages added that have not started hiding yet.
+        /// </summary>
+        private int shownMessageCount;
+
         protected override void Awake()
         {
             imagesAlphaChannel = new float[backgroundImages.Length];
@@ -41,6 +46,8 @@ namespace ElteVan.Mimicry.UI.Game.Messages
             // Backgrounds start hidden when re-enabled, until a message arrives and sets them back
             // to 1.
             SetAlphaChannel(0);
+            // The messages destroy themselves on disable without starting to hide.
+            shownMessageCount = 0;
         }
 
         private void UpdateMessages(MainMessageShown args)
@@ -50,6 +57,7 @@ namespace ElteVan.Mimicry.UI.Game.Messages
             StopAllCoroutines();
             SetAlphaChannel(1);
 
+            shownMessageCount++;
             AddMessage(args.term, args.color).onHideStarted += MessageHideStarted;
         }
 
@@ -65,16 +73,17 @@ namespace ElteVan.Mimicry.UI.Game.Messages
         {
             var messageInfo = Instantiate(killMessagePrefab, gameObject.transform);
             messageInfo.SetMessage(killer, victim, icon);
+            shownMessageCount++;
             messageInfo.onHideStarted += MessageHideStarted;
         }
 
         /// <summary>
-        /// Fades the background only when the last remaining message starts hiding; the message
-        /// still counts itself at this point because it destroys itself after its own fade.
+        /// Fades the background only when every remaining message is hiding; messages that are
+        /// already fading do not hold it back.
         /// </summary>
         private void MessageHideStarted(float hideDuration)
         {
-            if (GetMessageCount() == 1)
+            if (--shownMessageCount == 0)
             {
                 StartCoroutine(HideDelayed(hideDuration));
             }
