@@ -47,8 +47,8 @@ namespace ElteVan.Mimicry.UI.Mapping
                 selected.Selected.Value = true;
                 // Sliders move the value from 0 to maxValue onto minScale to maxScale, and from
                 // minAlpha to 1. Only the x scale is read, and a uniform scale is written back.
-                scaleSlider.value = selected.Scale.Value.x.CalculateRatio(0, scaleSlider.maxValue, minScale, maxScale);
-                alphaSlider.value = selected.Alpha.Value.CalculateRatio(0, alphaSlider.maxValue, minAlpha, 1);
+                scaleSlider.SetValueWithoutNotify(selected.Scale.Value.x.CalculateRatio(0, scaleSlider.maxValue, minScale, maxScale));
+                alphaSlider.SetValueWithoutNotify(selected.Alpha.Value.CalculateRatio(0, alphaSlider.maxValue, minAlpha, 1));
             }
         }
 
