@@ -160,9 +160,9 @@ namespace ElteVan.Mimicry.UI.Mapping
 
         private async void ResetCurrentMap()
         {
-            // The && short-circuits, so nothing happens while OptionA is current and the
-            // confirmation is shown only for the other layout.
-            var result = mapper.CurrentMap != MapId.OptionA && await ResetChangesConfirm();
+            // The && short-circuits, so nothing happens while the default layout is current and
+            // the confirmation is shown only for the editable layouts.
+            var result = mapper.CurrentMap != MapId.Default && await ResetChangesConfirm();
 
             if (result)
             {
