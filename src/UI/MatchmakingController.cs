@@ -217,7 +217,7 @@ namespace ElteVan.Mimicry.UI {
                 IsVisible = isPublic
             };
             // The returned task completes in OnJoinedRoom or fails in OnCreateRoomFailed.
-            PhotonNetwork.CreateRoom(roomName, roomOptions);
+            if (!PhotonNetwork.CreateRoom(roomName, roomOptions)) joinRoomPromise.TrySetCanceled();
             return await joinRoomPromise.Task;
         }
 
