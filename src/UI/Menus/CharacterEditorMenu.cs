@@ -199,12 +199,18 @@ namespace ElteVan.Mimicry.UI.Menus
             {
                 BaseMenu.LoadingIndicator.Show();
 
-                // The outfit saved in UserService replaces the one being edited, which drops
-                // unsaved changes before leaving.
-                SkinManager.CurrentSkin = await UserService.GetCurrentSkin();
-                await FadeManager.FadeIn(0);
+                try
+                {
+                    // The outfit saved in UserService replaces the one being edited, which drops
+                    // unsaved changes before leaving.
+                    SkinManager.CurrentSkin = await UserService.GetCurrentSkin();
+                    await FadeManager.FadeIn(0);
+                }
+                finally
+                {
+                    BaseMenu.LoadingIndicator.Hide();
+                }
                 
-                BaseMenu.LoadingIndicator.Hide();
                 await LevelManager.RemoveSceneAsync(SceneType.CreateEditMenu);
 
                 router.Back();
