@@ -499,6 +499,9 @@ namespace ElteVan.Mimicry.UI.Menus
         private void HideTraining()
         {
             adRewardsTraining.SetActive(false);
+            seasonsTraining.SetActive(false);
+            promoRewardsTraining.SetActive(false);
+            firstOpenTraining.SetActive(false);
         }
 
         private async void CheckAllPopUps()
