@@ -48,11 +48,13 @@ namespace ElteVan.Mimicry.UI.Menus.Components
         }
 
         /// <summary>
-        /// If the dropdown never changed, selectedLanguage is still null when it is stored.
+        /// If the dropdown never changed, selectedLanguage is read from its current value before it is stored.
         /// </summary>
         private void OnConfirmClick()
         {
             alert.Hide();
+            if (selectedLanguage == null)
+                OnValueChanged(languageDropdown.value);
             SettingsManager.PreferredLanguage = selectedLanguage;
         }
 
