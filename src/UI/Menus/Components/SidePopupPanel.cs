@@ -54,18 +54,28 @@ namespace ElteVan.Mimicry.UI.Menus.Components
 			// Frames that arrive while a popup is open return here without waiting.
 			if (!monitor.TryEnter()) return;
 			
-			// Popups rejected by the filter stay queued, so invitations wait until the menu scene.
-			if (SidePopupQueue.TryGetFirst(FilterPopup, out var popup))
+			try
 			{
-				// Stale popups are removed without being shown.
-				if (IsActualPopup(popup))
-					await ShowSidePopup(popup);
-				
-				// Removed only after the popup closes, so it is not picked again while showing.
-				SidePopupQueue.Remove(popup);
+				// Popups rejected by the filter stay queued, so invitations wait until the menu scene.
+				if (SidePopupQueue.TryGetFirst(FilterPopup, out var popup))
+				{
+					try
+					{
+						// Stale popups are removed without being shown.
+						if (IsActualPopup(popup))
+							await ShowSidePopup(popup);
+					}
+					finally
+					{
+						// Removed only after the popup closes, so it is not picked again while showing.
+						SidePopupQueue.Remove(popup);
+					}
+				}
 			}
-			
-			monitor.Exit();
+			finally
+			{
+				monitor.Exit();
+			}
 		}
 		
 		private bool FilterPopup(SidePopup popup)
