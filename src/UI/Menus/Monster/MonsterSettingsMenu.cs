@@ -78,24 +78,27 @@ namespace ElteVan.Mimicry.UI.Menus.Monster {
     private async Task OnBackClicked() {
       LoadingIndicator.Show();
 
-      var remoteMonster = await UserService.CurrentMonsterSkin.GetValue();
-      var allItems = await UserService.GameItems.GetValue();
+      try {
+        var remoteMonster = await UserService.CurrentMonsterSkin.GetValue();
+        var allItems = await UserService.GameItems.GetValue();
 
-      if (remoteMonster != SkinManager.CurrentMonsterSkin) {
-        // Single throws unless exactly one cell has the current skin type.
-        var cell = cells.Single(x => x.Type == SkinManager.CurrentMonsterSkin);
+        if (remoteMonster != SkinManager.CurrentMonsterSkin) {
+          // Single throws unless exactly one cell has the current skin type.
+          var cell = cells.Single(x => x.Type == SkinManager.CurrentMonsterSkin);
 
-        if (SkinManager.CurrentMonsterSkin == MonsterType.Strong ||
-            allItems.Any(x =>
-              x.info == cell.ItemInfo &&
-              x.inventoryItem != null)) {
-          await UserService.SetCurrentMonster(SkinManager.CurrentMonsterSkin);
-        } else {
-          SkinManager.CurrentMonsterSkin = remoteMonster;
+          if (SkinManager.CurrentMonsterSkin == MonsterType.Strong ||
+              allItems.Any(x =>
+                x.info == cell.ItemInfo &&
+                x.inventoryItem != null)) {
+            await UserService.SetCurrentMonster(SkinManager.CurrentMonsterSkin);
+          } else {
+            SkinManager.CurrentMonsterSkin = remoteMonster;
+          }
         }
+      } finally {
+        LoadingIndicator.Hide();
       }
 
-      LoadingIndicator.Hide();
       router.Back();
     }
 
