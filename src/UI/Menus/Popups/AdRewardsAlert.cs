@@ -173,9 +173,9 @@ namespace ElteVan.Mimicry.UI.Menus.Popups
 
             var resetTime = TimeSpan.FromMinutes(resetMinutes);
 
-            // Only Hours and Minutes are used, so a reset of 1500 minutes (25 h) shows as 1 h 0
+            // Hours include whole days, so a reset of 1500 minutes (25 h) shows as 25 h 0
             // min.
-            timerText.text = string.Format(Strings.adRewardTimer, resetTime.Hours, resetTime.Minutes);
+            timerText.text = string.Format(Strings.adRewardTimer, (int)resetTime.TotalHours, resetTime.Minutes);
         }
 
         private void UpdatePlacementCell(AdPlacementCell cell, AdPlacementDetails placement, bool isChecked)
