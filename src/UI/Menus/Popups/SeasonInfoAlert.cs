@@ -63,9 +63,8 @@ namespace ElteVan.Mimicry.UI.Menus.Popups
           }
         }
 
-        // A null item list counts as empty; names that match no game item become null entries in
-        // the array.
-        var itemGameItems = (item.items ?? new string[0]).Select(itemName => gameItems.FirstOrDefault(gameItem => gameItem.info.name == itemName)).ToArray();
+        // A null item list counts as empty; names that match no game item are skipped.
+        var itemGameItems = (item.items ?? new string[0]).Select(itemName => gameItems.FirstOrDefault(gameItem => gameItem.info.name == itemName)).Where(gameItem => gameItem != null).ToArray();
         for (var gameItemIndex = 0; gameItemIndex < prizeTableCell.items.Length; ++gameItemIndex)
         {
           var prizeTableCellItem = prizeTableCell.items[gameItemIndex];
