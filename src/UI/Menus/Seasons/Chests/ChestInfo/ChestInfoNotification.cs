@@ -274,6 +274,7 @@ namespace ElteVan.Mimicry.UI.Menus.Seasons.Chests.ChestInfo
             var gameItems = await UserService.GameItems.GetValue();
             
             chestItem = gameItems.Single(x => x.info == chestShopInfo);
+            currentChest = null;
 
             // Reset so that a reward event from an earlier shop purchase cannot close this popup.
             successPurchase = false;
