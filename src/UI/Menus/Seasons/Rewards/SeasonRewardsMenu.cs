@@ -219,7 +219,7 @@ namespace ElteVan.Mimicry.UI.Menus.Seasons.Rewards
                 return;
             }
 
-            int lastCompletedXP = xpArray[lastCompletedIndex];
+            int lastCompletedXP = lastCompletedIndex >= 0 ? xpArray[lastCompletedIndex] : 0;
             int nextCompletedXP = xpArray[lastCompletedIndex + 1];
 
             sliderProgress.maxValue = xpArray.Length;
