@@ -87,10 +87,10 @@ namespace ElteVan.Mimicry.UI.Menus.Seasons
                 seasonSlider.minValue = 0;
                 // The slider spans the XP between the current and next thresholds. With
                 // [0,100,250], current=2 and next=3 give a maxValue of 250-100=150.
-                seasonSlider.maxValue = rewards[nextLevelIndex - 1] - rewards[currentLevelIndex - 1];
+                seasonSlider.maxValue = rewards[nextLevelIndex - 1] - (currentLevelIndex > 0 ? rewards[currentLevelIndex - 1] : 0);
                 // When xp reaches the last threshold, the slider is pinned to full instead of
                 // showing XP beyond the range.
-                seasonSlider.value = xp < rewards[nextLevelIndex - 1] ? xp - rewards[currentLevelIndex - 1] : seasonSlider.maxValue;
+                seasonSlider.value = xp < rewards[nextLevelIndex - 1] ? xp - (currentLevelIndex > 0 ? rewards[currentLevelIndex - 1] : 0) : seasonSlider.maxValue;
 
                 sliderText.text = $"{seasonSlider.value}/{seasonSlider.maxValue}";
                 premiumButton.gameObject.SetActive(!hasPremium);
