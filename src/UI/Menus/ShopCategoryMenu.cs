@@ -94,6 +94,9 @@ namespace ElteVan.Mimicry.UI.Menus
             // The selection is kept by item info rather than by cell, because the same info may
             // land in a different cell after a rebuild.
             var selectedItem = selectedCell ? selectedCell.item.info : null;
+            if (selectedCell)
+                selectedCell.toggle.SetIsOnWithoutNotify(false);
+            selectedCell = null;
 
             // Subscriptions from the previous build are dropped first; otherwise a reused cell
             // would call OnCellSelect once per rebuild.
