@@ -157,6 +157,7 @@ namespace ElteVan.Mimicry.UI.Menus.Team
 
                 soundButton.image.sprite = VoiceManager.IsMuted(currentCharacter) ? mutedSprite : unmutedSprite;
                 soundButton.gameObject.SetActive(!currentPlayer.IsLocal);
+                soundButton.enabled = true;
 
                 UpdateStatus();
                 onCharacterAdded(currentPlayer);
