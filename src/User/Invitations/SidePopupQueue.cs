@@ -55,7 +55,7 @@ namespace ElteVan.Mimicry.User.Invitations
                 }))
                 .Add(EventBus.Subscribe<InvitationAccepted>(() =>
                 {
-                    RemoveAll(popup => popup.type == SidePopupType.FriendshipRequested);
+                    RemoveAll(popup => popup.type == SidePopupType.InvitationReceived);
                 }))
                 .Add(EventBus.Subscribe((CharacterKicked e) =>
                 {
