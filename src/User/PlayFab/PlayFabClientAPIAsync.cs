@@ -710,6 +710,7 @@ namespace ElteVan.Mimicry.User.PlayFab
                 // The abort's own failure is not caught, so an error here replaces the original
                 // DownStreamError seen by the caller.
                 await AbortFileUploads(fileName);
+                throw;
             }
         }
 
