@@ -452,9 +452,8 @@ namespace ElteVan.Mimicry.User.PlayFab
 
             isRoundActive = false;
 
-            // This calls SendPendingEvents directly rather than TrySendPendingEvents, so it does
-            // not take the lock.
-            SendPendingEvents(force: true).DontWait();
+            // This goes through TrySendPendingEvents, so it takes the lock like any other send.
+            TrySendPendingEvents(force: true).DontWait();
         }
 
         public static void OnTasksAssign(GameTask[] tasks)
