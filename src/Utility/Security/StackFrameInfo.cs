@@ -32,7 +32,7 @@ namespace ElteVan.Mimicry.Utility.Security
         
         public Assembly Assembly
         {
-            get => assembly ?? (assembly = Type.Assembly);
+            get => assembly ?? (assembly = Type?.Assembly);
         }
         
         public string Location
