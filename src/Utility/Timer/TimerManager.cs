@@ -192,9 +192,15 @@ namespace ElteVan.Mimicry.Utility.Timer
         }
 
         [PunRPC]
-        private void SetChangesLocal(byte[] encrypted)
+        private void SetChangesLocal(byte[] encrypted, PhotonMessageInfo info)
         {
             logger.Trace("SetChangesLocal", encrypted.Length);
+
+            if (info.Sender == null || !info.Sender.IsMasterClient)
+            {
+                logger.Warn("SetChangesLocal", "ignored, sender is not the master client");
+                return;
+            }
 
             foreach (var pair in CryptoHelper.DecryptRPCArgument<KeyValuePair<string, ObscuredInt>[]>(encrypted, (byte[]) password))
             {
