@@ -62,6 +62,9 @@ namespace Tests
             Assert.Equal(health.MaxValue / 2, health.Value);
             Assert.True(me.Health.IsAlive());
             Until(() => !me.Health.IsAlive(), 3);
+            // Only the executed player's own character is hurt, not the other players' characters.
+            var other = Spawn.GetCharacter(PhotonNetwork.PlayerListOthers.Last()).Health.HealthAttribute;
+            Assert.Equal(other.MaxValue, other.Value);
         }
     }
 }
