@@ -88,9 +88,29 @@ namespace Tests
             Assert.False(bot.GameObject.GetComponentInChildren<ElteVan.Mimicry.Character.AI.Actions.AIActionFleeFromMonster>().ActionInProgress);
         }
 
-        private SpawnedCharacter StartTasks()
+        [Fact]
+        public void G42_BotBackFromFleeingWalksTheSpaceGateRouteAgain()
         {
-            StartMatch(GameMode.Default, SceneType.PolarBase);
+            var bot = StartTasks(SceneType.Space);
+            var monster = Spawn.GetLocalCharacter();
+            var spaceGate = bot.GameObject.GetComponentInChildren<ElteVan.Mimicry.Character.AI.Actions.AIActionSpaceGate>();
+            Host.Execute("press MonsterForm");
+            Until(() => monster.IsMonsterForm());
+            Host.Run(() => bot.GameObject.transform.position = GameObject.Find("SpaceGateway").transform.position + new Vector3(0, 0, -25));
+            CompleteVictoryTasks();
+            Until(() => spaceGate.ActionInProgress, 30);
+            Host.Wait(1);
+
+            // The monster comes near and the bot flees; once the monster is gone it heads for the gate again.
+            Host.Run(() => monster.GameObject.transform.position = bot.Position + new Vector3(0, 0, 3));
+            Until(() => !spaceGate.ActionInProgress, 5);
+            Host.Run(() => monster.GameObject.transform.position = bot.Position + new Vector3(0, 0, 60));
+            Until(() => bot.GameObject.GetComponentInChildren<ElteVan.Mimicry.Character.AI.Actions.AIActionGateEscape>().ActionInProgress, 30);
+        }
+
+        private SpawnedCharacter StartTasks(SceneType map = SceneType.PolarBase)
+        {
+            StartMatch(GameMode.Default, map);
             Until(() => PhotonNetwork.CurrentRoom != null && PhotonNetwork.CurrentRoom.IsGamePhase(GamePhase.Tasks), 60);
             Until(() => PhotonNetwork.LocalPlayer.IsMonster() && SceneSingleton<TaskManager>.Instance.Tasks.Length > 0);
             return Spawn.GetBots()[0];
