@@ -111,6 +111,20 @@ namespace Tests
             Until(() => Spawn.GetBots().All(other => Scenes.Get<ElteVan.Mimicry.Character.AI.AIState>(other.GameObject.GetComponent<ElteVan.Mimicry.Character.AI.AIBrain>(), "_currentState")?.StateName is null or "Wait"), 2);
             UntilShown("StatisticsDeathmatchScreen/timerText");
         }
+
+        [Fact]
+        public void G4_AKillerWithNoWeaponYetStillGetsTheKillLine()
+        {
+            StartMatch(GameMode.Deathmatch, SceneType.PolarBase, 1);
+            UntilPhase(GamePhase.Tasks);
+            Host.Wait(0.1f);
+            var local = Spawn.GetLocalCharacter();
+            var bot = Spawn.GetBots()[0];
+            Assert.Null(local.ItemController.LastActiveWeapon);
+            Host.Run(() => bot.Health.Damage(1000, bot.Position, Vector3.forward, 0, local.GameObject));
+            UntilShown("DeathmatchPanel/killMessagePrefab(Clone)/victimText \"Bot0\"", 2);
+            Assert.Same(local, bot.Killer);
+        }
     
         /// <summary>
         /// The local player takes the weapon at its pickup by Action, then fires at the first bot,
