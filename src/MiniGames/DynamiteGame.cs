@@ -47,6 +47,7 @@ namespace ElteVan.Mimicry.MiniGames
         private Subscriptions subscription = new Subscriptions();
         private DynamiteElement[] spawnedElements;
         private IMiniGameModel miniGame;
+        private bool completed;
 
         /// <summary>
         /// Sends places back to the front of the sibling order so they draw behind the elements
@@ -73,6 +74,7 @@ namespace ElteVan.Mimicry.MiniGames
         {
             miniGame = model;
             StopAllCoroutines();
+            completed = false;
             places.SetSiblingIndex(0);
             popUp.Hide();
             var result = spawner.Spawn(sticksPlace, scotchPlace);
@@ -88,7 +90,7 @@ namespace ElteVan.Mimicry.MiniGames
         private void SelectElement(DynamiteElement element)
         {
             audioSource.PlayOneShot(grab);
-            element.transform.SetSiblingIndex(-1);
+            element.transform.SetAsLastSibling();
         }
 
         /// <summary>
@@ -132,9 +134,11 @@ namespace ElteVan.Mimicry.MiniGames
             audioSource.PlayOneShot(setDynamite);
             yield return place.GrabElement(element);
 
-            // Both places must be filled; each place deactivates itself when it is done.
-            if (!sticksPlace.IsActive && !scotchPlace.IsActive)
+            // Both places must be filled; each place deactivates itself when it is done. Only
+            // the first grab to find both done completes the game.
+            if (!sticksPlace.IsActive && !scotchPlace.IsActive && !completed)
             {
+                completed = true;
                 wick.enabled = true;
                 miniGame.CompleteGame();
                 audioSource.PlayOneShot(successClip);
@@ -146,7 +150,7 @@ namespace ElteVan.Mimicry.MiniGames
         private IEnumerator Complete()
         {
             // Moves places to the end so they draw on top during the completion popup.
-            places.SetSiblingIndex(-1);
+            places.SetAsLastSibling();
             popUp.ClearProgress();
             popUp.SetLocalize(successLevelString);
             yield return popUp.FadeIn();
