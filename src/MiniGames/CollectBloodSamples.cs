@@ -102,8 +102,8 @@ namespace ElteVan.Mimicry.MiniGames
 
         private void StartDrag(Ampoule ampoule)
         {
-            // Index -1 makes this the last sibling, so the dragged ampoule draws above the others.
-            ampoule.transform.SetSiblingIndex(-1);
+            // Moving the ampoule to the last sibling draws it above the others while dragged.
+            ampoule.transform.SetAsLastSibling();
             sound.PlayGrab();
 
             container.SetUpdatingAmpoules(false, ampoule);
