@@ -77,9 +77,8 @@ namespace ElteVan.Mimicry.MiniGames
 
         private void SelectAnalyzes(Analyzes analyze)
         {
-            // An index of -1 makes this the last sibling, so the dragged sample draws over the
-            // others.
-            analyze.transform.SetSiblingIndex(-1);
+            // Moving the sample to the last sibling draws it over the others while dragged.
+            analyze.transform.SetAsLastSibling();
         }
 
         private void TrySetAnalyzes(Analyzes analyze)
