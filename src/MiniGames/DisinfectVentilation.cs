@@ -84,7 +84,7 @@ namespace ElteVan.Mimicry.MiniGames
         {
             // Moves the dragged wrench to the end of the sibling order so it draws above the
             // others.
-            wrench.transform.SetSiblingIndex(-1);
+            wrench.transform.SetAsLastSibling();
             sound.PlayGrabKey();
         }
 
