@@ -106,6 +106,7 @@ namespace ElteVan.Mimicry.MiniGames
 
         public override void StopGame()
         {
+            StopAllCoroutines();
             Reset();
         }
         
