@@ -48,6 +48,7 @@ namespace ElteVan.Mimicry.MiniGames
         public override void Reset()
         {
             StopAllCoroutines();
+            updating = false;
             view.ToDefault();
             sound.StopSound();
         }
