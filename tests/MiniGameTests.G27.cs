@@ -84,6 +84,19 @@ namespace Tests
         }
 
         [Fact]
+        public void G32_SendSOSCancelledDuringTheFailResultStaysStopped()
+        {
+            var model = Play<SendSOS>();
+            var track = GameHost.Find("Track").transform;
+            var popUp = Scenes.Get<MiniGamePopUp>(UnityEngine.Object.FindObjectOfType<SendSOS>(), "popUp");
+            Until(() => popUp.gameObject.activeInHierarchy);
+            Host.Execute("press CancelMiniGame");
+            Until(() => !model.Playing);
+            Host.Wait(2);
+            Assert.Empty(track.GetComponentsInChildren<MorseTrackObject>(true));
+        }
+
+        [Fact]
         public void G36_TakeDocumentsTakesTheValidPapersIntoTheFolderAndPushesAWrongOneAway()
         {
             var model = Play<TakeDocuments>();
