@@ -345,6 +345,20 @@ namespace Tests
         }
 
         [Fact]
+        public void M5_TheMapperResetsAMovedControlInLayoutAToTheDefault()
+        {
+            using var host = new HostProcess();
+
+            Play(host, "click characterMenu/settingsButton", "until settingsMenu/general/mapperButton", "click settingsMenu/general/mapperButton", "until mapperHandler/buttonA",
+                "wait 1", "drag elementsParent/useButton -300 100 1 2", "click mapperHandler/save", "until Notification/messageText \"savesChanged\"",
+                "click mapperHandler/reset", "until mapperHandler/confirmation/positiveButton", "click mapperHandler/confirmation/positiveButton", "wait 1");
+
+            var settings = JObject.Parse(host.ReadData("settings.json"));
+            var reset = settings["serializedData"]["OptionA"].Single(control => (string)control["Id"] == "useButton")["Position"];
+            Assert.Equal((1700f, 200f), ((float)reset["x"], (float)reset["y"]));
+        }
+
+        [Fact]
         public void M13_FriendListShowsAFriendOffersAGiftAndRemovesTheFriend()
         {
             using var host = new HostProcess();
