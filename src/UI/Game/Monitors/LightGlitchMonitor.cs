@@ -83,11 +83,11 @@ namespace ElteVan.Mimicry.UI.Game.Monitors
                     // returns 1 or 2, so the burst length varies with frame rate; e.g. speed 3,
                     // factor 2, deltaTime 0.02 gives step 0.12 and about nine flickers.
                     float step = speed * Random.Range(1,3) * Time.deltaTime;
-                    float ii = 0.0f;
+                    float progress = 0.0f;
 
-                    while (ii <= 1.0f )
+                    while (progress <= 1.0f )
                     {
-                        ii += step;
+                        progress += step;
                         image.color = image.color.SetAlphaChannel( Random.Range( minLight, maxLight ) );
 
                         yield return new WaitForSeconds(Random.Range(minPause, maxPause));
@@ -105,13 +105,13 @@ namespace ElteVan.Mimicry.UI.Game.Monitors
         private IEnumerator LightBecomeNormal()
         {
             audioSource.Stop();
-            var ii = 1.0f;
+            var alpha = 1.0f;
 
             // Five frames of fade in steps of 0.2, ending at or below zero.
-            while (ii >= 0.0f)
+            while (alpha >= 0.0f)
             {
-                ii -= 0.2f;
-                image.color = image.color.SetAlphaChannel(ii);
+                alpha -= 0.2f;
+                image.color = image.color.SetAlphaChannel(alpha);
                 yield return null;
             }
 
