@@ -44,14 +44,14 @@ namespace ElteVan.Mimicry.Objects.Doors
 		private readonly Subscriptions subscriptions = new Subscriptions();
 
 		private string timerId;
-		private ObscuredInt lockDuration2;
+		private ObscuredInt obscuredLockDuration;
 
 		private void Start()
 		{
 			// The timer ID comes from the view ID, so every client ticks the same timer for this
 			// door.
 			timerId = Timers.DoorLock(photonView.ViewID);
-			lockDuration2 = lockDuration;
+			obscuredLockDuration = lockDuration;
 
 			subscriptions.Add(TimerManager.OnTick(timerId, OnLockProgress));
 			Reset();
@@ -96,7 +96,7 @@ namespace ElteVan.Mimicry.Objects.Doors
 			// A manually unlocked door has no countdown and stays locked until unlocked.
 			if (isManualUnlockingEnabled) return;
 			SetTimer(0);
-			TimerManager.StartTimer(timerId, lockDuration2);
+			TimerManager.StartTimer(timerId, obscuredLockDuration);
 			// The PlayFab event is raised on every client that receives the RPC.
 			PlayFabGameEventHandler.OnPlayerDoorLock(player);
 		}
