@@ -69,7 +69,7 @@ namespace ElteVan.Mimicry.MiniGames
             var randX = Random.Range(-area.sizeDelta.x / 2, area.sizeDelta.x / 2) * canvas.scaleFactor;
             var randY = Random.Range(-area.sizeDelta.y / 2, area.sizeDelta.y / 2) * canvas.scaleFactor;
             // The area's z is added twice, once in the offset and once from area.position.
-            return new Vector3((float) randX, (float) randY, area.position.z) + area.position;
+            return new Vector3(randX, randY, area.position.z) + area.position;
         }
 
         private Quaternion GetRandomRotation()
