@@ -72,8 +72,7 @@ namespace ElteVan.Mimicry.MiniGames
             float sizeY = Random.Range(-region.sizeDelta.y / 2, region.sizeDelta.y / 2) * canvas.scaleFactor;
             // The z component is added twice, region.position.z in the vector plus
             // region.position; on a flat canvas this is 0.
-            Vector3 position = new Vector3(sizeX, sizeY, region.position.z) + region.position;
-            return position;
+            return new Vector3(sizeX, sizeY, region.position.z) + region.position;
         }
 
         private Quaternion GetRandomRotation()

@@ -19,8 +19,7 @@ namespace ElteVan.Mimicry.User.PlayFab
             // Awaiting rethrows a transport error as HttpRequestException, and nothing is parsed
             // in that case.
             byte[] responseBytes = await taskCompletionSource.Task;
-            TResult response = FromBytes<TResult>(responseBytes);
-            return response;
+            return FromBytes<TResult>(responseBytes);
         }
 
         public static async Task<TResult> Post<TArg, TResult>(string url, TArg data)
@@ -29,8 +28,7 @@ namespace ElteVan.Mimicry.User.PlayFab
             PlayFabHttpTaskCompletionSource taskCompletionSource = new PlayFabHttpTaskCompletionSource();
             PlayFabHttp.SimplePostCall(url, dataBytes, taskCompletionSource.SetResult, taskCompletionSource.SetError);
             byte[] responseBytes = await taskCompletionSource.Task;
-            TResult response = FromBytes<TResult>(responseBytes);
-            return response;
+            return FromBytes<TResult>(responseBytes);
         }
 
         public static async Task<TResult> Put<TArg, TResult>(string url, TArg data)
@@ -39,8 +37,7 @@ namespace ElteVan.Mimicry.User.PlayFab
             PlayFabHttpTaskCompletionSource taskCompletionSource = new PlayFabHttpTaskCompletionSource();
             PlayFabHttp.SimplePutCall(url, dataBytes, taskCompletionSource.SetResult, taskCompletionSource.SetError);
             byte[] responseBytes = await taskCompletionSource.Task;
-            TResult response = FromBytes<TResult>(responseBytes);
-            return response;
+            return FromBytes<TResult>(responseBytes);
         }
 
         /// <summary>
@@ -52,22 +49,19 @@ namespace ElteVan.Mimicry.User.PlayFab
             PlayFabHttpTaskCompletionSource taskCompletionSource = new PlayFabHttpTaskCompletionSource();
             PlayFabHttp.SimplePutCall(url, dataBytes, taskCompletionSource.SetResult, taskCompletionSource.SetError);
             byte[] responseBytes = await taskCompletionSource.Task;
-            string response = Encoding.UTF8.GetString(responseBytes);
-            return response;
+            return Encoding.UTF8.GetString(responseBytes);
         }
 
         private static byte[] ToBytes<T>(T data)
         {
             string json = PlayFabJsonUtility.ToJson(data);
-            byte[] result = Encoding.UTF8.GetBytes(json);
-            return result;
+            return Encoding.UTF8.GetBytes(json);
         }
 
         private static T FromBytes<T>(byte[] bytes)
         {
             string json = Encoding.UTF8.GetString(bytes);
-            T result = PlayFabJsonUtility.Parse<T>(json);
-            return result;
+            return PlayFabJsonUtility.Parse<T>(json);
         }
     }
 

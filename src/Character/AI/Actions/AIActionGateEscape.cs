@@ -105,8 +105,7 @@ namespace ElteVan.Mimicry.Character.AI.Actions
             GatePanel[] panels = Gate.Instance.Panels;
             // Uses the panel nearest in straight-line distance; First throws if the gate has no
             // panels.
-            GatePanel result = panels.OrderBy(x => Vector3.Distance(_character.transform.position, x.transform.position)).First();
-            return result;
+            return panels.OrderBy(x => Vector3.Distance(_character.transform.position, x.transform.position)).First();
         }
     }
 }

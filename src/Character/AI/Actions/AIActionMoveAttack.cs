@@ -79,8 +79,7 @@ namespace ElteVan.Mimicry.Character.AI.Actions
             int maxAngle = 80;
             // Integer Random.Range excludes its upper bound, so angles span -80..-1 or 0..79
             // degrees.
-            Quaternion angle = Quaternion.AngleAxis(Random.Range(0,2) == 0 ? Random.Range(-maxAngle, -minAngle) : Random.Range(minAngle, maxAngle), Vector3.up);
-            return angle;
+            return Quaternion.AngleAxis(Random.Range(0,2) == 0 ? Random.Range(-maxAngle, -minAngle) : Random.Range(minAngle, maxAngle), Vector3.up);
         }
 
         public override void OnEnterState()
