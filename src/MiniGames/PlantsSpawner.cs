@@ -68,11 +68,11 @@ namespace ElteVan.Mimicry.MiniGames
             var region = spawnAreas[Random.Range(0, spawnAreas.Length)];
             // sizeDelta is in canvas units, so it is multiplied by scaleFactor to get a world
             // offset from the area's pivot position.
-            float sizeX = Random.Range(-region.sizeDelta.x / 2, region.sizeDelta.x / 2) * canvas.scaleFactor;
-            float sizeY = Random.Range(-region.sizeDelta.y / 2, region.sizeDelta.y / 2) * canvas.scaleFactor;
+            float offsetX = Random.Range(-region.sizeDelta.x / 2, region.sizeDelta.x / 2) * canvas.scaleFactor;
+            float offsetY = Random.Range(-region.sizeDelta.y / 2, region.sizeDelta.y / 2) * canvas.scaleFactor;
             // The z component is added twice, region.position.z in the vector plus
             // region.position; on a flat canvas this is 0.
-            return new Vector3(sizeX, sizeY, region.position.z) + region.position;
+            return new Vector3(offsetX, offsetY, region.position.z) + region.position;
         }
 
         private Quaternion GetRandomRotation()
