@@ -96,6 +96,11 @@ namespace Tests
             Host.Execute("press Fire1");
             Until(() => gun.GetConsumableItemIdentifierAmount() == 11, 2);
             var fell = local.Position;
+            // A boost that ends while its player is dead still takes the flash away.
+            var drink = local.CharacterLocomotion.GetAbility<ElteVan.Mimicry.Character.Abilities.UseEnergyDrink>();
+            Host.Run(() => local.ItemController.AddItem(Scenes.Get<Opsive.Shared.Inventory.ItemDefinitionBase>(drink, "itemDefinition")));
+            Host.Execute("press UseEnergyDrink");
+            Host.Wait(4);
             Host.Run(() => local.Health.Damage(10000));
             // The dead player's input fires nothing.
             Host.Execute("press Fire1");
@@ -104,6 +109,8 @@ namespace Tests
             Assert.Contains(Object.FindObjectsOfType<ItemPickupBase>(), drop => drop.GetItemDefinitionAmounts()[0].Amount == 12 && Vector3.Distance(drop.transform.position, fell) < 2);
             Until(() => local.IsAlive(), 5);
             Assert.Contains(points, point => Vector3.Distance(point, local.Position) < 1);
+            Host.Wait(0.1f);
+            Assert.False(Object.FindObjectOfType<BoostFlashMonitor>().GetComponent<UnityEngine.UI.Image>().enabled);
             Until(() => Spawn.GetBots().Any(other => other.ItemController?.GetActiveWeapon() != null), 90);
 
             Host.Run(() => SceneSingleton<ElteVan.Mimicry.Utility.Timer.TimerManager>.Instance.RestartTimer("DeathmatchPhase", 2));

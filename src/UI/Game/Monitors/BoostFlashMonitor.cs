@@ -43,8 +43,9 @@ namespace ElteVan.Mimicry.UI.Game.Monitors
         private void OnBoostChanged(bool started, GameObject character)
         {
             SpawnedCharacter spawnedCharacter = SpawnManager.Instance.GetCharacter(character);
-            // Events for other characters, or for a dead local player, leave the count unchanged.
-            if (spawnedCharacter == null || !spawnedCharacter.IsLocalPlayer || spawnedCharacter.Player.IsDead())
+            // Events for other characters, or a start for a dead local player, leave the count
+            // unchanged; a stop still counts, so a boost that ends after death takes the flash away.
+            if (spawnedCharacter == null || !spawnedCharacter.IsLocalPlayer || started && spawnedCharacter.Player.IsDead())
                 return;
 
             boostCount += started ? 1 : -1;
