@@ -128,6 +128,25 @@ namespace Tests
             UntilFinished(FinishReason.SabotageCompleted);
         }
 
+        [Fact]
+        public void G3_SabotageEndingAfterAHumanEscapedThroughTheHatchFinishesAsAHatchEscape()
+        {
+            StartMatch(GameMode.Default, SceneType.PolarBase, 3, 4, "Eve");
+            var eve = PhotonNetwork.PlayerListOthers[0];
+            Until(() => PhotonNetwork.LocalPlayer.IsGameLoaded() && Spawn.GetCharacter(eve) != null);
+            Host.Run(() =>
+            {
+                eve.SetGameLoaded();
+                PhotonNetwork.LocalPlayer.SetMonster();
+            });
+            UntilPhase(GamePhase.Tasks);
+            Host.Wait(61);
+            Host.Execute("press Sabotage");
+            Host.Run(() => Spawn.GetBots().ToList().ForEach(bot => bot.GameObject.transform.position = new UnityEngine.Vector3(400, 0, 0)));
+            Host.Run(() => eve.SetHatchEscaped());
+            UntilFinished(FinishReason.HumansHatchEscaped);
+        }
+
         private void StartTasks()
         {
             StartMatch(GameMode.Default, SceneType.PolarBase);

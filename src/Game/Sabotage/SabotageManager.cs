@@ -223,7 +223,7 @@ namespace ElteVan.Mimicry.Game.Sabotage
                 PlayFabGameEventHandler.OnPlayerSabotageComplete();
                 var activePlayers = PhotonNetworkExtension.ActivePlayers;
                 
-                // A gate escape takes priority over completion as the finish reason.
+                // A gate escape, then a hatch escape, takes priority over completion as the finish reason.
                 if (activePlayers.Any(player => player.IsGateEscaped()))
                 {
                     PhotonNetwork.CurrentRoom.FinishGame(FinishReason.HumansGateEscaped);
@@ -231,7 +231,7 @@ namespace ElteVan.Mimicry.Game.Sabotage
                 }
                 if (activePlayers.Any(player => player.IsHatchEscaped()))
                 {
-                    PhotonNetwork.CurrentRoom.FinishGame(FinishReason.SabotageCompleted);
+                    PhotonNetwork.CurrentRoom.FinishGame(FinishReason.HumansHatchEscaped);
                     return;
                 }
 
