@@ -111,6 +111,11 @@ namespace Tests
             Host.Run(vibration.PlayLightVibration);
             Until(() => HapticPatterns.LastConstant == (0.3f, 0.5f, 0.1f));
 
+            // A delay time set while the delayed flag is off does not delay the vibration.
+            Until(() => !vibration.Playing);
+            Host.Run(() => vibration.PlayVibration(new ElteVan.Mimicry.Vibration.VibrationData { UsePreset = true, PresetType = HapticPatterns.PresetType.Success, DelayTime = 30 }));
+            Until(() => HapticPatterns.LastPreset == HapticPatterns.PresetType.Success, 1);
+
             Until(() => !vibration.Playing);
             SettingsManager.Instance.Vibration = false;
             try

@@ -101,7 +101,10 @@ namespace ElteVan.Mimicry.Vibration
 
 		private IEnumerator Play(VibrationData vibrationData)
 		{
-			yield return new WaitForSeconds(vibrationData.DelayTime);
+			if (vibrationData.PlayDelayed)
+			{
+				yield return new WaitForSeconds(vibrationData.DelayTime);
+			}
 
 			if (vibrationData.UsePreset)
 			{
