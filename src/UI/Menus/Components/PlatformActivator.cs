@@ -1,3 +1,4 @@
+using ElteVan.Mimicry.Game;
 using ElteVan.Mimicry.Utility;
 using UnityEngine;
 
@@ -10,9 +11,9 @@ namespace ElteVan.Mimicry.UI.Menus.Components
 
         private void Awake()
         {
-            // Keeps the object only when the mask includes Standalone; the mask is checked against
-            // that flag alone, whatever platform is running.
-            if (!platforms.HasFlag(PlatformMask.Standalone))
+            // Keeps the object only when the mask includes the game's platform, whose value is the
+            // same-named mask bit.
+            if (!platforms.HasFlag((PlatformMask) GameManager.Instance.Platform))
                 gameObject.SetActive(false);
         }
     }
