@@ -43,6 +43,9 @@ namespace ElteVan.Mimicry.Character.Weapons
         private void SetWeaponSettings()
         {
 	        item.DropConsumableItems = currentConfig.dropConsumableItems;
+
+			if (currentConfig.dontDrop)
+				item.DropPrefab = null;
 	        
 			// Melee weapons take only damage and drop settings. The settings below apply only to
 			// shootable weapons.
@@ -62,9 +65,6 @@ namespace ElteVan.Mimicry.Character.Weapons
 			if (currentConfig.useCompleteDuration > 0)
 				shootableWeapon.UseCompleteEvent.Duration = currentConfig.useCompleteDuration;
 
-			if (currentConfig.dontDrop)
-				item.DropPrefab = null;
-			
 			shootableWeapon.ImpactLayers = currentConfig.impactLayers;
 		}
 
